@@ -1,0 +1,11 @@
+namespace VelviTro.NSwag
+{
+    internal class LoggedErrorDetails
+    {
+        public string ErrorID
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using ZenveTo.FloorPlanner.FloorPlannerEventArgs;
+using ZenveTo.FloorPlanner.ObjectClasses;
+using System;
+
+namespace PADViewModel
+{
+    public class FloorEventArgs : EventArgs
+    {
+        public CurrentFloorSelection CurrentFloorData { get; set; }
+        public string ModuleName { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace PADViewModel
+{
+    public class FloorPlannerEventArgs : EventArgs { }
+}

@@ -1,0 +1,10 @@
+namespace WPFWindow
+{
+    public enum DialogStyle
+    {
+        BASIC,
+        ENHANCED,
+        ENHANCEDTEXT,
+        ENHANCEDTEXTWITHINSTRUCTIONS
+    }
+}

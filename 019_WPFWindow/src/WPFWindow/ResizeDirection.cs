@@ -1,0 +1,10 @@
+namespace WPFWindow
+{
+    public enum ResizeDirection
+    {
+        NorthEast,
+        NorthWest,
+        SouthEast,
+        SouthWest
+    }
+}
