@@ -175,7 +175,7 @@ namespace PAD.Install
                     LogExtensions.LogThis("SQL Server connected successfully.");
 
                     //check if database exists.
-                    SqlCommand cm = new SqlCommand("SELECT Name FROM sys.databases where name='TORRERIOWin'", cn);
+                    SqlCommand cm = new SqlCommand("SELECT Name FROM sys.databases where name='MICAWIN'", cn);
                     object ob = cm.ExecuteScalar();
 
                     if (ob != null)

@@ -176,7 +176,7 @@ namespace PAD.Install
             commandString.Append("setup.exe ");
             commandString.Append("/q ");
             commandString.Append("/ENU ");
-            commandString.Append("/IACCEPTSQLSERVERLICENCERTERMS ");
+            commandString.Append("/IACCEPTSQLSERVERLICENSETERMS ");
             commandString.AppendFormat("/ACTION={0} ", Action);
             commandString.AppendFormat("/INSTANCENAME={0} ", InstanceName);
             commandString.AppendFormat("/FEATURES={0} ", Features);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Data;
 using System.Text;
 using System.Security;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Microsoft.SqlServer.Server;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.SqlServer.Management.Common;
@@ -75,7 +75,7 @@ namespace TORRERIO.InstallDB
 
                 "Starting patching database, please wait...".LogThis();
 
-                SqlConnection cn = new System.Data.SqlClient.SqlConnection(MS_CON_STRING);
+                SqlConnection cn = new Microsoft.Data.SqlClient.SqlConnection(MS_CON_STRING);
                 ServerConnection svrConn = new ServerConnection(cn);
                 Server _server = new Server(svrConn);
 
