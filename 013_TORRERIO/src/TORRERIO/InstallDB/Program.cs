@@ -229,7 +229,7 @@ namespace TORRERIO.InstallDB
 
                 string.Format("Trying to locate file : {0}", tempSqlFile).LogThis();
 
-                if (scriptfilename.ToUpper() == "DATABASE_SCRIPT.SQL")
+                if (scriptfilename.ToUpper() != "DATABASE_SCRIPT.SQL")
                 {
                     transaction = cn.BeginTransaction();
                 }
@@ -259,7 +259,7 @@ namespace TORRERIO.InstallDB
                                 try
                                 {
                                     sqlcmd = new SqlCommand(commandString, cn);
-                                    if (scriptfilename.ToUpper() == "DATABASE_SCRIPT.SQL")
+                                    if (scriptfilename.ToUpper() != "DATABASE_SCRIPT.SQL")
                                     {
                                         sqlcmd.Transaction = transaction;
                                     }
@@ -291,14 +291,14 @@ namespace TORRERIO.InstallDB
                     string.Format("Update to database file {0} completed successfully...", scriptfilename).LogThis();
                 }
 
-                if (scriptfilename.ToUpper() == "DATABASE_SCRIPT.SQL")
+                if (scriptfilename.ToUpper() != "DATABASE_SCRIPT.SQL")
                 {
                     transaction.Commit();
                 }
             }
             catch (Exception ex)
             {
-                if (scriptfilename.ToUpper() == "DATABASE_SCRIPT.SQL")
+                if (scriptfilename.ToUpper() != "DATABASE_SCRIPT.SQL")
                 {
                     ex.LogThis();
                     string.Format("Rolling back transaction Exception : {0}", ex.Message).LogThis();
