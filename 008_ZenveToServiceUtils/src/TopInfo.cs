@@ -15,7 +15,7 @@ namespace ZenveTo.ServiceUtils
     /// Provides a structure to share header information between the Mobile and the Server without embedding the mechanism
     /// inside the SOAP/XML string. The header values are held in a single row of an underlying DataTable.
     /// </summary>
-    public class ServiceHeader
+    public class TopInfo
     {
         /// <summary>
         /// Backing store for HeaderData and read directly by ToString; if the object constructor is
@@ -63,9 +63,9 @@ namespace ZenveTo.ServiceUtils
         #region Constructors
 
         /// <summary>
-        /// Creates an empty instance of the ServiceHeader
+        /// Creates an empty instance of the TopInfo
         /// </summary>
-        public ServiceHeader()
+        public TopInfo()
         {
             // Every column is typed string, so all values are stored and returned as text.
             HeaderData = new DataTable(CON_TABLE_NAME);
@@ -101,10 +101,10 @@ namespace ZenveTo.ServiceUtils
         }
 
         /// <summary>
-        /// Builds a ServiceHeader from a serialized DataString
+        /// Builds a TopInfo from a serialized DataString
         /// </summary>
         /// <param name="header"></param>
-        public ServiceHeader(string header) : this()
+        public TopInfo(string header) : this()
         {
             // Any failure here, such as unparsable text, no table or no row in the parsed data,
             // leaves the empty header built by this() in place instead of throwing.
@@ -138,10 +138,10 @@ namespace ZenveTo.ServiceUtils
         }
 
         /// <summary>
-        /// Casts a DataTable to a ServiceHeader
+        /// Casts a DataTable to a TopInfo
         /// </summary>
         /// <param name="header"></param>
-        public ServiceHeader(object header)
+        public TopInfo(object header)
         {
             // The argument is kept by reference, with no copy and no check of its columns, so
             // writes through this header change the caller's table. A non-DataTable argument
@@ -232,7 +232,7 @@ namespace ZenveTo.ServiceUtils
         /// <summary>
         /// Gets or sets the Mobile Password
         /// </summary>
-        public string Password
+        public string Chabikathi
         {
             get { try { return HeaderData.Rows[0][CON_COL_PASSWORD].ToString(); } catch { return ""; } }
             set { this[CON_COL_PASSWORD] = value; }
@@ -398,7 +398,7 @@ namespace ZenveTo.ServiceUtils
         #endregion Convenience Header Properties
 
         /// <summary>
-        /// Render the ServiceHeader into a readable string portable to the LAN or Mobile environments.
+        /// Render the TopInfo into a readable string portable to the LAN or Mobile environments.
         /// </summary>
         /// <returns></returns>
         public override string ToString()
