@@ -12,7 +12,7 @@ namespace SqlServerStandIn
     public sealed class StandInParameter : DbParameter
     {
         private string _name = string.Empty;
-        private DbType _dbType = DbType.String;
+        private DbType? _dbType;
         private object _value;
 
         public StandInParameter() { }
@@ -25,7 +25,7 @@ namespace SqlServerStandIn
 
         public override DbType DbType
         {
-            get { return _dbType; }
+            get { return _dbType ?? TypeOf(_value); }
             set { _dbType = value; }
         }
 
@@ -52,7 +52,25 @@ namespace SqlServerStandIn
 
         public override void ResetDbType()
         {
-            _dbType = DbType.String;
+            _dbType = null;
+        }
+
+        /// <summary>The DbType of a value, for a parameter whose DbType was never set (as SqlClient infers it).</summary>
+        private static DbType TypeOf(object value)
+        {
+            switch (Convert.GetTypeCode(value))
+            {
+                case TypeCode.Boolean: return DbType.Boolean;
+                case TypeCode.Byte: return DbType.Byte;
+                case TypeCode.Int16: return DbType.Int16;
+                case TypeCode.Int32: return DbType.Int32;
+                case TypeCode.Int64: return DbType.Int64;
+                case TypeCode.Single:
+                case TypeCode.Double: return DbType.Double;
+                case TypeCode.Decimal: return DbType.Decimal;
+                case TypeCode.DateTime: return DbType.DateTime;
+                default: return value is byte[] ? DbType.Binary : value is Guid ? DbType.Guid : DbType.String;
+            }
         }
 
         /// <summary>The value as SQLite takes it: null is DBNull, a Guid its text, an enum its number.</summary>
@@ -72,10 +90,9 @@ namespace SqlServerStandIn
         {
             get
             {
-                if (_value is Guid || _dbType == DbType.Guid) return DbType.String;
+                if (_value is Guid || DbType == DbType.Guid) return DbType.String;
                 if (_value is Enum) return DbType.Int64;
-                if (_value is DateTime && _dbType != DbType.Date) return DbType.DateTime;
-                return _dbType;
+                return DbType;
             }
         }
     }

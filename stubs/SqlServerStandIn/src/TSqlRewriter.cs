@@ -139,7 +139,7 @@ namespace SqlServerStandIn
 
         /// <summary>The objects of a database as SQL Server's sys.objects shows them (object_id is the name).</summary>
         internal const string ObjectsQuery =
-            "(SELECT name AS name, name AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' WHEN 'index' THEN 'IX' WHEN 'trigger' THEN 'TR' ELSE type END AS type, type AS type_desc " +
+            "(SELECT name COLLATE NOCASE AS name, name COLLATE NOCASE AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' WHEN 'index' THEN 'IX' WHEN 'trigger' THEN 'TR' ELSE type END AS type, type AS type_desc " +
             "FROM sqlite_master WHERE name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_standin%' ESCAPE '!' " +
             "UNION ALL SELECT name, name, kind, kind FROM __standin_routines)";
 
@@ -176,8 +176,8 @@ namespace SqlServerStandIn
             s = Regex.Replace(s, @"\bGETUTCDATE\s*\(\s*\)", "datetime('now')", IC);
             s = Regex.Replace(s, @"\bsys\s*\.\s*(objects|tables|views|procedures|databases)\b", m => Catalog[m.Groups[1].Value], IC);
             s = Regex.Replace(s, @"\bINFORMATION_SCHEMA\s*\.\s*(TABLES|COLUMNS)\b", m => m.Groups[1].Value.ToUpperInvariant() == "TABLES"
-                ? "(SELECT 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_standin%' ESCAPE '!')"
-                : "(SELECT 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.type AS DATA_TYPE, c.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type IN ('table','view'))", IC);
+                ? "(SELECT 'dbo' AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_standin%' ESCAPE '!')"
+                : "(SELECT 'dbo' AS TABLE_SCHEMA, m.name COLLATE NOCASE AS TABLE_NAME, c.name COLLATE NOCASE AS COLUMN_NAME, c.type || '' AS DATA_TYPE, c.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type IN ('table','view'))", IC);
             return p.Restore(s);
         }
 
