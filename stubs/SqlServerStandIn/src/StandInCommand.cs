@@ -83,6 +83,18 @@ namespace SqlServerStandIn
             var p = new ProtectedSql();
             string s = p.Protect(tsql).Trim().TrimStart(';').Trim();
             Match m;
+            if (!Regex.IsMatch(s, @"^(CREATE|ALTER)(\s+OR\s+ALTER)?\s+(PROC|PROCEDURE|FUNCTION|TRIGGER|VIEW)\b", IC))
+            {
+                // A batch of several statements: each in turn; the last one answers.
+                List<string> statements = TSqlRewriter.SplitStatements(s);
+                if (statements.Count > 1)
+                {
+                    int rows = 0;
+                    for (int i = 0; i < statements.Count - 1; i++) rows += Math.Max(0, (int)Dispatch(p.Restore(statements[i]), parameters, Mode.NonQuery, behavior));
+                    object last = Dispatch(p.Restore(statements[statements.Count - 1]), parameters, mode, behavior);
+                    return mode == Mode.NonQuery ? rows + Math.Max(0, (int)last) : last;
+                }
+            }
             if ((m = Regex.Match(s, @"^EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?" + Name + @"\s*(.*?);?$", IC)).Success)
             {
                 var args = new List<KeyValuePair<string, object>>();

@@ -203,6 +203,35 @@ namespace SqlServerStandIn
             return parts;
         }
 
+        /// <summary>Splits a batch at the semicolons outside parentheses and BEGIN/CASE ... END blocks.</summary>
+        internal static List<string> SplitStatements(string s)
+        {
+            var statements = new List<string>();
+            int depth = 0, nesting = 0, start = 0;
+            for (int i = 0; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (c == ';' && depth == 0 && nesting == 0)
+                {
+                    if (s.Substring(start, i - start).Trim().Length > 0) statements.Add(s.Substring(start, i - start));
+                    start = i + 1;
+                }
+                else if (char.IsLetter(c) && (i == 0 || !ProtectedSql.IsWordChar(s[i - 1])))
+                {
+                    int end = i;
+                    while (end < s.Length && ProtectedSql.IsWordChar(s[end])) end++;
+                    string word = s.Substring(i, end - i).ToUpperInvariant();
+                    if (word == "CASE" || (word == "BEGIN" && !Regex.IsMatch(s.Substring(end), @"^\s+(TRAN|TRANSACTION)\b", IC))) nesting++;
+                    else if (word == "END" && nesting > 0) nesting--;
+                    i = end - 1;
+                }
+            }
+            if (s.Substring(start).Trim().Length > 0) statements.Add(s.Substring(start));
+            return statements;
+        }
+
         /// <summary>The index of the parenthesis that closes the one at <paramref name="open"/>.</summary>
         internal static int MatchingParen(string s, int open)
         {
