@@ -171,7 +171,9 @@ namespace SqlServerStandIn
                 return Dispatch(p.Restore(Unwrap(s)), parameters, mode, behavior);
             if (Regex.IsMatch(s, @"^PRINT\b", IC)) return Done(mode, behavior);
             if (Regex.IsMatch(s, @"\bsys\s*\.\s*databases\b", IC)) ListDatabases();
-            return RunSqlite(TSqlRewriter.ToSqlite(tsql, Routines(false)), parameters, mode, behavior);
+            string sqlite = TSqlRewriter.ToSqlite(tsql, Routines(false));
+            if (sqlite.Trim().TrimEnd(';').Trim().Length == 0) return Done(mode, behavior); // SET NOCOUNT ON and the like
+            return RunSqlite(sqlite, parameters, mode, behavior);
         }
 
         /// <summary>What a statement without rows answers.</summary>

@@ -168,7 +168,7 @@ namespace SqlServerStandIn
             s = Regex.Replace(s, @"(@@IDENTITY\b|\bSCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", IC);
             s = RewriteConvert(s);
             s = RewriteTop(s);
-            if (Regex.IsMatch(s, @"^\s*CREATE\s+TABLE\b", IC)) s = RewriteCreateTable(s);
+            if (Regex.IsMatch(s, @"^\s*(CREATE\s+TABLE|ALTER\s+TABLE|CREATE\s+(UNIQUE\s+)?((NON)?CLUSTERED\s+)?INDEX)\b", IC)) s = RewriteCreateTable(s);
             s = RewriteConcatenation(s, p);
             s = RewriteUpdateFrom(s);
             s = RewriteObjectId(s, p);
@@ -332,16 +332,16 @@ namespace SqlServerStandIn
             return s;
         }
 
-        /// <summary>CREATE TABLE: (max) sizes, IDENTITY keys, CLUSTERED and file-group clauses.</summary>
+        /// <summary>CREATE TABLE, ALTER TABLE, CREATE INDEX: (max) sizes, IDENTITY keys, CLUSTERED and file-group clauses.</summary>
         private static string RewriteCreateTable(string s)
         {
-            s = Regex.Replace(s, @"\b(n?varchar|varbinary|n?char)\s*\(\s*max\s*\)", "$1", IC);
+            s = Regex.Replace(s, @"\[?\b(n?varchar|varbinary|n?char)\b\]?\s*\(\s*max\s*\)", "$1", IC);
             s = Regex.Replace(s, @"\bWITH\s*\(\s*PAD_INDEX[^)]*\)", "", IC);
             s = Regex.Replace(s, @"\b(TEXTIMAGE_ON\s+|ON\s+)\[PRIMARY\]", "", IC);
             s = Regex.Replace(s, @"\b(NON)?CLUSTERED\b", "", IC);
             // SQL Server's default collation compares text without regard to case.
-            s = Regex.Replace(s, @"\b(n?varchar|n?char|n?text)\b(\s*\(\s*\d+\s*\))?", "$0 COLLATE NOCASE", IC);
-            Match m = Regex.Match(s, @"(\[\w+\]|\b\w+)\s+\w+(\s*\([^)]*\))?\s+IDENTITY\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", IC);
+            s = Regex.Replace(s, @"\[?\b(n?varchar|n?char|n?text)\b\]?(\s*\(\s*\d+\s*\))?", "$1$2 COLLATE NOCASE", IC);
+            Match m = Regex.Match(s, @"(\[\w+\]|\b\w+)\s+(?:\[\w+\]|\w+)(\s*\([^)]*\))?\s+IDENTITY\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", IC);
             if (m.Success)
             {
                 string column = m.Groups[1].Value.Trim('[', ']');
