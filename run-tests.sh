@@ -9,7 +9,7 @@ runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.
 log=$(mktemp)
 xvfb-run -a mono "$runner" tests/*/bin/Debug/*.Tests.dll -noshadow 2>&1 | tee "$log"
 status=$?
-awk '/ Total: [0-9]+, Errors:/ { for (i = 1; i <= NF; i++) { v = $(i + 1); sub(",", "", v)
+awk '/ Total: +[0-9]+, Errors:/ { for (i = 1; i <= NF; i++) { v = $(i + 1); sub(",", "", v)
        if ($i == "Total:") t += v; if ($i == "Errors:") e += v; if ($i == "Failed:") f += v; if ($i == "Skipped:") s += v } }
      END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' "$log"
 rm -f "$log"
