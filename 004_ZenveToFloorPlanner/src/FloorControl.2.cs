@@ -226,7 +226,7 @@ namespace ZenveTo.FloorPlanner
 			try
 			{
 				CreateDefaultMenus(obj);
-				var mnuItem = (BFMenuItem<string, FloorObject>)ContextMenuStrip.Items[0];
+				var mnuItem = (BFMenuItem<string, FloorObject>)ContextDropdownStrip.DropDownItems[0];
 				var line = (BFLine)obj;
 				if (line.ShowPointer)
 					mnuItem.Text = "Remove pointer";
@@ -391,7 +391,7 @@ namespace ZenveTo.FloorPlanner
 								CreateStairwayMenus(selObject);
 								break;
 
-							case FloorObjectType.RemovedWall:
+							case FloorObjectType.RemoveWall:
 								CreateRemovedWallMenus(selObject);
 								break;
 
@@ -410,7 +410,7 @@ namespace ZenveTo.FloorPlanner
 					}
 					else
 						CreateFloorMenus();
-					ContextMenuStrip.Show(Control.MousePosition);
+					ContextDropdownStrip.DropDown.Show(Control.MousePosition);
 					if (OnMenuPopUp != null)
 					{
 						if (selObject != null)

@@ -430,7 +430,7 @@ namespace ZenveTo.FloorPlanner
                     BFText text = new BFText(p.X, p.Y, "add text", ZoomFactor);
 
                     if (FloorPlanManager.CurrentSelectedObject != null &&
-                        FloorPlanManager.CurrentSelectedObject.ObjectType == FloorObjectType.BFText)
+                        FloorPlanManager.CurrentSelectedObject.ObjectType == FloorObjectType.Text)
                         text = (BFText)FloorPlanManager.CurrentSelectedObject;
 
                     FloorPlanManager.CurrentSelectedObject = null;

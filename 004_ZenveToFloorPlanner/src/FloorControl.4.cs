@@ -6,6 +6,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ZenveTo.RuleEngine.RecommendationRule;
 
 namespace ZenveTo.FloorPlanner
 {
@@ -55,7 +56,7 @@ namespace ZenveTo.FloorPlanner
                     case FloorObjectType.IrregularShape:
                         AddIrregularShape(((IrregularShape)obj), true);
                         break;
-                    case FloorObjectType.Stair:
+                    case FloorObjectType.Stairway:
                         AddStairway(((Stairway)obj), true);
                         break;
                     case FloorObjectType.Text:
@@ -67,7 +68,7 @@ namespace ZenveTo.FloorPlanner
                     case FloorObjectType.Image:
                         AddImage(((ImageSource)obj), true);
                         break;
-                    case FloorObjectType.DoorWindow:
+                    case FloorObjectType.Door:
                         AreaObjects doorWindow = ((AreaObjects)obj);
                         parentObject = doorWindow.ParentObject;
                         if (parentObject != null)
@@ -271,7 +272,7 @@ namespace ZenveTo.FloorPlanner
                                 pgEdit.SelectedObject = selectedObject;
                                 lblEditHeader.Text = selectedObject.MenuText;
                                 break;
-                            case FloorObjectType.DoorWindow:
+                            case FloorObjectType.Door:
                                 if (((Door)selectedObject).IsWindow)
                                 {
                                     pgEdit.SelectedObject = new WindowEditableProperties(((Door)selectedObject));
@@ -287,7 +288,7 @@ namespace ZenveTo.FloorPlanner
                                 pgEdit.SelectedObject = new MissingWallEditableProperties(((RemoveWall)selectedObject));
                                 lblEditHeader.Text = selectedObject.MenuText;
                                 break;
-                            case FloorObjectType.Stair:
+                            case FloorObjectType.Stairway:
                                 pgEdit.SelectedObject = new StairEditableProperties(((Stairway)selectedObject));
                                 lblEditHeader.Text = selectedObject.MenuText;
                                 break;
@@ -412,7 +413,7 @@ namespace ZenveTo.FloorPlanner
                 {
                     switch (room.ObjectType)
                     {
-                        case FloorObjectType.Stair:
+                        case FloorObjectType.Stairway:
                         case FloorObjectType.IrregularShape:
                             tsRoomMenu_Hide.Checked = false;
                             showMenu = true;
@@ -512,7 +513,7 @@ namespace ZenveTo.FloorPlanner
                 {
                     switch (item.ObjectType)
                     {
-                        case FloorObjectType.Stair:
+                        case FloorObjectType.Stairway:
                         case FloorObjectType.IrregularShape:
                             if (!ValidateObject(item, false))
                                 return false;
@@ -622,7 +623,7 @@ namespace ZenveTo.FloorPlanner
             {
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.Stair:
+                    case FloorObjectType.Stairway:
                     case FloorObjectType.IrregularShape:
                         HideRoomMenu();
                         var frmEditRoom = new frmEditRoom();
@@ -659,7 +660,7 @@ namespace ZenveTo.FloorPlanner
             {
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.Stair:
+                    case FloorObjectType.Stairway:
                     case FloorObjectType.IrregularShape:
                         HideRoomMenu();
                         var frmEditRoom = new frmEditRoom();
@@ -738,7 +739,7 @@ namespace ZenveTo.FloorPlanner
                 {
                     switch (drag.ObjectType)
                     {
-                        case FloorObjectType.Stair:
+                        case FloorObjectType.Stairway:
                         case FloorObjectType.IrregularShape:
                             return drag;
                     }
@@ -934,7 +935,7 @@ namespace ZenveTo.FloorPlanner
                                     {
                                         if (!hasDehu && AddFloorEquipment(drag, equipment))
                                         {
-                                            hasDehu = false;
+                                            hasDehu = true;
                                             add = true;
                                         }
                                         else

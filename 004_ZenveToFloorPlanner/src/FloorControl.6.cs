@@ -269,7 +269,7 @@ namespace ZenveTo.FloorPlanner
             this.toolStripMenuItem2.Image = global::ZenveTo.FloorPlanner.Properties.Resources.rotateClockwise;
             this.toolStripMenuItem2.Name = "toolStripMenuItem2";
             this.toolStripMenuItem2.Size = new System.Drawing.Size(230, 22);
-            this.toolStripMenuItem2.Tag = this.CON_MNU_ROTATE90;
+            this.toolStripMenuItem2.Tag = CON_MNU_ROTATE90;
             this.toolStripMenuItem2.Text = "Rotate 90º Clockwise";
             this.toolStripMenuItem2.Click += new System.EventHandler(this.tsRoomMenu_Rotate_Click);
             // 

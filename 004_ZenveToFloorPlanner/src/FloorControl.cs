@@ -680,7 +680,7 @@ namespace ZenveTo.FloorPlanner
                 {
                     if (e.Button == MouseButtons.Left)
                     {
-                        if (SelectedIndex == (int)FloorObjectType.IrregularShape)
+                        if (SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedIrregularShape)
                         {
                             IrregularShape shape = CurrentIrregularShape;
                             if (shape != null && shape.SelectedWall == null)
@@ -727,7 +727,7 @@ namespace ZenveTo.FloorPlanner
             }
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
-                if (SelectedIndex == (int)FloorObjectType.IrregularShape)
+                if (SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedIrregularShape)
                 {
                     IrregularShape shape = CurrentIrregularShape;
                     if (shape != null)
