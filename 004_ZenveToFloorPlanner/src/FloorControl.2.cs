@@ -607,7 +607,7 @@ namespace ZenveTo.FloorPlanner
 		{
 			try
 			{
-				LockUnLockShapes(true);
+				Lock(true);
 			}
 			catch (Exception ex)
 			{
@@ -636,7 +636,7 @@ namespace ZenveTo.FloorPlanner
 		{
 			try
 			{
-				LockUnLockShapes(false);
+				Lock(false);
 			}
 			catch (Exception ex)
 			{

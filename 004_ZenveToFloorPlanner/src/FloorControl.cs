@@ -616,7 +616,8 @@ namespace ZenveTo.FloorPlanner
                 if (FloorPlanManager.CurrentSelectedObject == null &&
                     FloorPlanManager.SelectObject(LastPoint))
                 {
-                    OnSelected();
+                    if (!OnObjectSelectedInDCMode())
+                        OnSelected();
                     return;
                 }
 
