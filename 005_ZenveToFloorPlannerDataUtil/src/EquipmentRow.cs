@@ -10,8 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using ZenveTo.Common.Base;
-using ZenveTo.Common.Base.AppUtils;
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
 

@@ -4,7 +4,6 @@
  * for ParentWallIndex.
  */
 using System;
-using ZenveTo.Common.Base.AppUtils;
 using ZenveTo.DataLayer;
 
 namespace ZenveTo.FloorPlanner.DataUtil

@@ -1,7 +1,6 @@
 using System;
 using ZenveTo.DataLayer;
 using ZenveTo.BaseClasses;
-using ZenveTo.FloorPlanner.DataUtil.Data.FloorPlannerDataModelTableAdapters;
 using static ZenveTo.FloorPlanner.DataUtil.Data.FloorPlannerDataModel;
 
 namespace ZenveTo.FloorPlanner.DataUtil

@@ -5,8 +5,6 @@
  */
 using System;
 using ZenveTo.DataLayer;
-using ZenveTo.Common.Base.AppUtils;
-using ZenveTo.Common.Base;
 
 namespace ZenveTo.FloorPlanner.DataUtil
 {

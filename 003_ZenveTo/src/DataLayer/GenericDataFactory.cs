@@ -65,6 +65,14 @@ namespace ZenveTo.DataLayer
             command.Parameters.Add(parameter);
             return parameter;
         }
+
+        /// <summary>
+        /// Adds a parameter with its typed value (null is sent as DBNull).
+        /// </summary>
+        public IDbDataParameter AddParameter<T>(IDbCommand command, string name, DbType type, T value)
+        {
+            return AddParameter(command, name, type, (object)value);
+        }
         #endregion
 
         #region Execution
