@@ -439,7 +439,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                                             INNER JOIN DRY_LEVEL DL ON L.GUID_TX=DL.PARENT_ID_TX AND ISNULL(DL.ACTIVE,1)=1
                                             INNER JOIN DRY_AREA DA ON DL.GUID_TX=DA.PARENT_ID_TX AND ISNULL(DA.ACTIVE,1)=1
                                             INNER JOIN FLOOROBJECT FO ON DA.GUID_TX=FO.ParentId AND FO.Type in('PartitionWall') AND ISNULL(FO.ACTIVE,1)=1
-                                            INNER JOIN FLOOROBJECT FOB ON FOB.ParentId=FO.UniqueId AND FOB.Type in('MoistureArea') AND ISNULL(FO.ACTIVE,1)=1
+                                            INNER JOIN FLOOROBJECT FOB ON FOB.ParentId=FO.UniqueId AND FOB.Type in('MoistureArea') AND ISNULL(FOB.ACTIVE,1)=1
                                             INNER JOIN MOISTUREMAPPINGPOINTS MMP ON MMP.ParentId=FOB.UniqueId AND ISNULL(MMP.ACTIVE,1)=1
 			                                WHERE L.GUID_TX='{0}'
 	                                        )
