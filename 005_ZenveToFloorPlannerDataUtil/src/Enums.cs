@@ -58,7 +58,17 @@ namespace ZenveTo.FloorPlanner.DataUtil
         ResizeRight,
         ResizeTop,
         ResizeBottom,
-        All
+        All,
+        Normal,
+        Move,
+        MOVE,
+        LeftTop,
+        Width,
+        Length,
+        Scale,
+        Rotate,
+        DOOR_WIDTH,
+        RIGHTBOTTOMRESIZEPT
     }
     
     
@@ -66,6 +76,12 @@ namespace ZenveTo.FloorPlanner.DataUtil
     {
         Inner,
         Outer,
+        Inside,
+        INSIDE,
+        OUTSIDE,
+        Horizontal,
+        Vertical,
+        Height
     }
 
     public enum WallSide
@@ -92,7 +108,20 @@ namespace ZenveTo.FloorPlanner.DataUtil
         SquareBracket,
         PartitionWall,
         Equipment,
-        DryingChamber
+        DryingChamber,
+        Window,
+        Wall,
+        OpeningArea,
+        Opening,
+        Fixture,
+        POWEROUTLET,
+        RollUpDoor,
+        ChamberArea,
+        Building,
+        BoxInfo,
+        CeilingHeight,
+        OverlappedObjects,
+        All
     }
 
     public enum Angles
@@ -111,7 +140,11 @@ namespace ZenveTo.FloorPlanner.DataUtil
     {
         Both=0,
         Horizontal=1,
-        Vertical=2
+        Vertical=2,
+        XAxis=3,
+        YAxis=4,
+        None=5,
+        Undefined=6
     }
 
     public enum AirMoverTypes
@@ -124,6 +157,18 @@ namespace ZenveTo.FloorPlanner.DataUtil
 
         [Description("Centrifugal")]
         Centrifugal=2,
+
+        [Description("Standard")]
+        Standard=3,
+
+        [Description("Normal")]
+        Normal=4,
+
+        [Description("LGR")]
+        LGR=5,
+
+        [Description("Injectidry")]
+        Injectidry=6,
     }
 
 
@@ -165,7 +210,9 @@ namespace ZenveTo.FloorPlanner.DataUtil
         French=6,
         Bay=7,
         Box=8,
-        Bow=9
+        Bow=9,
+        Door=10,
+        Window=11
     }
 
     public enum StairType
