@@ -235,10 +235,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (parentWall.Direction)
                 {
                     case Direction.Horizontal:
-                        DistanceFromLeft.Pixel = CurrentWall.ExternalStartPoint.Y - parentWall.ExternalStartPoint.Y;
+                        DistanceFromLeft.Pixel = CurrentWall.ExternalStartPoint.X - parentWall.ExternalStartPoint.X;
                         break;
                     case Direction.Vertical:
-                        DistanceFromLeft.Pixel = CurrentWall.ExternalStartPoint.X - parentWall.ExternalStartPoint.X;
+                        DistanceFromLeft.Pixel = CurrentWall.ExternalStartPoint.Y - parentWall.ExternalStartPoint.Y;
                         break;
                 }
             }

@@ -546,7 +546,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 List<BFPoint> visitedPoints = new List<BFPoint>();
                 CreateWallPoints(currentWall.Start, pointStack, walls, visitedPoints);
                 visitedPoints.Clear();
-                CreateWallPoints(currentWall.Start, pointStack, walls, visitedPoints);
+                CreateWallPoints(currentWall.End, pointStack, walls, visitedPoints);
             }
             catch (Exception ex) { ex.LogThis(); }
         }

@@ -161,7 +161,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                                     windows.Add(item);
                                                     break;
                                                 case FloorObjectType.OpeningArea:
-                                                    openingAreas.Add(floorObject);
+                                                    openingAreas.Add(item);
                                                     break;
                                             }
 

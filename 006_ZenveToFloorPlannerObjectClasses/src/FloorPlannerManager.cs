@@ -549,9 +549,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             // gives 16650 / 100 = 166, dropping the half pixel.
             int destWidth = sourceWidth * widthPerc / 100;
             int destHeight = sourceHeight * heightperc / 100;
-            ResizeImage(img, destWidth, destHeight);
-            // The image passed in is disposed here, so callers must not use it after this call.
+            // The image passed in is disposed here, so callers must not use it after this call; it
+            // is disposed first so that the file at ImagePath is free to be rewritten.
             img.Dispose();
+            ResizeImage(ImagePath, destWidth, destHeight);
         }
 
         /// <summary>
