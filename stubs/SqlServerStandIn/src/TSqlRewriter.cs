@@ -168,7 +168,7 @@ namespace SqlServerStandIn
             s = Regex.Replace(s, @"(@@IDENTITY\b|\bSCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", IC);
             s = RewriteConvert(s);
             s = RewriteTop(s);
-            if (Regex.IsMatch(s, @"^\s*CREATE\s+TABLE\b", IC)) s = RewriteCreateTable(s);
+            if (Regex.IsMatch(s, @"^\s*(CREATE\s+TABLE|ALTER\s+TABLE|CREATE\s+(UNIQUE\s+)?((NON)?CLUSTERED\s+)?INDEX)\b", IC)) s = RewriteCreateTable(s);
             s = RewriteConcatenation(s, p);
             s = RewriteUpdateFrom(s);
             s = RewriteObjectId(s, p);
@@ -201,6 +201,35 @@ namespace SqlServerStandIn
             }
             if (s.Substring(start).Trim().Length > 0 || parts.Count > 0) parts.Add(s.Substring(start));
             return parts;
+        }
+
+        /// <summary>Splits a batch at the semicolons outside parentheses and BEGIN/CASE ... END blocks.</summary>
+        internal static List<string> SplitStatements(string s)
+        {
+            var statements = new List<string>();
+            int depth = 0, nesting = 0, start = 0;
+            for (int i = 0; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (c == ';' && depth == 0 && nesting == 0)
+                {
+                    if (s.Substring(start, i - start).Trim().Length > 0) statements.Add(s.Substring(start, i - start));
+                    start = i + 1;
+                }
+                else if (char.IsLetter(c) && (i == 0 || !ProtectedSql.IsWordChar(s[i - 1])))
+                {
+                    int end = i;
+                    while (end < s.Length && ProtectedSql.IsWordChar(s[end])) end++;
+                    string word = s.Substring(i, end - i).ToUpperInvariant();
+                    if (word == "CASE" || (word == "BEGIN" && !Regex.IsMatch(s.Substring(end), @"^\s+(TRAN|TRANSACTION)\b", IC))) nesting++;
+                    else if (word == "END" && nesting > 0) nesting--;
+                    i = end - 1;
+                }
+            }
+            if (s.Substring(start).Trim().Length > 0) statements.Add(s.Substring(start));
+            return statements;
         }
 
         /// <summary>The index of the parenthesis that closes the one at <paramref name="open"/>.</summary>
@@ -303,16 +332,16 @@ namespace SqlServerStandIn
             return s;
         }
 
-        /// <summary>CREATE TABLE: (max) sizes, IDENTITY keys, CLUSTERED and file-group clauses.</summary>
+        /// <summary>CREATE TABLE, ALTER TABLE, CREATE INDEX: (max) sizes, IDENTITY keys, CLUSTERED and file-group clauses.</summary>
         private static string RewriteCreateTable(string s)
         {
-            s = Regex.Replace(s, @"\b(n?varchar|varbinary|n?char)\s*\(\s*max\s*\)", "$1", IC);
+            s = Regex.Replace(s, @"\[?\b(n?varchar|varbinary|n?char)\b\]?\s*\(\s*max\s*\)", "$1", IC);
             s = Regex.Replace(s, @"\bWITH\s*\(\s*PAD_INDEX[^)]*\)", "", IC);
             s = Regex.Replace(s, @"\b(TEXTIMAGE_ON\s+|ON\s+)\[PRIMARY\]", "", IC);
             s = Regex.Replace(s, @"\b(NON)?CLUSTERED\b", "", IC);
             // SQL Server's default collation compares text without regard to case.
-            s = Regex.Replace(s, @"\b(n?varchar|n?char|n?text)\b(\s*\(\s*\d+\s*\))?", "$0 COLLATE NOCASE", IC);
-            Match m = Regex.Match(s, @"(\[\w+\]|\b\w+)\s+\w+(\s*\([^)]*\))?\s+IDENTITY\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", IC);
+            s = Regex.Replace(s, @"\[?\b(n?varchar|n?char|n?text)\b\]?(\s*\(\s*\d+\s*\))?", "$1$2 COLLATE NOCASE", IC);
+            Match m = Regex.Match(s, @"(\[\w+\]|\b\w+)\s+(?:\[\w+\]|\w+)(\s*\([^)]*\))?\s+IDENTITY\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", IC);
             if (m.Success)
             {
                 string column = m.Groups[1].Value.Trim('[', ']');
