@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Text.RegularExpressions;
 using ZenveTo.DataLayer;
@@ -14,10 +15,17 @@ namespace ZenveTo.Tests.Shared
         {
             string folder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
             var factory = new GenericDataFactory(string.Format("Data Source={0};Initial Catalog={1}", folder, database));
+            // The script runs as 013 runs it: on one connection to master, whose USE line moves it into the new database.
+            var master = new GenericDataFactory(string.Format("Data Source={0};Initial Catalog=master", folder));
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database_Script.sql"));
-            foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-                if (batch.Trim().Length > 0)
-                    factory.ExecuteNonQuery(batch);
+            IDbCommand command = master.GetCommand(string.Empty, true);
+            using (command.Connection)
+                foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    if (batch.Trim().Length > 0)
+                    {
+                        command.CommandText = batch;
+                        master.ExecuteNonQuery(command);
+                    }
             return factory;
         }
     }
