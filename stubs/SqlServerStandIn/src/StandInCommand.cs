@@ -400,7 +400,7 @@ namespace SqlServerStandIn
                 inner.Value = parameter.SqliteValue;
                 command.Parameters.Add(inner);
             }
-            if (mode == Mode.Reader) return command.ExecuteReader(behavior);
+            if (mode == Mode.Reader) return new StandInDataReader(command.ExecuteReader(behavior));
             using (command)
                 return mode == Mode.Scalar ? command.ExecuteScalar() : command.ExecuteNonQuery();
         }
