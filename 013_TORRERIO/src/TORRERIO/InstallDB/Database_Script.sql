@@ -18,3 +18,341 @@ CREATE TABLE [dbo].[UserConfigurations](
 	[CONFIG_VALUE] [nvarchar](max) NULL
 )
 GO
+-- Losses, levels, areas, drying chambers and the moisture map (floor objects, points, readings), as 005/006 and
+-- 007's procedures read them.
+CREATE TABLE [dbo].[LOSS](
+	[LOSS_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[LOSS_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[USERS](
+	[USER_ID] [bigint] NOT NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_LEVEL](
+	[LEVEL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[LEVEL_NM] [nvarchar](100) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_AREA](
+	[AREA_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[AREA_NM] [nvarchar](100) NULL,
+	[CLS_ID_NB] [int] NULL,
+	[CAT_ID_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[Dry_Chamber](
+	[CHAMBER_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CHAMBER_NM] [nvarchar](100) NULL,
+	[COLOR] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[Dry_Chamber_Area](
+	[CHAMBER_ID_NB] [int] NOT NULL,
+	[AREA_ID_NB] [int] NOT NULL
+)
+GO
+CREATE TABLE [dbo].[FloorObject](
+	[UniqueId] [nvarchar](50) NOT NULL,
+	[FloorId] [nvarchar](50) NULL,
+	[ParentId] [nvarchar](50) NULL,
+	[Type] [nvarchar](50) NULL,
+	[Name] [nvarchar](100) NULL,
+	[Description] [nvarchar](500) NULL,
+	[LeftValue] [float] NULL,
+	[TopValue] [float] NULL,
+	[Width] [float] NULL,
+	[Length] [float] NULL,
+	[Height] [float] NULL,
+	[Active] [bit] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL
+)
+GO
+CREATE TABLE [dbo].[MoistureMappingPoints](
+	[UniqueId] [nvarchar](50) NOT NULL,
+	[ParentId] [nvarchar](50) NULL,
+	[ParentType] [nvarchar](50) NULL,
+	[Point_Tx] [nvarchar](20) NULL,
+	[X] [float] NULL,
+	[Y] [float] NULL,
+	[Height] [float] NULL,
+	[Height_Tx] [nvarchar](20) NULL,
+	[ContentId] [bigint] NULL,
+	[ContentName] [nvarchar](100) NULL,
+	[MaterialUnit] [nvarchar](20) NULL,
+	[PEMC] [float] NULL,
+	[PMETERID] [nvarchar](50) NULL,
+	[STANDARD_EMC] [float] NULL,
+	[Removed] [bit] NULL,
+	[Active] [bit] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL
+)
+GO
+-- A trip is one visit to the loss: TRIP_DAY is the day of drying, TRIP_NB the visit on that day.
+CREATE TABLE [dbo].[DRY_TRIP](
+	[TRIP_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
+	[TRIP_DAY] [int] NOT NULL,
+	[TRIP_NB] [int] NOT NULL,
+	[MIN_DT] [datetime] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[MoistureReading](
+	[UniqueId] [nvarchar](50) NOT NULL,
+	[ParentId] [nvarchar](50) NULL,
+	[Reading] [float] NULL,
+	[Temperature] [float] NULL,
+	[EMC] [float] NULL,
+	[GoalEMC] [float] NULL,
+	[Height] [float] NULL,
+	[Height_Tx] [nvarchar](20) NULL,
+	[TimeStamp] [datetime] NULL,
+	[TRIPID] [int] NULL,
+	[Active] [bit] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL
+)
+GO
+-- Psychrometric logs of a loss: LOG_TYPE C chamber, D dehumidifier, A, I, S inside; O outside and U unaffected,
+-- whose readings are kept in DRY_OUTSIDE_LOG_DETAIL.
+CREATE TABLE [dbo].[DRY_LOG](
+	[LOG_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[LOSS_GUID_TX] [nvarchar](50) NULL,
+	[CHAMBER_GUID_TX] [nvarchar](50) NULL,
+	[LOG_TYPE] [nvarchar](5) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_LOG_DETAIL](
+	[LOG_DETAIL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[TEMP_DC] [float] NULL,
+	[RH_DC] [float] NULL,
+	[GPP_DC] [float] NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[TRIPID] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
+	[LOG_DETAIL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[TEMP_DC] [float] NULL,
+	[RH_DC] [float] NULL,
+	[GPP_DC] [float] NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[TRIPID] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- The rules and their messages (007 MitigationExceptionUtil): a rule with a FRANID applies to that franchise only.
+CREATE TABLE [dbo].[MX_RULE](
+	[RULE_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[VALID_TYPE] [nvarchar](20) NOT NULL,
+	[ErrorMessage] [nvarchar](1000) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[MX_RULE] ([VALID_TYPE], [ErrorMessage], [ACTIVE]) VALUES ('CLS3', 'Class 3 area: no moisture point is 24 inches or more above the floor. Add a point higher on the wall.', 1)
+GO
+INSERT INTO [dbo].[MX_RULE] ([VALID_TYPE], [ErrorMessage], [ACTIVE]) VALUES ('PSYRH', 'The relative humidity must lie between 0 and 100 percent.', 1)
+GO
+INSERT INTO [dbo].[MX_RULE] ([VALID_TYPE], [ErrorMessage], [ACTIVE]) VALUES ('PSYDEHU', 'The dehumidifier outlet GPP is not lower than the chamber GPP of the same trip. Check the dehumidifier.', 1)
+GO
+INSERT INTO [dbo].[MX_RULE] ([VALID_TYPE], [ErrorMessage], [ACTIVE]) VALUES ('MMNOPOINTS', 'The moisture map of this loss has no moisture points.', 1)
+GO
+INSERT INTO [dbo].[MX_RULE] ([VALID_TYPE], [ErrorMessage], [ACTIVE]) VALUES ('PSYNOLOG', 'No psychrometric log has been started for this loss.', 1)
+GO
+-- The moisture points of each loss and area: points on the walls, floor and ceiling of a room (moisture areas whose
+-- parent is the room) and on its partition walls.
+CREATE VIEW [dbo].[VW_TB_MM_POINTS] AS
+SELECT DL.PARENT_ID_TX AS LossId, DA.GUID_TX AS AreaId, DA.AREA_ID_NB, DA.CLS_ID_NB, MMP.UniqueId AS PointId, MMP.Active AS ACTIVE,
+       MMP.Height, MMP.ContentId, MMP.ContentName
+FROM DRY_LEVEL DL
+INNER JOIN DRY_AREA DA ON DA.PARENT_ID_TX = DL.GUID_TX AND IsNull(DA.ACTIVE, 1) = 1
+INNER JOIN FloorObject FO ON FO.[Type] = 'MoistureArea' AND IsNull(FO.Active, 1) = 1
+       AND (FO.ParentId = DA.GUID_TX OR FO.ParentId IN (SELECT PW.UniqueId FROM FloorObject PW WHERE PW.[Type] = 'PartitionWall' AND PW.ParentId = DA.GUID_TX AND IsNull(PW.Active, 1) = 1))
+INNER JOIN MoistureMappingPoints MMP ON MMP.ParentId = FO.UniqueId
+WHERE IsNull(DL.ACTIVE, 1) = 1
+GO
+-- The psychrometric readings of each log: chamber logs in DRY_LOG_DETAIL, outside and unaffected logs in DRY_OUTSIDE_LOG_DETAIL.
+CREATE VIEW [dbo].[VW_TB_PSY_READINGS] AS
+SELECT L.LOSS_GUID_TX AS LossId, L.CHAMBER_GUID_TX AS ChamberId, L.GUID_TX AS LogId, L.LOG_TYPE, D.GUID_TX AS RecordId, D.RH_DC, D.GPP_DC, D.TRIPID
+FROM DRY_LOG L
+INNER JOIN (SELECT GUID_TX, PARENT_ID_TX, RH_DC, GPP_DC, TRIPID, ACTIVE FROM DRY_LOG_DETAIL
+            UNION ALL SELECT GUID_TX, PARENT_ID_TX, RH_DC, GPP_DC, TRIPID, ACTIVE FROM DRY_OUTSIDE_LOG_DETAIL) D ON D.PARENT_ID_TX = L.GUID_TX AND IsNull(D.ACTIVE, 1) = 1
+WHERE IsNull(L.ACTIVE, 1) = 1
+GO
+-- The latest @P_Count trips of a loss.
+CREATE FUNCTION [dbo].[FN_TB_Get_Trip](@P_Guid_Tx nvarchar(50), @P_Count int)
+RETURNS TABLE
+AS
+RETURN (SELECT T.TRIP_ID_NB AS TripId, T.TRIP_DAY AS TripDay, T.TRIP_NB AS Trip, T.MIN_DT AS MinDate
+        FROM DRY_TRIP T
+        WHERE T.LOSS_GUID_TX = @P_Guid_Tx AND IsNull(T.ACTIVE, 1) = 1
+          AND (SELECT COUNT(*) FROM DRY_TRIP N WHERE N.LOSS_GUID_TX = T.LOSS_GUID_TX AND IsNull(N.ACTIVE, 1) = 1
+               AND (N.TRIP_DAY > T.TRIP_DAY OR (N.TRIP_DAY = T.TRIP_DAY AND N.TRIP_NB > T.TRIP_NB))) < @P_Count)
+GO
+-- Readings that are not lower than the reading before them at the same point (@P_BlnLast: only each point's latest reading).
+CREATE PROCEDURE [dbo].[UP_TB_MR_Decline] @P_Guid_Tx nvarchar(50) = '', @P_BlnLast bit = 0
+AS
+SELECT MR.UniqueId AS RecordId, P.PointId, P.AreaId, MR.Reading, MR.[TimeStamp]
+FROM VW_TB_MM_POINTS P
+INNER JOIN MoistureReading MR ON MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1
+WHERE P.LossId = @P_Guid_Tx AND IsNull(P.ACTIVE, 1) = 1
+  AND MR.Reading >= (SELECT TOP 1 PR.Reading FROM MoistureReading PR WHERE PR.ParentId = MR.ParentId AND IsNull(PR.Active, 1) = 1 AND PR.[TimeStamp] < MR.[TimeStamp] ORDER BY PR.[TimeStamp] DESC)
+  AND (@P_BlnLast = 0 OR NOT EXISTS (SELECT 1 FROM MoistureReading NR WHERE NR.ParentId = MR.ParentId AND IsNull(NR.Active, 1) = 1 AND NR.[TimeStamp] > MR.[TimeStamp]))
+GO
+CREATE PROCEDURE [dbo].[UP_TB_MR_Decline_LatestRecord] @P_Guid_Tx nvarchar(50) = ''
+AS
+EXEC [dbo].[UP_TB_MR_Decline] @P_Guid_Tx, 1
+GO
+-- Active points with no reading (@P_FinalTrip: no reading in the loss's latest trip).
+CREATE PROCEDURE [dbo].[Up_TB_Get_Missing_MM_Points] @P_Loss_Guid_Tx nvarchar(50) = '', @P_FinalTrip bit = 0
+AS
+SELECT P.PointId, P.AreaId
+FROM VW_TB_MM_POINTS P
+WHERE P.LossId = @P_Loss_Guid_Tx AND IsNull(P.ACTIVE, 1) = 1
+  AND NOT EXISTS (SELECT 1 FROM MoistureReading MR WHERE MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1
+                  AND (@P_FinalTrip = 0 OR MR.TRIPID = (SELECT TOP 1 T.TRIP_ID_NB FROM DRY_TRIP T WHERE T.LOSS_GUID_TX = P.LossId AND IsNull(T.ACTIVE, 1) = 1 ORDER BY T.TRIP_DAY DESC, T.TRIP_NB DESC)))
+GO
+-- Areas (@P_GroupWise R) or points (P) with an active point that has no reading in the trip: the latest trip
+-- (@P_FinalTrip), else trip @P_Trip of day @P_TripDay; of a loss, a drying chamber or an area.
+CREATE PROCEDURE [dbo].[Up_TB_Get_Missing_MM_Areas] @P_Guid_Tx nvarchar(50) = '', @P_ChamberId nvarchar(50) = '', @P_AreaId nvarchar(50) = '',
+	@P_InsuranceId bigint = 0, @P_Trip bigint = 0, @P_TripDay bigint = 0, @P_FinalTrip bit = 0, @P_GroupWise nvarchar(1) = 'R'
+AS
+SELECT DISTINCT P.LossId, P.AreaId, CASE WHEN @P_GroupWise = 'P' THEN P.PointId ELSE NULL END AS PointId
+FROM VW_TB_MM_POINTS P
+WHERE IsNull(P.ACTIVE, 1) = 1
+  AND (@P_Guid_Tx = '' OR P.LossId = @P_Guid_Tx)
+  AND (@P_AreaId = '' OR P.AreaId = @P_AreaId)
+  AND (@P_ChamberId = '' OR P.AREA_ID_NB IN (SELECT DCA.AREA_ID_NB FROM Dry_Chamber DC INNER JOIN Dry_Chamber_Area DCA ON DCA.CHAMBER_ID_NB = DC.CHAMBER_ID_NB WHERE DC.GUID_TX = @P_ChamberId))
+  AND NOT EXISTS (SELECT 1 FROM MoistureReading MR WHERE MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1
+                  AND MR.TRIPID = (SELECT TOP 1 T.TRIP_ID_NB FROM DRY_TRIP T WHERE T.LOSS_GUID_TX = P.LossId AND IsNull(T.ACTIVE, 1) = 1
+                                   AND (@P_FinalTrip = 1 OR (T.TRIP_NB = @P_Trip AND T.TRIP_DAY = @P_TripDay)) ORDER BY T.TRIP_DAY DESC, T.TRIP_NB DESC))
+GO
+-- Areas of a loss where no moisture reading was taken.
+CREATE PROCEDURE [dbo].[UP_TB_NO_MM_Records] @P_Guid_Tx nvarchar(50) = ''
+AS
+SELECT DA.GUID_TX AS AreaId, DA.AREA_NM AS AreaName
+FROM DRY_LEVEL DL
+INNER JOIN DRY_AREA DA ON DA.PARENT_ID_TX = DL.GUID_TX AND IsNull(DA.ACTIVE, 1) = 1
+WHERE DL.PARENT_ID_TX = @P_Guid_Tx AND IsNull(DL.ACTIVE, 1) = 1
+  AND NOT EXISTS (SELECT 1 FROM VW_TB_MM_POINTS P INNER JOIN MoistureReading MR ON MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1 WHERE P.AreaId = DA.GUID_TX)
+GO
+-- Each point of a loss (or of a chamber or area) with its latest reading; its goal is met when that reading has
+-- reached the EMC.
+CREATE PROCEDURE [dbo].[UP_GetMMCompletion] @plossId nvarchar(50) = '', @pchamberId nvarchar(50) = '', @pAreaId nvarchar(50) = ''
+AS
+SELECT P.PointId AS UniqueId, P.AreaId, P.ACTIVE, LR.Reading, LR.EMC, CASE WHEN LR.Reading <= LR.EMC THEN 1 ELSE 0 END AS ISMOISTUREGOALMET
+FROM VW_TB_MM_POINTS P
+LEFT JOIN MoistureReading LR ON LR.UniqueId = (SELECT TOP 1 MR.UniqueId FROM MoistureReading MR WHERE MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1 ORDER BY MR.[TimeStamp] DESC)
+WHERE P.LossId = @plossId
+  AND (@pAreaId = '' OR P.AreaId = @pAreaId)
+  AND (@pchamberId = '' OR P.AREA_ID_NB IN (SELECT DCA.AREA_ID_NB FROM Dry_Chamber DC INNER JOIN Dry_Chamber_Area DCA ON DCA.CHAMBER_ID_NB = DC.CHAMBER_ID_NB WHERE DC.GUID_TX = @pchamberId))
+GO
+-- Active points whose latest reading is still above the EMC: the materials still drying.
+CREATE PROCEDURE [dbo].[Up_TB_Get_MATERIALS_DRYING] @P_Guid_Tx nvarchar(50) = ''
+AS
+SELECT P.AreaId, P.PointId, P.ContentId, P.ContentName, LR.Reading, LR.EMC
+FROM VW_TB_MM_POINTS P
+INNER JOIN MoistureReading LR ON LR.UniqueId = (SELECT TOP 1 MR.UniqueId FROM MoistureReading MR WHERE MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1 ORDER BY MR.[TimeStamp] DESC)
+WHERE P.LossId = @P_Guid_Tx AND IsNull(P.ACTIVE, 1) = 1 AND LR.Reading > LR.EMC
+GO
+-- Per material (content) of a loss: its read points, those still drying and their percentage, for the materials still drying.
+CREATE PROCEDURE [dbo].[Up_TB_Get_MAT_DRYING_ON_CONTYPEPER] @P_Guid_Tx nvarchar(50) = ''
+AS
+SELECT P.ContentId, P.ContentName, COUNT(*) AS Points, SUM(CASE WHEN LR.Reading > LR.EMC THEN 1 ELSE 0 END) AS DryingPoints,
+       100.0 * SUM(CASE WHEN LR.Reading > LR.EMC THEN 1 ELSE 0 END) / COUNT(*) AS DryingPercent
+FROM VW_TB_MM_POINTS P
+INNER JOIN MoistureReading LR ON LR.UniqueId = (SELECT TOP 1 MR.UniqueId FROM MoistureReading MR WHERE MR.ParentId = P.PointId AND IsNull(MR.Active, 1) = 1 ORDER BY MR.[TimeStamp] DESC)
+WHERE P.LossId = @P_Guid_Tx AND IsNull(P.ACTIVE, 1) = 1
+GROUP BY P.ContentId, P.ContentName
+HAVING SUM(CASE WHEN LR.Reading > LR.EMC THEN 1 ELSE 0 END) > 0
+GO
+-- The module checks of a loss that fail: no moisture points, no psychrometric log.
+CREATE PROCEDURE [dbo].[UP_CHECK_MODULE_VALIDATE] @P_LossGuid_Tx nvarchar(50) = ''
+AS
+SELECT R.VALID_TYPE, R.ErrorMessage
+FROM MX_RULE R
+WHERE IsNull(R.ACTIVE, 1) = 1
+  AND ((R.VALID_TYPE = 'MMNOPOINTS' AND NOT EXISTS (SELECT 1 FROM VW_TB_MM_POINTS P WHERE P.LossId = @P_LossGuid_Tx AND IsNull(P.ACTIVE, 1) = 1))
+    OR (R.VALID_TYPE = 'PSYNOLOG' AND NOT EXISTS (SELECT 1 FROM DRY_LOG L WHERE L.LOSS_GUID_TX = @P_LossGuid_Tx AND IsNull(L.ACTIVE, 1) = 1)))
+GO
+-- Class 3 areas of a loss whose moisture points all sit lower than 24 inches.
+CREATE PROCEDURE [dbo].[UP_TB_GetMMClass3Status] @p_LossId nvarchar(50) = ''
+AS
+SELECT P.AreaId, MAX(IsNull(P.Height, 0)) AS MaxHeight
+FROM VW_TB_MM_POINTS P
+WHERE P.LossId = @p_LossId AND P.CLS_ID_NB = 3 AND IsNull(P.ACTIVE, 1) = 1
+GROUP BY P.AreaId
+HAVING MAX(IsNull(P.Height, 0)) < 24
+GO
+-- Psychrometric logs of a loss, chamber or log with no reading in the trip: the latest trip (@P_FinalTrip), else
+-- trip @P_Trip of day @P_TripDay.
+CREATE PROCEDURE [dbo].[UP_TB_Missing_PSychrometric] @P_Guid_Tx nvarchar(50) = '', @P_ChamberId nvarchar(50) = '', @P_DryLogGuid_Tx nvarchar(50) = '',
+	@P_Trip bigint = 0, @P_TripDay bigint = 0, @P_FinalTrip bit = 0
+AS
+SELECT L.GUID_TX AS LogId, L.CHAMBER_GUID_TX AS ChamberId, L.LOG_TYPE AS LogType
+FROM DRY_LOG L
+WHERE IsNull(L.ACTIVE, 1) = 1
+  AND (@P_Guid_Tx = '' OR L.LOSS_GUID_TX = @P_Guid_Tx)
+  AND (@P_ChamberId = '' OR L.CHAMBER_GUID_TX = @P_ChamberId)
+  AND (@P_DryLogGuid_Tx = '' OR L.GUID_TX = @P_DryLogGuid_Tx)
+  AND NOT EXISTS (SELECT 1 FROM VW_TB_PSY_READINGS R WHERE R.LogId = L.GUID_TX
+                  AND R.TRIPID = (SELECT TOP 1 T.TRIP_ID_NB FROM DRY_TRIP T WHERE T.LOSS_GUID_TX = L.LOSS_GUID_TX AND IsNull(T.ACTIVE, 1) = 1
+                                  AND (@P_FinalTrip = 1 OR (T.TRIP_NB = @P_Trip AND T.TRIP_DAY = @P_TripDay)) ORDER BY T.TRIP_DAY DESC, T.TRIP_NB DESC))
+GO
+-- Psychrometric readings of a loss that break a rule (filtered by reading, log type and chamber), with the rule's message:
+-- PSYRH relative humidity outside 0-100; PSYDEHU dehumidifier GPP not below the chamber's GPP of the same trip.
+CREATE PROCEDURE [dbo].[Up_TB_Check_PSychrometric_Read] @P_Loss_Guid_Tx nvarchar(50) = '', @P_Guid_Tx nvarchar(50) = '', @P_Log_Type nvarchar(5) = '', @P_ChamberGuid_Tx nvarchar(50) = ''
+AS
+SELECT X.RecordId, X.LogId, X.ChamberId, R.VALID_TYPE AS Valid_Type, R.ErrorMessage
+FROM (SELECT D.RecordId, D.LogId, D.ChamberId, D.LOG_TYPE, 'PSYRH' AS VALID_TYPE FROM VW_TB_PSY_READINGS D
+      WHERE D.LossId = @P_Loss_Guid_Tx AND (D.RH_DC < 0 OR D.RH_DC > 100)
+      UNION ALL
+      SELECT D.RecordId, D.LogId, D.ChamberId, D.LOG_TYPE, 'PSYDEHU' FROM VW_TB_PSY_READINGS D
+      WHERE D.LossId = @P_Loss_Guid_Tx AND D.LOG_TYPE = 'D'
+        AND EXISTS (SELECT 1 FROM VW_TB_PSY_READINGS C WHERE C.ChamberId = D.ChamberId AND C.LOG_TYPE = 'C' AND C.TRIPID = D.TRIPID AND D.GPP_DC >= C.GPP_DC)) X
+INNER JOIN MX_RULE R ON R.VALID_TYPE = X.VALID_TYPE AND IsNull(R.ACTIVE, 1) = 1
+WHERE (@P_Guid_Tx = '' OR X.RecordId = @P_Guid_Tx)
+  AND (@P_Log_Type = '' OR X.LOG_TYPE = @P_Log_Type)
+  AND (@P_ChamberGuid_Tx = '' OR X.ChamberId = @P_ChamberGuid_Tx)
+GO
+-- The rules that apply to a loss and user: rules for every franchise and those of the loss's or the user's franchise.
+CREATE PROCEDURE [dbo].[UP_MX_GET_RULE_LIST] @p_Loss_Guid_Tx nvarchar(50) = '', @P_UserId bigint = 0
+AS
+SELECT R.VALID_TYPE, R.ErrorMessage
+FROM MX_RULE R
+WHERE IsNull(R.ACTIVE, 1) = 1
+  AND (R.FRANID IS NULL
+    OR R.FRANID IN (SELECT L.FRANID FROM LOSS L WHERE L.GUID_TX = @p_Loss_Guid_Tx)
+    OR R.FRANID IN (SELECT U.FRANID FROM USERS U WHERE U.USER_ID = @P_UserId))
+GO
