@@ -32,6 +32,15 @@ namespace ZenveTo.RuleEngine
             set { _dbFactory = value; }
         }
 
+        /// <summary>
+        /// The cache for <paramref name="lossId"/>: MMPoints when it holds that loss, else a new one, so that no table
+        /// of another loss is handed out under this loss's id.
+        /// </summary>
+        private MoisturePoints MMPointsFor(string lossId)
+        {
+            return (MMPoints != null && MMPoints.LossId == lossId) ? MMPoints : new MoisturePoints(lossId);
+        }
+
         private void AddParameter<ParamValueType>(IDbCommand command, string paramName, DbType paramType, ParamValueType paramValue)
         {
             try
@@ -87,10 +96,12 @@ namespace ZenveTo.RuleEngine
             set { _mmReadingIncreasingAreas = value; }
         }
 
+        /// <summary>
+        /// The not-decreasing readings of a point of the loss that MMPoints holds (the loss being worked on).
+        /// </summary>
         public DataTable GetNotDecreasingMMReadings(string pointId)
         {
-            bool compareOnLastReading = false;
-            return GetNotDecreasingMMReadings(pointId, compareOnLastReading);
+            return GetMMReadingExceptions(MMPoints != null ? MMPoints.LossId : string.Empty, pointId);
         }
 
         public DataTable GetMMReadingExceptions(string lossId, string pointId)
@@ -145,7 +156,7 @@ namespace ZenveTo.RuleEngine
 
         public DataTable GetQuickEntryNotDecreasingMMReadings(string lossId, bool compareOnLastReading)
         {
-            MMPoints = MMPoints ?? new MoisturePoints(lossId);
+            MMPoints = MMPointsFor(lossId);
             MMPoints.DeclineTable = null;
 
 
@@ -170,7 +181,7 @@ namespace ZenveTo.RuleEngine
                 // Assigned item to MMPoints fields. Added null check to avoid error.
                 if (!string.IsNullOrEmpty(lossId))
                 {
-                    MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                    MMPoints = MMPointsFor(lossId);
                     MMPoints.DeclineTable = DBFactory.ExecuteTable(command);
                 }
 
@@ -242,7 +253,7 @@ namespace ZenveTo.RuleEngine
                 // Assigned item to MMPoints fields. Added null check to avoid error.
                 if (!string.IsNullOrEmpty(lossId))
                 {
-                    MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                    MMPoints = MMPointsFor(lossId);
                     MMPoints.DeclineLatestRecord = DBFactory.ExecuteTable(command);
                 }
 
@@ -473,7 +484,7 @@ namespace ZenveTo.RuleEngine
             if (MMPoints == null || !MMPoints.LossId.Equals(lossId) || MMPoints.MissingPointsTable == null)
             {
                 dt = GetMissingMMLoss(lossId);
-                MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                MMPoints = MMPointsFor(lossId);
                 MMPoints.MissingPointsTable = dt;
             }
 
@@ -523,7 +534,7 @@ namespace ZenveTo.RuleEngine
                     // Assigned item to MMPoints fields. Added null check to avoid error.
                     if (!string.IsNullOrEmpty(lossId))
                     {
-                        MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                        MMPoints = MMPointsFor(lossId);
                         MMPoints.MissingPointsTable = dt;
                     }
 
@@ -879,7 +890,7 @@ namespace ZenveTo.RuleEngine
                 // Assigned item to MMPoints fields. Added null check to avoid error.
                 if (!string.IsNullOrEmpty(lossId))
                 {
-                    MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                    MMPoints = MMPointsFor(lossId);
                     MMPoints.NoMMReading = DBFactory.ExecuteTable(command);
                 }
 
@@ -945,7 +956,7 @@ namespace ZenveTo.RuleEngine
             // Assigned item to MMPoints fields. Added null check to avoid error.
             if (!string.IsNullOrEmpty(lossId))
             {
-                MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                MMPoints = MMPointsFor(lossId);
                 MMPoints.CompletionTable = DBFactory.ExecuteTable(command);
             }
 
@@ -1060,8 +1071,9 @@ namespace ZenveTo.RuleEngine
                 // Assigned item to MMPoints fields. Added null check to avoid error.
                 if (!string.IsNullOrEmpty(lossId))
                 {
-                    MMPoints = MMPoints ?? new MoisturePoints(lossId);
-                    MMPoints.MaterialDryingTable = DBFactory.ExecuteTable(command);                    
+                    MMPoints = MMPointsFor(lossId);
+                    MMPoints.MaterialDryingTable = DBFactory.ExecuteTable(command);
+                    return MMPoints.MaterialDryingTable;
                 }
             }
             catch {}
@@ -1085,7 +1097,7 @@ namespace ZenveTo.RuleEngine
                 AddParameter(command, "@P_LossGuid_Tx", DbType.String, lossid, string.Empty);
 
                 // Assigned item to MMPoints fields.
-                MMPoints = MMPoints ?? new MoisturePoints(lossid);
+                MMPoints = MMPointsFor(lossid);
                 MMPoints.ModuleValidateTable = DBFactory.ExecuteTable(command);
 
                 return MMPoints.ModuleValidateTable;
@@ -1197,7 +1209,7 @@ namespace ZenveTo.RuleEngine
                     return MMPoints.ValidateReadingTable;
                 }
 
-                MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                MMPoints = MMPointsFor(lossId);
                 MMPoints.ValidateReadingTable = ValidatePsychrometricReading(lossId, null, null, null);
 
                 return MMPoints.ValidateReadingTable;
@@ -1228,7 +1240,7 @@ namespace ZenveTo.RuleEngine
 
                 DataTable dt = DBFactory.ExecuteTable(command);
 
-                MMPoints = MMPoints ?? new MoisturePoints(lossId);
+                MMPoints = MMPointsFor(lossId);
                 MMPoints.Class3AlertTable = dt;
                 return MMPoints.Class3AlertTable;
             }
@@ -1273,7 +1285,7 @@ namespace ZenveTo.RuleEngine
         {
             if(!(MMPoints != null && MMPoints.LossId.Equals(lossid)) || MMPoints.VisibilityRules==null )
             {
-                MMPoints = MMPoints ?? new MoisturePoints(lossid);
+                MMPoints = MMPointsFor(lossid);
 
                 SetRuleList(lossid, userId);
                 MMPoints.VisibilityRules = RuleList.AsEnumerable();
