@@ -7,26 +7,30 @@ using ZenveTo.DataLayer;
 namespace ZenveTo.Tests.Shared
 {
     /// <summary>
-    /// A fresh database made from 013's Database_Script.sql through GenericDataFactory and the SQL Server stand-in.
+    /// A fresh database made from 013's Database_Script.sql through GenericDataFactory and the SQL Server stand-in:
+    /// as 013 does, the batches (split on GO lines) run on one connection to master, which the script's USE switches.
     /// </summary>
     public static class StandInDatabase
     {
         public static GenericDataFactory Create(string database = "MICAWIN")
         {
             string folder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
-            var factory = new GenericDataFactory(string.Format("Data Source={0};Initial Catalog={1}", folder, database));
-            // The script runs as 013 runs it: on one connection to master, whose USE line moves it into the new database.
-            var master = new GenericDataFactory(string.Format("Data Source={0};Initial Catalog=master", folder));
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database_Script.sql"));
-            IDbCommand command = master.GetCommand(string.Empty, true);
-            using (command.Connection)
+            using (IDbConnection connection = new GenericDataFactory("Data Source=" + folder + ";Initial Catalog=master").CreateConnection())
+            {
+                connection.Open();
                 foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-                    if (batch.Trim().Length > 0)
+                {
+                    if (batch.Trim().Length == 0)
+                        continue;
+                    using (IDbCommand command = connection.CreateCommand())
                     {
                         command.CommandText = batch;
-                        master.ExecuteNonQuery(command);
+                        command.ExecuteNonQuery();
                     }
-            return factory;
+                }
+            }
+            return new GenericDataFactory(string.Format("Data Source={0};Initial Catalog={1}", folder, database));
         }
     }
 }
