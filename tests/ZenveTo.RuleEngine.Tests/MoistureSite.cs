@@ -61,7 +61,7 @@ namespace ZenveTo.RuleEngine.Tests
 
         public void AddLoss(string loss, string franId)
         {
-            Insert("LOSS", "GUID_TX", loss, "FRANID", franId, "ACTIVE", true);
+            Insert("LOSS", "GUID_TX", loss, "FRANID", franId);
             Insert("DRY_LEVEL", "GUID_TX", loss + "-L", "PARENT_ID_TX", loss, "ACTIVE", true);
         }
 

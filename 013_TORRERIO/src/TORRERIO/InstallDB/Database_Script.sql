@@ -18,75 +18,60 @@ CREATE TABLE [dbo].[UserConfigurations](
 	[CONFIG_VALUE] [nvarchar](max) NULL
 )
 GO
--- Losses, levels, areas, drying chambers and the moisture map (floor objects, points, readings), as 005/006 and
--- 007's procedures read them.
-CREATE TABLE [dbo].[LOSS](
-	[LOSS_ID_NB] [int] IDENTITY(1,1) NOT NULL,
-	[GUID_TX] [nvarchar](50) NOT NULL,
-	[LOSS_NM] [nvarchar](200) NULL,
-	[FRANID] [nvarchar](50) NULL,
-	[ACTIVE] [bit] NULL
-)
-GO
-CREATE TABLE [dbo].[USERS](
-	[USER_ID] [bigint] NOT NULL,
-	[PRI_ACCT_CD] [nvarchar](50) NULL,
-	[FRANID] [nvarchar](50) NULL
-)
-GO
-CREATE TABLE [dbo].[DRY_LEVEL](
-	[LEVEL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
-	[GUID_TX] [nvarchar](50) NOT NULL,
-	[PARENT_ID_TX] [nvarchar](50) NULL,
-	[LEVEL_NM] [nvarchar](100) NULL,
-	[ACTIVE] [bit] NULL
-)
-GO
-CREATE TABLE [dbo].[DRY_AREA](
-	[AREA_ID_NB] [int] IDENTITY(1,1) NOT NULL,
-	[GUID_TX] [nvarchar](50) NOT NULL,
-	[PARENT_ID_TX] [nvarchar](50) NULL,
-	[AREA_NM] [nvarchar](100) NULL,
-	[CLS_ID_NB] [int] NULL,
-	[CAT_ID_NB] [int] NULL,
-	[ACTIVE] [bit] NULL
-)
-GO
-CREATE TABLE [dbo].[Dry_Chamber](
-	[CHAMBER_ID_NB] [int] IDENTITY(1,1) NOT NULL,
-	[GUID_TX] [nvarchar](50) NOT NULL,
-	[PARENT_ID_TX] [nvarchar](50) NULL,
-	[CHAMBER_NM] [nvarchar](100) NULL,
-	[COLOR] [nvarchar](50) NULL,
-	[ACTIVE] [bit] NULL
-)
-GO
-CREATE TABLE [dbo].[Dry_Chamber_Area](
-	[CHAMBER_ID_NB] [int] NOT NULL,
-	[AREA_ID_NB] [int] NOT NULL
-)
-GO
+-- Floor plans (005 ZenveTo.FloorPlanner.DataUtil): every drawn object of a level is a FloorObject row (Type names the
+-- object), its settings are name/value rows in FloorObjectProperties and its walls are FloorObjectWalls rows.
 CREATE TABLE [dbo].[FloorObject](
-	[UniqueId] [nvarchar](50) NOT NULL,
-	[FloorId] [nvarchar](50) NULL,
+	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[ParentId] [nvarchar](50) NULL,
+	[FloorId] [nvarchar](50) NULL,
 	[Type] [nvarchar](50) NULL,
-	[Name] [nvarchar](100) NULL,
-	[Description] [nvarchar](500) NULL,
-	[LeftValue] [float] NULL,
-	[TopValue] [float] NULL,
-	[Width] [float] NULL,
-	[Length] [float] NULL,
-	[Height] [float] NULL,
+	[Name] [nvarchar](255) NULL,
+	[Description] [nvarchar](max) NULL,
+	[LeftValue] [real] NULL,
+	[TopValue] [real] NULL,
+	[Width] [real] NULL,
+	[Length] [real] NULL,
+	[Height] [real] NULL,
 	[Active] [bit] NULL,
-	[CREATION_DT] [datetime] NULL,
 	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[FloorObjectProperties](
+	[ParentId] [nvarchar](50) NOT NULL,
+	[PropertyName] [nvarchar](100) NOT NULL,
+	[PropertyValue] [nvarchar](max) NULL,
+	[FloorId] [nvarchar](50) NULL,
+	[Active] [bit] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
 	[UPDATE_DT] [datetime] NULL,
-	[UPDATE_USER_ID] [bigint] NULL
+	PRIMARY KEY ([ParentId], [PropertyName])
+)
+GO
+CREATE TABLE [dbo].[FloorObjectWalls](
+	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ParentId] [nvarchar](50) NULL,
+	[FloorId] [nvarchar](50) NULL,
+	[WallType] [nvarchar](50) NULL,
+	[X1] [real] NULL,
+	[Y1] [real] NULL,
+	[X2] [real] NULL,
+	[Y2] [real] NULL,
+	[Width] [real] NULL,
+	[WallIndex] [int] NULL,
+	[Active] [bit] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_DT] [datetime] NULL
 )
 GO
 CREATE TABLE [dbo].[MoistureMappingPoints](
-	[UniqueId] [nvarchar](50) NOT NULL,
+	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[ParentId] [nvarchar](50) NULL,
 	[ParentType] [nvarchar](50) NULL,
 	[Point_Tx] [nvarchar](20) NULL,
@@ -98,19 +83,96 @@ CREATE TABLE [dbo].[MoistureMappingPoints](
 	[ContentName] [nvarchar](100) NULL,
 	[MaterialUnit] [nvarchar](20) NULL,
 	[PEMC] [float] NULL,
-	[PMETERID] [nvarchar](50) NULL,
 	[STANDARD_EMC] [float] NULL,
-	[Removed] [bit] NULL,
+	[PMETERID] [nvarchar](50) NULL,
 	[Active] [bit] NULL,
-	[CREATION_DT] [datetime] NULL,
+	[Removed] [bit] NULL,
 	[CREATION_USER_ID] [bigint] NULL,
-	[UPDATE_DT] [datetime] NULL,
-	[UPDATE_USER_ID] [bigint] NULL
+	[UPDATE_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[AreaTypes](
+	[AreaTypeId] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[AreaName] [nvarchar](100) NULL,
+	[AreaDescription] [nvarchar](255) NULL,
+	[Active] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[Segments](
+	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ParentId] [nvarchar](50) NULL,
+	[FloorId] [nvarchar](50) NULL,
+	[SegmentType] [nvarchar](50) NULL,
+	[Segment] [nvarchar](max) NULL,
+	[Active] [bit] NULL
+)
+GO
+-- The program's tables that the floor-plan queries join (the columns those queries use).
+CREATE TABLE [dbo].[LOSS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_LEVEL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_AREA](
+	[AREA_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[GUID_TX] [nvarchar](50) NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[AREA_NM] [nvarchar](100) NULL,
+	[CLS_ID_NB] [int] NULL,
+	[CAT_ID_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_CHAMBER](
+	[CHAMBER_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[GUID_TX] [nvarchar](50) NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[COLOR] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_CHAMBER_AREA](
+	[CHAMBER_ID_NB] [bigint] NOT NULL,
+	[AREA_ID_NB] [bigint] NOT NULL
+)
+GO
+CREATE TABLE [dbo].[MOISTUREREADING](
+	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ParentId] [nvarchar](50) NULL,
+	[Reading] [float] NULL,
+	[EMC] [float] NULL,
+	[TimeStamp] [datetime] NULL,
+	[TRIPID] [bigint] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[USERS](
+	[USER_ID] [bigint] NOT NULL PRIMARY KEY,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[DRY_MOISTURE_CONTENT](
+	[CONTENT_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[MAT_NM] [nvarchar](100) NULL,
+	[EMC_VAL_DC] [float] NULL,
+	[MAT_UNIT] [nvarchar](20) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
 )
 GO
 -- A trip is one visit to the loss: TRIP_DAY is the day of drying, TRIP_NB the visit on that day.
 CREATE TABLE [dbo].[DRY_TRIP](
-	[TRIP_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[TRIP_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
 	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
 	[TRIP_DAY] [int] NOT NULL,
 	[TRIP_NB] [int] NOT NULL,
@@ -118,28 +180,10 @@ CREATE TABLE [dbo].[DRY_TRIP](
 	[ACTIVE] [bit] NULL
 )
 GO
-CREATE TABLE [dbo].[MoistureReading](
-	[UniqueId] [nvarchar](50) NOT NULL,
-	[ParentId] [nvarchar](50) NULL,
-	[Reading] [float] NULL,
-	[Temperature] [float] NULL,
-	[EMC] [float] NULL,
-	[GoalEMC] [float] NULL,
-	[Height] [float] NULL,
-	[Height_Tx] [nvarchar](20) NULL,
-	[TimeStamp] [datetime] NULL,
-	[TRIPID] [int] NULL,
-	[Active] [bit] NULL,
-	[CREATION_DT] [datetime] NULL,
-	[CREATION_USER_ID] [bigint] NULL,
-	[UPDATE_DT] [datetime] NULL,
-	[UPDATE_USER_ID] [bigint] NULL
-)
-GO
 -- Psychrometric logs of a loss: LOG_TYPE C chamber, D dehumidifier, A, I, S inside; O outside and U unaffected,
 -- whose readings are kept in DRY_OUTSIDE_LOG_DETAIL.
 CREATE TABLE [dbo].[DRY_LOG](
-	[LOG_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[LOG_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
 	[GUID_TX] [nvarchar](50) NOT NULL,
 	[LOSS_GUID_TX] [nvarchar](50) NULL,
 	[CHAMBER_GUID_TX] [nvarchar](50) NULL,
@@ -148,32 +192,32 @@ CREATE TABLE [dbo].[DRY_LOG](
 )
 GO
 CREATE TABLE [dbo].[DRY_LOG_DETAIL](
-	[LOG_DETAIL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[LOG_DETAIL_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
 	[GUID_TX] [nvarchar](50) NOT NULL,
 	[PARENT_ID_TX] [nvarchar](50) NULL,
 	[TEMP_DC] [float] NULL,
 	[RH_DC] [float] NULL,
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
-	[TRIPID] [int] NULL,
+	[TRIPID] [bigint] NULL,
 	[ACTIVE] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
-	[LOG_DETAIL_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[LOG_DETAIL_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
 	[GUID_TX] [nvarchar](50) NOT NULL,
 	[PARENT_ID_TX] [nvarchar](50) NULL,
 	[TEMP_DC] [float] NULL,
 	[RH_DC] [float] NULL,
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
-	[TRIPID] [int] NULL,
+	[TRIPID] [bigint] NULL,
 	[ACTIVE] [bit] NULL
 )
 GO
 -- The rules and their messages (007 MitigationExceptionUtil): a rule with a FRANID applies to that franchise only.
 CREATE TABLE [dbo].[MX_RULE](
-	[RULE_ID_NB] [int] IDENTITY(1,1) NOT NULL,
+	[RULE_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
 	[VALID_TYPE] [nvarchar](20) NOT NULL,
 	[ErrorMessage] [nvarchar](1000) NULL,
 	[FRANID] [nvarchar](50) NULL,
