@@ -145,7 +145,7 @@ CREATE TABLE [dbo].[DRY_CHAMBER_AREA](
 )
 GO
 CREATE TABLE [dbo].[MOISTUREREADING](
-	[UniqueId] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[UniqueId] [nvarchar](50) NULL,
 	[ParentId] [nvarchar](50) NULL,
 	[Reading] [float] NULL,
 	[EMC] [float] NULL,
