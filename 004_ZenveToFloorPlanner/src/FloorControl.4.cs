@@ -69,6 +69,7 @@ namespace ZenveTo.FloorPlanner
                         AddImage(((ImageSource)obj), true);
                         break;
                     case FloorObjectType.Door:
+                    case FloorObjectType.Window:
                         AreaObjects doorWindow = ((AreaObjects)obj);
                         parentObject = doorWindow.ParentObject;
                         if (parentObject != null)
@@ -273,6 +274,7 @@ namespace ZenveTo.FloorPlanner
                                 lblEditHeader.Text = selectedObject.MenuText;
                                 break;
                             case FloorObjectType.Door:
+                            case FloorObjectType.Window:
                                 if (((Door)selectedObject).IsWindow)
                                 {
                                     pgEdit.SelectedObject = new WindowEditableProperties(((Door)selectedObject));

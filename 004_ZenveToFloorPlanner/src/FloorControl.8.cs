@@ -391,37 +391,16 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// An offset (square bracket) of 3 feet in the room wall that was clicked.
+        /// The offset tool: a click on a room wall selects the wall, and the room shows its offset (square bracket) handle on it.
         /// </summary>
         private bool AddOffset(Point p)
         {
-            try
-            {
-                if (SelectedIndex != FP.ToolBarImageIndexes.SelectedOffset)
-                    return false;
-
-                Wall wall = GetWallAt(p);
-                if (wall == null)
-                    return false;
-
-                SquareBracket offset = new SquareBracket(wall.WallIndex, ZoomFactor);
-                wall.ParentObject.AddObject(offset);
-                PointF start = wall.GetPoint(p);
-                PointF end = wall.GetPoint(new PointF(start.X + new FloorObjectDimension(3f, ZoomFactor).Pixel, start.Y + new FloorObjectDimension(3f, ZoomFactor).Pixel));
-                offset.CreateWalls(start.X, start.Y, end.X, end.Y);
-                offset.ParentControl = this;
-                FloorObjects.Add(offset);
-                AddToUndoList(wall.ParentObject, UnDoTypes.Edit);
-                wall.ParentObject.AfterEdit(true);
-                ParentControl.ChangeToolBarImages(SelectedIndex);
-                Refresh();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                ex.LogThis();
-            }
-            return false;
+            if (SelectedIndex != FP.ToolBarImageIndexes.SelectedOffset || GetWallAt(p) == null)
+                return false;
+            if (FloorPlanManager.SelectObject(p))
+                OnSelected();
+            ParentControl.ChangeToolBarImages(SelectedIndex);
+            return true;
         }
 
         /// <summary>
@@ -504,12 +483,11 @@ namespace ZenveTo.FloorPlanner
         /// </summary>
         private void ChangeWallThickness(int thickness)
         {
-            FloorObject room = GetSelectedRoom();
+            IrregularShape room = GetSelectedRoom() as IrregularShape;
             if (room == null)
                 return;
             AddToUndoList(room, UnDoTypes.Edit);
-            foreach (Wall wall in room.Walls)
-                wall.WallWidthInInches = thickness;
+            room.SetWallThickness(thickness);
             room.AfterEdit(true);
         }
 

@@ -831,7 +831,7 @@ namespace ZenveTo.FloorPlanner
                         {
                             case FloorObjectType.Equipment:
                             case FloorObjectType.Line:
-                            case FloorObjectType.Offset:
+                            case FloorObjectType.SquareBracket:
                             case FloorObjectType.PartitionWall:
                             case FloorObjectType.Text:
                             case FloorObjectType.IrregularShape:
