@@ -55,6 +55,8 @@ namespace ZenveTo.FloorPlanner
         {
             InitializeComponent();
 
+            floorControl.OnDeletingAll += floorControl_OnDeletingAll;
+            floorControl.MouseUp += floorControl_MouseUp;
             tsmiSpaceLeft.Click += floorControl.MakeRoomFromLeft;
             tsmiSpaceTop.Click += floorControl.MakeRoomFromTop;
             tsmiSpaceRight.Click += floorControl.MakeRoomFromRight;
@@ -68,6 +70,25 @@ namespace ZenveTo.FloorPlanner
                 tsddZoom.DropDownItems.Add(item);
             }
             ResetZoomMenus();
+        }
+
+        /// <summary>
+        /// The floor deletes objects only when the host agrees: the user confirms here.
+        /// </summary>
+        private void floorControl_OnDeletingAll(object sender, FloorPlannerEventArgs<List<FloorObject>> e)
+        {
+            e.Cancel = MessageBox.Show("Do you want to delete the selected object(s)?", FP.MessageBoxCaption,
+                MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes;
+        }
+
+        /// <summary>
+        /// A right click on the empty floor opens the floor's menu (copy all, paste, delete all, lock, unlock);
+        /// on an object the floor opens that object's menu itself when it is selected.
+        /// </summary>
+        private void floorControl_MouseUp(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right && floorControl.FloorPlanManager.SelectedObject == null)
+                floorControl.cm_Popup(sender, e);
         }
 
         #endregion

@@ -1,0 +1,180 @@
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using ZenveTo.FloorPlanner.DataUtil;
+using ZenveTo.FloorPlanner.ObjectClasses;
+using Xunit;
+
+namespace ZenveTo.FloorPlanner.Tests
+{
+    /// <summary>Editing what is drawn, through the room menu, the object menu ("Links"), the edit panel and the dialogs.</summary>
+    public class EditingTests : FloorPlannerTest
+    {
+        private static void SetProperty(object target, string name, object value)
+        {
+            TypeDescriptor.GetProperties(target)[name].SetValue(target, value);
+        }
+
+        [Fact]
+        public void EquipmentIsPlacedInTheRoomFromTheRoomMenu()
+        {
+            IrregularShape room = AddRoom();
+            Click(170, 170);
+            RoomMenu("tsRoomMenu_Equipment_Airmover").PerformClick();
+            Click(170, 170);
+
+            Assert.Single(room.ChildObjects.OfType<Equipment>());
+            Assert.Single(Reloaded<Equipment>());
+        }
+
+        [Fact]
+        public void EquipmentIsScannedInAndOutByBarcode()
+        {
+            IrregularShape room = AddRoom();
+            Floor.GetEquipment = code => new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
+            Click(170, 170);
+            WhenDialog(dialog => Scan(dialog, "AM-1"));
+            RoomMenu("toolStripMenuItem6").PerformClick();
+            Assert.Equal("AM-1", Reloaded<Equipment>().Single().Barcode);
+
+            Click(170, 170);
+            WhenDialog(dialog => Scan(dialog, "AM-1"));
+            RoomMenu("toolStripMenuItem7").PerformClick();
+            Assert.Empty(room.ChildObjects.OfType<Equipment>());
+        }
+
+        private static void Scan(Form dialog, string barcode)
+        {
+            Find<TextBox>(dialog, "txtName").Text = barcode;
+            Find<Button>(dialog, "btnBarcodeGo").PerformClick();
+            ListView list = Find<ListView>(dialog, "listView1");
+            WaitFor(() => list.Items.Cast<ListViewItem>().Any(i => i.Checked));
+            Find<Button>(dialog, "btnSave").PerformClick();
+        }
+
+        [Fact]
+        public void EquipmentIsDeactivatedFromItsMenu()
+        {
+            AddRoom();
+            Click(170, 170);
+            RoomMenu("tsRoomMenu_Equipment_Airmover").PerformClick();
+            Click(170, 170);
+            Equipment equipment = Floor.FloorObjects.OfType<Equipment>().Single();
+            Click((int)equipment.CenterPoint.X, (int)equipment.CenterPoint.Y);
+            RoomMenu("Deactivate").PerformClick();
+
+            Assert.True(equipment.Stopped);
+        }
+
+        [Fact]
+        public void TextIsEditedInThePropertyGrid()
+        {
+            Tool("tsbText").PerformClick();
+            Click(400, 400);
+            BFText text = Floor.FloorObjects.OfType<BFText>().Single();
+            Click((int)text.CenterPoint.X, (int)text.CenterPoint.Y);
+            PropertyGrid grid = Find<PropertyGrid>(Floor, "pgEdit");
+            Assert.Same(text, grid.SelectedObject);
+            SetProperty(grid.SelectedObject, "Text", "Kitchen");
+
+            Assert.Equal("Kitchen", text.Text);
+        }
+
+        [Fact]
+        public void RoomIsRenamedInTheRoomDialog()
+        {
+            AddRoom();
+            Click(170, 170);
+            WhenDialog(dialog =>
+            {
+                SetProperty(Find<PropertyGrid>(dialog, "pgRoom").SelectedObject, "Name", "Kitchen");
+                Find<Button>(dialog, "btnClose").PerformClick();
+            });
+            RoomMenu("tsRoomMenu_Edit").PerformClick();
+
+            Assert.Equal("Kitchen", Reloaded<IrregularShape>().Single().Text);
+        }
+
+        [Fact]
+        public void OneRoomAndThenAllAreDeleted()
+        {
+            AddRoom();
+            Tool("tsbStairway").PerformClick();
+            Click(400, 100);
+            AnswerAll(DialogResult.Yes);
+            Click(170, 170);
+            RoomMenu("tsRoomMenu_Delete").PerformClick();
+            Assert.Empty(Reloaded<IrregularShape>());
+            Assert.Single(Reloaded<Stairway>());
+
+            Click(700, 600, MouseButtons.Right);
+            RoomMenu("Delete All").PerformClick();
+            Assert.Empty(Reloaded<FloorObject>());
+        }
+
+        [Fact]
+        public void DeletingIsCancelledWhenNotConfirmed()
+        {
+            AddRoom();
+            AnswerAll(DialogResult.No);
+            Click(170, 170);
+            RoomMenu("tsRoomMenu_Delete").PerformClick();
+
+            Assert.Single(Reloaded<IrregularShape>());
+        }
+
+        [Fact]
+        public void AllIsCopiedAndPasted()
+        {
+            AddRoom();
+            Click(700, 600, MouseButtons.Right);
+            RoomMenu("Copy All").PerformClick();
+            Tool("tsbPaste").PerformClick();
+            Click(400, 100);
+
+            Assert.Equal(2, Reloaded<IrregularShape>().Length);
+        }
+
+        [Fact]
+        public void RoomIsRotatedAndMirrored()
+        {
+            DrawRoom(new Point(100, 100), new Point(300, 100), new Point(100, 200));
+            Click(150, 130);
+            RoomMenu("toolStripMenuItem4").PerformClick();
+            IrregularShape room = Reloaded<IrregularShape>().Single();
+            Assert.Contains(room.Walls, w => w.Start.DrawingPoint == new PointF(300, 200) || w.End.DrawingPoint == new PointF(300, 200));
+
+            Click(250, 130);
+            RoomMenu("toolStripMenuItem2").PerformClick();
+            room = Reloaded<IrregularShape>().Single();
+            room.CalculateMinAndMaxPoints(false);
+            Assert.Equal(100, (int)System.Math.Round(room.MaximumPoint.X - room.MinimumPoint.X));
+        }
+
+        [Fact]
+        public void WallsAreStraightenedAndSplit()
+        {
+            IrregularShape room = DrawRoom(new Point(100, 100), new Point(300, 106), new Point(300, 200), new Point(100, 200));
+            Click(200, 150);
+            RoomMenu("tsRoomMenu_StraightWalls").PerformClick();
+            Assert.All(room.Walls, w => Assert.NotEqual(Direction.Both, w.Direction));
+
+            Click(200, 200);
+            RoomMenu("Split").PerformClick();
+            Assert.Equal(5, Reloaded<IrregularShape>().Single().Walls.Count);
+        }
+
+        [Fact]
+        public void RoomIsLockedAndUnlocked()
+        {
+            IrregularShape room = AddRoom();
+            Click(170, 170);
+            RoomMenu("tsRoomMenu_Lock").PerformClick();
+            Assert.True(room.Locked);
+
+            RoomMenu("tsRoomMenu_Lock").PerformClick();
+            Assert.False(room.Locked);
+        }
+    }
+}
