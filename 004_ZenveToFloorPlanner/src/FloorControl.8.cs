@@ -555,12 +555,18 @@ namespace ZenveTo.FloorPlanner
 
         private void AddToUndoListWhileRotation(FloorObject floorObject, PointF transformationPoint, float theta)
         {
-            UndoEngine.Push(new UndoItem(ZoomFactor, floorObject, transformationPoint, theta));
+            UndoItem item = new UndoItem(ZoomFactor, UnDoTypes.MOVING, new List<FloorObject> { floorObject });
+            item.TransformationPoint = transformationPoint;
+            item.Theta = Convert.ToInt32(theta);
+            UndoEngine.Push(item);
         }
 
         private void AddToUndoListWhileReflection(FloorObject floorObject, PointF transformationPoint, Direction direction)
         {
-            UndoEngine.Push(new UndoItem(ZoomFactor, floorObject, transformationPoint, direction));
+            UndoItem item = new UndoItem(ZoomFactor, UnDoTypes.MOVING, new List<FloorObject> { floorObject });
+            item.TransformationPoint = transformationPoint;
+            item.Direction = direction;
+            UndoEngine.Push(item);
         }
 
         private void UndoEngine_OnPush(object sender, UndoItem item)
@@ -583,18 +589,18 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// Puts back what the undone change altered: created objects go, deleted ones return, walls and
-        /// points take their former places, a rotation, reflection or zoom is reversed.
+        /// Puts back what the undone change altered: created objects go, deleted ones return, added walls go,
+        /// corners take their former places, a rotation, reflection or zoom is reversed.
         /// </summary>
         private void UndoEngine_AfterUndo(object sender, UndoItem item)
         {
             try
             {
-                if (item.IsRotation)
+                if (item.Theta != 0)
                     FloorPlanManager.UndoRotation(item);
-                else if (item.IsReflection)
+                else if (item.Direction == Direction.XAxis || item.Direction == Direction.YAxis)
                     FloorPlanManager.UndoReflection(item);
-                else if (item.ChangedObjects == null || item.ChangedObjects.Count == 0)
+                else if (item.ChangedObjects.Count == 0)
                     ZoomFactor = item.ZoomFactor;
                 else
                 {
@@ -609,13 +615,18 @@ namespace ZenveTo.FloorPlanner
                                 CreateDeletedFloorObject(floorObject);
                             break;
                         case UnDoTypes.NEW_WALL:
-                            RemoveAddedWall(item.ChangedObjects, item.Walls);
-                            break;
-                        case UnDoTypes.POSITIONCHANGED:
-                            UndoPositionChanges(item.ChangedObjects, item.ChangedPoints, item.PreviousPoints);
+                            List<Wall> walls = item.ChangedObjects[0].Walls;
+                            RemoveAddedWall(item.ChangedObjects, new List<Wall> { walls[walls.Count - 1] });
                             break;
                         default:
-                            ResetSplittedObjects(item.ChangedObjects, item.CopiedObjects, item.Walls);
+                            if (item.UndoType == UnDoTypes.SPLIT)
+                            {
+                                List<Wall> added = item.ChangedObjects[0].Walls.FindAll(w => !item.ChangedPoints.Contains(w.Start));
+                                foreach (Wall wall in added)
+                                    FloorPlanManager.DeleteWall(wall.UniqueId, false);
+                                RemoveAddedWall(item.ChangedObjects, added);
+                            }
+                            UndoPositionChanges(item.ChangedObjects, item.ChangedPoints, item.PreviousPoints);
                             foreach (FloorObject floorObject in item.ChangedObjects)
                                 floorObject.AfterEdit(true);
                             break;

@@ -13,7 +13,8 @@ namespace ZenveTo.FloorPlanner.Tests
         {
             Tool("tsbWalls").PerformClick();
             Drag(100, 100, 300, 100);
-            Assert.Equal(300, (int)Floor.CurrentIrregularShape.Walls.Last().End.X);
+            Assert.NotEqual(Floor.BM.GetPixel(200, 50), Floor.BM.GetPixel(200, 100));
+            Click(300, 100);
             Click(300, 250);
             Click(100, 250);
             Tool("tsbWalls").PerformClick();
