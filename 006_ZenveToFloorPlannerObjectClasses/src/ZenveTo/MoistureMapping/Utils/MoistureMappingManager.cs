@@ -1,0 +1,100 @@
+#region Using directives
+
+using System;
+using System.Collections.Generic;
+
+using ZenveTo.DataLayer;
+using ZenveTo.FloorPlanner.DataUtil;
+using ZenveTo.FloorPlanner.ObjectClasses;
+
+#endregion
+
+namespace ZenveTo.MoistureMapping.Utils
+{
+    /// <summary>
+    /// Keeps the moisture areas of one room (its floor, ceiling and wall strips) in step with
+    /// the room. Only the part that the floor planner uses is here: after the room changed
+    /// shape, RecreateMoistureAreas rebuilds its stored areas on the new walls.
+    /// </summary>
+    public class MoistureMappingManager
+    {
+        #region Variables
+
+        private List<MoistureArea> _moistureAreas;
+
+        #endregion
+
+        #region Properties
+
+        public string CurrentFloorId { get; set; }
+
+        /// <summary>The room whose moisture areas are managed.</summary>
+        public IrregularShape CurrentObject { get; set; }
+
+        public GenericDataFactory DBFactory { get; set; }
+
+        /// <summary>The moisture areas of the current room, as last rebuilt.</summary>
+        public List<MoistureArea> MoistureAreas
+        {
+            get
+            {
+                if (_moistureAreas == null) _moistureAreas = new List<MoistureArea>();
+                return _moistureAreas;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Rebuilds every stored moisture area of the current room on the room's walls as they
+        /// are now: the floor (index 0) and the ceiling (index below 0) on the room's outline,
+        /// wall strip n on the room's wall n (its moisture points stay with it). Each keeps its
+        /// identity and is saved again.
+        /// </summary>
+        public void RecreateMoistureAreas()
+        {
+            try
+            {
+                MoistureAreas.Clear();
+                IrregularShape room = CurrentObject;
+                if (room == null || DBFactory == null || string.IsNullOrEmpty(room.UniqueId)) return;
+
+                FloorPlannerDataUtil dataUtil = new FloorPlannerDataUtil { DBFactory = DBFactory };
+                foreach (MoistureAreaRow row in new MoistureAreaTable(CurrentFloorId, room.UniqueId, DBFactory))
+                {
+                    MoistureArea area = CreateMoistureArea(room, row.AreaIndex);
+                    if (area == null) continue;
+                    area.UniqueId = row.Id;
+                    area.IsExists = true;
+                    area.FloorId = CurrentFloorId;
+                    area.ParentId = room.UniqueId;
+                    area.DbFactory = DBFactory;
+                    area.DBFactory = DBFactory;
+                    dataUtil.SaveFloorObject(area, true);
+                    MoistureAreas.Add(area);
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
+
+        private static MoistureArea CreateMoistureArea(IrregularShape room, int areaIndex)
+        {
+            if (areaIndex > 0)
+                return areaIndex <= room.Walls.Count ? new MoistureArea(areaIndex, room.Walls[areaIndex - 1], room.ZoomFactor) : null;
+
+            MoistureArea area = new MoistureArea(areaIndex, room.ZoomFactor);
+            foreach (Wall wall in room.Walls)
+                area.AddPoint(wall.Start.DrawingPoint);
+            area.Complete(false);
+            area.Dimensions.AreaHeight.Dimension = room.Dimensions.AreaHeight.Dimension;
+            return area;
+        }
+
+        #endregion
+    }
+}
