@@ -15,6 +15,14 @@ namespace ZenveTo.DataLayer
         public const string DefaultProvider = "System.Data.SqlClient";
         #endregion
 
+        #region Fields
+        /// <summary>
+        /// Mono reads the provider table of the configuration on first use and fails for callers that come at the
+        /// same time: one look-up at a time.
+        /// </summary>
+        private static readonly object _providerLock = new object();
+        #endregion
+
         #region Constructors
         public ProviderFactory(string connectionString)
         {
@@ -23,7 +31,8 @@ namespace ZenveTo.DataLayer
             if (string.IsNullOrEmpty(ProviderName))
                 ProviderName = DefaultProvider;
 
-            DbProvider = DbProviderFactories.GetFactory(ProviderName);
+            lock (_providerLock)
+                DbProvider = DbProviderFactories.GetFactory(ProviderName);
         }
         #endregion
 
