@@ -28,6 +28,7 @@ namespace ZenveTo.BaseClasses
             initialize();
             Row = (TRow)Table.NewRow();
             Table.Rows.Add(Row);
+            NewRow = true;
         }
 
         protected BFTableRow(GenericDataFactory dbFactory)
@@ -73,12 +74,10 @@ namespace ZenveTo.BaseClasses
         public bool IsExists { get; set; }
 
         /// <summary>
-        /// True when the row is not stored yet: Save inserts it.
+        /// True when the row was not stored when it was made or loaded; Save leaves it as it is, so a row class can
+        /// tell after base.Save() that it inserted the row.
         /// </summary>
-        public bool NewRow
-        {
-            get { return !IsExists; }
-        }
+        public bool NewRow { get; private set; }
 
         public bool MaintainTransactionLog { get; set; }
 
@@ -126,6 +125,7 @@ namespace ZenveTo.BaseClasses
             Table.Clear();
             DBFactory.FillTable(command, Table);
             IsExists = Table.Rows.Count > 0;
+            NewRow = !IsExists;
             if (IsExists)
             {
                 Row = (TRow)Table.Rows[0];
@@ -146,6 +146,7 @@ namespace ZenveTo.BaseClasses
             Row = row;
             DBFactory = dbFactory;
             IsExists = exists;
+            NewRow = !exists;
         }
 
         public object GetDataValue(string columnName)
@@ -156,17 +157,17 @@ namespace ZenveTo.BaseClasses
 
         #region Saving
         /// <summary>
-        /// Inserts the row when it is new, else updates it by its keys.
+        /// Inserts the row when it is not stored (IsExists false), else updates it by its keys.
         /// </summary>
         public virtual void Save()
         {
             if (IsMaintainUpdateAndCreationUserInfo)
                 SetAuditInfo();
 
-            if (NewRow)
-                Insert();
-            else
+            if (IsExists)
                 Update();
+            else
+                Insert();
 
             Row.AcceptChanges();
             IsExists = true;
@@ -213,8 +214,8 @@ namespace ZenveTo.BaseClasses
 
         private void SetAuditInfo()
         {
-            string user = NewRow ? "CREATION_USER_ID" : "UPDATE_USER_ID";
-            string date = NewRow ? "CREATION_DT" : "UPDATE_DT";
+            string user = IsExists ? "UPDATE_USER_ID" : "CREATION_USER_ID";
+            string date = IsExists ? "UPDATE_DT" : "CREATION_DT";
             if (Table.Columns.Contains(user))
                 Row[user] = DBFactory.CurrentUserId;
             if (Table.Columns.Contains(date))
