@@ -173,14 +173,23 @@ namespace TORRERIO.Timecard.Data.TableClasses
             }
         }
 
+        /// <summary>
+        /// The key that new PasswordDeriveBytes(password, no salt).CryptDeriveKey("RC2", "MD5", 128, zero IV) gives
+        /// through the Windows CryptoAPI: the MD5 hash of the password's UTF-8 bytes. Mono has no CryptoAPI key
+        /// derivation (it throws NotSupportedException), so the hash is taken here.
+        /// </summary>
+        private static byte[] CryptDeriveKey(string password)
+        {
+            return MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password));
+        }
+
         public static string EncryptPassword(string strToEncrypt)
         {
             TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
 
             des.IV = new byte[8];
 
-            PasswordDeriveBytes pdb = new PasswordDeriveBytes(PranBhomra, new byte[] { });
-            des.Key = pdb.CryptDeriveKey("RC2", "MD5", 128, new byte[8]);
+            des.Key = CryptDeriveKey(PranBhomra);
 
             MemoryStream ms = new MemoryStream(strToEncrypt.Length * 2);
             CryptoStream encStream = new CryptoStream(ms, des.CreateEncryptor(), CryptoStreamMode.Write);
@@ -202,8 +211,7 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             des.IV = new byte[8];
 
-            PasswordDeriveBytes pdb = new PasswordDeriveBytes(PranBhomra, new byte[] { });
-            des.Key = pdb.CryptDeriveKey("RC2", "MD5", 128, new byte[8]);
+            des.Key = CryptDeriveKey(PranBhomra);
 
             byte[] encryptedData = Convert.FromBase64String(strToDecrypt);
             MemoryStream ms = new MemoryStream(strToDecrypt.Length);

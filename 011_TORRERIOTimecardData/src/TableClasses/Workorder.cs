@@ -546,8 +546,8 @@ namespace TORRERIO.Timecard.Data.TableClasses
             if (!cretedInDevice && !wo.IsExists)
                 wo = Workorder.Get(workorderId, franId, primaryAccount, cretedInDevice, isNonJob, dbFactory);
 
-
-            wo.ClientId = clientId;
+            if (!string.IsNullOrEmpty(clientId))
+                wo.ClientId = clientId;
             wo.WorkorderId = workorderId;
             wo.FranId = franId;
             wo.PrimaryAccount = primaryAccount;
