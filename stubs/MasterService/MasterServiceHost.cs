@@ -53,6 +53,14 @@ namespace MasterService
             {
                 { "ISVALWOUSR", SignIn },
                 { "GETWOTYPES", r => Download(r, "wotypes", "fid", "pac") },
+                { "GETMEMBERS", r => Download(r, "WOMembers", "fid", "pac") },
+                { "GETWOS", DispatchedWorkorders },
+                { "NOTIFYDISPATCHED", Record },
+                { "GETLOSS", SearchLosses },
+                { "JOBS", r => Reply(true, string.Empty, Select("Jobs", row => Text(row, "LOSS_ID_NB") == r.Body.Trim())) },
+                { "JOBWOS", r => Reply(true, string.Empty, Select("WorkOrder", row => Text(row, "JOB_ID_NB") == r.Body.Trim())) },
+                { "TCACTS", Record },
+                { "UPDEFAULTLOSSJOB", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -179,6 +187,62 @@ namespace MasterService
                 table.ImportRow(row);
             }
             return Reply(true, string.Empty, table);
+        }
+
+        /// <summary>
+        /// GETWOS: the franchise's work orders (woinfo), their crews (meminfo) and the ids of those dispatched (dinfo).
+        /// </summary>
+        private DataSet DispatchedWorkorders(Request request)
+        {
+            DataTable workorders = Select("woinfo", row => Text(row, "fid") == request["FranId"] && Text(row, "pac") == request["PAC"]);
+            HashSet<string> ids = new HashSet<string>(workorders.Rows.Cast<DataRow>().Select(row => Text(row, "wid")));
+            DataTable dispatched = new DataTable("dinfo");
+            dispatched.Columns.Add("dpid", typeof(string));
+            foreach (string id in ids) dispatched.Rows.Add(id);
+            return Reply(true, string.Empty, workorders, Select("meminfo", row => ids.Contains(Text(row, "wid"))), dispatched);
+        }
+
+        /// <summary>
+        /// GETLOSS: the franchise's losses whose name, owner, address and phone contain those of the lossInfo in the body
+        /// (an empty one matches all).
+        /// </summary>
+        private DataSet SearchLosses(Request request)
+        {
+            DataSet body = new DataSet();
+            body.ReadXml(new StringReader(request.Body));
+            DataRow search = body.Tables["lossInfo"].Rows[0];
+            string[,] criteria = { { "lnm", "LOSS_NM" }, { "onm", "OWNER_NM" }, { "add", "ADDRESS" }, { "ph", "PHONE" } };
+            return Reply(true, string.Empty, Select("losses", row =>
+            {
+                if (Text(row, "FRANID") != request["FranId"] || Text(row, "PRI_ACCT_CD") != request["PAC"]) return false;
+                for (int i = 0; i < criteria.GetLength(0); i++)
+                    if (Text(row, criteria[i, 1]).IndexOf(Text(search, criteria[i, 0]), StringComparison.OrdinalIgnoreCase) < 0) return false;
+                return true;
+            }));
+        }
+
+        /// <summary>
+        /// A service whose request is only recorded (see Dispatch).
+        /// </summary>
+        private DataSet Record(Request request)
+        {
+            return Reply(true, string.Empty);
+        }
+
+        /// <summary>
+        /// A copy of the data table with the rows to keep.
+        /// </summary>
+        private DataTable Select(string tableName, Func<DataRow, bool> keep)
+        {
+            DataTable table = _data.Tables[tableName].Clone();
+            foreach (DataRow row in _data.Tables[tableName].Rows)
+                if (keep(row)) table.ImportRow(row);
+            return table;
+        }
+
+        private static string Text(DataRow row, string column)
+        {
+            return row.Table.Columns.Contains(column) ? row[column].ToString().Trim() : string.Empty;
         }
 
         /// <summary>
