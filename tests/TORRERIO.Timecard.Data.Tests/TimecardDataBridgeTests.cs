@@ -162,6 +162,7 @@ namespace TORRERIO.Timecard.Data.Tests
             Assert.Null(_bridge.ClockMeOut(second.ClientId));
 
             Assert.Equal(4, Count("TimeSheet"));
+            Assert.All(_bridge.Workorders, workorder => Assert.NotEqual(string.Empty, workorder.MaxTimestamp));
             Assert.Equal(2, Count("TimeSheet", "Type = 'B'"));
             ServiceDatas queue = _bridge.UnProcessedServiceDatas;
             Assert.Equal(4, queue.Count);
