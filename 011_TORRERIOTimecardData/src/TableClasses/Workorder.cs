@@ -405,13 +405,14 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
         public override void Save()
         {
-            if (NewRow && String.IsNullOrEmpty(ClientId))
+            bool isNew = NewRow;
+            if (isNew && String.IsNullOrEmpty(ClientId))
                 ClientId = Guid.NewGuid().ToString();
 
             base.Save();
 
             //If this is a new workorder created in device, add it to the server as well
-            if (NewRow && IsCreatedInDevice && !WorkorderId.Equals(CON_DEF_WO_ID))
+            if (isNew && IsCreatedInDevice && !WorkorderId.Equals(CON_DEF_WO_ID))
                 ServiceData.Add(this, this.DBFactory);
         }
 
@@ -546,8 +547,8 @@ namespace TORRERIO.Timecard.Data.TableClasses
             if (!cretedInDevice && !wo.IsExists)
                 wo = Workorder.Get(workorderId, franId, primaryAccount, cretedInDevice, isNonJob, dbFactory);
 
-
-            wo.ClientId = clientId;
+            if (!string.IsNullOrEmpty(clientId))
+                wo.ClientId = clientId;
             wo.WorkorderId = workorderId;
             wo.FranId = franId;
             wo.PrimaryAccount = primaryAccount;
