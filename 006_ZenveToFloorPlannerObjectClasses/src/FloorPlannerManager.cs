@@ -12,13 +12,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZenveTo.FloorPlanner.DataUtil;
-using ZenveTo.Common.Collections.Generic;
+using ZenveTo.RuleEngine.RecommendationRule;
 using System.Drawing;
 using ZenveTo.DataLayer;
 using ZenveTo.MoistureMapping.Utils;
 using ZenveTo.FloorPlanner.DataUtil.Data;
 using System.Data;
-using ZenveTo.FloorPlanner.DataUtil.Data.FloorPlannerDataModelTableAdapters;
 
 namespace ZenveTo.FloorPlanner.ObjectClasses
 {  
