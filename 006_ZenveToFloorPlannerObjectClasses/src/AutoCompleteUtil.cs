@@ -376,11 +376,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     case WallSide.Bottom:
                     case WallSide.Top:
-                        SortByYAxis(sortedList, point);
+                        SortByXAxis(sortedList, point);
                         break;
                     case WallSide.Left:
                     case WallSide.Right:
-                        SortByXAxis(sortedList, point);
+                        SortByYAxis(sortedList, point);
                         break;
                 }
             }

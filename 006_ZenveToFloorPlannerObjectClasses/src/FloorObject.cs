@@ -1224,9 +1224,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
+        /// <summary>Before the sizes change: the object will need saving.</summary>
         public virtual void BeforeDimensionChange()
         {
-            NotifyBeforeChange(UnDoTypes.Edit);
+            Dirty = true;
         }
 
         /// <summary>After an edit: recomputes sizes and area, marks the object dirty and saves it when asked.</summary>
@@ -1400,14 +1401,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             RotateByPoint(theta, CenterPoint);
         }
 
-        /// <summary>Rotates every corner (and the children) by theta degrees about a point.</summary>
+        /// <summary>Rotates every corner by theta degrees (clockwise on the screen) about a point, and the children with it.</summary>
         public virtual void RotateByPoint(float theta, PointF point)
         {
             try
             {
                 double rad = theta * Math.PI / 180;
                 double cos = Math.Cos(rad), sin = Math.Sin(rad);
-                foreach (BFPoint p in AllPoints(true))
+                foreach (BFPoint p in AllPoints(false))
                 {
                     double dx = p.X - point.X, dy = p.Y - point.Y;
                     p.X = (float)Math.Round(point.X + dx * cos - dy * sin, 3);
@@ -1416,8 +1417,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 foreach (Wall wall in Walls)
                     wall.Side = Wall.RotateSide(wall.Side, theta);
                 foreach (FloorObject child in ChildObjects)
-                    foreach (Wall wall in child.Walls)
-                        wall.Side = Wall.RotateSide(wall.Side, theta);
+                    child.RotateByPoint(theta, point);
                 Points = null;
                 UpdateDimensions(DragType.All);
                 Dirty = true;
@@ -1433,7 +1433,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             try
             {
-                foreach (BFPoint p in AllPoints(true))
+                foreach (BFPoint p in AllPoints(false))
                 {
                     if (direction != Direction.Vertical) p.X = 2 * reflectionPoint.X - p.X;
                     if (direction != Direction.Horizontal) p.Y = 2 * reflectionPoint.Y - p.Y;
@@ -1441,8 +1441,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 foreach (Wall wall in Walls)
                     wall.Side = Wall.ReflectSide(wall.Side, direction);
                 foreach (FloorObject child in ChildObjects)
-                    foreach (Wall wall in child.Walls)
-                        wall.Side = Wall.ReflectSide(wall.Side, direction);
+                    child.ApplyReflection(reflectionPoint, direction);
                 Points = null;
                 UpdateDimensions(DragType.All);
                 Dirty = true;
@@ -1458,17 +1457,16 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             ApplyReflection(CenterPoint, direction);
         }
 
-        /// <summary>After a rotation: gives each wall the side that its new direction shows.</summary>
+        /// <summary>After a rotation: a closed outline gives each wall the side that its new direction shows.</summary>
         public void ResetWallPoisitions(float theta)
         {
             if (Closed) SetWallSides();
-            else foreach (Wall wall in Walls)
-                    if (wall.Side != WallSide.None) wall.Side = Wall.GetSide(wall.Start.DrawingPoint, wall.End.DrawingPoint);
         }
 
+        /// <summary>After a reflection: as after a rotation.</summary>
         public void ResetWallPoisitions(Direction direction)
         {
-            ResetWallPoisitions(0f);
+            if (Closed) SetWallSides();
         }
 
         /// <summary>Resizes a rectangle from its top-left corner to a size in pixels.</summary>

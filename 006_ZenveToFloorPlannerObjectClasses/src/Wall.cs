@@ -405,16 +405,17 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
 
         /// <summary>
-        /// True when a wall of another object runs the same way on the opposite side, so that
-        /// the two can stand back to back.
+        /// True when a wall of another object runs the same way on the opposite side and lies on
+        /// (or within a wall's thickness and the snap distance of) this wall's line, so that the
+        /// two stand back to back.
         /// </summary>
         public bool IsValidWallToAlign(Wall wall)
         {
             if (wall == null || wall == this) return false;
             if (wall.ParentObject != null && wall.ParentObject == ParentObject) return false;
             if (wall.Direction != Direction) return false;
-            if (Side == WallSide.None || wall.Side == WallSide.None) return true;
-            return wall.Side == OppositeSide(Side);
+            if (Side != WallSide.None && wall.Side != WallSide.None && wall.Side != OppositeSide(Side)) return false;
+            return Math.Abs(DistanceToLine(wall)) <= FloorObject.AlignTolerance + Math.Max(Thickness, wall.Thickness);
         }
 
         /// <summary>Distance from this wall's line to another's, measured along this wall's inward normal.</summary>
