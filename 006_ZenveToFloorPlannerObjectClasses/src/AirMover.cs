@@ -63,7 +63,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case AirMoverTypes.Axial:                        
                         DrawAxialAirMover(gr);
                         break;
-                    case AirMoverTypes.CenterFugal:
+                    case AirMoverTypes.Centrifugal:
                         DrawCentrifugalAirMover(gr);
                         break;
                     default:

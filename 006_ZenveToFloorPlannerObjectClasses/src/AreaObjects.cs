@@ -115,8 +115,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                 switch (ObjectType)
                 {
-                    case FloorObjectType.WINDOW:
-                    case FloorObjectType.DOOR:
+                    case FloorObjectType.Window:
+                    case FloorObjectType.Door:
                     case FloorObjectType.POWEROUTLET:
 
                         BFPoint parentWallstartPoint = ParentWall.ExternalStartPoint;
@@ -169,8 +169,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                 switch (ObjectType)
                 {
-                    case FloorObjectType.WINDOW:
-                    case FloorObjectType.DOOR:
+                    case FloorObjectType.Window:
+                    case FloorObjectType.Door:
                     case FloorObjectType.POWEROUTLET:
 
                         PointF startPoint = ParentWall.GetPoint(CurrentWall.Start.DrawingPoint);
@@ -203,7 +203,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                     switch (Side)
                     {
-                        case WallSide.LEFT:
+                        case WallSide.Left:
                             if (LeftWall.Start.X >= ParentObject.LeftWall.Start.X)
                                 return false;
                             if (TopWall.Start.Y >= ParentObject.BottomWall.Start.Y)
@@ -214,7 +214,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                 return false;
 
                             break;
-                        case WallSide.RIGHT:
+                        case WallSide.Right:
                             if (RightWall.Start.X <= ParentObject.RightWall.Start.X)
                                 return false;
                             if (TopWall.Start.Y >= ParentObject.BottomWall.End.Y)
@@ -224,7 +224,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                             if (TopWall.Start.Y >= BottomWall.Start.Y)
                                 return false;
                             break;
-                        case WallSide.TOP:
+                        case WallSide.Top:
                             if (TopWall.Start.Y >= ParentObject.TopWall.Start.Y)
                                 return false;
                             if (LeftWall.End.X >= ParentObject.RightWall.Start.X)
@@ -234,7 +234,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                             if (LeftWall.Start.X >= RightWall.Start.X)
                                 return false;
                             break;
-                        case WallSide.BOTTOM:
+                        case WallSide.Bottom:
                             if (BottomWall.Start.Y <= ParentObject.BottomWall.Start.Y)
                                 return false;
                             if (LeftWall.Start.X >= ParentObject.RightWall.End.X)
@@ -305,8 +305,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (Side)
                 {
                     //vertical
-                    case WallSide.LEFT:
-                    case WallSide.RIGHT:
+                    case WallSide.Left:
+                    case WallSide.Right:
                              len = CurrentWall.ExternalEndPoint.Y - CurrentWall.ExternalStartPoint.Y;
                             if (CurrentWall.ExternalEndPoint.Y > pWall.ExternalEndPoint.Y)
                             {
@@ -321,8 +321,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                 CalulateDistanceFromTopLeft();
                             }
                     break;
-                    case WallSide.TOP:
-                    case WallSide.BOTTOM:
+                    case WallSide.Top:
+                    case WallSide.Bottom:
                             len = CurrentWall.ExternalEndPoint.X - CurrentWall.ExternalStartPoint.X;
                             if (CurrentWall.ExternalEndPoint.X > pWall.ExternalEndPoint.X)
                             {
@@ -363,8 +363,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (Side)
                 {
                         //vertical
-                    case WallSide.LEFT:
-                    case WallSide.RIGHT:
+                    case WallSide.Left:
+                    case WallSide.Right:
 
                         if (CurrentWall.ExternalStartPoint.Y < ParentWall.ExternalStartPoint.Y)
                             return false;
@@ -375,8 +375,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         if (CurrentWall.ExternalEndPoint.Y < ParentWall.ExternalStartPoint.Y)
                             return false;
                         break;
-                    case WallSide.TOP:
-                    case WallSide.BOTTOM:
+                    case WallSide.Top:
+                    case WallSide.Bottom:
                         if (CurrentWall.ExternalStartPoint.X < ParentWall.ExternalStartPoint.X)
                             return false;
                         if (CurrentWall.ExternalEndPoint.X > ParentWall.ExternalEndPoint.X)

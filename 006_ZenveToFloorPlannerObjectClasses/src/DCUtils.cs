@@ -119,7 +119,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.ChamberArea:
+                    case FloorObjectType.IrregularShape:
                     case FloorObjectType.DryingChamber:
                         if (!SelectedObjects.Contains(floorObject))
                         {
@@ -209,7 +209,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     switch (floorObject.ObjectType)
                     {
-                        case FloorObjectType.ChamberArea:
+                        case FloorObjectType.IrregularShape:
                         case FloorObjectType.DryingChamber:
                         case FloorObjectType.Wall:
                             {

@@ -42,7 +42,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         #region overridden Properties
 
         [Browsable(false)]
-        public override FloorObjectType ObjectType { get { return FloorObjectType.DOOR; } }
+        public override FloorObjectType ObjectType { get { return FloorObjectType.Door; } }
 
         [Category("Appearance")]
         [Browsable(true)]
@@ -116,22 +116,22 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             switch (DoorType)
             {
-                case DoorAndWindowTypes.Dutch_Doorein:
+                case DoorAndWindowTypes.Dutch:
                     DrawDutchDoor(gr, penColor);
                     break;
-                case DoorAndWindowTypes.OverHead_Door:
+                case DoorAndWindowTypes.Overhead:
                     DrawOverheadDoor(gr, penColor);
                     break;
-                case DoorAndWindowTypes.Pocket_Door:
+                case DoorAndWindowTypes.Pocket:
                     DrawPocketDoor(gr, penColor);
                     break;
-                case DoorAndWindowTypes.Sliding_Door:
+                case DoorAndWindowTypes.Sliding:
                     DrawSlidingDoor(gr, penColor);
                     break;
                 case DoorAndWindowTypes.Bifold:
                     DrawBifoldDoor(gr, penColor);
                     break;
-                case DoorAndWindowTypes.French_Door:
+                case DoorAndWindowTypes.French:
                     DrawFrenchDoor(gr, penColor);
                     break;
                 default:
@@ -312,17 +312,17 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
             switch (Angle)
             {
-                case Angles.Angle_0:
+                case Angles.ZeroDegree:
                     break;
-                case Angles.Angle_90:
+                case Angles.NinetyDegree:
                     extnOutdoor = outerwalls[1].DrawingPoint;
                     break;
-                case Angles.Angle_180:
+                case Angles.OneEightyDegree:
                     rotateValue = -1;
                     extnIndoor = CurrentWall.End.DrawingPoint;
                     extnOutdoor = outerwalls[0].DrawingPoint;
                     break;
-                case Angles.Angle_270:
+                case Angles.TwoSeventyDegree:
                     rotateValue = -1;
                     extnIndoor = CurrentWall.End.DrawingPoint;
                     extnOutdoor = walls[0].DrawingPoint;
@@ -395,20 +395,20 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
             switch (Angle)
             {
-                case Angles.Angle_0:
+                case Angles.ZeroDegree:
 
                     break;
-                case Angles.Angle_90:
+                case Angles.NinetyDegree:
 
                     arcEnd = outerwalls[1].DrawingPoint;
                     break;
-                case Angles.Angle_180:
+                case Angles.OneEightyDegree:
                     rotateValue = -1;
                     arcStart = CurrentWall.End.DrawingPoint;
                     arcEnd = outerwalls[0].DrawingPoint;
                     newPoint = CurrentWall.Start.DrawingPoint;
                     break;
-                case Angles.Angle_270:
+                case Angles.TwoSeventyDegree:
                     rotateValue = -1;
                     arcStart = CurrentWall.End.DrawingPoint;
                     arcEnd = walls[0].DrawingPoint;
@@ -468,12 +468,12 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
             switch (Angle)
             {
-                case Angles.Angle_0:
-                case Angles.Angle_180:
+                case Angles.ZeroDegree:
+                case Angles.OneEightyDegree:
                     walls = CurrentWall.GetInnerWallPoints(dim.Pixel);
                     break;
-                case Angles.Angle_90:
-                case Angles.Angle_270:
+                case Angles.NinetyDegree:
+                case Angles.TwoSeventyDegree:
                     walls = CurrentWall.GetOuterWallPoints(dim.Pixel);
                     break;
             }
@@ -854,20 +854,20 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
             // With no side there is no wall to attach to, so nothing is built.
             WallSide side = Side;
-            if (side == WallSide.NONE)
+            if (side == WallSide.None)
                 return;
 
                 // North and south sides keep Y and take X from ParentWall.GetX. East and west
                 // sides keep X and take Y from GetY.
                 switch (Side)
                 {
-                    case WallSide.NORTH:
-                    case WallSide.SOUTH:
+                    case WallSide.Top:
+                    case WallSide.Bottom:
                         p1X = ParentWall.GetX(new PointF(p1X, p1Y));
                         p2X = ParentWall.GetX(new PointF(p2X, p2Y));
                         break;
-                    case WallSide.EAST:
-                    case WallSide.WEST:
+                    case WallSide.Right:
+                    case WallSide.Left:
                         p1Y = ParentWall.GetY(new PointF(p1X, p1Y));
                         p2Y = ParentWall.GetY(new PointF(p2X, p2Y));
                        
@@ -1086,14 +1086,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
            
            switch (side )
            {
-               case WallSide.NORTH:
-               case WallSide.SOUTH:
+               case WallSide.Top:
+               case WallSide.Bottom:
                    value = Math.Abs(w1.Start.Y - w1.End.Y) / 4;
                    p2 = w1.GetPoint(new PointF(w1.Start.X, w1.Start.Y + value));
                    p3 = w1.GetPoint(new PointF(w1.End.X, w1.End.Y - value));
                    break;
-               case WallSide.EAST:
-               case WallSide.WEST:
+               case WallSide.Right:
+               case WallSide.Left:
                    value = Math.Abs(w1.Start.X - w1.End.X) / 4;
                    p2 = w1.GetPoint(new PointF(w1.Start.X + value, w1.Start.Y));
                    p3 = w1.GetPoint(new PointF(w1.End.X - value, w1.End.Y));

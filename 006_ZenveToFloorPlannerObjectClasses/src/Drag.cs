@@ -370,19 +370,26 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             try
             {
-                // The handle type picks which measure is recomputed: LeftTop, Width or Scale,
-                // Length or Rotate. Other types skip this step but still update children.
+                // The handle type picks which measure is recomputed: LeftTop (also the move
+                // handle and the left and top handles), Width or Scale (also the right handle),
+                // Length or Rotate (also the bottom handle). Other types skip this step but still
+                // update children.
                 switch (Type)
                 {
                     case DragType.LeftTop:
+                    case DragType.Normal:
+                    case DragType.ResizeLeft:
+                    case DragType.ResizeTop:
                         parentObject.UpdateLeftTop();
                         break;
                     case DragType.Width:
                     case DragType.Scale:
+                    case DragType.ResizeRight:
                         parentObject.UpdateWidth();
                         break;
                     case DragType.Length:
                     case DragType.Rotate:
+                    case DragType.ResizeBottom:
                         parentObject.UpdateLength();
                         break;
                 }
@@ -491,9 +498,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     switch (Type)
                     {
-                        // For a LeftTop handle only doors and windows get AfterEdit(true); every
+                        // For a LeftTop or move handle only doors and windows get AfterEdit(true); every
                         // other handle type passes true for all objects.
                         case DragType.LeftTop:
+                        case DragType.Normal:
                             switch (parentObject.ObjectType)
                             {
                                 case FloorObjectType.Door:

@@ -147,10 +147,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         {
                             switch (floorObject.ObjectType)
                             {
-                                case FloorObjectType.Stair:
+                                case FloorObjectType.Stairway:
                                     stairs.Add(floorObject);
                                     break;
-                                case FloorObjectType.Area:
+                                case FloorObjectType.IrregularShape:
                                     {
                                         areaObjects.Add(floorObject);
                                         foreach (FloorObject item in floorObject.ChildObjects)
@@ -171,7 +171,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                 case FloorObjectType.Wall:
                                     items.Add(floorObject);
                                     break;
-                                case FloorObjectType.Partition:
+                                case FloorObjectType.PartitionWall:
                                     partitions.Add(floorObject);
                                     break;
                                 case FloorObjectType.Door:
@@ -315,8 +315,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (floorObject.ObjectType)
                 {
                     case FloorObjectType.IrregularShape:
-                    case FloorObjectType.Area:
-                    case FloorObjectType.Partition:
+                    case FloorObjectType.PartitionWall:
                     case FloorObjectType.OpeningArea:
                     case FloorObjectType.Window:
                         floorObject.DrawWidths(gr);
@@ -351,8 +350,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.Partition:
-                    case FloorObjectType.Area:
+                    case FloorObjectType.PartitionWall:
                     case FloorObjectType.IrregularShape:
                         foreach (Wall item in floorObject.Walls)
                             item.WriteWidth(gr, drawBothWallWidths);
@@ -362,7 +360,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         foreach (Wall item in floorObject.Walls)
                             item.WriteWidth(gr, false);
                         break;
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         break;
                 }
             }
@@ -402,8 +400,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (floorObject.ObjectType)
                 {
                     case FloorObjectType.IrregularShape:
-                    case FloorObjectType.Area:
-                    case FloorObjectType.Partition:
+                    case FloorObjectType.PartitionWall:
                         floorObject.DrawText(gr);
                         break;
                 }

@@ -90,7 +90,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.Image:
                         floorObjectDataRow = new ImageRow(floorObject.UniqueId, this.DBFactory);
                         break;
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         floorObjectDataRow = new ShapeRow(floorObject.UniqueId, this.DBFactory);
                         break;
                     case FloorObjectType.DryingChamber:
@@ -102,7 +102,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.MoistureArea:
                         floorObjectDataRow = new MoistureAreaRow(floorObject.UniqueId, this.DBFactory);
                         break;
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         floorObjectDataRow = new MissingWallRow(floorObject.UniqueId, this.DBFactory);
                         break;
                     case FloorObjectType.Stairway:
@@ -133,7 +133,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     switch (floorObject.ObjectType)
                     {
                         case FloorObjectType.Door:
-                        case FloorObjectType.MissingWall:
+                        case FloorObjectType.RemoveWall:
                         case FloorObjectType.PartitionWall:
                             floorObjectDataRow.ParentId = ((AreaObjects)floorObject).ParentObject.UniqueId;
                             break;
@@ -165,7 +165,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.Image:
                         this.SaveImageProperties(floorObjectRow, floorObject);
                         break;
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                     case FloorObjectType.DryingChamber:
                         this.SaveShapeProperties(floorObjectRow, floorObject);
                         break;
@@ -175,7 +175,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.MoistureArea:
                         this.SaveMoistureAreaProperties(floorObjectRow, floorObject);
                         break;
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         this.SaveMissingWallProperties(floorObjectRow, floorObject);
                         break;
                     case FloorObjectType.Stairway:
@@ -647,7 +647,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 FloorObjectType floorObjectType = (FloorObjectType)Enum.Parse(typeof(FloorObjectType), floorObjectRow.Type, true);
                 switch (floorObjectType)
                 {
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         floorObject = this.CreateShape(id, zoomFactor);
                         break;
                     case FloorObjectType.DryingChamber:
@@ -659,7 +659,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.MoistureArea:
                         floorObject = this.CreateMoistureArea(id, zoomFactor);
                         break;
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         break;
                 }
             }
@@ -695,7 +695,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         return new EquipmentRow(id, this.DBFactory);
                     case FloorObjectType.Image:
                         return new ImageRow(id, this.DBFactory);
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         return new ShapeRow(id, this.DBFactory);
                     case FloorObjectType.DryingChamber:
                         return new DryingChamberRow(id, this.DBFactory);
@@ -705,7 +705,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         return new MoistureAreaRow(id, this.DBFactory);
                     case FloorObjectType.PartitionWall:
                         return new PartitionWallRow(id, this.DBFactory);
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         return new MissingWallRow(id, this.DBFactory);
                     case FloorObjectType.Stairway:
                         return new StairRow(id, this.DBFactory);
@@ -1260,7 +1260,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                 case FloorObjectType.Room:
                                 case FloorObjectType.Image:
                                 case FloorObjectType.Line:
-                                case FloorObjectType.Shape:
+                                case FloorObjectType.IrregularShape:
                                 case FloorObjectType.Stairway:
                                 case FloorObjectType.Text:
                                 case FloorObjectType.DryingChamber:
@@ -1302,7 +1302,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     case FloorObjectType.Door:
                         return this.CreateDoor(parentObject, (DoorRow)row, zoomFactor);
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         return CreateMissingWall(parentObject, (MissingWallRow)row, zoomFactor);
                     case FloorObjectType.PartitionWall:
                         return CreatePartitionWall(parentObject, (PartitionWallRow)row, zoomFactor);

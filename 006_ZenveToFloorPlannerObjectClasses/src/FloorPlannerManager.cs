@@ -1396,7 +1396,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                                 Doors.Add((Door)floorobject);
                             break;
                             
-                            case FloorObjectType.MissingWall:
+                            case FloorObjectType.RemoveWall:
                                 MissingWalls.Add((RemoveWall)floorobject);
                                 break;
 
@@ -1520,11 +1520,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         RemoveStairway((Stairway)floorObject, isDeleteFromDatebaseAlso);
                         break;
                     
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                         RemoveRemovedWall((RemoveWall)floorObject, isDeleteFromDatebaseAlso);
                         break;
 
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         RemoveShape((IrregularShape)floorObject, isDeleteFromDatebaseAlso);
                         break;
 
@@ -1899,7 +1899,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     switch (floorObject.ObjectType)
                     {
                         case FloorObjectType.Door:                        
-                        case FloorObjectType.MissingWall:                        
+                        case FloorObjectType.RemoveWall:                        
                         case FloorObjectType.PartitionWall:
                             AreaObjects child = (AreaObjects)floorObject;
                             child.ParentId = obj.UniqueId;
@@ -1948,7 +1948,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 // keeps the current one; the rest follow in list order and the first hit wins.
                 if (this.SelectedObject != null)
                 {
-                    if (this.SelectedObject.ObjectType == FloorObjectType.Shape)
+                    if (this.SelectedObject.ObjectType == FloorObjectType.IrregularShape)
                     {
                         if (SelectShape(this.SelectedObject as IrregularShape, p))
                             return true;
@@ -2426,13 +2426,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         case FloorObjectType.Image:
                         case FloorObjectType.Line:
                         case FloorObjectType.DryingChamber:
-                        case FloorObjectType.Shape:
+                        case FloorObjectType.IrregularShape:
                         case FloorObjectType.Stairway:
                         case FloorObjectType.Text:
                             Copy(floorObject);
                             break;
 
-                        case FloorObjectType.MissingWall:
+                        case FloorObjectType.RemoveWall:
                         case FloorObjectType.Door:
                         case FloorObjectType.Window:
                         default:                            
@@ -2461,7 +2461,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         case FloorObjectType.Line:
                         case FloorObjectType.Image:
                         case FloorObjectType.DryingChamber:
-                        case FloorObjectType.Shape:
+                        case FloorObjectType.IrregularShape:
                         case FloorObjectType.Stairway:
                         case FloorObjectType.Text:
                         case FloorObjectType.All:
@@ -2477,7 +2477,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                             }
                             break;
 
-                        case FloorObjectType.MissingWall:
+                        case FloorObjectType.RemoveWall:
                         case FloorObjectType.Door:
                         case FloorObjectType.Window:
                         default:
@@ -2500,7 +2500,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.Line:
                     case FloorObjectType.Image:
                     case FloorObjectType.DryingChamber:
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                     case FloorObjectType.Stairway:
                     case FloorObjectType.Text:
                     case FloorObjectType.All:
@@ -2514,7 +2514,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         }
                         break;
 
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                     case FloorObjectType.Door:
                     case FloorObjectType.Window:
                     default:                        
@@ -2614,7 +2614,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                 switch (objectType)
                 {
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         CurrentSelectedObject = new IrregularShape(0, 0, 12.3f, 12.3f, "Room", ZoomFactor);
                         break;
 
@@ -2759,7 +2759,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 // the flag changing from false to true.
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         IrregularShape currentShape = ((IrregularShape)floorObject);
                         if (currentShape.SelectedWall == null)
                             floorObject.AlignWalls(otherObjects, true);
@@ -2780,7 +2780,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 switch (floorObject.ObjectType)
                 {
                     case FloorObjectType.Stairway:
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                         if (IsOverLappingWithOtherObjects(IrregularShapes, floorObject)) return false;
                         if (IsOverLappingWithOtherObjects(Stairways, floorObject)) return false;
                         break;
@@ -2799,7 +2799,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             // Only rooms are checked: every chamber that overlaps the room must have all its
             // points inside it, so a chamber poking out by one corner makes the room invalid.
             // Other types always pass.
-            if (floorObject.ObjectType == FloorObjectType.Shape)
+            if (floorObject.ObjectType == FloorObjectType.IrregularShape)
             {
                 foreach (DryingChamber chamber in this.DryingChambers)
                 {
@@ -2987,7 +2987,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 // parent, stripped of children, brought up to date with a move-type dimension
                 // update, saved and disposed; the original is untouched. Any failure returns
                 // false.
-                if (floorObject.ObjectType == FloorObjectType.Shape)
+                if (floorObject.ObjectType == FloorObjectType.IrregularShape)
                 {
                     FloorObject myShape = floorObject.Copy(null);
                     myShape.FloorId = FloorPlannerCommonUtil.MyShapesListId;
@@ -3205,7 +3205,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             // Only dirty top-level objects are saved, each through its own SaveDirty with
             // callEvent passed on; children are not picked up by this filter.
-            List<FloorObject> FO = this.FloorObjects.FindAll(delegate(FloorObject obj) { return obj.Dirty == true && (obj.ObjectType == FloorObjectType.Shape || obj.ObjectType == FloorObjectType.Image || obj.ObjectType == FloorObjectType.Line || obj.ObjectType == FloorObjectType.Stairway || obj.ObjectType == FloorObjectType.Text); });
+            List<FloorObject> FO = this.FloorObjects.FindAll(delegate(FloorObject obj) { return obj.Dirty == true && (obj.ObjectType == FloorObjectType.IrregularShape || obj.ObjectType == FloorObjectType.Image || obj.ObjectType == FloorObjectType.Line || obj.ObjectType == FloorObjectType.Stairway || obj.ObjectType == FloorObjectType.Text); });
             foreach (FloorObject floorObj in FO)
             {
                 floorObj.SaveDirty(callEvent);
@@ -3362,13 +3362,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorObjectType.Line:
                     case FloorObjectType.Image:
                     case FloorObjectType.DryingChamber:
-                    case FloorObjectType.Shape:
+                    case FloorObjectType.IrregularShape:
                     case FloorObjectType.Stairway:
                     case FloorObjectType.Text:                    
                         floorObject.ApplyTranslation(tanslationPoint);                        
                         break;
 
-                    case FloorObjectType.MissingWall:
+                    case FloorObjectType.RemoveWall:
                     case FloorObjectType.Door:
                     case FloorObjectType.Window:
                     default:

@@ -142,7 +142,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         public override FloorObjectType ObjectType
         {
-            get { return FloorObjectType.MoistureMappingArea; }
+            get { return FloorObjectType.MoistureArea; }
         }
 
         public bool IsDragable

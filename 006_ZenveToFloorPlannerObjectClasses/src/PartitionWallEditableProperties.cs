@@ -46,7 +46,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     ex.LogThis();
                 }
-                return etWallWidths.w6;
+                return etWallWidths.Six;
             }
             set
             {

@@ -20,7 +20,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 		{
 			get
 			{
-				return FloorObjectType.Offset;
+				return FloorObjectType.SquareBracket;
 			}
 		}
 
