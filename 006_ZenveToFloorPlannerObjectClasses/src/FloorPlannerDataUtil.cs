@@ -435,6 +435,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 floorObjectWall.Thickness = wall.WallWidthInInches;
                 floorObjectWall.WallHeightInInches = (float)wall.Height.TotalInches;
                 floorObjectWall.Save();
+                wall.UniqueId = floorObjectWall.Id;
             }
             catch (System.Exception ex)
             {
