@@ -1,0 +1,23 @@
+using System;
+
+namespace ZenveTo.Common.Utils
+{
+    /// <summary>
+    /// Settings of the running program that the libraries share: the date and time that new
+    /// readings and equipment get, which the user may set to another moment than now.
+    /// </summary>
+    public static class PADResources
+    {
+        /// <summary>The moment the user chose for new entries (used while IsDateTimeModified).</summary>
+        public static DateTime DefaultDateTime { get; set; }
+
+        /// <summary>True once the user chose a moment of their own for new entries.</summary>
+        public static bool IsDateTimeModified { get; set; }
+
+        /// <summary>The moment a new entry gets: the chosen one, or now when none was chosen.</summary>
+        public static DateTime GetDefaultDateTime()
+        {
+            return IsDateTimeModified ? DefaultDateTime : DateTime.Now;
+        }
+    }
+}
