@@ -674,10 +674,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// </summary>
         protected void SetWallSides()
         {
-            float signed = 0;
-            foreach (Wall w in Walls)
-                signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
-            bool clockwise = signed >= 0;   // screen coordinates: y grows downwards
+            bool clockwise = IsClockwise;
             foreach (Wall w in Walls)
             {
                 WallSide side = Wall.GetSide(w.Start.DrawingPoint, w.End.DrawingPoint);
@@ -1154,14 +1151,17 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             return ValidatePoints();
         }
 
-        /// <summary>The outline must not cross itself, and no wall may shrink to nothing.</summary>
+        /// <summary>
+        /// The outline must not cross itself, no wall may shrink to nothing, and no wall of a
+        /// closed outline may be turned inside out (run the other way round than its side says).
+        /// </summary>
         internal virtual bool ValidatePoints()
         {
             try
             {
                 foreach (Wall wall in Walls)
                     if (wall.Width.Pixel < 1f) return false;
-                return !IsSelfIntersecting();
+                return !IsSelfIntersecting() && !IsTurnedInsideOut();
             }
             catch (Exception ex)
             {
@@ -1181,6 +1181,32 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             foreach (FloorObject child in ChildObjects)
                 if (!child.ValidatePoints()) return false;
             return true;
+        }
+
+        private bool IsTurnedInsideOut()
+        {
+            if (!Closed || Walls.Count < 3) return false;
+            bool clockwise = IsClockwise;
+            foreach (Wall wall in Walls)
+            {
+                if (wall.Side == WallSide.None) continue;
+                WallSide side = Wall.GetSide(wall.Start.DrawingPoint, wall.End.DrawingPoint);
+                if (!clockwise) side = Wall.OppositeSide(side);
+                if (side == Wall.OppositeSide(wall.Side)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>True when the corners run clockwise on the screen (y grows downwards).</summary>
+        private bool IsClockwise
+        {
+            get
+            {
+                float signed = 0;
+                foreach (Wall w in Walls)
+                    signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
+                return signed >= 0;
+            }
         }
 
         private bool IsSelfIntersecting()
