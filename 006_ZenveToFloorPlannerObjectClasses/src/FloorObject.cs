@@ -1637,31 +1637,22 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         internal const float AlignTolerance = 10f;
 
         /// <summary>
-        /// Snaps the walls of this object onto parallel walls of the other objects that lie within
-        /// a few pixels (outer faces together), and records the walls that now share a line.
+        /// Snaps the walls of this object onto walls of the other objects (those listed and those
+        /// on the surface) that run on the opposite side within a few pixels, back to back, and
+        /// records the walls that now share a line. Without moveWalls the walls are only recorded.
         /// </summary>
-        public void AlignWalls(List<FloorObject> otherObjects, bool moveWalls)
+        public void AlignWalls(List<FloorObject> objects, bool moveWalls)
         {
             try
             {
+                List<FloorObject> others = new List<FloorObject>();
+                if (objects != null) others.AddRange(objects);
+                others.AddRange(SurfaceObjects);
                 foreach (Wall wall in Walls)
-                {
-                    foreach (FloorObject other in otherObjects)
-                    {
-                        if (other == null || other == this) continue;
-                        foreach (Wall otherWall in other.Walls)
-                        {
-                            if (!wall.IsValidWallToAlign(otherWall)) continue;
-                            float distance = wall.DistanceToLine(otherWall);
-                            if (Math.Abs(distance) > AlignTolerance || !wall.Overlaps(otherWall)) continue;
-                            if (moveWalls && Math.Abs(distance) > 0.01f)
-                                wall.MoveAcross(distance);
-                            wall.AddAlignedWall(otherWall);
-                        }
-                    }
-                }
+                    AlignWall(wall, others, moveWalls);
                 Points = null;
                 UpdateDimensions(DragType.All);
+                SetPixelArea();
             }
             catch (Exception ex)
             {
@@ -1669,10 +1660,42 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Adds to the list every wall recorded as sharing a line with the wall, and theirs in turn.</summary>
+        /// <summary>The objects on the host surface (none without a host).</summary>
+        protected IEnumerable<FloorObject> SurfaceObjects
+        {
+            get
+            {
+                if (ParentControl == null || ParentControl.FloorObjects == null) return Enumerable.Empty<FloorObject>();
+                return ParentControl.FloorObjects;
+            }
+        }
+
+        /// <summary>Snaps one wall onto the back-to-back walls of other objects (when asked) and records them as aligned.</summary>
+        protected void AlignWall(Wall wall, IEnumerable<FloorObject> others, bool moveWall)
+        {
+            foreach (FloorObject other in others.Distinct())
+            {
+                if (other == null || other == this || other is DryingChamber) continue;
+                foreach (Wall otherWall in other.Walls)
+                {
+                    if (!wall.IsValidWallToAlign(otherWall) || !wall.Overlaps(otherWall)) continue;
+                    float distance = wall.DistanceToLine(otherWall);
+                    if (Math.Abs(distance) > AlignTolerance) continue;
+                    if (moveWall && Math.Abs(distance) > 0.01f)
+                        wall.MoveAcross(distance);
+                    wall.AddAlignedWall(otherWall);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds to the list every wall that shares a line with the wall (recorded, or found back
+        /// to back among the objects on the surface), and theirs in turn.
+        /// </summary>
         public void GetWallsAligned(Wall wall, List<Wall> walls)
         {
-            foreach (Wall aligned in wall.AlignedWalls)
+            AlignWall(wall, SurfaceObjects, false);
+            foreach (Wall aligned in wall.AlignedWalls.ToList())
             {
                 if (walls.Contains(aligned)) continue;
                 walls.Add(aligned);

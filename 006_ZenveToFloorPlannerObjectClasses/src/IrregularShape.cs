@@ -702,20 +702,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             try
             {
-                if (wall == null || ParentControl == null) return;
-                foreach (FloorObject other in ParentControl.FloorObjects)
-                {
-                    if (other == null || other == this || other is DryingChamber) continue;
-                    foreach (Wall otherWall in other.Walls)
-                    {
-                        if (!wall.IsValidWallToAlign(otherWall)) continue;
-                        float distance = wall.DistanceToLine(otherWall);
-                        if (Math.Abs(distance) > AlignTolerance || !wall.Overlaps(otherWall)) continue;
-                        if (!isAssociatedWall && Math.Abs(distance) > 0.01f)
-                            wall.MoveAcross(distance);
-                        wall.AddAlignedWall(otherWall);
-                    }
-                }
+                if (wall == null) return;
+                AlignWall(wall, SurfaceObjects, !isAssociatedWall);
                 Points = null;
                 UpdateDimensions(DragType.All);
             }
