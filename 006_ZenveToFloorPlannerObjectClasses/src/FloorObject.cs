@@ -948,9 +948,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
+        /// <summary>Hides the handles that this object holds (another object may hold them by now).</summary>
         public void DeSelect()
         {
-            HideDragControls();
+            foreach (Drag drag in AllDragControls)
+                if (drag.ParentControl == this) drag.Visible = false;
         }
 
         /// <summary>The door, window or other child that a click on the object picked, if any.</summary>

@@ -20,7 +20,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
     /// rectangle from the toolbox. Walls can be selected, split, straightened, offset with a
     /// square bracket and aligned with the walls of the neighbouring rooms.
     /// </summary>
-    public class IrregularShape : FloorObject, IDimension
+    public class IrregularShape : RoomObject, IDimension
     {
         #region Variables
 
@@ -67,64 +67,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
 
         [Browsable(false)]
-        public long Id { get; set; }
-
-        [Browsable(false)]
         public string AreaType { get; set; }
-
-        public string Name
-        {
-            get { return Text; }
-            set
-            {
-                Text = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public string Note
-        {
-            get { return Description; }
-            set
-            {
-                Description = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public Color BackColor
-        {
-            get { return BackgroundColor; }
-            set
-            {
-                BackgroundColor = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        [Browsable(false)]
-        public float AffectedLinearFeetPercent { get; set; }
-
-        [Browsable(false)]
-        public float AffectedSquareFeetPercent { get; set; }
-
-        public Categories PricingCategory { get; set; }
-
-        public Classes PricilngClass { get; set; }
-
-        [Browsable(false)]
-        public Categories Category
-        {
-            get { return PricingCategory; }
-            set { PricingCategory = value; }
-        }
-
-        [Browsable(false)]
-        public Classes Class
-        {
-            get { return PricilngClass; }
-            set { PricilngClass = value; }
-        }
 
         /// <summary>Height of the room, editable in feet and inches.</summary>
         public Dimension<string> CeilingHeight
@@ -600,7 +543,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// Hit test: a door, window or other child on the point is selected first (when asked),
         /// then a wall (which gets the square-bracket helper), then the floor inside.
         /// </summary>
-        public bool Select(Point p, bool selectChildObjects)
+        public override bool Select(Point p, bool selectChildObjects)
         {
             try
             {
@@ -638,6 +581,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 ex.LogThis();
             }
             return false;
+        }
+
+        public override void ResetWallSelection()
+        {
+            SelectedWall = null;
         }
 
         /// <summary>With a wall selected, the move handle moves that wall (and the corners joined to it) across.</summary>
