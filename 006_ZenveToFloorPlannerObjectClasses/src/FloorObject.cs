@@ -674,10 +674,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// </summary>
         protected void SetWallSides()
         {
-            float signed = 0;
-            foreach (Wall w in Walls)
-                signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
-            bool clockwise = signed >= 0;   // screen coordinates: y grows downwards
+            bool clockwise = IsClockwise;
             foreach (Wall w in Walls)
             {
                 WallSide side = Wall.GetSide(w.Start.DrawingPoint, w.End.DrawingPoint);
@@ -951,9 +948,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
+        /// <summary>Hides the handles that this object holds (another object may hold them by now).</summary>
         public void DeSelect()
         {
-            HideDragControls();
+            foreach (Drag drag in AllDragControls)
+                if (drag.ParentControl == this) drag.Visible = false;
         }
 
         /// <summary>The door, window or other child that a click on the object picked, if any.</summary>
@@ -1154,14 +1153,17 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             return ValidatePoints();
         }
 
-        /// <summary>The outline must not cross itself, and no wall may shrink to nothing.</summary>
+        /// <summary>
+        /// The outline must not cross itself, no wall may shrink to nothing, and no wall of a
+        /// closed outline may be turned inside out (run the other way round than its side says).
+        /// </summary>
         internal virtual bool ValidatePoints()
         {
             try
             {
                 foreach (Wall wall in Walls)
                     if (wall.Width.Pixel < 1f) return false;
-                return !IsSelfIntersecting();
+                return !IsSelfIntersecting() && !IsTurnedInsideOut();
             }
             catch (Exception ex)
             {
@@ -1181,6 +1183,32 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             foreach (FloorObject child in ChildObjects)
                 if (!child.ValidatePoints()) return false;
             return true;
+        }
+
+        private bool IsTurnedInsideOut()
+        {
+            if (!Closed || Walls.Count < 3) return false;
+            bool clockwise = IsClockwise;
+            foreach (Wall wall in Walls)
+            {
+                if (wall.Side == WallSide.None) continue;
+                WallSide side = Wall.GetSide(wall.Start.DrawingPoint, wall.End.DrawingPoint);
+                if (!clockwise) side = Wall.OppositeSide(side);
+                if (side == Wall.OppositeSide(wall.Side)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>True when the corners run clockwise on the screen (y grows downwards).</summary>
+        private bool IsClockwise
+        {
+            get
+            {
+                float signed = 0;
+                foreach (Wall w in Walls)
+                    signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
+                return signed >= 0;
+            }
         }
 
         private bool IsSelfIntersecting()
@@ -1224,9 +1252,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
+        /// <summary>Before the sizes change: the object will need saving.</summary>
         public virtual void BeforeDimensionChange()
         {
-            NotifyBeforeChange(UnDoTypes.Edit);
+            Dirty = true;
         }
 
         /// <summary>After an edit: recomputes sizes and area, marks the object dirty and saves it when asked.</summary>
@@ -1400,14 +1429,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             RotateByPoint(theta, CenterPoint);
         }
 
-        /// <summary>Rotates every corner (and the children) by theta degrees about a point.</summary>
+        /// <summary>Rotates every corner by theta degrees (clockwise on the screen) about a point, and the children with it.</summary>
         public virtual void RotateByPoint(float theta, PointF point)
         {
             try
             {
                 double rad = theta * Math.PI / 180;
                 double cos = Math.Cos(rad), sin = Math.Sin(rad);
-                foreach (BFPoint p in AllPoints(true))
+                foreach (BFPoint p in AllPoints(false))
                 {
                     double dx = p.X - point.X, dy = p.Y - point.Y;
                     p.X = (float)Math.Round(point.X + dx * cos - dy * sin, 3);
@@ -1416,8 +1445,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 foreach (Wall wall in Walls)
                     wall.Side = Wall.RotateSide(wall.Side, theta);
                 foreach (FloorObject child in ChildObjects)
-                    foreach (Wall wall in child.Walls)
-                        wall.Side = Wall.RotateSide(wall.Side, theta);
+                    child.RotateByPoint(theta, point);
                 Points = null;
                 UpdateDimensions(DragType.All);
                 Dirty = true;
@@ -1433,7 +1461,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             try
             {
-                foreach (BFPoint p in AllPoints(true))
+                foreach (BFPoint p in AllPoints(false))
                 {
                     if (direction != Direction.Vertical) p.X = 2 * reflectionPoint.X - p.X;
                     if (direction != Direction.Horizontal) p.Y = 2 * reflectionPoint.Y - p.Y;
@@ -1441,8 +1469,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 foreach (Wall wall in Walls)
                     wall.Side = Wall.ReflectSide(wall.Side, direction);
                 foreach (FloorObject child in ChildObjects)
-                    foreach (Wall wall in child.Walls)
-                        wall.Side = Wall.ReflectSide(wall.Side, direction);
+                    child.ApplyReflection(reflectionPoint, direction);
                 Points = null;
                 UpdateDimensions(DragType.All);
                 Dirty = true;
@@ -1458,17 +1485,16 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             ApplyReflection(CenterPoint, direction);
         }
 
-        /// <summary>After a rotation: gives each wall the side that its new direction shows.</summary>
+        /// <summary>After a rotation: a closed outline gives each wall the side that its new direction shows.</summary>
         public void ResetWallPoisitions(float theta)
         {
             if (Closed) SetWallSides();
-            else foreach (Wall wall in Walls)
-                    if (wall.Side != WallSide.None) wall.Side = Wall.GetSide(wall.Start.DrawingPoint, wall.End.DrawingPoint);
         }
 
+        /// <summary>After a reflection: as after a rotation.</summary>
         public void ResetWallPoisitions(Direction direction)
         {
-            ResetWallPoisitions(0f);
+            if (Closed) SetWallSides();
         }
 
         /// <summary>Resizes a rectangle from its top-left corner to a size in pixels.</summary>
@@ -1613,31 +1639,22 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         internal const float AlignTolerance = 10f;
 
         /// <summary>
-        /// Snaps the walls of this object onto parallel walls of the other objects that lie within
-        /// a few pixels (outer faces together), and records the walls that now share a line.
+        /// Snaps the walls of this object onto walls of the other objects (those listed and those
+        /// on the surface) that run on the opposite side within a few pixels, back to back, and
+        /// records the walls that now share a line. Without moveWalls the walls are only recorded.
         /// </summary>
-        public void AlignWalls(List<FloorObject> otherObjects, bool moveWalls)
+        public void AlignWalls(List<FloorObject> objects, bool moveWalls)
         {
             try
             {
+                List<FloorObject> others = new List<FloorObject>();
+                if (objects != null) others.AddRange(objects);
+                others.AddRange(SurfaceObjects);
                 foreach (Wall wall in Walls)
-                {
-                    foreach (FloorObject other in otherObjects)
-                    {
-                        if (other == null || other == this) continue;
-                        foreach (Wall otherWall in other.Walls)
-                        {
-                            if (!wall.IsValidWallToAlign(otherWall)) continue;
-                            float distance = wall.DistanceToLine(otherWall);
-                            if (Math.Abs(distance) > AlignTolerance || !wall.Overlaps(otherWall)) continue;
-                            if (moveWalls && Math.Abs(distance) > 0.01f)
-                                wall.MoveAcross(distance);
-                            wall.AddAlignedWall(otherWall);
-                        }
-                    }
-                }
+                    AlignWall(wall, others, moveWalls);
                 Points = null;
                 UpdateDimensions(DragType.All);
+                SetPixelArea();
             }
             catch (Exception ex)
             {
@@ -1645,10 +1662,42 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Adds to the list every wall recorded as sharing a line with the wall, and theirs in turn.</summary>
+        /// <summary>The objects on the host surface (none without a host).</summary>
+        protected IEnumerable<FloorObject> SurfaceObjects
+        {
+            get
+            {
+                if (ParentControl == null || ParentControl.FloorObjects == null) return Enumerable.Empty<FloorObject>();
+                return ParentControl.FloorObjects;
+            }
+        }
+
+        /// <summary>Snaps one wall onto the back-to-back walls of other objects (when asked) and records them as aligned.</summary>
+        protected void AlignWall(Wall wall, IEnumerable<FloorObject> others, bool moveWall)
+        {
+            foreach (FloorObject other in others.Distinct())
+            {
+                if (other == null || other == this || other is DryingChamber) continue;
+                foreach (Wall otherWall in other.Walls)
+                {
+                    if (!wall.IsValidWallToAlign(otherWall) || !wall.Overlaps(otherWall)) continue;
+                    float distance = wall.DistanceToLine(otherWall);
+                    if (Math.Abs(distance) > AlignTolerance) continue;
+                    if (moveWall && Math.Abs(distance) > 0.01f)
+                        wall.MoveAcross(distance);
+                    wall.AddAlignedWall(otherWall);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds to the list every wall that shares a line with the wall (recorded, or found back
+        /// to back among the objects on the surface), and theirs in turn.
+        /// </summary>
         public void GetWallsAligned(Wall wall, List<Wall> walls)
         {
-            foreach (Wall aligned in wall.AlignedWalls)
+            AlignWall(wall, SurfaceObjects, false);
+            foreach (Wall aligned in wall.AlignedWalls.ToList())
             {
                 if (walls.Contains(aligned)) continue;
                 walls.Add(aligned);
