@@ -76,7 +76,9 @@ namespace ZenveTo.FloorPlanner
             {
                 Wall wall = lstWalls.SelectedItem as Wall;
                 pgWall.SelectedObject = wall == null ? null : new WallEditableProperties(wall);
-                CurrentFloorObject.SelectedWall = wall;
+                IrregularShape shape = CurrentFloorObject as IrregularShape;
+                if (shape != null)
+                    shape.SelectedWall = wall;
                 if (OnWallDimensionFocused != null)
                     OnWallDimensionFocused(this, EventArgs.Empty);
             }

@@ -100,13 +100,13 @@ namespace ZenveTo.FloorPlanner.Tests
         public void OneRoomAndThenAllAreDeleted()
         {
             AddRoom();
-            Tool("tsbStairway").PerformClick();
-            Click(400, 100);
+            Tool("tsbLine").PerformClick();
+            Click(400, 400);
             AnswerAll(DialogResult.Yes);
             Click(170, 170);
             RoomMenu("tsRoomMenu_Delete").PerformClick();
             Assert.Empty(Reloaded<IrregularShape>());
-            Assert.Single(Reloaded<Stairway>());
+            Assert.Single(Reloaded<BFLine>());
 
             Click(700, 600, MouseButtons.Right);
             RoomMenu("Delete All").PerformClick();
@@ -131,6 +131,7 @@ namespace ZenveTo.FloorPlanner.Tests
             Click(700, 600, MouseButtons.Right);
             RoomMenu("Copy All").PerformClick();
             Tool("tsbPaste").PerformClick();
+            Move(400, 100);
             Click(400, 100);
 
             Assert.Equal(2, Reloaded<IrregularShape>().Length);

@@ -73,6 +73,11 @@ namespace ZenveTo.FloorPlanner.Tests
             Mouse(Floor, "OnMouseUp", x, y, button);
         }
 
+        protected void Move(int x, int y)
+        {
+            Mouse(Floor, "OnMouseMove", x, y, MouseButtons.None);
+        }
+
         protected void Drag(int x1, int y1, int x2, int y2)
         {
             Mouse(Floor, "OnMouseDown", x1, y1, MouseButtons.Left);
@@ -84,7 +89,7 @@ namespace ZenveTo.FloorPlanner.Tests
         protected ToolStripItem Tool(string name)
         {
             ToolStrip toolbar = Planner.Controls.OfType<ToolStrip>().Single();
-            return toolbar.Items.Find(name, true).Single();
+            return All(toolbar.Items).First(i => i.Name == name);
         }
 
         /// <summary>An item of the floor's room menu (or of its drop-downs, the "Links" menu included) by name or text.</summary>

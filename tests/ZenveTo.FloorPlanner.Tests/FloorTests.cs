@@ -18,7 +18,7 @@ namespace ZenveTo.FloorPlanner.Tests
         {
             AddRoom();
             Click(170, 170);
-            AnswerAll(DialogResult.OK);
+            WhenDialog(message => message.DialogResult = DialogResult.OK);
             RoomMenu("tsBtnShape").PerformClick();
             Assert.Single(Shapes());
 
