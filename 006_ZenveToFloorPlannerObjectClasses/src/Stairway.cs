@@ -17,7 +17,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
     /// across the run and an arrow that shows whether it goes up, down or both. Width, length
     /// and height are edited in feet and inches in the property view.
     /// </summary>
-    public class Stairway : FloorObject, IDimension
+    public class Stairway : RoomObject, IDimension
     {
         #region Variables
 
@@ -60,9 +60,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             get { return string.IsNullOrEmpty(Text.Trim()) ? "Stair" : Text.Trim(); }
         }
 
-        [Browsable(false)]
-        public long Id { get; set; }
-
         /// <summary>Number of steps; when 0 they are drawn one tread (10") apart.</summary>
         [Browsable(false)]
         public int Steps { get; set; }
@@ -80,46 +77,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 UpdateAndRefresh(true);
             }
         }
-
-        public string Name
-        {
-            get { return Text; }
-            set
-            {
-                Text = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public string Note
-        {
-            get { return Description; }
-            set
-            {
-                Description = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public Color BackColor
-        {
-            get { return BackgroundColor; }
-            set
-            {
-                BackgroundColor = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        [Browsable(false)]
-        public float AffectedLinearFeetPercent { get; set; }
-
-        [Browsable(false)]
-        public float AffectedSquareFeetPercent { get; set; }
-
-        public Categories PricingCategory { get; set; }
-
-        public Classes PricilngClass { get; set; }
 
         /// <summary>Height of the stairway (its AreaHeight), in feet and inches.</summary>
         public Dimension<string> StariHeight
@@ -291,12 +248,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 clone.Steps = Steps;
                 clone.Type = Type;
                 clone._direction = _direction;
-                clone.Id = Id;
-                clone.PricingCategory = PricingCategory;
-                clone.PricilngClass = PricilngClass;
-                clone.AffectedLinearFeetPercent = AffectedLinearFeetPercent;
-                clone.AffectedSquareFeetPercent = AffectedSquareFeetPercent;
-                clone.DBFactory = DBFactory;
+                CloneRoomProperties(clone);
                 return CloneProperties(clone);
             }
             catch (Exception ex)

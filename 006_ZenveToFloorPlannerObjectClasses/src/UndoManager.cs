@@ -122,6 +122,16 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         #endregion
 
+        #region Properties
+
+        /// <summary>Number of changes that can be undone.</summary>
+        public int Count
+        {
+            get { return _items.Count; }
+        }
+
+        #endregion
+
         #region Methods
 
         /// <summary>Records a change of zoom.</summary>
