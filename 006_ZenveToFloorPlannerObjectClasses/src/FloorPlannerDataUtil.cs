@@ -220,7 +220,9 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         break;
                     case "OTHER":
                     default:
-                        equipmentRow.OtherType = ((Other)equipment).OtherType;
+                        Other other = equipment as Other;
+                        if (other != null)
+                            equipmentRow.OtherType = other.OtherType;
                         break;
                 }
                 equipmentRow.SubType = String.IsNullOrEmpty(equipment.SubType) ? equipment.EquipmentCode : equipment.SubType;

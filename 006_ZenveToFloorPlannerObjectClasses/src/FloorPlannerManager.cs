@@ -1865,11 +1865,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     //Save Floor Object
                     if (setActive)
                     {
-                        // With setActive, DataUtil is told to save with true, and the object's
-                        // equipment table is then read again; every row read is appended as a new
-                        // object to FloorObjects and Equipments.
+                        // With setActive, DataUtil is told to save with true (children
+                        // included), and the object's equipment is then read again in place of
+                        // the copies in memory.
                         DataUtil.SaveFloorObject(floorObject, true);
                         //This is only for referesh...not for saving
+                        foreach (Equipment equipment in floorObject.ChildObjects.OfType<Equipment>().ToList())
+                            RemoveEquipment(equipment, false);
                         CreateChildObject<EquipmentRow>(floorObject, new EquipmentTable(floorObject.FloorId, floorObject.UniqueId, DBFactory));
 
                     }

@@ -19,7 +19,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public GrahamPoint(BFPoint point)
         {
             Point = point;
-            IsCrossCheck = true;
         }
 
         #endregion
