@@ -34,7 +34,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             Wall wall = new Wall(new BFPoint(x1, y1, zoomFactor), new BFPoint(x2, y2, zoomFactor), WallSide.None, zoomFactor);
             wall.WallWidthInInches = 0;
             AddWall(wall);
-            Closed = false;
+            // Closed marks a finished object (the planner saves only those); a template is opened by its placer.
+            Closed = true;
             UpdateDimensions(DragType.All);
         }
 

@@ -305,9 +305,9 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 Dimensions.Top.Pixel = TopWall.ExternalStartPoint.Y;
             }
             if (LeftWall != null && BottomWall != null)
-                Dimensions.Length.Pixel = LeftWall.ExternalStartPoint.Y - BottomWall.ExternalEndPoint.Y;
+                Dimensions.Length.Pixel = BottomWall.ExternalEndPoint.Y - LeftWall.ExternalStartPoint.Y;
             if (TopWall != null)
-                Dimensions.Width.Dimension = TopWall.ExternalStartPoint.X - TopWall.ExternalEndPoint.X;
+                Dimensions.Width.Pixel = TopWall.ExternalEndPoint.X - TopWall.ExternalStartPoint.X;
             IsHeightWidthCalculated = false;
         }
 
