@@ -1139,6 +1139,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 this.Stairways.Add(stairway);
                 this.FloorObjects.Add(stairway);
+                stairway.DBFactory = DBFactory;
                 stairway.ParentControl = this.ParentControl;
                 CreateChildObject(stairway);
                 OnSelected(stairway);

@@ -116,8 +116,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         #region IDimension Members
 
         /// <summary>
-        /// An edit of the width or length resizes the rectangle from its top-left corner (undone
-        /// when the new outline is not valid); an edit of the height is stored. Each is saved.
+        /// An edit of the width or length resizes the rectangle from its top-left corner (a size
+        /// of nothing is refused); an edit of the height is stored. Each is saved.
         /// </summary>
         public void OnDimensionChange<tagType>(Dimension<tagType> obj)
         {
@@ -134,12 +134,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     case FloorPlannerConstants.CON_LENGTH:
                         if (size.Pixel < 1) return;
                         BeforeDimensionChange();
-                        SizeF current = new SizeF(Dimensions.Width.Pixel, Dimensions.Length.Pixel);
-                        SizeF wanted = obj.Code == FloorPlannerConstants.CON_WIDTH
-                            ? new SizeF(size.Pixel, current.Height) : new SizeF(current.Width, size.Pixel);
-                        SetWidthHeight(wanted);
-                        if (!ValidatePoints())
-                            SetWidthHeight(current);
+                        SetWidthHeight(obj.Code == FloorPlannerConstants.CON_WIDTH
+                            ? new SizeF(size.Pixel, Dimensions.Length.Pixel) : new SizeF(Dimensions.Width.Pixel, size.Pixel));
                         break;
                     default:
                         return;

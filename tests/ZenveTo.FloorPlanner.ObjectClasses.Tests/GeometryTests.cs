@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using ZenveTo.FloorPlanner.DataUtil;
+using ZenveTo.FloorPlanner.ObjectClasses;
+using Xunit;
+
+namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
+{
+    /// <summary>Drying chambers, auto-completion, box selection and undo, on rooms the planner holds.</summary>
+    public class GeometryTests : IDisposable
+    {
+        private readonly FloorSite _site = new FloorSite();
+
+        public void Dispose()
+        {
+            _site.Dispose();
+        }
+
+        private static bool Has(IEnumerable<PointF> points, float x, float y)
+        {
+            return points.Any(p => Math.Abs(p.X - x) < 8 && Math.Abs(p.Y - y) < 8);
+        }
+
+        [Fact]
+        public void DryingChamberOutlinesTwoAdjoiningRooms()
+        {
+            IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            IrregularShape dining = _site.AddRoom(244, 100, 10f, 10f, "Dining");
+            _site.Manager.ValidateObject(dining);
+
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(kitchen);
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(dining);
+            DryingChamber chamber = _site.Manager.DryingChamberUtils.Complete();
+
+            Assert.NotNull(chamber);
+            Assert.True(chamber.Closed);
+            Assert.Equal(new FloorObject[] { kitchen, dining }, chamber.ChamberAreas);
+            Assert.True(Has(chamber.PointArray, 100, 100) && Has(chamber.PointArray, 364, 100) && Has(chamber.PointArray, 364, 220));
+            Assert.True(chamber.IsPointInsideTheArea(new PointF(150, 150)) && chamber.IsPointInsideTheArea(new PointF(300, 150)));
+        }
+
+        [Fact]
+        public void OpenRoomIsCompletedAlongItsNeighbour()
+        {
+            _site.AddRoom(100, 100, 12f, 12f, "Kitchen");
+            IrregularShape room = new IrregularShape(100) { ParentControl = _site.Host };
+            foreach (PointF p in new[] { new PointF(244, 130), new PointF(400, 130), new PointF(400, 300), new PointF(150, 300), new PointF(150, 244) })
+                room.AddPoint(p);
+
+            AutoCompleteUtil util = new AutoCompleteUtil(room, _site.Manager.IrregularShapes, _site.Manager.Stairways);
+
+            Assert.True(util.CanAutoComplete);
+            Assert.True(util.CreateAutoCompletePoints());
+            Assert.True(Has(util.PointsList.Select(p => p.DrawingPoint), 244, 244));
+        }
+
+        [Fact]
+        public void BoxPicksTheObjectsWhollyInsideIt()
+        {
+            IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            _site.AddRoom(400, 100, 12f, 10f, "Dining");
+            BFText text = _site.Add(new BFText(120, 300, "North", 100), _site.Manager.Texts);
+            Dummy box = _site.Manager.DummyObject;
+
+            box.Visible = true;
+            box.AddObjects(new Point(90, 90), new Point(300, 350));
+            _site.Manager.Copy();
+
+            Assert.Equal(new FloorObject[] { kitchen, text }, box.ChildObjects);
+            Assert.True(box.Selected);
+            Assert.Equal(2, FloorPlannerCommonUtil.CopiedObjects.Count);
+
+            box.SelectAllAndDrag(new Point(50, 0));
+            Assert.Equal(150f, kitchen.MinimumPoint.X);
+            Assert.Equal(150f / 12f, new ShapeRow(kitchen.UniqueId, _site.Factory).Left, 2);
+        }
+
+        [Fact]
+        public void RotationAndReflectionAreUndone()
+        {
+            IrregularShape room = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            PointF[] before = room.PointArray;
+            PointF centre = room.CreateCenterPoint();
+            List<UndoItem> undone = new List<UndoItem>();
+            _site.Host.Undo.AfterUndo += (s, item) =>
+            {
+                undone.Add(item);
+                if (item.Theta != 0) _site.Manager.UndoRotation(item);
+                else _site.Manager.UndoReflection(item);
+            };
+
+            _site.Host.Undo.Push(new UndoItem(100, UnDoTypes.Edit, new List<FloorObject> { room }) { TransformationPoint = centre, Theta = 30 });
+            room.RotateByPoint(30, centre);
+            _site.Host.Undo.Push(new UndoItem(100, UnDoTypes.Edit, new List<FloorObject> { room }) { TransformationPoint = centre, Direction = Direction.Horizontal });
+            room.ApplyReflection(centre, Direction.Horizontal);
+            _site.Host.Undo.Undo();
+            _site.Host.Undo.Undo();
+
+            Assert.Equal(2, undone.Count);
+            Assert.Equal(0, _site.Host.Undo.Count);
+            for (int i = 0; i < before.Length; i++)
+                Assert.True(Has(new[] { room.PointArray[i] }, before[i].X, before[i].Y), "corner " + i);
+            Assert.False(room.Dirty);
+        }
+    }
+}
