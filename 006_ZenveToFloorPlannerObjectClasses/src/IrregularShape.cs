@@ -665,12 +665,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         #region Drawing
 
+        /// <summary>Draws the room in its floor colour, with its name.</summary>
         public override void Draw(Graphics gr)
         {
             Draw(gr, BackgroundColor);
+            if (Closed) DrawText(gr);
         }
 
-        /// <summary>Draws the room with a floor colour: floor, wall bands, faces, name, and while drawn the wall being drawn.</summary>
+        /// <summary>Draws the room with a floor colour: floor, wall bands and faces, and while it is drawn the wall being drawn.</summary>
         public virtual void Draw(Graphics gr, Color backColor)
         {
             try
@@ -685,7 +687,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     if (SelectedWall != null)
                         SelectedWall.DrawWall(gr, FloorPlannerCommonUtil.SelectedColor);
                     if (DisplayAngles) DrawAngles(gr);
-                    DrawText(gr);
                 }
                 else
                 {
