@@ -24,7 +24,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
     {
         #region Variables
 
-        private Wall _selectedWall;
         private Dimension<string> _ceilingHeight;
         private PointF? _currentWallLastPoint;
 
@@ -91,14 +90,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public Wall LastWall
         {
             get { return Walls.Count > 0 ? Walls[Walls.Count - 1] : null; }
-        }
-
-        /// <summary>The wall that the user picked; the handles then move that wall only.</summary>
-        [Browsable(false)]
-        public Wall SelectedWall
-        {
-            get { return _selectedWall; }
-            set { _selectedWall = value; }
         }
 
         /// <summary>The corners of the inner faces of the walls.</summary>
@@ -543,7 +534,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// Hit test: a door, window or other child on the point is selected first (when asked),
         /// then a wall (which gets the square-bracket helper), then the floor inside.
         /// </summary>
-        public override bool Select(Point p, bool selectChildObjects)
+        public bool Select(Point p, bool selectChildObjects)
         {
             try
             {
@@ -581,11 +572,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 ex.LogThis();
             }
             return false;
-        }
-
-        public override void ResetWallSelection()
-        {
-            SelectedWall = null;
         }
 
         /// <summary>With a wall selected, the move handle moves that wall (and the corners joined to it) across.</summary>
@@ -750,12 +736,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     clone.AddPoint(wall.Start.DrawingPoint);
                 if (Closed) clone.CompleteShape(true);
                 clone.AreaType = AreaType;
-                clone.Id = Id;
-                clone.PricingCategory = PricingCategory;
-                clone.PricilngClass = PricilngClass;
-                clone.AffectedLinearFeetPercent = AffectedLinearFeetPercent;
-                clone.AffectedSquareFeetPercent = AffectedSquareFeetPercent;
-                clone.DBFactory = DBFactory;
+                CloneRoomProperties(clone);
                 return CloneProperties(clone);
             }
             catch (Exception ex)

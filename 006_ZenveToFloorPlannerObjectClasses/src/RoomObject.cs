@@ -1,8 +1,8 @@
 #region Using directives
 
-using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 
 using ZenveTo.FloorPlanner.DataUtil;
 
@@ -11,11 +11,13 @@ using ZenveTo.FloorPlanner.DataUtil;
 namespace ZenveTo.FloorPlanner.ObjectClasses
 {
     /// <summary>
-    /// What a room and a stairway share: name and note, floor colour, the pricing class and
-    /// category (IICRC), and the affected share of the walls' length and of the floor area.
+    /// What rooms and stairways share: name, note, colour, the pricing class and category, the
+    /// affected parts of floor and walls, and the wall that is picked for editing.
     /// </summary>
     public abstract class RoomObject : FloorObject
     {
+        #region Properties
+
         [Browsable(false)]
         public long Id { get; set; }
 
@@ -67,75 +69,57 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             set { PricilngClass = value; }
         }
 
-        /// <summary>Affected share of the walls' length, in percent.</summary>
-        [Browsable(false)]
-        public float AffectedLinearFeetPercent { get; set; }
-
-        /// <summary>Affected share of the floor area, in percent.</summary>
-        [Browsable(false)]
-        public float AffectedSquareFeetPercent { get; set; }
-
-        /// <summary>The length of all walls together.</summary>
+        /// <summary>The length of all the walls together.</summary>
         [Browsable(false)]
         public FloorObjectDimension LinearFeet
         {
             get
             {
                 FloorObjectDimension length = new FloorObjectDimension(ZoomFactor);
-                float pixels = 0;
-                foreach (Wall wall in Walls)
-                {
-                    wall.ChangeWidth();
-                    pixels += wall.Width.Pixel;
-                }
-                length.Pixel = pixels;
+                length.TotalInches = Walls.Sum(w => w.Width.TotalInches);
                 return length;
             }
         }
 
-        /// <summary>The affected length of the walls (AffectedLinearFeetPercent of LinearFeet).</summary>
         [Browsable(false)]
-        public FloorObjectDimension AffectedLinearFeet
-        {
-            get
-            {
-                FloorObjectDimension affected = new FloorObjectDimension(ZoomFactor);
-                affected.TotalInches = LinearFeet.TotalInches * AffectedLinearFeetPercent / 100f;
-                return affected;
-            }
-            set
-            {
-                float total = LinearFeet.TotalInches;
-                AffectedLinearFeetPercent = total > 0 && value != null ? value.TotalInches * 100f / total : 0;
-            }
-        }
+        public FloorObjectDimension AffectedLinearFeet { get; set; }
 
-        /// <summary>The affected floor area (AffectedSquareFeetPercent of Area; Dimension holds square feet).</summary>
         [Browsable(false)]
-        public FloorObjectDimension AffectedSquareFeet
+        public FloorObjectDimension AffectedSquareFeet { get; set; }
+
+        [Browsable(false)]
+        public float AffectedLinearFeetPercent { get; set; }
+
+        [Browsable(false)]
+        public float AffectedSquareFeetPercent { get; set; }
+
+        /// <summary>The wall that the user picked; the handles then move that wall only.</summary>
+        [Browsable(false)]
+        public virtual Wall SelectedWall { get; set; }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>Drops the picked wall, so that the whole object is selected again.</summary>
+        public void ResetWallSelection()
         {
-            get
-            {
-                FloorObjectDimension affected = new FloorObjectDimension(ZoomFactor);
-                affected.Dimension = Area.Dimension * AffectedSquareFeetPercent / 100f;
-                return affected;
-            }
-            set
-            {
-                float total = Area.Dimension;
-                AffectedSquareFeetPercent = total > 0 && value != null ? value.Dimension * 100f / total : 0;
-            }
+            SelectedWall = null;
+            if (ParentControl != null)
+                ParentControl.Refresh();
         }
 
-        /// <summary>Hit test that picks a child (door, window, opening) first when asked.</summary>
-        public virtual bool Select(Point p, bool selectChildObjects)
+        /// <summary>Copies the shared values into a clone.</summary>
+        protected void CloneRoomProperties(RoomObject clone)
         {
-            return Select(new PointF(p.X, p.Y));
+            clone.Id = Id;
+            clone.PricingCategory = PricingCategory;
+            clone.PricilngClass = PricilngClass;
+            clone.AffectedLinearFeetPercent = AffectedLinearFeetPercent;
+            clone.AffectedSquareFeetPercent = AffectedSquareFeetPercent;
+            clone.DBFactory = DBFactory;
         }
 
-        /// <summary>Forgets a picked wall, so that the handles act on the whole object again.</summary>
-        public virtual void ResetWallSelection()
-        {
-        }
+        #endregion
     }
 }
