@@ -241,7 +241,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         wall.ZoomFactor = value;
                     foreach (FloorObject child in ChildObjects)
                         child.ZoomFactor = value;
-                    ChangePosition();
+                    if (Walls.Count > 0)
+                        ChangePosition();
                 }
                 catch (Exception ex)
                 {
@@ -1330,12 +1331,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
         private GenericDataFactory _dbFactory;
 
-        /// <summary>Recomputes the sizes and stores the object (with its walls and children) when a database is set.</summary>
+        /// <summary>Recomputes the sizes and the area and stores the object (with its walls and children) when a database is set.</summary>
         public virtual void Save(bool isCallEvent)
         {
             try
             {
                 UpdateDimensions(DragType.All);
+                SetPixelArea();
                 SaveToDatabase();
                 if (isCallEvent && ParentControl != null)
                     ParentControl.Refresh();
