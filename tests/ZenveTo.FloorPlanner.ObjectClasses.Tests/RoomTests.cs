@@ -9,9 +9,6 @@ using ZenveTo.FloorPlanner.ObjectClasses;
 using ZenveTo.Tests.Shared;
 using Xunit;
 
-// Mono's DbProviderFactories.GetFactory fails now and then when test classes create their factories at once.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
 {
     /// <summary>
