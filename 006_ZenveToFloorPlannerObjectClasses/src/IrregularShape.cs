@@ -475,8 +475,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 Walls.Insert(index + 1, connector);
                 Walls.Insert(index + 2, second);
                 ReassociateWalls();
-                // the connector runs across the wall, so its side follows the direction that the part will move
-                connector.Side = wall.Direction == Direction.Horizontal ? WallSide.Left : WallSide.Top;
+                // the connector has no length yet, so no side; it gets one when the drag is done
                 return wallEndPoint == wall.Start ? wall : second;
             }
             catch (Exception ex)
@@ -608,11 +607,15 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (resize != null) resize.Visible = false;
         }
 
-        /// <summary>The moved corners must keep the outline valid and the children on their walls.</summary>
+        /// <summary>The moved corners must keep the outline valid; then the walls get their sides again and the children go back onto their walls.</summary>
         internal override bool OnDragComplete(DragType dragType)
         {
             bool valid = ValidatePoints();
-            if (valid) AdjustChildToParent();
+            if (valid)
+            {
+                if (Closed) SetWallSides();
+                AdjustChildToParent();
+            }
             return valid;
         }
 
