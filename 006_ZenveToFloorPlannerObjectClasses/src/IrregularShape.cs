@@ -496,22 +496,25 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Shows the square-bracket helper on the middle third of the selected wall.</summary>
-        private void AddSquareBracketHelper(Wall wall)
+        /// <summary>Puts the square-bracket helper on the middle third of a wall.</summary>
+        private SquareBracket AddSquareBracketHelper(Wall wall)
         {
             try
             {
+                ChildObjects.RemoveAll(c => c is SquareBracket);
                 SquareBracket bracket = new SquareBracket(Walls.IndexOf(wall), ZoomFactor);
                 bracket.ParentObject = this;
                 bracket.ParentControl = ParentControl;
                 PointF a = wall.ExternalStartPoint.DrawingPoint, b = wall.ExternalEndPoint.DrawingPoint;
                 bracket.CreateWalls(a.X + (b.X - a.X) / 3, a.Y + (b.Y - a.Y) / 3, a.X + 2 * (b.X - a.X) / 3, a.Y + 2 * (b.Y - a.Y) / 3);
                 ChildObjects.Add(bracket);
+                return bracket;
             }
             catch (Exception ex)
             {
                 ex.LogThis();
             }
+            return null;
         }
 
         #endregion
@@ -531,7 +534,9 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         /// <summary>
         /// Hit test: a door, window or other child on the point is selected first (when asked),
-        /// then a wall (which gets the square-bracket helper), then the floor inside.
+        /// then a wall, then the floor inside. A wall of a room (when children are asked for)
+        /// gets the square-bracket helper, which is then the selected child; otherwise the wall
+        /// is selected in the object.
         /// </summary>
         public bool Select(Point p, bool selectChildObjects)
         {
@@ -544,7 +549,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     foreach (FloorObject child in ChildObjects)
                     {
-                        if (child is SquareBracket) continue;
                         if (child.Select(point))
                         {
                             SelectedChildObject = child;
@@ -556,8 +560,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (wall != null)
                 {
                     SelectedWall = wall;
-                    Selected = true;
-                    if (Closed && !Locked) AddSquareBracketHelper(wall);
+                    SquareBracket bracket = selectChildObjects && Closed && !Locked && !(this is DryingChamber) ? AddSquareBracketHelper(wall) : null;
+                    if (bracket == null)
+                        Selected = true;
+                    else
+                    {
+                        bracket.Selected = true;
+                        SelectedChildObject = bracket;
+                    }
                     return true;
                 }
                 if (Closed && IsPointInsideTheArea(point))
@@ -659,6 +669,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             Draw(gr, BackgroundColor);
             if (Closed) DrawText(gr);
+            foreach (SquareBracket bracket in ChildObjects.OfType<SquareBracket>())
+                bracket.Draw(gr);
         }
 
         /// <summary>Draws the room with a floor colour: floor, wall bands and faces, and while it is drawn the wall being drawn.</summary>

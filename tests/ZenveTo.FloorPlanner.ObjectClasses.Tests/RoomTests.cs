@@ -109,7 +109,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
         }
 
         [Fact]
-        public void ClickSelectsTheRoomOrItsWallAndMissesOutside()
+        public void ClickSelectsTheRoomOrItsWallWithTheOffsetHelperAndMissesOutside()
         {
             IrregularShape room = Rectangle(100, 100, 300, 250);
 
@@ -117,6 +117,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.Null(room.SelectedWall);
             Assert.True(room.Select(new Point(299, 175), true));
             Assert.Same(room.RightWall, room.SelectedWall);
+            Assert.IsType<SquareBracket>(room.SelectedChildObject);
             Assert.False(room.Select(new Point(500, 175), true));
         }
 
