@@ -565,7 +565,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         Selected = true;
                     else
                     {
-                        bracket.Selected = true;
+                        // the helper's handles live on the host surface
+                        if (ParentControl != null) bracket.Selected = true;
                         SelectedChildObject = bracket;
                     }
                     return true;
