@@ -882,8 +882,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             // height.
             CurrentWall.Width.Dimension = dim.Dimension;
 
-            // This class overrides this method with an empty body, so the call does something only
-            // in a subclass that overrides it again.
+            // The distance from the parent wall's start is what keeps the door in place when the
+            // zoom changes and what is saved.
             CalulateDistanceFromTopLeft();
 
             AdjustToParent();
@@ -908,7 +908,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
 
         /// <summary>
-        /// These four overrides are empty, so for a door these hooks do nothing.
+        /// These three overrides are empty, so for a door these hooks do nothing.
         /// </summary>
         public override void SetSelectedProperties()
         {
@@ -921,11 +921,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
 
         public override void SetPixelArea()
-        {
-            
-        }
-
-        public override void CalulateDistanceFromTopLeft()
         {
             
         }

@@ -258,18 +258,46 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             get { return ZoomFactor / 100f; }
         }
 
+        /// <summary>The least X of the corners (the stored left before there are walls); setting it moves the object.</summary>
         [Browsable(false)]
         public virtual int Left
         {
-            get { return Convert.ToInt32(Dimensions.Left.Pixel); }
-            set { Dimensions.Left.Pixel = value; }
+            get
+            {
+                if (Walls.Count == 0) return Convert.ToInt32(Dimensions.Left.Pixel);
+                CalculateMinAndMaxPoints(false);
+                return Convert.ToInt32(MinimumPoint.X);
+            }
+            set
+            {
+                if (Walls.Count > 0)
+                {
+                    CalculateMinAndMaxPoints(false);
+                    Drag(new PointF(value - MinimumPoint.X, 0), true);
+                }
+                Dimensions.Left.Pixel = value;
+            }
         }
 
+        /// <summary>The least Y of the corners (the stored top before there are walls); setting it moves the object.</summary>
         [Browsable(false)]
         public virtual int Top
         {
-            get { return Convert.ToInt32(Dimensions.Top.Pixel); }
-            set { Dimensions.Top.Pixel = value; }
+            get
+            {
+                if (Walls.Count == 0) return Convert.ToInt32(Dimensions.Top.Pixel);
+                CalculateMinAndMaxPoints(false);
+                return Convert.ToInt32(MinimumPoint.Y);
+            }
+            set
+            {
+                if (Walls.Count > 0)
+                {
+                    CalculateMinAndMaxPoints(false);
+                    Drag(new PointF(0, value - MinimumPoint.Y), true);
+                }
+                Dimensions.Top.Pixel = value;
+            }
         }
 
         [Browsable(false)]
