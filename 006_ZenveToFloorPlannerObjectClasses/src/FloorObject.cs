@@ -241,7 +241,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         wall.ZoomFactor = value;
                     foreach (FloorObject child in ChildObjects)
                         child.ZoomFactor = value;
-                    ChangePosition();
+                    if (Walls.Count > 0)
+                        ChangePosition();
                 }
                 catch (Exception ex)
                 {
@@ -257,18 +258,46 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             get { return ZoomFactor / 100f; }
         }
 
+        /// <summary>The least X of the corners (the stored left before there are walls); setting it moves the object.</summary>
         [Browsable(false)]
         public virtual int Left
         {
-            get { return Convert.ToInt32(Dimensions.Left.Pixel); }
-            set { Dimensions.Left.Pixel = value; }
+            get
+            {
+                if (Walls.Count == 0) return Convert.ToInt32(Dimensions.Left.Pixel);
+                CalculateMinAndMaxPoints(false);
+                return Convert.ToInt32(MinimumPoint.X);
+            }
+            set
+            {
+                if (Walls.Count > 0)
+                {
+                    CalculateMinAndMaxPoints(false);
+                    Drag(new PointF(value - MinimumPoint.X, 0), true);
+                }
+                Dimensions.Left.Pixel = value;
+            }
         }
 
+        /// <summary>The least Y of the corners (the stored top before there are walls); setting it moves the object.</summary>
         [Browsable(false)]
         public virtual int Top
         {
-            get { return Convert.ToInt32(Dimensions.Top.Pixel); }
-            set { Dimensions.Top.Pixel = value; }
+            get
+            {
+                if (Walls.Count == 0) return Convert.ToInt32(Dimensions.Top.Pixel);
+                CalculateMinAndMaxPoints(false);
+                return Convert.ToInt32(MinimumPoint.Y);
+            }
+            set
+            {
+                if (Walls.Count > 0)
+                {
+                    CalculateMinAndMaxPoints(false);
+                    Drag(new PointF(0, value - MinimumPoint.Y), true);
+                }
+                Dimensions.Top.Pixel = value;
+            }
         }
 
         [Browsable(false)]
@@ -674,10 +703,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// </summary>
         protected void SetWallSides()
         {
-            float signed = 0;
-            foreach (Wall w in Walls)
-                signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
-            bool clockwise = signed >= 0;   // screen coordinates: y grows downwards
+            bool clockwise = IsClockwise;
             foreach (Wall w in Walls)
             {
                 WallSide side = Wall.GetSide(w.Start.DrawingPoint, w.End.DrawingPoint);
@@ -951,9 +977,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
+        /// <summary>Hides the handles that this object holds (another object may hold them by now).</summary>
         public void DeSelect()
         {
-            HideDragControls();
+            foreach (Drag drag in AllDragControls)
+                if (drag.ParentControl == this) drag.Visible = false;
         }
 
         /// <summary>The door, window or other child that a click on the object picked, if any.</summary>
@@ -1154,14 +1182,17 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             return ValidatePoints();
         }
 
-        /// <summary>The outline must not cross itself, and no wall may shrink to nothing.</summary>
+        /// <summary>
+        /// The outline must not cross itself, no wall may shrink to nothing, and no wall of a
+        /// closed outline may be turned inside out (run the other way round than its side says).
+        /// </summary>
         internal virtual bool ValidatePoints()
         {
             try
             {
                 foreach (Wall wall in Walls)
                     if (wall.Width.Pixel < 1f) return false;
-                return !IsSelfIntersecting();
+                return !IsSelfIntersecting() && !IsTurnedInsideOut();
             }
             catch (Exception ex)
             {
@@ -1181,6 +1212,32 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             foreach (FloorObject child in ChildObjects)
                 if (!child.ValidatePoints()) return false;
             return true;
+        }
+
+        private bool IsTurnedInsideOut()
+        {
+            if (!Closed || Walls.Count < 3) return false;
+            bool clockwise = IsClockwise;
+            foreach (Wall wall in Walls)
+            {
+                if (wall.Side == WallSide.None) continue;
+                WallSide side = Wall.GetSide(wall.Start.DrawingPoint, wall.End.DrawingPoint);
+                if (!clockwise) side = Wall.OppositeSide(side);
+                if (side == Wall.OppositeSide(wall.Side)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>True when the corners run clockwise on the screen (y grows downwards).</summary>
+        private bool IsClockwise
+        {
+            get
+            {
+                float signed = 0;
+                foreach (Wall w in Walls)
+                    signed += w.Start.X * w.End.Y - w.End.X * w.Start.Y;
+                return signed >= 0;
+            }
         }
 
         private bool IsSelfIntersecting()
@@ -1302,12 +1359,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
         private GenericDataFactory _dbFactory;
 
-        /// <summary>Recomputes the sizes and stores the object (with its walls and children) when a database is set.</summary>
+        /// <summary>Recomputes the sizes and the area and stores the object (with its walls and children) when a database is set.</summary>
         public virtual void Save(bool isCallEvent)
         {
             try
             {
                 UpdateDimensions(DragType.All);
+                SetPixelArea();
                 SaveToDatabase();
                 if (isCallEvent && ParentControl != null)
                     ParentControl.Refresh();
@@ -1611,31 +1669,22 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         internal const float AlignTolerance = 10f;
 
         /// <summary>
-        /// Snaps the walls of this object onto parallel walls of the other objects that lie within
-        /// a few pixels (outer faces together), and records the walls that now share a line.
+        /// Snaps the walls of this object onto walls of the other objects (those listed and those
+        /// on the surface) that run on the opposite side within a few pixels, back to back, and
+        /// records the walls that now share a line. Without moveWalls the walls are only recorded.
         /// </summary>
-        public void AlignWalls(List<FloorObject> otherObjects, bool moveWalls)
+        public void AlignWalls(List<FloorObject> objects, bool moveWalls)
         {
             try
             {
+                List<FloorObject> others = new List<FloorObject>();
+                if (objects != null) others.AddRange(objects);
+                others.AddRange(SurfaceObjects);
                 foreach (Wall wall in Walls)
-                {
-                    foreach (FloorObject other in otherObjects)
-                    {
-                        if (other == null || other == this) continue;
-                        foreach (Wall otherWall in other.Walls)
-                        {
-                            if (!wall.IsValidWallToAlign(otherWall)) continue;
-                            float distance = wall.DistanceToLine(otherWall);
-                            if (Math.Abs(distance) > AlignTolerance || !wall.Overlaps(otherWall)) continue;
-                            if (moveWalls && Math.Abs(distance) > 0.01f)
-                                wall.MoveAcross(distance);
-                            wall.AddAlignedWall(otherWall);
-                        }
-                    }
-                }
+                    AlignWall(wall, others, moveWalls);
                 Points = null;
                 UpdateDimensions(DragType.All);
+                SetPixelArea();
             }
             catch (Exception ex)
             {
@@ -1643,10 +1692,42 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Adds to the list every wall recorded as sharing a line with the wall, and theirs in turn.</summary>
+        /// <summary>The objects on the host surface (none without a host).</summary>
+        protected IEnumerable<FloorObject> SurfaceObjects
+        {
+            get
+            {
+                if (ParentControl == null || ParentControl.FloorObjects == null) return Enumerable.Empty<FloorObject>();
+                return ParentControl.FloorObjects;
+            }
+        }
+
+        /// <summary>Snaps one wall onto the back-to-back walls of other objects (when asked) and records them as aligned.</summary>
+        protected void AlignWall(Wall wall, IEnumerable<FloorObject> others, bool moveWall)
+        {
+            foreach (FloorObject other in others.Distinct())
+            {
+                if (other == null || other == this || other is DryingChamber) continue;
+                foreach (Wall otherWall in other.Walls)
+                {
+                    if (!wall.IsValidWallToAlign(otherWall) || !wall.Overlaps(otherWall)) continue;
+                    float distance = wall.DistanceToLine(otherWall);
+                    if (Math.Abs(distance) > AlignTolerance) continue;
+                    if (moveWall && Math.Abs(distance) > 0.01f)
+                        wall.MoveAcross(distance);
+                    wall.AddAlignedWall(otherWall);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds to the list every wall that shares a line with the wall (recorded, or found back
+        /// to back among the objects on the surface), and theirs in turn.
+        /// </summary>
         public void GetWallsAligned(Wall wall, List<Wall> walls)
         {
-            foreach (Wall aligned in wall.AlignedWalls)
+            AlignWall(wall, SurfaceObjects, false);
+            foreach (Wall aligned in wall.AlignedWalls.ToList())
             {
                 if (walls.Contains(aligned)) continue;
                 walls.Add(aligned);

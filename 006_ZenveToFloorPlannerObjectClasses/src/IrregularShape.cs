@@ -20,11 +20,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
     /// rectangle from the toolbox. Walls can be selected, split, straightened, offset with a
     /// square bracket and aligned with the walls of the neighbouring rooms.
     /// </summary>
-    public class IrregularShape : FloorObject, IDimension
+    public class IrregularShape : RoomObject, IDimension
     {
         #region Variables
 
-        private Wall _selectedWall;
         private Dimension<string> _ceilingHeight;
         private PointF? _currentWallLastPoint;
 
@@ -67,64 +66,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         }
 
         [Browsable(false)]
-        public long Id { get; set; }
-
-        [Browsable(false)]
         public string AreaType { get; set; }
-
-        public string Name
-        {
-            get { return Text; }
-            set
-            {
-                Text = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public string Note
-        {
-            get { return Description; }
-            set
-            {
-                Description = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        public Color BackColor
-        {
-            get { return BackgroundColor; }
-            set
-            {
-                BackgroundColor = value;
-                UpdateAndRefresh(true);
-            }
-        }
-
-        [Browsable(false)]
-        public float AffectedLinearFeetPercent { get; set; }
-
-        [Browsable(false)]
-        public float AffectedSquareFeetPercent { get; set; }
-
-        public Categories PricingCategory { get; set; }
-
-        public Classes PricilngClass { get; set; }
-
-        [Browsable(false)]
-        public Categories Category
-        {
-            get { return PricingCategory; }
-            set { PricingCategory = value; }
-        }
-
-        [Browsable(false)]
-        public Classes Class
-        {
-            get { return PricilngClass; }
-            set { PricilngClass = value; }
-        }
 
         /// <summary>Height of the room, editable in feet and inches.</summary>
         public Dimension<string> CeilingHeight
@@ -148,14 +90,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public Wall LastWall
         {
             get { return Walls.Count > 0 ? Walls[Walls.Count - 1] : null; }
-        }
-
-        /// <summary>The wall that the user picked; the handles then move that wall only.</summary>
-        [Browsable(false)]
-        public Wall SelectedWall
-        {
-            get { return _selectedWall; }
-            set { _selectedWall = value; }
         }
 
         /// <summary>The corners of the inner faces of the walls.</summary>
@@ -541,8 +475,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 Walls.Insert(index + 1, connector);
                 Walls.Insert(index + 2, second);
                 ReassociateWalls();
-                // the connector runs across the wall, so its side follows the direction that the part will move
-                connector.Side = wall.Direction == Direction.Horizontal ? WallSide.Left : WallSide.Top;
+                // the connector has no length yet, so no side; it gets one when the drag is done
                 return wallEndPoint == wall.Start ? wall : second;
             }
             catch (Exception ex)
@@ -563,22 +496,25 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Shows the square-bracket helper on the middle third of the selected wall.</summary>
-        private void AddSquareBracketHelper(Wall wall)
+        /// <summary>Puts the square-bracket helper on the middle third of a wall.</summary>
+        private SquareBracket AddSquareBracketHelper(Wall wall)
         {
             try
             {
+                ChildObjects.RemoveAll(c => c is SquareBracket);
                 SquareBracket bracket = new SquareBracket(Walls.IndexOf(wall), ZoomFactor);
                 bracket.ParentObject = this;
                 bracket.ParentControl = ParentControl;
                 PointF a = wall.ExternalStartPoint.DrawingPoint, b = wall.ExternalEndPoint.DrawingPoint;
                 bracket.CreateWalls(a.X + (b.X - a.X) / 3, a.Y + (b.Y - a.Y) / 3, a.X + 2 * (b.X - a.X) / 3, a.Y + 2 * (b.Y - a.Y) / 3);
                 ChildObjects.Add(bracket);
+                return bracket;
             }
             catch (Exception ex)
             {
                 ex.LogThis();
             }
+            return null;
         }
 
         #endregion
@@ -598,7 +534,9 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         /// <summary>
         /// Hit test: a door, window or other child on the point is selected first (when asked),
-        /// then a wall (which gets the square-bracket helper), then the floor inside.
+        /// then a wall, then the floor inside. A wall of a room (when children are asked for)
+        /// gets the square-bracket helper, which is then the selected child; otherwise the wall
+        /// is selected in the object.
         /// </summary>
         public bool Select(Point p, bool selectChildObjects)
         {
@@ -611,7 +549,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     foreach (FloorObject child in ChildObjects)
                     {
-                        if (child is SquareBracket) continue;
                         if (child.Select(point))
                         {
                             SelectedChildObject = child;
@@ -623,8 +560,15 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (wall != null)
                 {
                     SelectedWall = wall;
-                    Selected = true;
-                    if (Closed && !Locked) AddSquareBracketHelper(wall);
+                    SquareBracket bracket = selectChildObjects && Closed && !Locked && !(this is DryingChamber) ? AddSquareBracketHelper(wall) : null;
+                    if (bracket == null)
+                        Selected = true;
+                    else
+                    {
+                        // the helper's handles live on the host surface
+                        if (ParentControl != null) bracket.Selected = true;
+                        SelectedChildObject = bracket;
+                    }
                     return true;
                 }
                 if (Closed && IsPointInsideTheArea(point))
@@ -674,11 +618,15 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (resize != null) resize.Visible = false;
         }
 
-        /// <summary>The moved corners must keep the outline valid and the children on their walls.</summary>
+        /// <summary>The moved corners must keep the outline valid; then the walls get their sides again and the children go back onto their walls.</summary>
         internal override bool OnDragComplete(DragType dragType)
         {
             bool valid = ValidatePoints();
-            if (valid) AdjustChildToParent();
+            if (valid)
+            {
+                if (Closed) SetWallSides();
+                AdjustChildToParent();
+            }
             return valid;
         }
 
@@ -702,20 +650,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             try
             {
-                if (wall == null || ParentControl == null) return;
-                foreach (FloorObject other in ParentControl.FloorObjects)
-                {
-                    if (other == null || other == this || other is DryingChamber) continue;
-                    foreach (Wall otherWall in other.Walls)
-                    {
-                        if (!wall.IsValidWallToAlign(otherWall)) continue;
-                        float distance = wall.DistanceToLine(otherWall);
-                        if (Math.Abs(distance) > AlignTolerance || !wall.Overlaps(otherWall)) continue;
-                        if (!isAssociatedWall && Math.Abs(distance) > 0.01f)
-                            wall.MoveAcross(distance);
-                        wall.AddAlignedWall(otherWall);
-                    }
-                }
+                if (wall == null) return;
+                AlignWall(wall, SurfaceObjects, !isAssociatedWall);
                 Points = null;
                 UpdateDimensions(DragType.All);
             }
@@ -729,12 +665,16 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         #region Drawing
 
+        /// <summary>Draws the room in its floor colour, with its name.</summary>
         public override void Draw(Graphics gr)
         {
             Draw(gr, BackgroundColor);
+            if (Closed) DrawText(gr);
+            foreach (SquareBracket bracket in ChildObjects.OfType<SquareBracket>())
+                bracket.Draw(gr);
         }
 
-        /// <summary>Draws the room with a floor colour: floor, wall bands, faces, name, and while drawn the wall being drawn.</summary>
+        /// <summary>Draws the room with a floor colour: floor, wall bands and faces, and while it is drawn the wall being drawn.</summary>
         public virtual void Draw(Graphics gr, Color backColor)
         {
             try
@@ -749,7 +689,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     if (SelectedWall != null)
                         SelectedWall.DrawWall(gr, FloorPlannerCommonUtil.SelectedColor);
                     if (DisplayAngles) DrawAngles(gr);
-                    DrawText(gr);
                 }
                 else
                 {
@@ -813,12 +752,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     clone.AddPoint(wall.Start.DrawingPoint);
                 if (Closed) clone.CompleteShape(true);
                 clone.AreaType = AreaType;
-                clone.Id = Id;
-                clone.PricingCategory = PricingCategory;
-                clone.PricilngClass = PricilngClass;
-                clone.AffectedLinearFeetPercent = AffectedLinearFeetPercent;
-                clone.AffectedSquareFeetPercent = AffectedSquareFeetPercent;
-                clone.DBFactory = DBFactory;
+                CloneRoomProperties(clone);
                 return CloneProperties(clone);
             }
             catch (Exception ex)
