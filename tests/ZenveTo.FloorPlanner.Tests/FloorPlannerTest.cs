@@ -112,12 +112,13 @@ namespace ZenveTo.FloorPlanner.Tests
         }
 
         /// <summary>Answers the next modal dialog (a message box or a form) once it is open.</summary>
-        protected static void WhenDialog(Action<Form> answer)
+        protected void WhenDialog(Action<Form> answer)
         {
             Timer timer = new Timer { Interval = 50 };
+            _timers.Add(timer);
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f != Form);
                 if (dialog == null)
                     return;
                 timer.Stop();
@@ -126,18 +127,19 @@ namespace ZenveTo.FloorPlanner.Tests
             timer.Start();
         }
 
-        private Timer _answering;
+        private readonly System.Collections.Generic.List<Timer> _timers = new System.Collections.Generic.List<Timer>();
 
         /// <summary>From now on every message box (and modal form) is answered with this result.</summary>
         protected void AnswerAll(DialogResult result)
         {
-            _answering = new Timer { Interval = 50 };
-            _answering.Tick += (s, e) =>
+            Timer answering = new Timer { Interval = 50 };
+            _timers.Add(answering);
+            answering.Tick += (s, e) =>
             {
-                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f != Form).ToArray())
                     dialog.DialogResult = result;
             };
-            _answering.Start();
+            answering.Start();
         }
 
         /// <summary>Runs the message loop until a condition holds (at most five seconds).</summary>
@@ -176,9 +178,16 @@ namespace ZenveTo.FloorPlanner.Tests
 
         public void Dispose()
         {
-            if (_answering != null)
-                _answering.Stop();
+            foreach (Timer timer in _timers)
+                timer.Dispose();
+            // a menu that is still open (or opened again while the floor goes) outlives the form under Mono and
+            // fails on its next paint
+            ToolStrip menu = (ToolStrip)Floor.Controls.Find("tsRoomMenu", true).Single();
+            ToolStripDropDownItem[] dropDowns = new[] { menu, Planner.Controls.OfType<ToolStrip>().Single() }
+                .SelectMany(strip => All(strip.Items).OfType<ToolStripDropDownItem>()).ToArray();
             Form.Dispose();
+            foreach (ToolStripDropDownItem item in dropDowns)
+                item.DropDown.Close();
         }
     }
 }
