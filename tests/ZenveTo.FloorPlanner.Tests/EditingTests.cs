@@ -161,9 +161,10 @@ namespace ZenveTo.FloorPlanner.Tests
             RoomMenu("tsRoomMenu_StraightWalls").PerformClick();
             Assert.All(room.Walls, w => Assert.NotEqual(Direction.Both, w.Direction));
 
+            Click(700, 600);
             Click(200, 200);
             RoomMenu("Split").PerformClick();
-            Assert.Equal(5, Reloaded<IrregularShape>().Single().Walls.Count);
+            Assert.Equal(5, room.Walls.Count);
         }
 
         [Fact]

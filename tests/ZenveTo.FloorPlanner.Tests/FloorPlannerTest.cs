@@ -50,15 +50,13 @@ namespace ZenveTo.FloorPlanner.Tests
             return planner;
         }
 
-        /// <summary>The objects of a kind on the level as another planner loads them.</summary>
+        /// <summary>The objects of a kind on the level as another planner loads them (kept: disposing it disposes them).</summary>
         protected T[] Reloaded<T>() where T : FloorObject
         {
-            using (ZenveToFloorPlanner planner = new ZenveToFloorPlanner())
-            {
-                planner.FloorObj.DbFactory = DbFactory;
-                planner.FloorObj.Create(LevelId);
-                return planner.FloorObj.FloorObjects.OfType<T>().ToArray();
-            }
+            ZenveToFloorPlanner planner = new ZenveToFloorPlanner();
+            planner.FloorObj.DbFactory = DbFactory;
+            planner.FloorObj.Create(LevelId);
+            return planner.FloorObj.FloorObjects.OfType<T>().ToArray();
         }
 
         private static void Mouse(Control control, string handler, int x, int y, MouseButtons button)
