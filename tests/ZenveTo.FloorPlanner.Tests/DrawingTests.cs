@@ -12,8 +12,10 @@ namespace ZenveTo.FloorPlanner.Tests
         public void RoomIsDrawnWallByWallWithRubberBandAndClosed()
         {
             Tool("tsbWalls").PerformClick();
-            Drag(100, 100, 300, 100);
+            Mouse(Floor, "OnMouseDown", 100, 100, MouseButtons.Left);
+            Mouse(Floor, "OnMouseMove", 300, 100, MouseButtons.Left);
             Assert.NotEqual(Floor.BM.GetPixel(200, 50), Floor.BM.GetPixel(200, 100));
+            Mouse(Floor, "OnMouseUp", 300, 100, MouseButtons.Left);
             Click(300, 100);
             Click(300, 250);
             Click(100, 250);

@@ -44,13 +44,28 @@ namespace ZenveTo.FloorPlanner.Tests
             Assert.Empty(room.ChildObjects.OfType<Equipment>());
         }
 
-        private static void Scan(Form dialog, string barcode)
+        private static void Scan(Form dialog, params string[] barcodes)
         {
-            Find<TextBox>(dialog, "txtName").Text = barcode;
-            Find<Button>(dialog, "btnBarcodeGo").PerformClick();
             ListView list = Find<ListView>(dialog, "listView1");
-            WaitFor(() => list.Items.Cast<ListViewItem>().Any(i => i.Checked));
+            for (int i = 0; i < barcodes.Length; i++)
+            {
+                Find<TextBox>(dialog, "txtName").Text = barcodes[i];
+                Find<Button>(dialog, "btnBarcodeGo").PerformClick();
+                WaitFor(() => list.Items.Cast<ListViewItem>().Count(item => item.Checked) > i);
+            }
             Find<Button>(dialog, "btnSave").PerformClick();
+        }
+
+        [Fact]
+        public void OneDehumidifierIsScannedIntoARoomAtATime()
+        {
+            IrregularShape room = AddRoom();
+            Floor.GetEquipment = code => new Dehumidifier(0, 0, "D", 100f) { Barcode = code };
+            Click(170, 170);
+            WhenDialog(dialog => Scan(dialog, "D-1", "D-2"));
+            RoomMenu("toolStripMenuItem6").PerformClick();
+
+            Assert.Single(room.ChildObjects.OfType<Equipment>());
         }
 
         [Fact]
@@ -79,6 +94,17 @@ namespace ZenveTo.FloorPlanner.Tests
             SetProperty(grid.SelectedObject, "Text", "Kitchen");
 
             Assert.Equal("Kitchen", text.Text);
+        }
+
+        [Fact]
+        public void LinePointerIsShownFromTheLineMenu()
+        {
+            Tool("tsbLine").PerformClick();
+            Click(400, 400);
+            BFLine line = Floor.FloorObjects.OfType<BFLine>().Single();
+            RoomMenu("Show pointer").PerformClick();
+
+            Assert.True(line.ShowPointer);
         }
 
         [Fact]

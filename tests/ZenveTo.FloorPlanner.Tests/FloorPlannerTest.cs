@@ -59,7 +59,7 @@ namespace ZenveTo.FloorPlanner.Tests
             return planner.FloorObj.FloorObjects.OfType<T>().ToArray();
         }
 
-        private static void Mouse(Control control, string handler, int x, int y, MouseButtons button)
+        protected static void Mouse(Control control, string handler, int x, int y, MouseButtons button)
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
@@ -76,12 +76,6 @@ namespace ZenveTo.FloorPlanner.Tests
             Mouse(Floor, "OnMouseMove", x, y, MouseButtons.None);
         }
 
-        protected void Drag(int x1, int y1, int x2, int y2)
-        {
-            Mouse(Floor, "OnMouseDown", x1, y1, MouseButtons.Left);
-            Mouse(Floor, "OnMouseMove", x2, y2, MouseButtons.Left);
-            Mouse(Floor, "OnMouseUp", x2, y2, MouseButtons.Left);
-        }
 
         /// <summary>An item of the planner's toolbar (or of one of its drop-downs) by name.</summary>
         protected ToolStripItem Tool(string name)
