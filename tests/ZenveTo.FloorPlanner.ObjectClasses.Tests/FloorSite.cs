@@ -114,6 +114,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             door.DoorWidth = widthFeet;
             door.DistanceFromLeft = fromLeftFeet;
             door.IsWindow = isWindow;
+            door.Style = DoorAndWindowTypes.Standard;
             return door;
         }
 
