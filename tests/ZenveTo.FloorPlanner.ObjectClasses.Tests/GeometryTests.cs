@@ -42,6 +42,20 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
         }
 
         [Fact]
+        public void DryingChamberKeepsCornersAFewPixelsApart()
+        {
+            IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            IrregularShape dining = _site.AddRoom(244, 104, 10f, 10f, "Dining");
+
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(kitchen);
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(dining);
+            DryingChamber chamber = _site.Manager.DryingChamberUtils.Complete();
+
+            // The step of 4 px where the rooms meet stays: two corners at (244, 100) and (244, 104).
+            Assert.Equal(8, chamber.Walls.Count);
+        }
+
+        [Fact]
         public void OpenRoomIsCompletedAlongItsNeighbour()
         {
             _site.AddRoom(100, 100, 12f, 12f, "Kitchen");
