@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -63,13 +64,10 @@ namespace TextCalc
                 // Adjacent operators or parentheses produce empty tokens, which fail IsNumeric and
                 // are skipped.
                 tokens = temp.Split(operators);
-                foreach (string item in tokens)
-                {
-                    // Each numeric token's text is replaced wherever it occurs in the string, so
-                    // "5.6+2" becomes "5.5+2", because 5 ft 6 in is 5.5 ft and 2 ft stays 2.
-                    if (IsNumeric(item, NumberStyles.AllowDecimalPoint))
-                        temp = temp.Replace(item, GetValFromHeight(item));
-                }
+                // Each numeric token is rewritten in its own place, so "5.6+2" becomes "5.5+2",
+                // because 5 ft 6 in is 5.5 ft and 2 ft stays 2; a token that also occurs inside
+                // another one, as 5.1 in 15.1, leaves the other untouched.
+                temp = Regex.Replace(temp, @"[^+\-*/()]+", m => IsNumeric(m.Value, NumberStyles.AllowDecimalPoint) ? GetValFromHeight(m.Value) : m.Value);
                 _actualInput = temp;
             }
         }

@@ -5,6 +5,22 @@ namespace WPFWindow
         BASIC,
         ENHANCED,
         ENHANCEDTEXT,
-        ENHANCEDTEXTWITHINSTRUCTIONS
+        ENHANCEDTEXTWITHINSTRUCTIONS,
+        Aero,
+        Alert,
+        Custom,
+        Default,
+        DialogWithOutTitleMessage,
+        Filled,
+        Info,
+        Inform,
+        Modal,
+        None,
+        Normal,
+        Popup,
+        Reason,
+        Std,
+        UnboundOnly,
+        Warning
     }
 }

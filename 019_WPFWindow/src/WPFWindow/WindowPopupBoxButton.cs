@@ -6,6 +6,9 @@ namespace WPFWindow
         OKCancel = 1,
         YesNoCancel = 3,
         YesNo = 4,
-        Custom = 6
+        Custom = 6,
+        Close = 7,
+        Ok = OK,
+        OkCancel = OKCancel
     }
 }

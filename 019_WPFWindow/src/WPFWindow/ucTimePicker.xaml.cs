@@ -55,6 +55,8 @@ namespace WPFWindow {
 					int mins = Convert.ToInt32(minutes);
 					if (amPm == "PM" && hrs < 12)
 						hrs += 12;
+					else if (amPm == "AM" && hrs == 12)
+						hrs = 0;
 					DateTime time = new DateTime(1, 1, 1, hrs, mins, 0);
 					return time;
 				} else {
