@@ -154,7 +154,9 @@ namespace WPFWindow
 
         /// <summary>
         /// Lays the box out and shows it modally over the window that holds owner (a window or
-        /// a control in one), or in the middle of the screen when there is none.
+        /// a control in one), or in the middle of the screen when there is none. The note box
+        /// shows when showNotes is true, when IsNoteMandatory, InputCaption or NoteMacros is set,
+        /// and for the styles that ask for a note (Reason, Custom, ENHANCEDTEXT...).
         /// </summary>
         private bool? ShowDialog(DependencyObject owner, string message, WindowPopupBoxButton buttons, MessageBoxImage image, DialogStyle style, bool showNotes)
         {
@@ -174,7 +176,8 @@ namespace WPFWindow
             }
 
             if (showNotes || IsNoteMandatory || InputCaption != null || NoteMacros != null
-                || style == DialogStyle.Reason || style == DialogStyle.ENHANCEDTEXT || style == DialogStyle.ENHANCEDTEXTWITHINSTRUCTIONS)
+                || style == DialogStyle.Reason || style == DialogStyle.Custom
+                || style == DialogStyle.ENHANCEDTEXT || style == DialogStyle.ENHANCEDTEXTWITHINSTRUCTIONS)
             {
                 pnlNotes.Visibility = Visibility.Visible;
                 if (InputCaption != null)
