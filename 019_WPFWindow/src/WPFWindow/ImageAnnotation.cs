@@ -30,11 +30,11 @@ namespace WPFWindow
         public string AnnotationId { get; set; }
 
         /// <summary>
-        /// The label's text.
+        /// The label's text, or what is being typed while it is open for typing.
         /// </summary>
         public string Text
         {
-            get { return _label.Text; }
+            get { return _canvas.Children.Contains(_editor) ? _editor.Text : _label.Text; }
             set
             {
                 _label.Text = value;
