@@ -119,7 +119,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 switch (floorObject.ObjectType)
                 {
-                    case FloorObjectType.ChamberArea:
+                    case FloorObjectType.IrregularShape:
                     case FloorObjectType.DryingChamber:
                         if (!SelectedObjects.Contains(floorObject))
                         {
@@ -209,7 +209,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     switch (floorObject.ObjectType)
                     {
-                        case FloorObjectType.ChamberArea:
+                        case FloorObjectType.IrregularShape:
                         case FloorObjectType.DryingChamber:
                         case FloorObjectType.Wall:
                             {
@@ -546,7 +546,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 List<BFPoint> visitedPoints = new List<BFPoint>();
                 CreateWallPoints(currentWall.Start, pointStack, walls, visitedPoints);
                 visitedPoints.Clear();
-                CreateWallPoints(currentWall.Start, pointStack, walls, visitedPoints);
+                CreateWallPoints(currentWall.End, pointStack, walls, visitedPoints);
             }
             catch (Exception ex) { ex.LogThis(); }
         }
