@@ -163,20 +163,23 @@ namespace ZenveTo.FloorPlanner.Tests
             Assert.Equal(2, Reloaded<IrregularShape>().Length);
         }
 
+        private static bool HasCorner(IrregularShape room, int x, int y)
+        {
+            return room.Walls.Any(w => (int)System.Math.Round(w.Start.X) == x && (int)System.Math.Round(w.Start.Y) == y);
+        }
+
         [Fact]
         public void RoomIsRotatedAndMirrored()
         {
             DrawRoom(new Point(100, 100), new Point(300, 100), new Point(100, 200));
             Click(150, 130);
-            RoomMenu("toolStripMenuItem4").PerformClick();
-            IrregularShape room = Reloaded<IrregularShape>().Single();
-            Assert.Contains(room.Walls, w => w.Start.DrawingPoint == new PointF(300, 200) || w.End.DrawingPoint == new PointF(300, 200));
-
-            Click(250, 130);
             RoomMenu("toolStripMenuItem2").PerformClick();
+            IrregularShape room = Reloaded<IrregularShape>().Single();
+            Assert.True(HasCorner(room, 250, 50) && HasCorner(room, 250, 250) && HasCorner(room, 150, 50));
+
+            RoomMenu("toolStripMenuItem5").PerformClick();
             room = Reloaded<IrregularShape>().Single();
-            room.CalculateMinAndMaxPoints(false);
-            Assert.Equal(100, (int)System.Math.Round(room.MaximumPoint.X - room.MinimumPoint.X));
+            Assert.True(HasCorner(room, 150, 50) && HasCorner(room, 150, 250) && HasCorner(room, 250, 50));
         }
 
         [Fact]
