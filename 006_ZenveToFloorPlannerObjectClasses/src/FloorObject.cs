@@ -1486,15 +1486,16 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
         }
 
-        /// <summary>Mirrors every corner (and the children) on the line through a point (vertical line for Horizontal).</summary>
+        /// <summary>Mirrors every corner (and the children) on the line through a point: the vertical line for
+        /// YAxis or Horizontal, the horizontal line for XAxis or Vertical; Both turns it about the point.</summary>
         public virtual void ApplyReflection(PointF reflectionPoint, Direction direction)
         {
             try
             {
                 foreach (BFPoint p in AllPoints(false))
                 {
-                    if (direction != Direction.Vertical) p.X = 2 * reflectionPoint.X - p.X;
-                    if (direction != Direction.Horizontal) p.Y = 2 * reflectionPoint.Y - p.Y;
+                    if (Wall.FlipsX(direction)) p.X = 2 * reflectionPoint.X - p.X;
+                    if (Wall.FlipsY(direction)) p.Y = 2 * reflectionPoint.Y - p.Y;
                 }
                 foreach (Wall wall in Walls)
                     wall.Side = Wall.ReflectSide(wall.Side, direction);

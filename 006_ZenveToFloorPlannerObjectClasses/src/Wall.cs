@@ -712,14 +712,26 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             return order[(((index + quarter) % 4) + 4) % 4];
         }
 
-        /// <summary>The side after mirroring across a vertical line (Horizontal), a horizontal one (Vertical), or both.</summary>
+        /// <summary>The side after mirroring across a vertical line (YAxis, Horizontal), a horizontal one (XAxis, Vertical), or both.</summary>
         internal static WallSide ReflectSide(WallSide side, Direction direction)
         {
-            if (direction != Direction.Vertical && (side == WallSide.Left || side == WallSide.Right))
+            if (FlipsX(direction) && (side == WallSide.Left || side == WallSide.Right))
                 side = OppositeSide(side);
-            if (direction != Direction.Horizontal && (side == WallSide.Top || side == WallSide.Bottom))
+            if (FlipsY(direction) && (side == WallSide.Top || side == WallSide.Bottom))
                 side = OppositeSide(side);
             return side;
+        }
+
+        /// <summary>Whether a mirror in this direction turns left into right (a mirror across the vertical line, the Y axis).</summary>
+        internal static bool FlipsX(Direction direction)
+        {
+            return direction == Direction.YAxis || direction == Direction.Horizontal || direction == Direction.Both;
+        }
+
+        /// <summary>Whether a mirror in this direction turns top into bottom (a mirror across the horizontal line, the X axis).</summary>
+        internal static bool FlipsY(Direction direction)
+        {
+            return direction == Direction.XAxis || direction == Direction.Vertical || direction == Direction.Both;
         }
 
         internal static float DistanceToSegment(PointF p, PointF a, PointF b)

@@ -154,8 +154,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.Equal("275,75 275,275 125,275 125,75", Outline(room));
             Assert.Equal(new[] { WallSide.Right, WallSide.Bottom, WallSide.Left, WallSide.Top }, room.Walls.Select(w => w.Side).ToArray());
 
-            room.ApplyReflection(new PointF(100, 0), Direction.Horizontal);
-            room.ResetWallPoisitions(Direction.Horizontal);
+            room.ApplyReflection(new PointF(100, 0), Direction.YAxis);
+            room.ResetWallPoisitions(Direction.YAxis);
             Assert.Equal("-75,75 -75,275 75,275 75,75", Outline(room));
             Assert.Equal(new[] { WallSide.Left, WallSide.Bottom, WallSide.Right, WallSide.Top }, room.Walls.Select(w => w.Side).ToArray());
             Assert.Equal(188f * 138f / 144f, room.Area.Dimension, 2);
