@@ -534,9 +534,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         /// <summary>
         /// Hit test: a door, window or other child on the point is selected first (when asked),
-        /// then a wall, then the floor inside. A wall of a room (when children are asked for)
-        /// gets the square-bracket helper, which is then the selected child; otherwise the wall
-        /// is selected in the object.
+        /// then a wall, then the floor inside. A wall is selected in the object, which stays the
+        /// selected object (its menu offers the wall's entries, Split among them); a wall of a
+        /// room (when children are asked for) also gets the square-bracket helper, which takes the
+        /// handles but is not the selected child.
         /// </summary>
         public bool Select(Point p, bool selectChildObjects)
         {
@@ -560,15 +561,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (wall != null)
                 {
                     SelectedWall = wall;
+                    Selected = true;
                     SquareBracket bracket = selectChildObjects && Closed && !Locked && !(this is DryingChamber) ? AddSquareBracketHelper(wall) : null;
-                    if (bracket == null)
-                        Selected = true;
-                    else
-                    {
-                        // the helper's handles live on the host surface
-                        if (ParentControl != null) bracket.Selected = true;
-                        SelectedChildObject = bracket;
-                    }
+                    // the helper's handles live on the host surface
+                    if (bracket != null && ParentControl != null) bracket.Selected = true;
                     return true;
                 }
                 if (Closed && IsPointInsideTheArea(point))

@@ -117,7 +117,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.Null(room.SelectedWall);
             Assert.True(room.Select(new Point(299, 175), true));
             Assert.Same(room.RightWall, room.SelectedWall);
-            Assert.IsType<SquareBracket>(room.SelectedChildObject);
+            Assert.Null(room.SelectedChildObject);
+            Assert.Single(room.ChildObjects.OfType<SquareBracket>());
             Assert.False(room.Select(new Point(500, 175), true));
         }
 
