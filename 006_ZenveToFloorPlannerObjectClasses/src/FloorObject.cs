@@ -87,8 +87,9 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         [Browsable(false)]
         public bool IsExists { get; set; }
 
+        /// <summary>True for a finished object (the planner saves and deletes only those); an outline being drawn or a template being placed is open.</summary>
         [Browsable(false)]
-        public bool Closed { get; set; }
+        public bool Closed { get; set; } = true;
 
         [Browsable(false)]
         public bool Locked { get; set; }

@@ -34,6 +34,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public IrregularShape(float zoomFactor)
         {
             ZoomFactor = zoomFactor;
+            Closed = false;
             Font = new Font("Verdana", 8, FontStyle.Bold);
             BackgroundColor = Color.White;
             AreaType = string.Empty;
