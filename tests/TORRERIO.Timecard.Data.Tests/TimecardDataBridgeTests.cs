@@ -15,46 +15,6 @@ using ZenveTo.Tests.Shared;
 namespace TORRERIO.Timecard.Data.Tests
 {
     /// <summary>
-    /// The master-service stand-in on a free loopback port, with a fresh copy of its data file.
-    /// </summary>
-    public class MasterServiceStandIn : IDisposable
-    {
-        public readonly string DataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-        public readonly MasterServiceHost Host;
-
-        public MasterServiceStandIn()
-        {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MasterServiceData.xml"), DataFile);
-            Host = MasterServiceHost.Start(FreePort(), DataFile);
-        }
-
-        public static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// The last request of the service that the stand-in recorded.
-        /// </summary>
-        public DataRow LastReceived(string service)
-        {
-            DataSet data = new DataSet();
-            data.ReadXml(DataFile, XmlReadMode.ReadSchema);
-            return data.Tables["Received"].Rows.Cast<DataRow>().Last(row => row["Service"].ToString() == service);
-        }
-
-        public void Dispose()
-        {
-            Host.Dispose();
-            File.Delete(DataFile);
-        }
-    }
-
-    /// <summary>
     /// The timecard jobs through TimecardDataBridge, on a fresh stand-in database and the stand-in master service.
     /// The stand-in refuses every licence, so the tests begin behind the log-in: they set the signed-in user themselves.
     /// </summary>

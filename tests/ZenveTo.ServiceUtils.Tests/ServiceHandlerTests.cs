@@ -7,50 +7,10 @@ using System.Net.Sockets;
 using MasterService;
 using Xunit;
 using ZenveTo.ServiceUtils;
+using ZenveTo.Tests.Shared;
 
 namespace ZenveTo.ServiceUtils.Tests
 {
-    /// <summary>
-    /// The master-service stand-in, hosted on a free loopback port with a fresh copy of its data file.
-    /// </summary>
-    public class MasterServiceStandIn : IDisposable
-    {
-        public readonly string DataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-        public readonly MasterServiceHost Host;
-
-        public MasterServiceStandIn()
-        {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MasterServiceData.xml"), DataFile);
-            Host = MasterServiceHost.Start(FreePort(), DataFile);
-        }
-
-        public static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// The last request that the stand-in recorded.
-        /// </summary>
-        public DataRow LastReceived()
-        {
-            DataSet data = new DataSet();
-            data.ReadXml(DataFile, XmlReadMode.ReadSchema);
-            DataTable received = data.Tables["Received"];
-            return received.Rows[received.Rows.Count - 1];
-        }
-
-        public void Dispose()
-        {
-            Host.Dispose();
-            File.Delete(DataFile);
-        }
-    }
-
     public class ServiceHandlerTests : IClassFixture<MasterServiceStandIn>
     {
         private readonly MasterServiceStandIn _standIn;
