@@ -61,7 +61,7 @@ namespace PAD.Install
             try
             {
                 SqlCommand cm = null;
-                FileInfo file = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, scriptfilename));
+                FileInfo file = new FileInfo(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), scriptfilename));
 
                 LogExtensions.LogThis(string.Format("Reading SQL File: {0}", file.Name));
 
