@@ -60,6 +60,7 @@ namespace MasterService
                 { "JOBS", r => Reply(true, string.Empty, Select("Jobs", row => Text(row, "LOSS_ID_NB") == r.Body.Trim())) },
                 { "JOBWOS", r => Reply(true, string.Empty, Select("WorkOrder", row => Text(row, "JOB_ID_NB") == r.Body.Trim())) },
                 { "TCACTS", Record },
+                { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
             };
             _dataFile = dataFile;

@@ -91,7 +91,7 @@ namespace TORRERIO.Timecard.Data.Tests
         }
 
         [Fact]
-        public void AddsWorkorderEmergencyWorkorderAndDefaultWorkorder()
+        public void AddsWorkorderEmergencyWorkorderAndDefaultWorkorderAndSyncsTheOneMadeOnTheDevice()
         {
             AddWorkorder(7001);
             Assert.True(_bridge.GetWorkorder(7001, "1001").IsExists);
@@ -108,6 +108,11 @@ namespace TORRERIO.Timecard.Data.Tests
             ServiceData queued = _bridge.UnProcessedServiceDatas.Single();
             Assert.Equal(Workorder.CON_FLYWO, new TopInfo(queued.Header).ServiceName);
             Assert.Contains(emergency.ClientId, queued.Body);
+
+            // The sync sends it, and it leaves the queue.
+            Assert.Empty(_bridge.SyncWithTorrerioServer());
+            Assert.Equal(0, _bridge.UnProcessedServiceDatas.Count);
+            Assert.Contains(emergency.ClientId, _server.LastReceived(Workorder.CON_FLYWO)["Body"].ToString());
         }
 
         [Fact]
