@@ -119,6 +119,8 @@ namespace TORRERIO.Timecard.Data.Tests
         public void ClockingInClocksOutOfOtherWorkordersAndQueuesEachAction()
         {
             Workorder first = AddWorkorder(7001), second = AddWorkorder(7002);
+            Assert.Null(_bridge.ClockMeOut(first.ClientId));
+            Assert.Equal(0, Count("CREWMEMBERS"));
 
             Assert.Equal(Timesheet.CON_CLOCK_IN, _bridge.ClockMeIn(first.ClientId).Action);
             Assert.Equal(Timesheet.CON_CLOCK_IN, _bridge.ClockMeIn(second.ClientId).Action);

@@ -209,7 +209,7 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
         public static Timesheet ClockOut(long memberId, string memberType, string memberName, long workorderId, string workorderClientId, GenericDataFactory dbFactory)
         {
-            return Add(memberId, memberType, memberName, workorderId, workorderClientId, dbFactory).ClockOut();
+            return Get(memberId, memberType, workorderClientId, dbFactory).ClockOut();
         }
 
         #endregion Static Methods
