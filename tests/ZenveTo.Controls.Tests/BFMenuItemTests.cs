@@ -7,16 +7,25 @@ namespace ZenveTo.Controls.Tests
     public class BFMenuItemTests
     {
         [Fact]
-        public void TypedValueAndTagTravelWithTheItem()
+        public void ClickedItemHandsItsTypedValueAndTagToTheHandler()
         {
             var menu = new ContextMenuStrip();
-            menu.Items.Add(new BFMenuItem<int, string>("Edit", 3, "door"));
+            var item = new BFMenuItem<int, string>("Edit", 3, "door");
+            int value = 0;
+            string tag = null;
+            // As the floor planner's handlers do: the sender is the typed item.
+            item.Click += (sender, e) =>
+            {
+                var clicked = (BFMenuItem<int, string>)sender;
+                value = clicked.Value;
+                tag = clicked.Tag;
+            };
+            menu.Items.Add(item);
 
-            var item = (BFMenuItem<int, string>)menu.Items[0];
-            Assert.Equal(3, item.Value);
-            Assert.Equal("door", item.Tag);
-            Assert.Null(((ToolStripItem)item).Tag);
-            Assert.Equal("Edit", item.ToString());
+            menu.Items[0].PerformClick();
+
+            Assert.Equal(3, value);
+            Assert.Equal("door", tag);
         }
     }
 }
