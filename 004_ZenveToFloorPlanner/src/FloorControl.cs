@@ -210,6 +210,7 @@ namespace ZenveTo.FloorPlanner
                     _dragControl.BackColor = Color.Red;
                     this.Controls.Add(_dragControl);
                     _dragControl.VisibleChanged += new EventHandler(DragControl_VisibleChanged);
+                    _dragControl.MouseUp += new MouseEventHandler(DragControl_MouseUp);
                 }
                 return _dragControl;
             }
@@ -220,6 +221,21 @@ namespace ZenveTo.FloorPlanner
             try
             {
                 ShowOrHideEditButton();
+            }
+            catch (Exception err)
+            {
+                err.LogThis();
+            }
+        }
+
+        /// <summary>
+        /// A move through the move handle only marks the moved objects dirty: they are stored once it is let go.
+        /// </summary>
+        private void DragControl_MouseUp(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                FloorPlanManager.SaveDirtyObjects(true);
             }
             catch (Exception err)
             {

@@ -416,8 +416,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         /// </summary>
         protected override void OnMouseUp(MouseEventArgs e)
         {
-            base.OnMouseUp(e);
             OnDragCompleted();
+            base.OnMouseUp(e);
         }
 
         /// <summary>
