@@ -601,6 +601,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 DrawingUtils.DrawObjects(Stairways, Graphics);
                 DrawingUtils.FillObjectWalls(IrregularShapes, Graphics);
                 DrawingUtils.FillObjectWalls(Stairways, Graphics);
+                if (ShowDryingChambers)
+                    DrawDryingChambers();
 
                 DrawingUtils.DrawObjects(Doors, Graphics);
                 DrawingUtils.DrawObjects(MissingWalls, Graphics);

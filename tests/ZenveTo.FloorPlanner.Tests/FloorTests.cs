@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ZenveTo.FloorPlanner.ObjectClasses;
@@ -87,6 +88,7 @@ namespace ZenveTo.FloorPlanner.Tests
             Tool("tsbDryingChamber").PerformClick();
 
             Assert.Single(Reloaded<DryingChamber>());
+            Assert.Equal(Color.AliceBlue.ToArgb(), Floor.BM.GetPixel(130, 210).ToArgb());
         }
     }
 }
