@@ -687,8 +687,19 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public override void ApplyReflection(System.Drawing.PointF reflectionPoint, Direction direction)
         {
             base.ApplyReflection(reflectionPoint, direction);
-            Degree = Degree + 180;
-            Degree = Degree % 360;
+            // A mirror along the wall turns the segment round: it runs forward again with the hinge at the other
+            // end (0 and 270, 90 and 180 swap), on the same face of the wall.
+            Wall wall = CurrentWall;
+            if (wall.ExternalStartPoint == wall.End)
+            {
+                PointF start = wall.Start.DrawingPoint;
+                wall.Start.X = wall.End.X;
+                wall.Start.Y = wall.End.Y;
+                wall.End.X = start.X;
+                wall.End.Y = start.Y;
+                Degree = (630 - Degree) % 360;
+            }
+            CalulateDistanceFromTopLeft();
         }
     }
 
