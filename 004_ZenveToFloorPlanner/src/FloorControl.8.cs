@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
@@ -528,6 +529,8 @@ namespace ZenveTo.FloorPlanner
                         AddLine((BFLine)floorObject, true);
                     else if (floorObject is ImageSource)
                         AddImage((ImageSource)floorObject, true);
+                    foreach (Door door in floorObject.ChildObjects.OfType<Door>().ToList())
+                        AddDoorOrWindow(floorObject, door, false);
                 }
 
                 AddToUndoList(pasted, UnDoTypes.CREATION);
