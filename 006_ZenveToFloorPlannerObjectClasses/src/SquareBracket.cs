@@ -365,7 +365,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 		}
 
 		[Browsable(false)]
-        public string MenuText
+        public override string MenuText
 		{
 			get
 			{
