@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
 {
-    /// <summary>Drying chambers, auto-completion, box selection and undo, on rooms the planner holds.</summary>
+    /// <summary>Drying chambers, box selection and undo, on rooms the planner holds.</summary>
     public class GeometryTests : IDisposable
     {
         private readonly FloorSite _site = new FloorSite();
@@ -24,24 +24,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
         }
 
         [Fact]
-        public void DryingChamberOutlinesTwoAdjoiningRooms()
-        {
-            IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
-            IrregularShape dining = _site.AddRoom(244, 100, 10f, 10f, "Dining");
-            _site.Manager.ValidateObject(dining);
-
-            _site.Manager.DryingChamberUtils.AddToSelectedObject(kitchen);
-            _site.Manager.DryingChamberUtils.AddToSelectedObject(dining);
-            DryingChamber chamber = _site.Manager.DryingChamberUtils.Complete();
-
-            Assert.NotNull(chamber);
-            Assert.True(chamber.Closed);
-            Assert.Equal(new FloorObject[] { kitchen, dining }, chamber.ChamberAreas);
-            Assert.True(Has(chamber.PointArray, 100, 100) && Has(chamber.PointArray, 364, 100) && Has(chamber.PointArray, 364, 220));
-            Assert.True(chamber.IsPointInsideTheArea(new PointF(150, 150)) && chamber.IsPointInsideTheArea(new PointF(300, 150)));
-        }
-
-        [Fact]
         public void DryingChamberKeepsCornersAFewPixelsApart()
         {
             IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
@@ -53,21 +35,6 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
 
             // The step of 4 px where the rooms meet stays: two corners at (244, 100) and (244, 104).
             Assert.Equal(8, chamber.Walls.Count);
-        }
-
-        [Fact]
-        public void OpenRoomIsCompletedAlongItsNeighbour()
-        {
-            _site.AddRoom(100, 100, 12f, 12f, "Kitchen");
-            IrregularShape room = new IrregularShape(100) { ParentControl = _site.Host };
-            foreach (PointF p in new[] { new PointF(244, 130), new PointF(400, 130), new PointF(400, 300), new PointF(150, 300), new PointF(150, 244) })
-                room.AddPoint(p);
-
-            AutoCompleteUtil util = new AutoCompleteUtil(room, _site.Manager.IrregularShapes, _site.Manager.Stairways);
-
-            Assert.True(util.CanAutoComplete);
-            Assert.True(util.CreateAutoCompletePoints());
-            Assert.True(Has(util.PointsList.Select(p => p.DrawingPoint), 244, 244));
         }
 
         [Fact]

@@ -151,9 +151,24 @@ namespace ZenveTo.FloorPlanner.Tests
         }
 
         [Fact]
+        public void RoomMovedByItsHandleIsStored()
+        {
+            AddRoom();
+            Click(170, 170);
+            Control handle = (Control)Floor.DragControl;
+            Mouse(handle, "OnMouseDown", 0, 0, MouseButtons.Left);
+            Mouse(handle, "OnMouseMove", 200, 50, MouseButtons.Left);
+            Mouse(handle, "OnMouseUp", 200, 50, MouseButtons.Left);
+
+            Assert.Equal(300, (int)Reloaded<IrregularShape>().Single().MinimumPoint.X);
+        }
+
+        [Fact]
         public void AllIsCopiedAndPasted()
         {
             AddRoom();
+            Tool("tsbDoor").PerformClick();
+            Click(150, 100);
             Click(700, 600, MouseButtons.Right);
             RoomMenu("Copy All").PerformClick();
             Tool("tsbPaste").PerformClick();
@@ -161,6 +176,7 @@ namespace ZenveTo.FloorPlanner.Tests
             Click(400, 100);
 
             Assert.Equal(2, Reloaded<IrregularShape>().Length);
+            Assert.Equal(2, Floor.FloorPlanManager.Doors.Count);
         }
 
         private static bool HasCorner(IrregularShape room, int x, int y)
@@ -180,6 +196,29 @@ namespace ZenveTo.FloorPlanner.Tests
             RoomMenu("toolStripMenuItem5").PerformClick();
             room = Reloaded<IrregularShape>().Single();
             Assert.True(HasCorner(room, 150, 50) && HasCorner(room, 150, 250) && HasCorner(room, 250, 50));
+        }
+
+        private static float[] Ends(Door door)
+        {
+            return new[] { door.CurrentWall.Start.X, door.CurrentWall.End.X }.Select(x => (float)System.Math.Round(x)).ToArray();
+        }
+
+        [Fact]
+        public void DoorOfAMirroredRoomStaysInItsWallSwingingInwardAtAnyZoom()
+        {
+            AddRoom();
+            Tool("tsbDoor").PerformClick();
+            Click(150, 100);
+            Click(170, 170);
+            RoomMenu("toolStripMenuItem5").PerformClick();
+            Door door = Floor.FloorPlanManager.Doors.Single();
+            Assert.Equal(new[] { 161f, 197f }, Ends(door));
+            // hinge at the other end, the leaf on the room's side of the wall
+            Assert.Equal(Angles.TwoSeventyDegree, door.Angle);
+            Assert.Equal(Angles.TwoSeventyDegree, Reloaded<Door>().Single().Angle);
+
+            ((ToolStripDropDownItem)Tool("tsddZoom")).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "200%").PerformClick();
+            Assert.Equal(new[] { 322f, 394f }, Ends(door));
         }
 
         [Fact]
