@@ -1,7 +1,8 @@
 /*
  * Example: the floor planner as the program hosts it. It does the host's part of 017's ucFloorPlanner and
- * no more: a fresh database (Database_Script.sql on the SQL Server stand-in) with one loss and one level,
- * the planner's database, its shapes list and menus, and the level loaded with Create(levelId).
+ * no more: a database (Database_Script.sql on the SQL Server stand-in, in one folder under the temp folder,
+ * made with one loss and one level on the first start and kept), the planner's database, its shapes list and
+ * menus, and the saved level loaded with Create(levelId).
  */
 using System;
 using System.Data;
@@ -21,11 +22,16 @@ namespace FloorPlanner.Example
         {
             Application.EnableVisualStyles();
 
-            GenericDataFactory dbFactory = CreateDatabase();
-            string lossId = Guid.NewGuid().ToString();
-            string levelId = Guid.NewGuid().ToString();
-            Insert(dbFactory, "Insert Into LOSS (GUID_TX, FRANID) Values (@Id, @Value)", lossId, "1");
-            Insert(dbFactory, "Insert Into DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) Values (@Id, @Value, 1)", levelId, lossId);
+            string folder = Path.Combine(Path.GetTempPath(), "floorplanner-example");
+            bool isNew = CreateDatabase(folder);
+            GenericDataFactory dbFactory = new GenericDataFactory("Data Source=" + folder + ";Initial Catalog=MICAWIN");
+            if (isNew)
+            {
+                string lossId = Guid.NewGuid().ToString();
+                Insert(dbFactory, "Insert Into LOSS (GUID_TX, FRANID) Values (@Id, @Value)", lossId, "1");
+                Insert(dbFactory, "Insert Into DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) Values (@Id, @Value, 1)", Guid.NewGuid().ToString(), lossId);
+            }
+            string levelId = Convert.ToString(dbFactory.ExecuteScalar("Select GUID_TX From DRY_LEVEL Where ACTIVE = 1"));
 
             ZenveToFloorPlanner planner = new ZenveToFloorPlanner();
             planner.Dock = DockStyle.Fill;
@@ -43,15 +49,21 @@ namespace FloorPlanner.Example
         }
 
         /// <summary>
-        /// A new database in a temporary folder, made from the program's script as 013 makes it.
+        /// Makes the database in the folder from the program's script as 013 makes it, when it does not exist yet;
+        /// true when it was made.
         /// </summary>
-        private static GenericDataFactory CreateDatabase()
+        private static bool CreateDatabase(string folder)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "floorplanner-" + Guid.NewGuid().ToString("N"));
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database_Script.sql"));
             using (IDbConnection connection = new GenericDataFactory("Data Source=" + folder + ";Initial Catalog=master").CreateConnection())
             {
                 connection.Open();
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "Select Count(*) From sys.databases Where name = 'MICAWIN'";
+                    if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                        return false;
+                }
                 foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
                 {
                     if (batch.Trim().Length == 0)
@@ -63,7 +75,7 @@ namespace FloorPlanner.Example
                     }
                 }
             }
-            return new GenericDataFactory("Data Source=" + folder + ";Initial Catalog=MICAWIN");
+            return true;
         }
 
         private static void Insert(GenericDataFactory dbFactory, string sql, string id, string value)
