@@ -157,7 +157,17 @@ GO
 CREATE TABLE [dbo].[USERS](
 	[USER_ID] [bigint] NOT NULL PRIMARY KEY,
 	[PRI_ACCT_CD] [nvarchar](50) NULL,
-	[FRANID] [nvarchar](50) NULL
+	[FRANID] [nvarchar](50) NULL,
+	[USER_NAME] [nvarchar](100) NULL,
+	[USER_PWD] [nvarchar](200) NULL,
+	[FIRST_NAME] [nvarchar](100) NULL,
+	[LAST_NAME] [nvarchar](100) NULL,
+	[EMAIL_ID] [nvarchar](200) NULL,
+	[PHONE_N] [nvarchar](50) NULL,
+	[FRAN_LIST] [nvarchar](max) NULL,
+	[USER_ACTIVE_IN] [bit] NULL,
+	[ACCESS_TOKEN] [nvarchar](max) NULL,
+	[ISLOCKED] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_MOISTURE_CONTENT](

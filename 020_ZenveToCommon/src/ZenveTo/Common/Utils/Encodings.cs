@@ -1,0 +1,27 @@
+using System;
+using System.Text;
+
+namespace ZenveTo.Common.Utils
+{
+    /// <summary>
+    /// Base64 text as the program stores some values (the user's password, contact details).
+    /// </summary>
+    public static class Encodings
+    {
+        /// <summary>
+        /// The UTF-8 bytes of the text in Base64; empty for null.
+        /// </summary>
+        public static string EncodeToBase64(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? string.Empty));
+        }
+
+        /// <summary>
+        /// The text whose UTF-8 bytes the Base64 value holds; empty for null or empty.
+        /// </summary>
+        public static string DecodeFrom64(this string encoded)
+        {
+            return string.IsNullOrEmpty(encoded) ? string.Empty : Encoding.UTF8.GetString(Convert.FromBase64String(encoded));
+        }
+    }
+}
