@@ -112,7 +112,9 @@ GO
 -- The program's tables that the floor-plan queries join (the columns those queries use).
 CREATE TABLE [dbo].[LOSS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
-	[FRANID] [nvarchar](50) NULL
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[LOSS_NM] [nvarchar](200) NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_LEVEL](

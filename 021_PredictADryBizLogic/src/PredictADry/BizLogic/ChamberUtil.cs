@@ -3,7 +3,7 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The part of DataManager for the drying chambers of a loss, their dehumidifiers and psychrometric logs; the screens that use it add its members.
     /// </summary>
-    public class ChamberUtil
+    public partial class ChamberUtil
     {
         public ChamberUtil(DataManager bridge)
         {

@@ -12,7 +12,7 @@ namespace PredictADry.BizLogic
     /// The program's data: the database (DBFactory), the master service (ServiceHandler) and the utilities of each
     /// part of the business logic, all on the same database. The first one made is the shared one (Bridge).
     /// </summary>
-    public class DataManager
+    public partial class DataManager
     {
         #region Constants
         /// <summary>

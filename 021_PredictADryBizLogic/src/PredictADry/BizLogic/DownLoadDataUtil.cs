@@ -3,7 +3,7 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The part of DataManager for the downloads of master data, franchise information and losses from the master service; the screens that use it add its members.
     /// </summary>
-    public class DownLoadDataUtil
+    public partial class DownLoadDataUtil
     {
         public DownLoadDataUtil(DataManager bridge)
         {

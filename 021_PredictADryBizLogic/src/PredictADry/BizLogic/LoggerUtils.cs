@@ -3,7 +3,7 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The part of DataManager for the program's own log of what the user did; the screens that use it add its members.
     /// </summary>
-    public class LoggerUtils
+    public partial class LoggerUtils
     {
         public LoggerUtils(DataManager bridge)
         {

@@ -3,7 +3,7 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The part of DataManager for moisture maps: points, readings and material contents; the screens that use it add its members.
     /// </summary>
-    public class MoistureMappingUtil
+    public partial class MoistureMappingUtil
     {
         public MoistureMappingUtil(DataManager bridge)
         {

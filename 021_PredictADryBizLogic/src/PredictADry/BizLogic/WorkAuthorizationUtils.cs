@@ -3,7 +3,7 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The part of DataManager for work authorizations: templates, manual data, signatures; the screens that use it add its members.
     /// </summary>
-    public class WorkAuthorizationUtils
+    public partial class WorkAuthorizationUtils
     {
         public WorkAuthorizationUtils(DataManager bridge)
         {

@@ -1,0 +1,20 @@
+using System.Globalization;
+
+namespace System
+{
+    /// <summary>
+    /// Checks of the texts that the screens read from their boxes.
+    /// </summary>
+    public static class DatesExtension
+    {
+        /// <summary>
+        /// True when the text is a number (in the user's or the invariant format).
+        /// </summary>
+        public static bool IsNumeric(this string text)
+        {
+            double value;
+            return double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out value)
+                || double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out value);
+        }
+    }
+}
