@@ -1,4 +1,7 @@
+using System;
 using System.Data;
+using System.Linq;
+using ZenveTo.Common.Utils;
 using ZenveTo.BaseClasses;
 using ZenveTo.DataLayer;
 using LossDataTable = PredictADry.BizLogic.PredictADryDataModel.LOSSDataTable;
@@ -50,6 +53,271 @@ namespace PredictADry.BizLogic
         public string LossName
         {
             get { return Row.GetDataRowColumnValue("LOSS_NM", string.Empty); }
+        }
+
+        /// <summary>
+        /// The loss's id in the program: its global id.
+        /// </summary>
+        public string LossId
+        {
+            get { return GlobalId; }
+        }
+
+        /// <summary>
+        /// The date of the loss as the screens show it; empty when none is set.
+        /// </summary>
+        public string LossDate
+        {
+            get { return Row.IsNull("LOSS_DT") ? string.Empty : Row.LOSS_DT.ToShortDateString(); }
+            set
+            {
+                DateTime date;
+                if (DateTime.TryParse(value, out date))
+                    Row.LOSS_DT = date;
+                else
+                    Row["LOSS_DT"] = DBNull.Value;
+            }
+        }
+
+        public string Claim
+        {
+            get { return Row.CLAIM_NB; }
+        }
+
+        public string Cause
+        {
+            get { return Row.CAUSE_TX; }
+        }
+
+        public string JobType
+        {
+            get { return Row.JOB_TYPE; }
+        }
+
+        public string ClaimSource
+        {
+            get { return Row.CLAIM_SOURCE; }
+        }
+
+        public string TimeZone
+        {
+            get { return Row.TIME_ZONE; }
+        }
+
+        public string InsuranceCompany
+        {
+            get { return Row.INSURANCE_NM; }
+        }
+
+        /// <summary>
+        /// The owner (the loss's contact); stored in Base64 when the loss's data is encrypted.
+        /// </summary>
+        public string OwnerName
+        {
+            get { return Decoded(Row.CONTACT_NM); }
+        }
+
+        public string Address
+        {
+            get { return Decoded(Row.ADDRESS_TX); }
+        }
+
+        public string PhoneNumber
+        {
+            get { return Decoded(Row.PHONE_NB); }
+        }
+
+        public string Country
+        {
+            get { return Row.ADDRESS_COUNTRY_NM; }
+        }
+
+        public bool IsDataEncrypted
+        {
+            get { return Row.ISDATAENCRYPTED; }
+        }
+
+        /// <summary>
+        /// The permissions and options of the loss (flags of Setting).
+        /// </summary>
+        public int Setting
+        {
+            get { return Row.SETTING; }
+            set { Row.SETTING = value; }
+        }
+
+        public bool IsMoldPresent
+        {
+            get { return Row.MOLD_PRESENT; }
+            set { Row.MOLD_PRESENT = value; }
+        }
+
+        /// <summary>
+        /// The mold note shown with the loss in the list.
+        /// </summary>
+        public string MoldNoteDisplay { get; set; }
+
+        /// <summary>
+        /// True while the loss is checked in the list (to download or delete it).
+        /// </summary>
+        public bool IsChecked { get; set; }
+
+        public bool IsLossLock
+        {
+            get { return Row.LOSS_LOCK; }
+        }
+
+        public bool IsExactimateLoss
+        {
+            get { return Row.EXACTIMATE_IN; }
+        }
+
+        /// <summary>
+        /// True when the loss has local changes that the server does not have.
+        /// </summary>
+        public bool Dirty
+        {
+            get { return Row.DIRTY; }
+        }
+
+        public bool ISSERVERUPDATEAVAILABLE
+        {
+            get { return Row.ISSERVERUPDATEAVAILABLE; }
+            set { Row.ISSERVERUPDATEAVAILABLE = value; }
+        }
+
+        /// <summary>
+        /// The server's version of the loss; 0 for a loss the server does not have.
+        /// </summary>
+        public long VERSION_ID_NB
+        {
+            get { return Row.VERSION_ID_NB; }
+        }
+
+        #region Dates
+        public DateTime? InsuredContactectedDate
+        {
+            get { return Date("INSURED_CONTACTED_DT"); }
+        }
+
+        public DateTime? FirstOnsiteDate
+        {
+            get { return Date("FIRST_ONSITE_DT"); }
+        }
+
+        public DateTime? InspectionDate
+        {
+            get { return Date("INSPECTION_DT"); }
+        }
+
+        public DateTime? TargetStartDate
+        {
+            get { return Date("TARGET_START_DT"); }
+        }
+
+        public DateTime? TargetCompletionDate
+        {
+            get { return Date("TARGET_COMPLETION_DT"); }
+        }
+
+        public DateTime? VendorReceivedDate
+        {
+            get { return Date("VENDOR_RECEIVED_DT"); }
+        }
+
+        public DateTime? DryOutDate
+        {
+            get { return Date("DRYOUT_DT"); }
+        }
+
+        public DateTime? CompletionDate
+        {
+            get { return Date("COMPLETION_DT"); }
+        }
+
+        public bool IsDryoutConfirmed
+        {
+            get { return Row.DRYOUT_CONFIRMED_IN; }
+        }
+
+        public bool InsuredContactedXASent
+        {
+            get { return Row.INSURED_CONTACTED_XA_SENT; }
+        }
+
+        public string InsuredContactedXAStatus
+        {
+            get { return Row.INSURED_CONTACTED_XA_STATUS; }
+        }
+
+        public string InsuredContactedXAStatusDt
+        {
+            get { return Row.INSURED_CONTACTED_XA_STATUS_DT; }
+        }
+
+        public bool InspectionXASent
+        {
+            get { return Row.INSPECTION_XA_SENT; }
+        }
+
+        public string InspectionXAStatus
+        {
+            get { return Row.INSPECTION_XA_STATUS; }
+        }
+
+        public string InspectionXAStatusDt
+        {
+            get { return Row.INSPECTION_XA_STATUS_DT; }
+        }
+
+        public bool JobStartedXASent
+        {
+            get { return Row.JOB_STARTED_XA_SENT; }
+        }
+
+        public string JobStartedXAStatus
+        {
+            get { return Row.JOB_STARTED_XA_STATUS; }
+        }
+
+        public string JobStartedXAStatusDt
+        {
+            get { return Row.JOB_STARTED_XA_STATUS_DT; }
+        }
+
+        public bool CompletionDateXASent
+        {
+            get { return Row.COMPLETION_XA_SENT; }
+        }
+
+        public string CompletionDateXAStatus
+        {
+            get { return Row.COMPLETION_XA_STATUS; }
+        }
+
+        public string CompletionDateXAStatusDt
+        {
+            get { return Row.COMPLETION_XA_STATUS_DT; }
+        }
+        #endregion
+
+        /// <summary>
+        /// The address, city, state and zip of the loss in one line, as a map search takes it.
+        /// </summary>
+        public string GetFullAddress()
+        {
+            return string.Join(", ", new[] { Address, Decoded(Row.ADDRESS_CITY_NM), (Decoded(Row.ADDRESS_STATE_NM) + " " + Decoded(Row.ADDRESS_ZIP_CD)).Trim(), Country }
+                .Where(part => !string.IsNullOrEmpty(part)));
+        }
+
+        private string Decoded(string value)
+        {
+            return IsDataEncrypted ? value.DecodeFrom64() : value;
+        }
+
+        private DateTime? Date(string column)
+        {
+            return Row.IsNull(column) ? (DateTime?)null : (DateTime)Row[column];
         }
     }
 }
