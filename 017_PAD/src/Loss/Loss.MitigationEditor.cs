@@ -1,6 +1,5 @@
 namespace PAD.Loss
 {
-    using PADViewModel.Loss;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
@@ -175,18 +174,18 @@ namespace PAD.Loss
         public SelectedLossEventArgs(string lossId,int loadedModule, MitigationModule module,GenericDataFactory dbFactory)
         {
             this.Module = module;
-            this.LoadedModule = (PredictADry.BizLogic.Module)loadedModule;
+            this.LoadedModule = (PAD.Loss.Module)loadedModule;
             this.SelectedLoss = new PredictADry.BizLogic.Loss(lossId, dbFactory);
         }
 
         public SelectedLossEventArgs(PredictADry.BizLogic.Loss loss, int loadedModule, MitigationModule module, GenericDataFactory dbFactory)
         {
             this.Module = module;
-            this.LoadedModule = (PredictADry.BizLogic.Module)loadedModule;
+            this.LoadedModule = (PAD.Loss.Module)loadedModule;
             this.SelectedLoss = loss;
         }
 
-        public PredictADry.BizLogic.Module LoadedModule { get; set; }
+        public PAD.Loss.Module LoadedModule { get; set; }
         public PredictADry.BizLogic.Loss SelectedLoss { get; set; }
 
         public ListBox List { get; set; }

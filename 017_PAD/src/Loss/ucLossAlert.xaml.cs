@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using PADViewModel;
-using PADViewModel.Shared;
 
 namespace PAD.Loss
 {

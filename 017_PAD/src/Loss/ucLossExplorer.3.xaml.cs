@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using ZenveTo.CommonUtils.Classes;
 using System.Linq;
 using PredictADry.BizLogic;
 
@@ -10,10 +9,7 @@ using PAD.DataAccessors;
 using ZenveTo.Common.Utils;
 using PADViewModel;
 using ZenveTo.ServiceUtils;
-using ZenveTo.ServiceUtils.DemotionCheckClasses;
-using PAD.Utilities;
 using PAD.Mitigation;
-using PAD.Managers;
 using WPFWindow;
 
 namespace PAD.Loss

@@ -1,11 +1,7 @@
-using BFSignatureControls;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using ZenveTo.FloorPlanner.DataUtil;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.Saves;
 using PADViewModel;
-using PredictADry.AssetTracking.BizLogic.Models;
-using PredictADry.AssetTracking.DataUtil;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,9 @@
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
-using ZenveTo.Drawing.Utils;
 using PAD.DataAccessors;
 using PAD.Mitigation;
-using PredictADry.AssetTracking.BizLogic;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.DataManager.Bridge;
+using static PredictADry.BizLogic.DataManager;
 using PredictADry.BizLogic.Services;
 using System;
 using System.Collections.Generic;
@@ -21,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using WPFWindow;
 using System.Windows.Media.Effects;
-using ZenveTo.Service.Utils;
 using System.Net;
 using System.Runtime.Remoting.Messaging;
 

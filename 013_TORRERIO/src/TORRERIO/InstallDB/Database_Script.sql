@@ -583,3 +583,12 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Losses (017 loss explorer): the steps of the mitigation workflow.
+CREATE TABLE [dbo].[WORKFLOW_STEP](
+	[PRIORITY] [int] NOT NULL,
+	[ACTION_LABEL] [nvarchar](100) NULL,
+	[SOURCEDESC] [nvarchar](200) NULL,
+	[DESTDESC] [nvarchar](200) NULL,
+	[TARGET_STATE_ID] [nvarchar](50) NULL
+)
+GO
