@@ -62,6 +62,11 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "GETLOSSES", DownloadLosses },
+                { "GETASSIGNEDLOSSES", r => LossData(Select("LOSS", row => Text(row, "ASSIGNED_USER") == r["UN"])) },
+                { "GETUPDATEDLOSSES", UpdatedLosses },
+                { "UPACTIONITEMS", Record },
+                { "SYNCEXTEQP", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -220,6 +225,43 @@ namespace MasterService
                     if (Text(row, criteria[i, 1]).IndexOf(Text(search, criteria[i, 0]), StringComparison.OrdinalIgnoreCase) < 0) return false;
                 return true;
             }));
+        }
+
+        /// <summary>
+        /// GETLOSSES: the franchise's losses of the ids in the body (a LOSS table of GUID_TX, or of LOSS_ID_NB), with their
+        /// contacts; refused when the server has none of them.
+        /// </summary>
+        private DataSet DownloadLosses(Request request)
+        {
+            DataSet body = new DataSet();
+            body.ReadXml(new StringReader(request.Body));
+            DataTable ids = body.Tables["LOSS"];
+            string idColumn = ids.Columns.Contains("GUID_TX") ? "GUID_TX" : "LOSS_ID_NB";
+            HashSet<string> wanted = new HashSet<string>(ids.Rows.Cast<DataRow>().Select(row => Text(row, idColumn)));
+            DataTable losses = Select("LOSS", row => Text(row, "FRANID") == request["FranId"] && wanted.Contains(Text(row, idColumn)));
+            return losses.Rows.Count == 0 ? Reply(false, "The loss is not on the server.") : LossData(losses);
+        }
+
+        /// <summary>
+        /// The losses with their contacts.
+        /// </summary>
+        private DataSet LossData(DataTable losses)
+        {
+            HashSet<string> guids = new HashSet<string>(losses.Rows.Cast<DataRow>().Select(row => Text(row, "GUID_TX")));
+            return Reply(true, string.Empty, losses, Select("CONTACT", row => guids.Contains(Text(row, "PARENT_ID_TX"))));
+        }
+
+        /// <summary>
+        /// GETUPDATEDLOSSES: of the losses in the body (GUID_TX and the device's VERSION_ID_NB), those whose version on the
+        /// server is newer.
+        /// </summary>
+        private DataSet UpdatedLosses(Request request)
+        {
+            DataSet body = new DataSet();
+            body.ReadXml(new StringReader(request.Body));
+            Dictionary<string, long> versions = body.Tables["LOSS"].Rows.Cast<DataRow>().ToDictionary(row => Text(row, "GUID_TX"), row => Convert.ToInt64(Text(row, "VERSION_ID_NB")));
+            DataTable updated = Select("LOSS", row => versions.ContainsKey(Text(row, "GUID_TX")) && Convert.ToInt64(Text(row, "VERSION_ID_NB")) > versions[Text(row, "GUID_TX")]);
+            return Reply(true, string.Empty, updated);
         }
 
         /// <summary>

@@ -376,6 +376,7 @@ namespace PAD.Loss
             CommonDataUtils.OverwriteLocalChanges = chkOverwriteData.IsChecked.Value || chkDeleteDownloadData.IsChecked.Value;
             if (IsDownloadAll)
             {
+                IsDownloadAll = false;
                 cpb.Visibility = Visibility.Visible;
                 DownloadSelectedLosses();
             }
@@ -464,13 +465,13 @@ namespace PAD.Loss
                     {
                         cpb.Visibility = Visibility.Visible;
                         IEnumerable<PredictADry.BizLogic.Loss> enumerableSelected = GetCheckedLosses();
-                        List<string> list = new List<string>();
                         List<string> franchiseId = new List<string>();
                         foreach (PredictADry.BizLogic.Loss l in enumerableSelected)
                         {
                             try
                             {
                                 _currentloss = l;
+                                List<string> list = new List<string>();
                                 list.Add(l.GlobalId);
                                 franchiseId.Add(l.FranId);
                                 Func<string, IEnumerable<string>, string, ReturnMessage<string, List<System.Exception>>> invoker = PADDataManager.DataUtil.LossExplorer.GetLosses;
@@ -501,7 +502,7 @@ namespace PAD.Loss
 
         /// <summary>
         /// Chooses between the single-loss branch and the checked-losses branch in
-        /// btnDownloadOk_Click. Both download buttons set it to true.
+        /// btnDownloadOk_Click. Both download buttons set it to true; the OK resets it.
         /// </summary>
         public bool IsDownloadAll { get => _isDownloadAll; set => _isDownloadAll = value; }
 

@@ -234,9 +234,9 @@ namespace PAD.Loss
                             {
                                 if (ServerUpdatedLossGuid.Equals(loss.GlobalId))
                                 {
+                                    loss.ISSERVERUPDATEAVAILABLE = true;
                                     if (!announceUpdates)
                                         announceUpdates = loss.ISSERVERUPDATEAVAILABLE;
-                                    loss.ISSERVERUPDATEAVAILABLE = true;
                                     loss.Save();
                                     break;
                                 }
@@ -448,16 +448,6 @@ namespace PAD.Loss
             if (!result.IsCompleted)
                 return;
 
-            this.Dispatcher.BeginInvoke((Action)delegate
-           {
-               MyLosses = null;
-               var losses = MyLosses;
-               ReloadLosses(losses);
-               ShowNoLossMsg();
-               PADDataManager.NeedMyLossReload = false;
-               OnInvokeMessage("Assigned losses has been successfully downloaded.", MessageSensitivity.InfoAlert);
-           });
-
             try
             {
                 var del = (result as AsyncResult).AsyncDelegate as Func<ReturnMessage<string>>;
@@ -467,6 +457,7 @@ namespace PAD.Loss
                 {
                     this.Dispatcher.BeginInvoke((Action)delegate
                     {
+                        MyLosses = null;
                         var losses = MyLosses;
                         ReloadLosses(losses);
                         ShowNoLossMsg();

@@ -592,3 +592,47 @@ CREATE TABLE [dbo].[WORKFLOW_STEP](
 	[TARGET_STATE_ID] [nvarchar](50) NULL
 )
 GO
+-- Losses (017 loss explorer): the contacts of a loss with their addresses and phones, and comments (the mold note).
+CREATE TABLE [dbo].[CONTACT](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CONTACT_TYPE] [nvarchar](100) NULL,
+	[CONTACT_NM] [nvarchar](500) NULL,
+	[CONTACT_EMAIL_TX] [nvarchar](500) NULL,
+	[CONTACT_REF_TYPE] [nvarchar](50) NULL,
+	[CONTACT_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[ADDRESS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[ADDRESS_TYPE] [nvarchar](100) NULL,
+	[ADDRESS_TX] [nvarchar](500) NULL,
+	[ADDRESS_CITY_NM] [nvarchar](200) NULL,
+	[ADDRESS_STATE_NM] [nvarchar](200) NULL,
+	[ADDRESS_ZIP_CD] [nvarchar](100) NULL,
+	[ADDRESS_COUNTRY_NM] [nvarchar](100) NULL,
+	[ADDRESS_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[PHONE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[PHONE_TYPE] [nvarchar](100) NULL,
+	[PHONE_NB] [nvarchar](100) NULL,
+	[PHONE_EXT] [nvarchar](50) NULL,
+	[PHONE_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[COMMENTS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[PARENT_TYPE] [nvarchar](50) NULL,
+	[PROJECT_ID_TX] [nvarchar](50) NULL,
+	[COMMENT_TX] [nvarchar](max) NULL,
+	[TIMESTAMP_DT] [datetime] NULL
+)
+GO
