@@ -1,4 +1,4 @@
-using PAD.DataAccessors.PADDataManager.DataUtil;
+using PAD.DataAccessors;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -10,7 +10,7 @@ namespace PAD.Loss
         {
             Style stlye = null;
             var group = item as CollectionViewGroup;
-            UserControl surface = (CommonDataUtils.CurrentSelectedModuleUI as UserControl);
+            UserControl surface = (PADDataManager.DataUtil.CommonDataUtils.CurrentSelectedModuleUI as UserControl);
             if (!group.IsBottomLevel)
             {
                 stlye = surface.FindResource("GroupHeaderStyleForFirstLevel") as Style;

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using System.Media;
 using System.Speech.Synthesis;
 using System.Speech.Recognition;
-using PADViewModel.Shared;
 using PAD.Mitigation;
 namespace PAD.Loss
 {

@@ -19,6 +19,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using WPFWindow;
 using System.Windows.Media.Effects;
+using ZenveTo.ServiceUtils;
 using System.Net;
 using System.Runtime.Remoting.Messaging;
 

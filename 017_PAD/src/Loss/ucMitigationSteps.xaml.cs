@@ -1,8 +1,4 @@
-using ZenveTo.DynamicForms;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 using PADViewModel;
-using PADViewModel.Shared;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;

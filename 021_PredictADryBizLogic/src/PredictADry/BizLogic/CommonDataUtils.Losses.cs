@@ -18,6 +18,11 @@ namespace PredictADry.BizLogic
         public Loss CurrentlySelectedLoss { get; set; }
 
         /// <summary>
+        /// The screen of the module being worked on, whose styles its lists use.
+        /// </summary>
+        public object CurrentSelectedModuleUI { get; set; }
+
+        /// <summary>
         /// Stores whether the loss has changes that the server does not have.
         /// </summary>
         public void ResetLossDirtyStatus(Loss loss, bool dirty)
