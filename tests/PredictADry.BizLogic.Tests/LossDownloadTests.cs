@@ -46,6 +46,15 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void TheFranchisesLossesAreSearchedByOwner()
+        {
+            ReturnMessage<DataTable> found = _data.LossExplorer.SearchServerLosses("", "smith", "", "");
+
+            Assert.True(found.Status);
+            Assert.Equal(new[] { "Smith flood" }, found.ReturnValue.Rows.Cast<DataRow>().Select(r => r["LOSS_NM"].ToString()));
+        }
+
+        [Fact]
         public void LocalChangesAreKeptUnlessTheUserChoosesToOverwriteThem()
         {
             Assert.True(_data.LossExplorer.GetLosses("1001", new[] { "G-701" }, "G").Status);

@@ -63,6 +63,27 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void ANewLossIsOfTheUsersFranchiseAndADeletedOneLeavesNothing()
+        {
+            PredictADry.GlobalShare.UserData.FranId = "F7";
+            Loss loss = _data.LossExplorer.NewLoss();
+            loss.Row.LOSS_NM = "New one";
+            loss.Save();
+            Contact owner = new Contact(loss.GlobalId, "Property Owner", _db);
+            owner.Save();
+            _data.LossExplorer.CurrentLossId = loss.GlobalId;
+
+            Loss read = _data.LossExplorer.GetLoss(loss.GlobalId);
+            Assert.Equal("F7", read.FranId);
+            Assert.Equal(DateTime.Today.ToShortDateString(), read.LossDate);
+
+            _data.LossExplorer.DeleteLoss(loss.GlobalId);
+            Assert.Empty(_data.LossExplorer.Losses);
+            Assert.Null(_data.LossExplorer.CurrentLoss);
+            Assert.False(new Contact(owner.GlobalId, _db).IsExists);
+        }
+
+        [Fact]
         public void EncryptedContactDetailsAreShownDecoded()
         {
             Loss loss = new Loss("L-E", _db);

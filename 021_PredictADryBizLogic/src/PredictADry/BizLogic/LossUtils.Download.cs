@@ -53,18 +53,23 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// Finds the loss of this name on the server (GETLOSS) and downloads it.
+        /// The losses of the user's franchise on the server whose name, owner, address and phone contain those given
+        /// (GETLOSS; an empty value matches all): their loss numbers (LOSS_ID_NB), names, owners, addresses and phones.
         /// </summary>
-        /// <returns>the global id of the loss stored</returns>
-        public ReturnMessage<string> GetLoss(string franId, string lossName, string primaryAccount)
+        public ReturnMessage<DataTable> SearchServerLosses(string lossName, string ownerName, string address, string phone)
         {
-            ReturnMessage<string> result = new ReturnMessage<string>();
+            return SearchServerLosses(null, null, lossName, ownerName, address, phone);
+        }
+
+        private ReturnMessage<DataTable> SearchServerLosses(string franId, string primaryAccount, string lossName, string ownerName, string address, string phone)
+        {
+            ReturnMessage<DataTable> result = new ReturnMessage<DataTable>();
             try
             {
                 DataTable search = new DataTable("lossInfo");
                 foreach (string column in new[] { "lnm", "onm", "add", "ph" })
                     search.Columns.Add(column);
-                search.Rows.Add(lossName.Trim(), string.Empty, string.Empty, string.Empty);
+                search.Rows.Add((lossName ?? string.Empty).Trim(), (ownerName ?? string.Empty).Trim(), (address ?? string.Empty).Trim(), (phone ?? string.Empty).Trim());
 
                 ServiceHandlerUtil service = NewServiceHandler("GETLOSS");
                 if (!string.IsNullOrEmpty(franId))
@@ -74,21 +79,7 @@ namespace PredictADry.BizLogic
                 service.Body = new DataString(search, XmlWriteMode.IgnoreSchema).ToString();
                 result.Status = service.ProcessService();
                 result.TextMessage = service.Message;
-                if (!result.Status)
-                    return result;
-
-                DataRow found = service.ReturnDataset.Tables.Contains("losses") ? service.ReturnDataset.Tables["losses"].Rows.Cast<DataRow>()
-                    .OrderByDescending(row => string.Equals(row["LOSS_NM"].ToString().Trim(), lossName.Trim(), StringComparison.OrdinalIgnoreCase)).FirstOrDefault() : null;
-                if (found == null)
-                {
-                    result.Status = false;
-                    result.TextMessage = string.Format("The loss {0} is not on the server.", lossName);
-                    return result;
-                }
-                ReturnMessage<string, List<Exception>> download = GetLosses(franId, new[] { found["LOSS_ID_NB"].ToString() }, string.Empty);
-                result.Status = download.Status && !string.IsNullOrEmpty(download.ReturnValue);
-                result.TextMessage = download.TextMessage;
-                result.ReturnValue = download.ReturnValue;
+                result.ReturnValue = service.ReturnDataset.Tables.Contains("losses") ? service.ReturnDataset.Tables["losses"] : new DataTable("losses");
             }
             catch (Exception ex)
             {
@@ -96,6 +87,34 @@ namespace PredictADry.BizLogic
                 result.Status = false;
                 result.TextMessage = ex.Message;
             }
+            return result;
+        }
+
+        /// <summary>
+        /// Finds the loss of this name on the server (GETLOSS) and downloads it.
+        /// </summary>
+        /// <returns>the global id of the loss stored</returns>
+        public ReturnMessage<string> GetLoss(string franId, string lossName, string primaryAccount)
+        {
+            ReturnMessage<string> result = new ReturnMessage<string>();
+            ReturnMessage<DataTable> search = SearchServerLosses(franId, primaryAccount, lossName, null, null, null);
+            result.Status = search.Status;
+            result.TextMessage = search.TextMessage;
+            if (!result.Status)
+                return result;
+
+            DataRow found = search.ReturnValue.Rows.Cast<DataRow>()
+                .OrderByDescending(row => string.Equals(row["LOSS_NM"].ToString().Trim(), lossName.Trim(), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            if (found == null)
+            {
+                result.Status = false;
+                result.TextMessage = string.Format("The loss {0} is not on the server.", lossName);
+                return result;
+            }
+            ReturnMessage<string, List<Exception>> download = GetLosses(franId, new[] { found["LOSS_ID_NB"].ToString() }, string.Empty);
+            result.Status = download.Status && !string.IsNullOrEmpty(download.ReturnValue);
+            result.TextMessage = download.TextMessage;
+            result.ReturnValue = download.ReturnValue;
             return result;
         }
 

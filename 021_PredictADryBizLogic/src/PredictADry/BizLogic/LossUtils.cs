@@ -1,4 +1,7 @@
 
+using System;
+using PredictADry.GlobalShare;
+
 namespace PredictADry.BizLogic
 {
     /// <summary>
@@ -65,6 +68,30 @@ namespace PredictADry.BizLogic
         public Loss GetLoss(string lossId)
         {
             return new Loss(lossId, Bridge.DBFactory);
+        }
+
+        /// <summary>
+        /// A new loss of the signed-in user's franchise and primary account, dated today, not yet saved.
+        /// </summary>
+        public Loss NewLoss()
+        {
+            Loss loss = new Loss(Guid.NewGuid().ToString(), Bridge.DBFactory);
+            loss.Row.FRANID = UserData.FranId ?? string.Empty;
+            loss.Row.PRI_ACCT_CD = UserData.PrimaryAccount ?? string.Empty;
+            loss.Row.LOSS_DT = DateTime.Today;
+            return loss;
+        }
+
+        /// <summary>
+        /// Deletes the loss of this global id with its contacts, their addresses and phones; it is no longer current.
+        /// </summary>
+        public void DeleteLoss(string lossId)
+        {
+            GetLoss(lossId).Remove();
+            DataManager.DeleteOrphanRows(Bridge.DBFactory);
+            if (lossId == CurrentLossId)
+                CurrentLossId = null;
+            _losses = null;
         }
         #endregion
     }
