@@ -117,6 +117,14 @@ namespace PredictADry.BizLogic
             get { return Decoded(Row.CONTACT_NM); }
         }
 
+        /// <summary>
+        /// The owner's e-mail address.
+        /// </summary>
+        public string Email
+        {
+            get { return Decoded(Row.CONTACT_EMAIL_TX); }
+        }
+
         public string Address
         {
             get { return Decoded(Row.ADDRESS_TX); }
