@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using Xunit;
 using ZenveTo.Common.Utils;
@@ -81,6 +82,26 @@ namespace PredictADry.BizLogic.Tests
             Assert.Empty(_data.LossExplorer.Losses);
             Assert.Null(_data.LossExplorer.CurrentLoss);
             Assert.False(new Contact(owner.GlobalId, _db).IsExists);
+        }
+
+        [Fact]
+        public void AMitigationFileIsImported()
+        {
+            DataSet file = new DataSet("Mitigation");
+            DataTable loss = file.Tables.Add("LOSS");
+            loss.Columns.Add("GUID_TX");
+            loss.Columns.Add("LOSS_NM");
+            loss.Columns.Add("VERSION_ID_NB");
+            loss.Rows.Add("L-F", "From a file", "2");
+            string path = System.IO.Path.GetTempFileName();
+            file.WriteXml(path);
+
+            ReturnMessage<string> result = _data.LossExplorer.SaveDownloadMitigationFile(path, null);
+
+            Assert.True(result.Status, result.TextMessage);
+            Assert.Equal("L-F", result.ReturnValue);
+            Assert.Equal(2, _data.LossExplorer.GetLoss("L-F").VERSION_ID_NB);
+            Assert.False(_data.LossExplorer.SaveDownloadMitigationFile(string.Empty, string.Empty).Status);
         }
 
         [Fact]

@@ -96,11 +96,6 @@ namespace PAD.Loss
         public string LossId { get; set; }
 
         /// <summary>
-        /// The losses of the list, as filtered; null until the list is read.
-        /// </summary>
-        public IEnumerable<PredictADry.BizLogic.Loss> MyLosses { get; set; }
-
-        /// <summary>
         /// The losses found by the last search.
         /// </summary>
         public List<PredictADry.BizLogic.Loss> SearchList { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using PredictADry.BizLogic.Services;
 using ZenveTo.ServiceUtils;
@@ -115,6 +116,47 @@ namespace PredictADry.BizLogic
             result.Status = download.Status && !string.IsNullOrEmpty(download.ReturnValue);
             result.TextMessage = download.TextMessage;
             result.ReturnValue = download.ReturnValue;
+            return result;
+        }
+
+        /// <summary>
+        /// Imports a mitigation file (the tables of a loss, as the server sends them, in DataSet XML): keeps a copy in the
+        /// folder and stores its losses as a download does.
+        /// </summary>
+        /// <returns>the global id of the loss imported</returns>
+        public ReturnMessage<string> SaveDownloadMitigationFile(string filePath, string folder)
+        {
+            ReturnMessage<string> result = new ReturnMessage<string>();
+            try
+            {
+                if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+                {
+                    result.TextMessage = "No mitigation file was chosen.";
+                    return result;
+                }
+                if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
+                {
+                    string copy = Path.Combine(folder, Path.GetFileName(filePath));
+                    if (!string.Equals(Path.GetFullPath(copy), Path.GetFullPath(filePath), StringComparison.OrdinalIgnoreCase))
+                        File.Copy(filePath, copy, true);
+                }
+                DataSet data = new DataSet();
+                data.ReadXml(filePath);
+                List<Exception> errors = new List<Exception>();
+                List<string> imported = ImportLossData(data, errors);
+                result.Status = imported.Count > 0;
+                result.ReturnValue = imported.FirstOrDefault();
+                result.TextMessage = result.Status ? "The loss has been imported." : "The file holds no loss to import.";
+                if (errors.Count > 0)
+                    result.ExceptionMessage = errors[0].ToString();
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                result.Status = false;
+                result.TextMessage = "The mitigation file could not be imported.";
+                result.ExceptionMessage = ex.ToString();
+            }
             return result;
         }
 

@@ -17,6 +17,14 @@ namespace ZenveTo.Common.Utils
         }
 
         /// <summary>
+        /// The UTF-8 bytes of the text in Base64, nothing more (for a value carried in a web address).
+        /// </summary>
+        public static string EncodeToBase64Only(string text)
+        {
+            return EncodeToBase64(text);
+        }
+
+        /// <summary>
         /// The text whose UTF-8 bytes the Base64 value holds; empty for null or empty.
         /// </summary>
         public static string DecodeFrom64(this string encoded)
