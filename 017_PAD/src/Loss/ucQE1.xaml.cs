@@ -28,11 +28,11 @@ namespace PAD.Loss
     /// <summary>
     /// Interaction logic for ucQE1.xaml
     /// </summary>
-    public partial class ucQE1 : UserControl, ILoss, IUpdateStatus,IUpdateAlert
+    public partial class ucQE : UserControl, ILoss, IUpdateStatus,IUpdateAlert
     {
 
         #region Constructor
-        public ucQE1()
+        public ucQE()
         {
             InitializeComponent();
 
@@ -42,11 +42,20 @@ namespace PAD.Loss
             if (dictionary != null)
                 this.Resources.MergedDictionaries.Add(dictionary);
         }
+
+        /// <summary>
+        /// Opens on the moisture readings when the reading type is 1, as the moisture-mapping screen asks.
+        /// </summary>
+        public ucQE(int readingType) : this()
+        {
+            _showMoistureReadings = readingType == 1;
+        }
         #endregion
 
         #region Class Variables
         private QEModel Model { get; set; }
         private TextBox txt;
+        private bool _showMoistureReadings;
         #endregion
 
         #region Properties
@@ -118,6 +127,8 @@ namespace PAD.Loss
                 omodel.PropertyChanged += new PropertyChangedEventHandler(omodel_PropertyChanged);
                 this.DataContext = omodel;
                 this.Model = omodel;
+                if (_showMoistureReadings)
+                    this.Model.IsLogReading = false;
 
                 //Initialize Data and define the process for layout workaround.
                 this.Model.LoadInitialData();
@@ -819,12 +830,6 @@ namespace PAD.Loss
             spAddLogDetails.Visibility = Visibility.Visible;
             btnCancelAddNew.Visibility = Visibility.Visible;
             spAddNew.Visibility = Visibility.Visible;
-            string tseldatetime = Model.SelectedDateTime;
-            if (!string.IsNullOrEmpty(tseldatetime))
-            {
-                Model.CreateNewTrip(tseldatetime);
-                Model.AllLogDetailsView.Refresh();
-            }
         }
         private void btnAddNew_Click(object sender, RoutedEventArgs e)
         {
