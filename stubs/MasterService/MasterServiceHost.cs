@@ -65,8 +65,6 @@ namespace MasterService
                 { "GETLOSSES", DownloadLosses },
                 { "GETASSIGNEDLOSSES", r => LossData(Select("LOSS", row => Text(row, "ASSIGNED_USER") == r["UN"])) },
                 { "GETUPDATEDLOSSES", UpdatedLosses },
-                { "UPACTIONITEMS", Record },
-                { "SYNCEXTEQP", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
