@@ -138,7 +138,24 @@ CREATE TABLE [dbo].[DRY_CHAMBER](
 	[GUID_TX] [nvarchar](50) NULL,
 	[PARENT_ID_TX] [nvarchar](50) NULL,
 	[COLOR] [nvarchar](50) NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[LOSS_ID_NB] [bigint] NULL,
+	[CHAMBER_NM] [nvarchar](100) NULL,
+	[CHAMBER_DESC] [nvarchar](500) NULL,
+	[DRYOUT_CONFIRM_IN] [bit] NULL,
+	[DRYOUT_TS] [datetime] NULL,
+	[BC_INDEX] [float] NULL,
+	[BC_FACTOR] [float] NULL,
+	[BOD_INDEX] [float] NULL,
+	[BOD_FACTOR] [float] NULL,
+	[HVAC_INDEX] [float] NULL,
+	[HVAC_FACTOR] [float] NULL,
+	[TBE_INDEX] [float] NULL,
+	[TBE_FACTOR] [float] NULL,
+	[WC_INDEX] [float] NULL,
+	[WEATHER_FACTOR] [float] NULL,
+	[CLASS_FACTOR] [float] NULL,
+	[DTL_DEHHU_CALC] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_CHAMBER_AREA](
@@ -200,7 +217,9 @@ CREATE TABLE [dbo].[DRY_LOG](
 	[LOSS_GUID_TX] [nvarchar](50) NULL,
 	[CHAMBER_GUID_TX] [nvarchar](50) NULL,
 	[LOG_TYPE] [nvarchar](5) NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[LOG_NM] [nvarchar](100) NULL,
+	[IS_REMOVED] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_LOG_DETAIL](
@@ -212,7 +231,10 @@ CREATE TABLE [dbo].[DRY_LOG_DETAIL](
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
 	[TRIPID] [bigint] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[GD_DC] [float] NULL,
+	[DEHU_ID_NB] [bigint] NULL,
+	[DEHU_READING] [float] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
@@ -224,7 +246,10 @@ CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
 	[TRIPID] [bigint] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[GD_DC] [float] NULL,
+	[DEHU_ID_NB] [bigint] NULL,
+	[DEHU_READING] [float] NULL
 )
 GO
 -- The rules and their messages (007 MitigationExceptionUtil): a rule with a FRANID applies to that franchise only.
@@ -514,5 +539,40 @@ GO
 CREATE TABLE [dbo].[ServerDate](
 	[ClientId] [nvarchar](100) NOT NULL PRIMARY KEY,
 	[TimeStamp] [datetime] NULL
+)
+GO
+-- Drying chambers and psychrometric logs (021 ChamberUtil): the dehumidifiers placed on dehumidifier logs (a log
+-- keeps each one it had; the latest is the current one), the franchise's dehumidifier models (LGR), and the factors
+-- of the dehumidifier calculation (DEHU_FACTOR CLASS by the chamber's highest class, WEATHER by weather and tightness).
+CREATE TABLE [dbo].[DRY_DEHU](
+	[DEHU_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[LOG_GUID_TX] [nvarchar](50) NULL,
+	[LGR_ID_NB] [bigint] NULL,
+	[LGR_NM] [nvarchar](100) NULL,
+	[DEHU_LABEL] [nvarchar](100) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[START_READING] [float] NULL,
+	[END_READING] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[LGR_HUMIDITY](
+	[LGR_ID_NB] [bigint] NOT NULL PRIMARY KEY,
+	[LGR_NM] [nvarchar](100) NULL,
+	[AHAM_NB] [bigint] NULL,
+	[TEMP1] [real] NULL,
+	[TEMP2] [real] NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
+	[DEHU_FACTOR] [nvarchar](20) NOT NULL,
+	[FACTOR_ITEM_ID] [int] NOT NULL,
+	[FACTOR_ITEM_NM] [nvarchar](100) NULL,
+	[FACTOR_ITEM_VALUE] [float] NULL,
+	[ACTIVE] [bit] NULL
 )
 GO
