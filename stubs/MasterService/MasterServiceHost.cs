@@ -62,6 +62,7 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "UPXADATE", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

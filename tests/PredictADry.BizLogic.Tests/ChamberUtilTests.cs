@@ -171,6 +171,10 @@ namespace PredictADry.BizLogic.Tests
             Chamber stored = _chambers.GetChambers(MoistureSite.Loss).Single();
             Assert.True(stored.IsDryoutConfirmed);
             Assert.Equal(new DateTime(2026, 12, 2, 17, 0, 0), DateTime.Parse(stored.DryoutTimestamp));
+            Loss loss = new Loss(MoistureSite.Loss, _site.Db);
+            Assert.True(loss.IsDryoutConfirmed);
+            Assert.Equal(new DateTime(2026, 12, 2, 17, 0, 0), loss.DryOutDate);
+            Assert.False(new Loss("L2", _site.Db).IsDryoutConfirmed);
         }
     }
 }

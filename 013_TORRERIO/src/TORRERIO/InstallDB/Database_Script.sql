@@ -576,3 +576,21 @@ CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- The dates of a loss (021 PadDate), one row per date code, with their upload to XactAnalysis (TP_STATUS P pending, S sent).
+CREATE TABLE [dbo].[PAD_DATE](
+	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
+	[DT_CD] [nvarchar](5) NOT NULL,
+	[DT_NM] [nvarchar](100) NULL,
+	[DT_TS] [datetime] NULL,
+	[IS_TP_TS] [bit] NULL,
+	[DT_LAT] [nvarchar](50) NULL,
+	[DT_LON] [nvarchar](50) NULL,
+	[TP_STATUS] [nvarchar](5) NULL,
+	[TP_UPDATE_TS] [datetime] NULL,
+	[ACTIVE] [bit] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL
+)
+GO

@@ -1,0 +1,36 @@
+using System;
+
+namespace PredictADry.BizLogic
+{
+    public partial class LossUtils
+    {
+        /// <summary>
+        /// Stores the dates of the loss (PadDate, by code); a date left empty is cleared.
+        /// </summary>
+        public void SaveDates(string lossId, DateTime? insuredContactedDate, DateTime? firstOnsiteDate, DateTime? inspectionDate, DateTime? lossDate,
+            DateTime? targetStartDate, DateTime? targetCompletionDate, DateTime? vendorReceivedDate, DateTime? dryoutConfirmDate, DateTime? completionDate)
+        {
+            SaveDate(lossId, Loss.CON_DATE_INSURED_CONTACTED, "InsuredContacted Date", insuredContactedDate);
+            SaveDate(lossId, Loss.CON_DATE_FIRST_ONSITE, "Start Date", firstOnsiteDate);
+            SaveDate(lossId, Loss.CON_DATE_INSPECTION, "Inspection Date", inspectionDate);
+            SaveDate(lossId, Loss.CON_DATE_LOSS, "Loss Date", lossDate);
+            SaveDate(lossId, Loss.CON_DATE_TARGET_START, "Target Start Date", targetStartDate);
+            SaveDate(lossId, Loss.CON_DATE_TARGET_COMPLETION, "Target Completion Date", targetCompletionDate);
+            SaveDate(lossId, Loss.CON_DATE_VENDOR_RECEIVED, "Vendor Received Date", vendorReceivedDate);
+            SaveDate(lossId, Loss.CON_DATE_DRYOUT, "Dryout Confirm Date", dryoutConfirmDate);
+            SaveDate(lossId, Loss.CON_DATE_COMPLETION, "Completion Date", completionDate);
+        }
+
+        private void SaveDate(string lossId, string code, string name, DateTime? date)
+        {
+            PadDate padDate = new PadDate(lossId, code, Bridge.DBFactory);
+            if (padDate.NewRow && !date.HasValue)
+                return;
+            padDate.Name = name;
+            padDate.Active = date.HasValue;
+            padDate.TimeStamp = date.HasValue ? date.Value.ToString() : string.Empty;
+            padDate.IsMaintainUpdateAndCreationUserInfo = true;
+            padDate.Save();
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Data;
+using Xunit;
+using ZenveTo.DataLayer;
+using ZenveTo.Tests.Shared;
+
+namespace PredictADry.BizLogic.Tests
+{
+    /// <summary>
+    /// The dates of a loss as the dates screen saves them, and their upload to XactAnalysis through the stand-in
+    /// master service.
+    /// </summary>
+    public class LossDatesTests : IClassFixture<MasterServiceStandIn>
+    {
+        private readonly MasterServiceStandIn _server;
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+
+        public LossDatesTests(MasterServiceStandIn server)
+        {
+            _server = server;
+            _data = new DataManager(_db);
+            _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID) VALUES ('L9', 'F1')");
+        }
+
+        [Fact]
+        public void DatesAreSavedClearedAndAnInsuredContactIsUploaded()
+        {
+            DateTime contacted = new DateTime(2026, 12, 1, 10, 30, 0);
+            DateTime lossDate = new DateTime(2026, 11, 30, 22, 0, 0);
+            _data.LossExplorer.SaveDates("L9", contacted, contacted.AddHours(2), null, lossDate, null, null, null, null, null);
+
+            Loss loss = new Loss("L9", _db);
+            Assert.Equal(contacted, loss.InsuredContactectedDate);
+            Assert.Equal(contacted.AddHours(2), loss.FirstOnsiteDate);
+            Assert.Null(loss.InspectionDate);
+            Assert.Equal(lossDate, Convert.ToDateTime(loss.LossDate));
+
+            _data.LossExplorer.SaveDates("L9", null, contacted.AddHours(3), null, lossDate, null, null, null, null, null);
+            loss = new Loss("L9", _db);
+            Assert.Null(loss.InsuredContactectedDate);
+            Assert.Equal(contacted.AddHours(3), loss.FirstOnsiteDate);
+
+            ReturnMessage<bool> upload = _data.DownLoadDataUtil.UploadXADateData("L9", Loss.CON_DATE_INSURED_CONTACTED);
+            Assert.True(upload.Status, upload.TextMessage);
+            DataSet body = new DataSet();
+            body.ReadXml(new System.IO.StringReader(_server.LastReceived("UPXADATE")["Body"].ToString()));
+            Assert.Equal("L9", body.Tables["xadate"].Rows[0]["lid"]);
+            Assert.Equal("ID", body.Tables["xadate"].Rows[0]["cd"]);
+        }
+    }
+}
