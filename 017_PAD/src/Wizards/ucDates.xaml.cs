@@ -3,11 +3,8 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Windows;
 using PAD.DataAccessors;
-using PAD.DataAccessors.PADDataManager.DataUtil;
-using PAD.DataAccessors.PADDataManager.DataUtil.WSFactory;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic.Services;
 using WPFWindow;
 
@@ -23,7 +20,7 @@ namespace PAD.Wizards
             this.InitializeComponent();
             ResourceDictionary d = Utils.GetStyleResource();
             if (d != null) this.Resources.MergedDictionaries.Add(d);
-            this.DisableValidation = CommonDataUtils.DateValidation;
+            this.DisableValidation = PADDataManager.DataUtil.CommonDataUtils.DateValidation;
         }
 
         #region private fields
@@ -157,7 +154,7 @@ namespace PAD.Wizards
         private bool IsDateSLAValid()
         {
             DataTable wsData = null;
-             wsData = CommonDataUtils.GetDateSLAForLoss(this.Loss.GlobalId);
+             wsData = PADDataManager.DataUtil.CommonDataUtils.GetDateSLAForLoss(this.Loss.GlobalId);
             
             foreach(DataRow dataRow in wsData.Rows)
             {
@@ -189,7 +186,7 @@ namespace PAD.Wizards
 
                     if (tempCode1.IsDate() && tempCode2.IsDate())
                     {
-                        SLAResult = CommonDataUtils.IsDateSLARuleValid(tempCode1, tempCode2, value);
+                        SLAResult = PADDataManager.DataUtil.CommonDataUtils.IsDateSLARuleValid(tempCode1, tempCode2, value);
                     }
                 }
                 catch 
@@ -212,7 +209,7 @@ namespace PAD.Wizards
                         if (!string.IsNullOrEmpty(popup.Notes))
                         {
                             string tempResult = string.Empty;
-                            CommonDataUtils.AddComment(ruleId, code, this.Loss.GlobalId, popup.Notes);
+                            PADDataManager.DataUtil.CommonDataUtils.AddComment(ruleId, code, this.Loss.GlobalId, popup.Notes);
                         }
                         else
                         {
@@ -456,7 +453,7 @@ namespace PAD.Wizards
             IsSavedWithErrors = false;
 
             #region Get Date values
-            DateTime? eqpStartDate = CommonDataUtils.GetMinEquipmentDate(this.Loss.GlobalId);
+            DateTime? eqpStartDate = PADDataManager.DataUtil.CommonDataUtils.GetMinEquipmentDate(this.Loss.GlobalId);
 
             DateTime? insuredContactedDate = GetDateAfterStatusValidation(GetPADDate(dpInsuredContact.SelectedDate, tpicInsuredContact.SelectedDateTime), "INSUREDDT", Loss.InsuredContactectedDate);
             DateTime? firstOnsiteDate = GetDateAfterStatusValidation(GetPADDate(dpFirstOnsiteDt.SelectedDate, tpdpFirstOnsiteDt.SelectedDateTime), "STARTDT", Loss.FirstOnsiteDate);
@@ -587,7 +584,7 @@ namespace PAD.Wizards
                 tbTimeZone.Text = "Date timezone: " + this.Loss.TimeZone;
             }
             
-            CommonDataUtils.ResetLossDirtyStatus(LOSSLatestIsDirty);
+            PADDataManager.DataUtil.CommonDataUtils.ResetLossDirtyStatus(LOSSLatestIsDirty);
         }
 
         private void SetDisplayForXA(bool isExactimate, bool isXASent, string status, string statusdt, System.Windows.Controls.Button btn, System.Windows.Controls.Image img, System.Windows.Controls.Image imgP, System.Windows.Controls.TextBlock tb)
@@ -695,7 +692,8 @@ namespace PAD.Wizards
                 DateTime dt1 = DateTime.Now;
                 DateTime dt2 = DateTime.Now;
                 dt1 = ds1.SelectedDate.Value;
-                dt2 = ds2.DateTimeValue.Value;
+                if (ds2.DateTimeValue.HasValue)
+                    dt2 = ds2.DateTimeValue.Value;
                 return dt1.ToString("MM/dd/yyyy") + " " + dt2.ToString("hh:mm tt");
             }
         }
@@ -713,7 +711,7 @@ namespace PAD.Wizards
                     return;
                 }
 
-                ReturnMessage<bool> result1 = DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "ID");
+                ReturnMessage<bool> result1 = PADDataManager.DataUtil.DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "ID");
                 if (result1.Status == true)
                 {
                     string timestamp = SetTimeStamp(dpInsuredContact, tpicInsuredContact);
@@ -738,7 +736,7 @@ namespace PAD.Wizards
                     return;
                 }
 
-                ReturnMessage<bool> result1 = DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "AD");
+                ReturnMessage<bool> result1 = PADDataManager.DataUtil.DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "AD");
                 if (result1.Status == true)
                 {
                     string timestamp = SetTimeStamp(dpInspectionDate, tpicInspectionDate);
@@ -763,7 +761,7 @@ namespace PAD.Wizards
                     return;
                 }
 
-                ReturnMessage<bool> result1 = DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "SD");
+                ReturnMessage<bool> result1 = PADDataManager.DataUtil.DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "SD");
                 if (result1.Status == true)
                 {
                     string timestamp = SetTimeStamp(dpFirstOnsiteDt, tpdpFirstOnsiteDt);
@@ -787,7 +785,7 @@ namespace PAD.Wizards
                     OnInvokeMessage("The update action failed as there is no internet connection available.", MessageSensitivity.Warning);
                     return;
                 }
-                ReturnMessage<bool> result1 = DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "CC");
+                ReturnMessage<bool> result1 = PADDataManager.DataUtil.DownLoadDataUtil.UploadXADateData(this.Loss.GlobalId, "CC");
                 if (result1.Status == true)
                 {
                     string timestamp = SetTimeStamp(dpCompletionDt, tpdpCompletionDt);

@@ -1074,7 +1074,7 @@ namespace PAD.Wizards
                 if (!log.IsRemoved)
                     tooltip = Application.Current.Resources["rKeydeactivatedehu"] as string;
 
-                bool isEditable = !(log.IsRemoved && isEnabled);
+                bool isEditable = !log.IsRemoved && isEnabled;
                 txtTemparature.IsEnabled = isEditable;
                 txtRH.IsEnabled = isEditable;
                 btnSaveReading.IsEnabled = isEditable;
@@ -1316,7 +1316,7 @@ namespace PAD.Wizards
             {
                 if (logDetail != null && CurrentLog != null)
                 {
-                    DataTable exceptions = PADDataManager.DataUtil.ExceptionUtils.ValidatePsychrometricReading(Loss.GlobalId, logDetail.LogDetailId, CurrentLog.LogType, CurrentChamber.ChamberId);
+                    DataTable exceptions = PADDataManager.DataUtil.ExceptionUtils.ValidatePsychrometricReading(Loss.GlobalId, logDetail.LogDetailId, CurrentChamber.ChamberId, CurrentLog.LogType);
                     ObservableCollection<InstructionObject> instructions = null;
                     StringBuilder sbValidationTypes = null;
 
@@ -1414,11 +1414,11 @@ namespace PAD.Wizards
         {
             try
             {
-                foreach (ListViewItem item in lstLogDetails.Items)
+                foreach (LogDetailItem item in lstLogDetails.Items)
                 {
                     try
                     {
-                        ILogDetail logDetail = (ILogDetail)item.Tag;
+                        ILogDetail logDetail = item.LogDetail;
                         if (logDetail.LogDetailId.Equals(logDetailId))
                         {
                             lstLogDetails.SelectedItem = item;
@@ -2579,7 +2579,7 @@ namespace PAD.Wizards
 
         private void lstAlerts_AlertSelectionChanged(object sender, AlertEventArgs e)
         {
-            if (!string.IsNullOrEmpty(e.ItemId))
+            if (string.IsNullOrEmpty(e.ItemId))
                 return;
             WindowFactory.CurrentInvokerData = e;
             PopulateDryingChambers(WindowFactory.CurrentInvokerData.ParentId);
