@@ -104,6 +104,17 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void ACelsiusReadingIsComputedInFahrenheit()
+        {
+            CommonDataUtils settings = _data.CommonDataUtils;
+            Assert.Equal(21.1, settings.GetConvertedTemp(21.1, false));
+            settings.DefaultTemperature = "1";
+
+            Assert.Equal(70, settings.GetConvertedTemp(21.1, false));
+            Assert.Equal(21.1, settings.GetConvertedTemp(70, true));
+        }
+
+        [Fact]
         public void AReadingWithNothingToMeasureAgainstHasNoDepression()
         {
             string chamberId = NewChamber("Kitchen");
