@@ -63,6 +63,7 @@ namespace MasterService
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
                 { "UPXADATE", Record },
+                { "GETLGR", r => Download(r, "lgr", "fid", null) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

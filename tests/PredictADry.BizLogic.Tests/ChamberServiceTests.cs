@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Xunit;
 using ZenveTo.DataLayer;
 using ZenveTo.Tests.Shared;
@@ -7,16 +8,16 @@ using ZenveTo.Tests.Shared;
 namespace PredictADry.BizLogic.Tests
 {
     /// <summary>
-    /// The dates of a loss as the dates screen saves them, and their upload to XactAnalysis through the stand-in
-    /// master service.
+    /// The dates of a loss as the dates screen saves them and their upload to XactAnalysis, and the franchise's
+    /// dehumidifier models, through the stand-in master service.
     /// </summary>
-    public class LossDatesTests : IClassFixture<MasterServiceStandIn>
+    public class ChamberServiceTests : IClassFixture<MasterServiceStandIn>
     {
         private readonly MasterServiceStandIn _server;
         private readonly GenericDataFactory _db = StandInDatabase.Create();
         private readonly DataManager _data;
 
-        public LossDatesTests(MasterServiceStandIn server)
+        public ChamberServiceTests(MasterServiceStandIn server)
         {
             _server = server;
             _data = new DataManager(_db);
@@ -48,6 +49,21 @@ namespace PredictADry.BizLogic.Tests
             body.ReadXml(new System.IO.StringReader(_server.LastReceived("UPXADATE")["Body"].ToString()));
             Assert.Equal("L9", body.Tables["xadate"].Rows[0]["lid"]);
             Assert.Equal("ID", body.Tables["xadate"].Rows[0]["cd"]);
+        }
+
+        [Fact]
+        public void TheFranchisesDehumidifierModelsAreDownloadedAndReplaceTheStoredOnes()
+        {
+            _db.ExecuteNonQuery("INSERT INTO LGR_HUMIDITY (LGR_ID_NB, LGR_NM, AHAM_NB, FRANID, ACTIVE) VALUES (31, 'Old name', 100, '1001', 1)");
+
+            ReturnMessage<bool> download = _data.DownLoadDataUtil.DownloadLGRHumidity("1001");
+
+            Assert.True(download.Status, download.TextMessage);
+            Assert.Equal(2, download.Tag);
+            LGRHumidities models = _data.ChamberUtil.GetActiveDehumidifiers("1001");
+            Assert.Equal(new[] { "LGR 2800i", "LGR 7000XLi" }, models.Select(m => m.DehumidifierName).ToArray());
+            Assert.Equal(130, models[0].AHAM);
+            Assert.Equal(0, _data.ChamberUtil.GetActiveDehumidifiers("2002").Count);
         }
     }
 }
