@@ -35,9 +35,10 @@ namespace PredictADry.BizLogic.Tests
             return saved.ReturnValue;
         }
 
-        private ILogDetail Read(ILog log, double temperature, double relativeHumidity, DateTime time)
+        private ILogDetail Read(ILog log, double temperature, double relativeHumidity, DateTime time, long trip = 0)
         {
             ILogDetail detail = _chambers.GetNewLogDetail(log);
+            ((LogDetail)detail).TripId = trip;
             detail.Temparature = temperature;
             detail.RelativeHumidity = relativeHumidity;
             detail.TimeStamp = time.ToString();
@@ -71,18 +72,20 @@ namespace PredictADry.BizLogic.Tests
 
             // Trip 1: outside, chamber and dehumidifier outlet.
             DateTime day1 = new DateTime(2026, 12, 1, 9, 0, 0);
-            ILogDetail outside1 = Read(outside, 80, 60, day1);
-            ILogDetail chamber1 = Read(chamberLog, 75, 55, day1.AddMinutes(5));
-            ILogDetail dehu1 = Read(dehuLog, 95, 25, day1.AddMinutes(10));
+            int trip1 = _site.AddTrip("L2", 1);
+            ILogDetail outside1 = Read(outside, 80, 60, day1, trip1);
+            ILogDetail chamber1 = Read(chamberLog, 75, 55, day1.AddMinutes(5), trip1);
+            ILogDetail dehu1 = Read(dehuLog, 95, 25, day1.AddMinutes(10), trip1);
             Assert.Equal(ChamberUtil.RHtoGR(80, 60), outside1.GrainsPerPound);
             Assert.Equal(Math.Round(outside1.GrainsPerPound - chamber1.GrainsPerPound, 1), chamber1.GrainsDepression);
             Assert.Equal(Math.Round(chamber1.GrainsPerPound - dehu1.GrainsPerPound, 1), dehu1.GrainsDepression);
 
             // Trip 2: the outlet is read before the chamber; the chamber's reading then moves its depression.
             DateTime day2 = day1.AddDays(1);
-            ILogDetail dehu2 = Read(dehuLog, 90, 20, day2);
+            int trip2 = _site.AddTrip("L2", 2);
+            ILogDetail dehu2 = Read(dehuLog, 90, 20, day2, trip2);
             Assert.Equal(Math.Round(chamber1.GrainsPerPound - dehu2.GrainsPerPound, 1), dehu2.GrainsDepression);
-            ILogDetail chamber2 = Read(chamberLog, 72, 40, day2);
+            ILogDetail chamber2 = Read(chamberLog, 72, 40, day2, trip2);
             LogDetail stored = _chambers.GetLogDetail(dehuLog.LogId).First();
             Assert.Equal(dehu2.LogDetailId, stored.LogDetailId);
             Assert.Equal(Math.Round(chamber2.GrainsPerPound - dehu2.GrainsPerPound, 1), stored.GrainsDepression);
@@ -90,8 +93,14 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(outside1.GrainsPerPound, OutsideLogDetails.GetLatestOutsideGpp("L2", day2.ToString(), _site.Db));
             Assert.Single(_chambers.GetOutsideLogDetail(outside.LogId));
 
-            // The outlets are drier than the chamber: the rule engine finds nothing to report.
+            // The rule engine reports the outlet that is not drier than the chamber in its trip.
             Assert.Equal(0, _data.ExceptionUtils.ValidatePsychrometricReading("L2", null, chamberId, "D").Rows.Count);
+            ILog otherDehu = _chambers.GetChamberDehus(chamberId, "D").First(l => l.LogId != dehuLog.LogId);
+            ILogDetail wet = Read(otherDehu, 72, 60, day2.AddMinutes(5), trip2);
+            Assert.True(wet.GrainsDepression < 0);
+            DataRow exception = _data.ExceptionUtils.ValidatePsychrometricReading("L2", null, chamberId, "D").Rows.Cast<DataRow>().Single();
+            Assert.Equal(wet.LogDetailId, exception["RecordId"]);
+            Assert.Equal("PSYDEHU", exception["Valid_Type"]);
         }
 
         [Fact]
