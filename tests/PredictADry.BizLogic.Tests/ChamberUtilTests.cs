@@ -176,6 +176,36 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void TheDryingEnvironmentFactorsAreSavedForTheLossAndItsChamber()
+        {
+            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "CLASS", "FACTOR_ITEM_ID", 3, "FACTOR_ITEM_VALUE", 1.2, "ACTIVE", true);
+            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "WEATHER", "FACTOR_ITEM_ID", 4, "FACTOR_ITEM_VALUE", 1.1, "ACTIVE", true);
+            string chamberId = NewChamber("Basement");
+            _chambers.AddChamberArea(chamberId, "B1");
+            _chambers.AddChamberArea(chamberId, "B2");
+
+            // As the drying environment saves them: the weather factor by weather and tightness, the class factor by
+            // the chamber's highest class.
+            Loss loss = new Loss("L2", _site.Db);
+            loss.Row.WC_INDEX = 1;
+            loss.Row.TBE_INDEX = 1;
+            loss.Row.WEATHER_FACTOR = Convert.ToDouble(_site.Db.ExecuteScalar("SELECT FACTOR_ITEM_VALUE FROM DEHU_CALC_FACTOR_DETAILS WHERE DEHU_FACTOR='WEATHER'" +
+                " AND FACTOR_ITEM_ID=" + (loss.Row.WC_INDEX + loss.Row.TBE_INDEX * 3).ToString() + " AND ACTIVE=1"));
+            loss.Row.DTL_DEHHU_CALC = true;
+            loss.Save();
+            Chamber chamber = _chambers.GetChamber(chamberId);
+            chamber.Row.WEATHER_FACTOR = loss.Row.WEATHER_FACTOR;
+            chamber.Row.CLASS_FACTOR = Convert.ToDouble(_site.Db.ExecuteScalar("SELECT FACTOR_ITEM_VALUE FROM DEHU_CALC_FACTOR_DETAILS " +
+                " WHERE DEHU_FACTOR='CLASS' AND FACTOR_ITEM_ID=" + _chambers.GetMaxClassId(chamberId).ToString() + " AND ACTIVE=1"));
+            chamber.Save();
+
+            Assert.Equal(1.1, new Loss("L2", _site.Db).Row.WEATHER_FACTOR);
+            Assert.True(new Loss("L2", _site.Db).Row.DTL_DEHHU_CALC);
+            Assert.Equal(1.2, _chambers.GetChamber(chamberId).Row.CLASS_FACTOR);
+            Assert.Equal(1.1, _chambers.GetChamber(chamberId).Row.WEATHER_FACTOR);
+        }
+
+        [Fact]
         public void DryOutIsConfirmedAndCountsTheMoistureGoalsNotMet()
         {
             // C1 holds A2 and A3, whose three points are still wet; A1's points are dry.

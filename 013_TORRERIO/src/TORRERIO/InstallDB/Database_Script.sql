@@ -114,7 +114,19 @@ CREATE TABLE [dbo].[LOSS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[FRANID] [nvarchar](50) NULL,
 	[PRI_ACCT_CD] [nvarchar](50) NULL,
-	[LOSS_NM] [nvarchar](200) NULL
+	[LOSS_NM] [nvarchar](200) NULL,
+	[BC_INDEX] [float] NULL,
+	[BC_FACTOR] [float] NULL,
+	[BOD_INDEX] [float] NULL,
+	[BOD_FACTOR] [float] NULL,
+	[HVAC_INDEX] [float] NULL,
+	[HVAC_FACTOR] [float] NULL,
+	[TBE_INDEX] [float] NULL,
+	[TBE_FACTOR] [float] NULL,
+	[WC_INDEX] [float] NULL,
+	[WEATHER_FACTOR] [float] NULL,
+	[CLASS_FACTOR] [float] NULL,
+	[DTL_DEHHU_CALC] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_LEVEL](
