@@ -509,6 +509,17 @@ namespace PAD.Wizards
                 wndMessageBox.Instance.ShowMessage("Please enter a drying chamber name.");
 
             }
+            else if (Model.IsOldDCSelected)
+            {
+                Model.OnEditDryingChamber();
+                Model.CurrentPanel = DryingChamberModel.PanelType.DCDetails;
+            }
+            else
+            {
+                Model.OnSaveNewDryingChamber();
+                Model.IsOldDCSelected = true;
+                Model.CurrentPanel = DryingChamberModel.PanelType.DCAvailableAreasList;
+            }
         }
 
         private void btnNext_Click(object sender, RoutedEventArgs e)
@@ -524,6 +535,7 @@ namespace PAD.Wizards
 
         private void btnGoToDCDetails_Click(object sender, RoutedEventArgs e)
         {
+            Model.OnEditDryingChamber();
             Model.CurrentPanel = DryingChamberModel.PanelType.DCDetails;
         }
 
