@@ -65,6 +65,8 @@ namespace MasterService
                 { "GETLOSSES", DownloadLosses },
                 { "GETASSIGNEDLOSSES", r => LossData(Select("LOSS", row => Text(row, "ASSIGNED_USER") == r["UN"])) },
                 { "GETUPDATEDLOSSES", UpdatedLosses },
+                { "UPXADATE", Record },
+                { "GETLGR", r => Download(r, "lgr", "fid", null) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

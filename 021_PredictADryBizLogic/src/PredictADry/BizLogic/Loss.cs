@@ -202,112 +202,6 @@ namespace PredictADry.BizLogic
             get { return Row.VERSION_ID_NB; }
         }
 
-        #region Dates
-        public DateTime? InsuredContactectedDate
-        {
-            get { return Date("INSURED_CONTACTED_DT"); }
-        }
-
-        public DateTime? FirstOnsiteDate
-        {
-            get { return Date("FIRST_ONSITE_DT"); }
-        }
-
-        public DateTime? InspectionDate
-        {
-            get { return Date("INSPECTION_DT"); }
-        }
-
-        public DateTime? TargetStartDate
-        {
-            get { return Date("TARGET_START_DT"); }
-        }
-
-        public DateTime? TargetCompletionDate
-        {
-            get { return Date("TARGET_COMPLETION_DT"); }
-        }
-
-        public DateTime? VendorReceivedDate
-        {
-            get { return Date("VENDOR_RECEIVED_DT"); }
-        }
-
-        public DateTime? DryOutDate
-        {
-            get { return Date("DRYOUT_DT"); }
-        }
-
-        public DateTime? CompletionDate
-        {
-            get { return Date("COMPLETION_DT"); }
-        }
-
-        public bool IsDryoutConfirmed
-        {
-            get { return Row.DRYOUT_CONFIRMED_IN; }
-        }
-
-        public bool InsuredContactedXASent
-        {
-            get { return Row.INSURED_CONTACTED_XA_SENT; }
-        }
-
-        public string InsuredContactedXAStatus
-        {
-            get { return Row.INSURED_CONTACTED_XA_STATUS; }
-        }
-
-        public string InsuredContactedXAStatusDt
-        {
-            get { return Row.INSURED_CONTACTED_XA_STATUS_DT; }
-        }
-
-        public bool InspectionXASent
-        {
-            get { return Row.INSPECTION_XA_SENT; }
-        }
-
-        public string InspectionXAStatus
-        {
-            get { return Row.INSPECTION_XA_STATUS; }
-        }
-
-        public string InspectionXAStatusDt
-        {
-            get { return Row.INSPECTION_XA_STATUS_DT; }
-        }
-
-        public bool JobStartedXASent
-        {
-            get { return Row.JOB_STARTED_XA_SENT; }
-        }
-
-        public string JobStartedXAStatus
-        {
-            get { return Row.JOB_STARTED_XA_STATUS; }
-        }
-
-        public string JobStartedXAStatusDt
-        {
-            get { return Row.JOB_STARTED_XA_STATUS_DT; }
-        }
-
-        public bool CompletionDateXASent
-        {
-            get { return Row.COMPLETION_XA_SENT; }
-        }
-
-        public string CompletionDateXAStatus
-        {
-            get { return Row.COMPLETION_XA_STATUS; }
-        }
-
-        public string CompletionDateXAStatusDt
-        {
-            get { return Row.COMPLETION_XA_STATUS_DT; }
-        }
-        #endregion
 
         /// <summary>
         /// The address, city, state and zip of the loss in one line, as a map search takes it.
@@ -321,11 +215,6 @@ namespace PredictADry.BizLogic
         private string Decoded(string value)
         {
             return IsDataEncrypted ? value.DecodeFrom64() : value;
-        }
-
-        private DateTime? Date(string column)
-        {
-            return Row.IsNull(column) ? (DateTime?)null : (DateTime)Row[column];
         }
     }
 }
