@@ -30,6 +30,7 @@ namespace PredictADry.BizLogic.Services
         TIMECARD,
         TimeClock,
         VIEW,
+        VIEW_ONLY,
         basic,
         documentexplorer
     }
