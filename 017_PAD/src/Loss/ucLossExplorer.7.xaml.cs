@@ -681,12 +681,12 @@ namespace PAD.Loss
 
         private void tbNewLoss_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            OnLoadModuleClicked("NEWLOSS", 0);
+            Utils.TryFindParent<wndHome>(this).ShowNewLoss(ModeEnum.New);
         }
 
         private void tbSearch_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            OnLoadModuleClicked("GETLOSS", 0);
+            Utils.TryFindParent<wndHome>(this).OpenSearchLossModule();
         }
 
         private void tbDownloadAll_MouseDown(object sender, MouseButtonEventArgs e)
