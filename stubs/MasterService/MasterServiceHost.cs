@@ -62,6 +62,8 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "GETWAUTH", WorkAuthorizations },
+                { "UPWAUTH", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -220,6 +222,19 @@ namespace MasterService
                     if (Text(row, criteria[i, 1]).IndexOf(Text(search, criteria[i, 0]), StringComparison.OrdinalIgnoreCase) < 0) return false;
                 return true;
             }));
+        }
+
+        /// <summary>
+        /// GETWAUTH: the franchise's work-authorization templates (watypes), the kinds of signature (sigtypes) and the
+        /// signatures that those templates ask for (warels).
+        /// </summary>
+        private DataSet WorkAuthorizations(Request request)
+        {
+            DataTable templates = Select("watypes", row => Text(row, "fid") == request["FranId"] && Text(row, "pac") == request["PAC"]);
+            HashSet<string> ids = new HashSet<string>(templates.Rows.Cast<DataRow>().Select(row => Text(row, "id")));
+            DataTable relations = Select("warels", row => ids.Contains(Text(row, "waid")));
+            HashSet<string> kinds = new HashSet<string>(relations.Rows.Cast<DataRow>().Select(row => Text(row, "sid")));
+            return Reply(true, string.Empty, templates, Select("sigtypes", row => kinds.Contains(Text(row, "id"))), relations);
         }
 
         /// <summary>

@@ -516,3 +516,84 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Work authorizations (issue 22): the templates and signature types downloaded from the master service, the manual
+-- data and check boxes filled in, the templates as signed, the signatures with their strokes, and the e-mail queue.
+CREATE TABLE [dbo].[WORKAUTH_TYPE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[WORK_NM] [nvarchar](200) NULL,
+	[WA_TEMPLATE_DESCRIPTION] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[SIGNATURE_DETAILS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[SIG_NM] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKTYPE_SIGNTYPE_REL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[WORK_TYPE_GUID] [nvarchar](50) NULL,
+	[SIGN_TYPE_GUID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_MANUALDATA](
+	[TEMPLATE_ID] [nvarchar](50) NOT NULL,
+	[JOB_NO] [nvarchar](200) NOT NULL,
+	[FRANID] [nvarchar](50) NOT NULL,
+	[KEYCODE] [nvarchar](200) NOT NULL,
+	[VALUE] [nvarchar](max) NULL,
+	PRIMARY KEY ([TEMPLATE_ID], [JOB_NO], [FRANID], [KEYCODE])
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_TEMPLATE_STORE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[TEMPLATE_GUID] [nvarchar](50) NULL,
+	[TEMPLATE_DESC] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_SIGNATURE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[REL_GUID] [nvarchar](50) NULL,
+	[SIGN_TYPE_GUID] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[TEMPLATE_STORE_GUID] [nvarchar](50) NULL,
+	[SIG_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[SKETCH_NAME](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[PARENT_GUID] [nvarchar](50) NULL,
+	[NOTE_TYPE] [nvarchar](50) NULL,
+	[SKETCH_NM] [nvarchar](200) NULL,
+	[USER_NM] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[SKETCH_DETAIL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[SKETCH_GUID] [nvarchar](50) NULL,
+	[LINE_NO] [bigint] NULL,
+	[COLOR] [nvarchar](50) NULL,
+	[POINTS] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_EMAIL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[TemplateIds] [nvarchar](max) NULL,
+	[EMAIL_FROM] [nvarchar](max) NULL,
+	[EMAIL_TO] [nvarchar](max) NULL,
+	[EMAIL_CC] [nvarchar](max) NULL,
+	[EMAIL_BCC] [nvarchar](max) NULL,
+	[EMAIL_SUB_TX] [nvarchar](500) NULL,
+	[EMAIL_BODY] [nvarchar](max) NULL,
+	[EMAIL_TS] [datetime] NULL,
+	[SEND_STATUS] [bit] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
