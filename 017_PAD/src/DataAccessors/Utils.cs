@@ -17,7 +17,7 @@ namespace PAD.DataAccessors
     /// Helpers shared by the screens: the data manager, the style and language dictionaries, the licensed parts,
     /// the connection to the Internet, and lookups in the visual tree.
     /// </summary>
-    public static class Utils
+    public static partial class Utils
     {
         #region Constants
         private const string CON_STYLE_RESOURCE = "pack://application:,,,/PAD;component/Resources/Style.xaml";

@@ -2,7 +2,6 @@ using ZenveTo.Common.Utils;
 using ZenveTo.RuleEngine;
 using PAD.DataAccessors;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
 using System;
@@ -20,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using WPFWindow;
+using Loss = PredictADry.BizLogic.Loss;
 
 namespace PAD.Mitigation
 {
@@ -674,7 +674,7 @@ namespace PAD.Mitigation
         private DataTable LoadSignatureForReport(string woauthGuid)
         {
             string CON_WITHOUT_SIGNATURE = System.IO.Path.GetFullPath("SignatureCapture") + ".bmp";
-            string CON_WITH_SIGNATURE = System.IO.Path.GetFullPath("SignatureCapture") + ".bmp";
+            string CON_WITH_SIGNATURE = System.IO.Path.GetFullPath("SignatureCaptured") + ".bmp";
             DataTable dt = new DataTable();
             dt.Columns.Add("relguid", typeof(string));
             dt.Columns.Add("sigguid", typeof(string));
@@ -1325,7 +1325,7 @@ namespace PAD.Mitigation
                     {
                         OnInvokeMessage(PADResources.GetItem("rKeynotConnected"), MessageSensitivity.Warning);
 
-                        var workEmail = PADDataManager.DataUtil.WorkAuthorizationUtils.SaveEmails(Loss.GlobalId, templateId, fromEmail, toEmail, subText, ccEmail, bccEmail, body, false);
+                        var workEmail = PADDataManager.DataUtil.WorkAuthorizationUtils.SaveEmails(Loss.GlobalId, templateId, toEmail, fromEmail, subText, ccEmail, bccEmail, body, false);
 
                         WOEmails.Add(GetEmailItem(workEmail, toEmail, fromEmail, ccEmail, bccEmail, subText, body, System.DateTime.Now, templateId, false));
 

@@ -8,7 +8,7 @@ using Panel = System.Windows.Forms.Panel;
 using Pen = System.Drawing.Pen;
 using System.Windows.Forms;
 using DataAccessors = PAD.DataAccessors;
-using WorkAuthorizationUtils = PAD.DataAccessors.PADDataManager.DataUtil.WorkAuthorizationUtils;
+using Loss = PredictADry.BizLogic.Loss;
 
 namespace PAD.Mitigation
 {
@@ -18,6 +18,11 @@ namespace PAD.Mitigation
       
         private readonly Panel pnlsignature = new Panel();
         private Pen oColorPen = new Pen(System.Drawing.Color.Black);
+
+        private static WorkAuthorizationUtils WorkAuthorizationUtils
+        {
+            get { return DataAccessors.PADDataManager.DataUtil.WorkAuthorizationUtils; }
+        }
 
         public wndSignature()
         {
@@ -166,7 +171,7 @@ namespace PAD.Mitigation
 
                         String[] strSketchPoints = thisSketchDetail.Row.POINTS.Split(Convert.ToChar("$"));
 
-                        for (int x = 1; x < strSketchPoints.Length - 2; x++)
+                        for (int x = 1; x < strSketchPoints.Length - 1; x++)
                         {
 
                             SketchFreehandDraw.DrawLine(Convert.ToInt32(strSketchPoints[x - 1].Split(Convert.ToChar(','))[0]),
@@ -190,7 +195,7 @@ namespace PAD.Mitigation
         {
             try
             {
-                Cursor.Current = Cursors.WaitCursor;
+                System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
                 
                 Loss currentLoss = DataAccessors.PADDataManager.DataUtil.LossExplorer.Losses.CurrentRow;
                 WorkAuthorizationUtils.WorkAuthDetails = null;
@@ -258,12 +263,12 @@ namespace PAD.Mitigation
                     }
 
                     AfterSave(saveSketchName.ReturnValue);
-                    Cursor.Current = Cursors.Default;
+                    System.Windows.Forms.Cursor.Current = Cursors.Default;
 
                 }
                 else
                 {
-                    Cursor.Current = Cursors.Default;
+                    System.Windows.Forms.Cursor.Current = Cursors.Default;
                     System.Windows.Forms.MessageBox.Show(saveSketchName.TextMessage, "TORRERIO ERROR MESSAGE");
 
                 }
@@ -275,7 +280,7 @@ namespace PAD.Mitigation
             }
             finally
             {
-                Cursor.Current = Cursors.Default;   
+                System.Windows.Forms.Cursor.Current = Cursors.Default;   
             }
 
         }

@@ -122,6 +122,15 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
+        /// The templates signed for the loss (TEMPLATE_GUID, WORK_NM), which an e-mail can carry.
+        /// </summary>
+        public DataTable GetSignedTemplates(string lossId)
+        {
+            return Bridge.DBFactory.ExecuteTable(WorkAuthorizations.Command(Bridge.DBFactory, "SELECT S.TEMPLATE_GUID, T.WORK_NM FROM WORKAUTH_TEMPLATE_STORE S "
+                + "INNER JOIN WORKAUTH_TYPE T ON S.TEMPLATE_GUID = T.GUID_TX WHERE S.LOSS_GUID = @p0 ORDER BY T.WORK_NM", lossId));
+        }
+
+        /// <summary>
         /// Stores the signature of the loss for a signature of a template (a new signature replaces the earlier
         /// one); its id is the returned value.
         /// </summary>
