@@ -10,7 +10,13 @@ namespace PAD
         public ucDescriptionBox()
         {
             InitializeComponent();
+            txtDescription.TextChanged += (sender, e) => { if (ChangedCallBack != null) ChangedCallBack(this, e); };
         }
+
+        /// <summary>
+        /// Raised when the text changes; the sender is this box.
+        /// </summary>
+        public event TextChangedEventHandler ChangedCallBack;
 
         public void SetText(string text)
         {

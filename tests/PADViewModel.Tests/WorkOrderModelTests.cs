@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using PredictADry.BizLogic;
+using PredictADry.GlobalShare;
+using Xunit;
+using ZenveTo.Common.Utils;
+using ZenveTo.DataLayer;
+using ZenveTo.Tests.Shared;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PADViewModel.Tests
+{
+    /// <summary>
+    /// The timecard screen's model on a fresh stand-in database and the stand-in master service, as the signed-in user.
+    /// </summary>
+    public class WorkOrderModelTests : IClassFixture<MasterServiceStandIn>
+    {
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+
+        public WorkOrderModelTests(MasterServiceStandIn server)
+        {
+            _data = new DataManager(_db);
+            _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
+            UserData.UserId = 42;
+            UserData.Username = "jdoe";
+            UserData.FullName = "Jane Doe";
+            UserData.FranId = "1001";
+            UserData.PrimaryAccount = "PA01";
+            UserData.UserChabikathi = Encodings.EncodeToBase64("secret");
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')");
+        }
+
+        [Fact]
+        public void WorkOrdersOfAJobAreAddedAndTheUserClocksInAndOut()
+        {
+            WorkOrderModel model = new WorkOrderModel(new Loss("L-1", _db), _data);
+            Assert.Empty(model.WorkOrders);
+
+            model.SearchLosses("Smith flood", string.Empty, string.Empty, string.Empty);
+            model.SelectedLoss = model.Losses.Single();
+            model.AddJob(model.SelectedLoss.LossId);
+            Assert.Equal(new[] { "Water mitigation", "Contents" }, model.Jobs.Select(j => j.Value));
+            model.Notes = "Basement";
+            model.AddWorkorder(model.SelectedJob.Key);
+            Assert.Equal(new[] { "Dry out", "Monitor" }, model.WorkOrders.Select(w => w.WorkOrderName).OrderBy(n => n));
+            Assert.All(model.WorkOrders, w => Assert.Equal("Basement", w.Note));
+
+            model.SelectedWorkorder = model.WorkOrders.First();
+            model.ClockMeIn();
+            Assert.Equal("Jane Doe", model.ClockedInCrews.Single().MemberName);
+            Assert.Empty(model.ClockedOutCrews);
+            model.ClockOut(model.ClockedInCrews.Single());
+            Assert.Empty(model.ClockedInCrews);
+            Assert.Equal(42, model.ClockedOutCrews.Single().MemberId);
+            Assert.Equal(2, Convert.ToInt32(_db.ExecuteScalar("SELECT COUNT(*) FROM TimeSheet")));
+        }
+    }
+}
