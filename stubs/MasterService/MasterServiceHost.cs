@@ -64,6 +64,9 @@ namespace MasterService
                 { "UPDEFAULTLOSSJOB", Record },
                 { "GETWAUTH", WorkAuthorizations },
                 { "UPWAUTH", Record },
+                { "GETASSETS", r => Reply(true, string.Empty, Select("holders", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
+                    Select("assets", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"])) },
+                { "ASSETTRANSFER", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

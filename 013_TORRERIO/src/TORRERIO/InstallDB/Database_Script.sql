@@ -597,3 +597,31 @@ CREATE TABLE [dbo].[WORKAUTH_EMAIL](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- Asset tracking (issue 22): the holders of assets (trucks, warehouses, boxes) and the assets with where they are
+-- (a truck, a warehouse, a loss, an employee); SERVER_STATUS is 0 while a move waits to reach the master service.
+CREATE TABLE [dbo].[CONTENT_HOLDER](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[HOLDER_NM] [nvarchar](200) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[HOLDER_TYPE] [nvarchar](20) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ITEM_NM] [nvarchar](200) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[REF_ID] [nvarchar](50) NULL,
+	[REF_TYPE] [nvarchar](20) NULL,
+	[ENTITY_CATEGORY_CD] [nvarchar](50) NULL,
+	[ENTITY_CATEGORY_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[USER_ID] [bigint] NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[SERVER_STATUS] [bit] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO

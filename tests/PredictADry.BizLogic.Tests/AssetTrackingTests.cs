@@ -1,0 +1,56 @@
+using System.Linq;
+using PredictADry.AssetTracking.BizLogic;
+using PredictADry.GlobalShare;
+using Xunit;
+using ZenveTo.DataLayer;
+using ZenveTo.Tests.Shared;
+
+namespace PredictADry.BizLogic.Tests
+{
+    /// <summary>
+    /// Assets synchronised from the stand-in master service and moved between places, the moves sent to it.
+    /// </summary>
+    public class AssetTrackingTests : IClassFixture<MasterServiceStandIn>
+    {
+        private readonly MasterServiceStandIn _server;
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+
+        public AssetTrackingTests(MasterServiceStandIn server)
+        {
+            _server = server;
+            _data = new DataManager(_db);
+            _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
+            UserData.UserId = 42;
+            UserData.Username = "jdoe";
+            UserData.UserChabikathi = string.Empty;
+            UserData.FranId = "1001";
+            UserData.PrimaryAccount = "PA01";
+        }
+
+        [Fact]
+        public void AssetsAreSyncedMovedAndTheMovesSent()
+        {
+            AssetTrackingUtil assets = _data.AssetTrackingUtil;
+            Assert.Equal(3, assets.SyncAssets().ReturnValue);
+            ContentHolder truck = assets.GetHolders(AssetTrackingUtil.CON_TRUCK).Single();
+            Assert.Equal(new[] { "AM001", "DH001" }, assets.GetAssets(AssetTrackingUtil.CON_TRUCK, truck.Row.GUID_TX).Select(a => a.Row.BARCODE));
+
+            // Loaded from the truck onto a loss; an unknown barcode is named and nothing else moves.
+            ReturnMessage<int> moved = assets.TransferAssets(new[] { "AM001", "XX999" }, AssetTrackingUtil.CON_LOSS, "L-1");
+            Assert.False(moved.Status);
+            Assert.Equal(1, moved.ReturnValue);
+            Assert.Contains("XX999", moved.TextMessage);
+            Assert.Equal("AM001", assets.GetAssets(AssetTrackingUtil.CON_LOSS, "L-1").Single().Row.BARCODE);
+
+            // A sync before the move is sent keeps the move; once sent, it no longer waits.
+            assets.SyncAssets();
+            Assert.Equal(AssetTrackingUtil.CON_LOSS, assets.GetAsset("AM001").Row.REF_TYPE);
+            Assert.Equal(1, assets.SendToServer().ReturnValue);
+            Assert.Empty(assets.GetPendingTransfers());
+            string sent = _server.LastReceived("ASSETTRANSFER")["Body"].ToString();
+            Assert.Contains("<bc>AM001</bc>", sent);
+            Assert.Contains("<rid>L-1</rid>", sent);
+        }
+    }
+}
