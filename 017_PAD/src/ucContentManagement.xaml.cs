@@ -9,7 +9,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using PADViewModel;
-using ZenveTo.Reception.APP.BusinessRule;
 using PAD.DataAccessors;
 using PAD.Wizards;
 using PredictADry.BizLogic.Services;
@@ -146,6 +145,12 @@ namespace PAD
             // Tag "Category" sets ContentFilterType to Category. A Tag that names no member makes
             // Enum.Parse throw ArgumentException.
             this.Model.ContentFilterType = (ContentModel.CntFilterType)Enum.Parse(typeof(ContentModel.CntFilterType), rb.Tag.ToString(), true);
+        }
+
+        private void btnSaveNewItem_Click(object sender, RoutedEventArgs e)
+        {
+            this.Model.AddItem(txt_addnewnotes.GetText(), chkDamage.IsChecked == true);
+            txt_addnewnotes.SetText(string.Empty);
         }
  
         #endregion

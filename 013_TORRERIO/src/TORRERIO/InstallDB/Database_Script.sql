@@ -597,13 +597,16 @@ CREATE TABLE [dbo].[WORKAUTH_EMAIL](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Asset tracking (issue 22): the holders of assets (trucks, warehouses, boxes) and the assets with where they are
--- (a truck, a warehouse, a loss, an employee); SERVER_STATUS is 0 while a move waits to reach the master service.
+-- Asset tracking and contents (issue 22): the holders of assets (trucks, warehouses, a loss's boxes of contents) and
+-- the assets and contents items with where they are (a truck, a warehouse, a loss, an employee) and the box they are
+-- in; SERVER_STATUS is 0 while a move waits to reach the master service.
 CREATE TABLE [dbo].[CONTENT_HOLDER](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[HOLDER_NM] [nvarchar](200) NULL,
 	[BARCODE] [nvarchar](100) NULL,
 	[HOLDER_TYPE] [nvarchar](20) NULL,
+	[REF_ID] [nvarchar](50) NULL,
+	[NOTE_TX] [nvarchar](max) NULL,
 	[FRANID] [nvarchar](50) NULL,
 	[PRI_ACCT_CD] [nvarchar](50) NULL,
 	[ACTIVE] [bit] NULL
@@ -615,6 +618,8 @@ CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
 	[BARCODE] [nvarchar](100) NULL,
 	[REF_ID] [nvarchar](50) NULL,
 	[REF_TYPE] [nvarchar](20) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[DAMAGED] [bit] NULL,
 	[ENTITY_CATEGORY_CD] [nvarchar](50) NULL,
 	[ENTITY_CATEGORY_NM] [nvarchar](200) NULL,
 	[FRANID] [nvarchar](50) NULL,

@@ -24,6 +24,10 @@ namespace PredictADry.AssetTracking.BizLogic
             MaintainTransactionLog = false;
             IsMaintainUpdateAndCreationUserInfo = false;
         }
+
+        public ContentHolder() { }
+
+        public ContentHolder(GenericDataFactory dbFactory) : base(dbFactory) { }
     }
 
     /// <summary>
@@ -57,6 +61,7 @@ namespace PredictADry.AssetTracking.BizLogic
         public const string CON_LOSS = "LOSS";
         public const string CON_EMPLOYEE = "EMPLOYEE";
         public const string CON_COMMERCIAL = "COMMERCIAL";
+        public const string CON_BOX = "BOX";
         private const string CON_DOWNLOAD_ASSETS = "GETASSETS";
         private const string CON_UPLOAD_TRANSFERS = "ASSETTRANSFER";
         #endregion
@@ -224,6 +229,66 @@ namespace PredictADry.AssetTracking.BizLogic
                     result.ReturnValue++;
                 }
             return result;
+        }
+        #endregion
+
+        #region Contents
+        /// <summary>
+        /// The boxes of a loss's contents.
+        /// </summary>
+        public List<ContentHolder> GetContentHolders(string lossId)
+        {
+            return Rows<ContentHolder, Model.CONTENT_HOLDERDataTable, Model.CONTENT_HOLDERRow>(
+                "SELECT * FROM CONTENT_HOLDER WHERE HOLDER_TYPE = @p0 AND REF_ID = @p1 AND ACTIVE = 1 ORDER BY HOLDER_NM", CON_BOX, lossId);
+        }
+
+        /// <summary>
+        /// Adds a box for a loss's contents; a barcode that a holder already has is refused.
+        /// </summary>
+        public ReturnMessage<ContentHolder> AddContentHolder(string lossId, string name, string barcode, string note)
+        {
+            ReturnMessage<ContentHolder> result = new ReturnMessage<ContentHolder>();
+            if (string.IsNullOrWhiteSpace(name) || (!string.IsNullOrWhiteSpace(barcode) && GetHolder(barcode.Trim()) != null))
+            {
+                result.TextMessage = string.IsNullOrWhiteSpace(name) ? "Enter the box's name." : "The barcode " + barcode.Trim() + " is already in use.";
+                return result;
+            }
+            ContentHolder box = new ContentHolder(Bridge.DBFactory);
+            box.Row.GUID_TX = Guid.NewGuid().ToString();
+            box.Row.HOLDER_NM = name.Trim();
+            box.Row.BARCODE = (barcode ?? string.Empty).Trim();
+            box.Row.HOLDER_TYPE = CON_BOX;
+            box.Row.REF_ID = lossId;
+            box.Row.NOTE_TX = note;
+            box.Row.FRANID = UserData.FranId;
+            box.Row.PRI_ACCT_CD = UserData.PrimaryAccount;
+            box.Row.ACTIVE = true;
+            box.Save();
+            result.ReturnValue = box;
+            result.Status = true;
+            return result;
+        }
+
+        /// <summary>
+        /// Adds an item (its description) to a loss's contents, in a box (or none), damaged or not; it waits to be sent like a move.
+        /// </summary>
+        public Asset AddContentItem(string lossId, string boxId, string name, bool damaged)
+        {
+            Asset item = new Asset(Bridge.DBFactory);
+            item.Row.GUID_TX = Guid.NewGuid().ToString();
+            item.Row.ITEM_NM = name;
+            item.Row.REF_TYPE = CON_LOSS;
+            item.Row.REF_ID = lossId;
+            item.Row.PARENT_ID = boxId;
+            item.Row.DAMAGED = damaged;
+            item.Row.FRANID = UserData.FranId;
+            item.Row.PRI_ACCT_CD = UserData.PrimaryAccount;
+            item.Row.USER_ID = UserData.UserId;
+            item.Row.TIMESTAMP = DateTime.Now;
+            item.Row.SERVER_STATUS = false;
+            item.Row.ACTIVE = true;
+            item.Save();
+            return item;
         }
         #endregion
 
