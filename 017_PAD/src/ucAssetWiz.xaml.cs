@@ -7,7 +7,6 @@
  * the matching model list. The lazily built AssetModel holds all shared state, btnDone_Click saves
  * the checked items and sends them to the server, and a loss download runs on a background thread.
  */
-using ZenveTo.CommonControls;
 using PAD.DataAccessors;
 using PAD.Mitigation;
 using PredictADry.BizLogic;

@@ -464,25 +464,26 @@ namespace PADViewModel
         {
             try
             {
+                bool _saved = true;
                 foreach (CommercialItem _commercialItem in CommercialItemsEquipView)
                 {
                     if (_commercialItem.ItemQty > 0)
                     {
-                        SaveCommercialItem(_commercialItem);
+                        _saved &= SaveCommercialItem(_commercialItem);
                     }
                 }
                 foreach (CommercialItem _commercialItem in CommercialItemsMatView)
                 {
                     if (_commercialItem.ItemQty > 0)
                     {
-                        SaveCommercialItem(_commercialItem);
+                        _saved &= SaveCommercialItem(_commercialItem);
                     }
                 }
                 foreach (CommercialItem _commercialItem in CommercialItemsToolsView)
                 {
                     if (_commercialItem.ItemQty > 0)
                     {
-                        SaveCommercialItem(_commercialItem);
+                        _saved &= SaveCommercialItem(_commercialItem);
                     }
                 }
 
@@ -491,13 +492,16 @@ namespace PADViewModel
                 _date = DatePart; 
                 OnPropertyChanged("DatePart");
 
-                OnInvokeMessage("Items added successfully", PAD.Mitigation.MessageSensitivity.Information);
+                if (_saved)
+                    OnInvokeMessage("Items added successfully", PAD.Mitigation.MessageSensitivity.Information);
+                else
+                    OnInvokeMessage("Some items could not be added", PAD.Mitigation.MessageSensitivity.Error);
                 
             }
             catch { }
         }
 
-        private void SaveCommercialItem(CommercialItem ci)
+        private bool SaveCommercialItem(CommercialItem ci)
         {
             try
             {
@@ -514,8 +518,9 @@ namespace PADViewModel
                 _droneFlightLogc.Row.ITEM_QTY = ci.ItemQty;
                 _droneFlightLogc.Row.ACTIVE = true;
                 _droneFlightLogc.Save();
+                return true;
             }
-            catch { }
+            catch { return false; }
         }
 
         public void DeleteCommercialItems()

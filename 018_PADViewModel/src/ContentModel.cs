@@ -94,19 +94,10 @@ namespace PADViewModel
             AssetTrackingUtil util = PADDataManager.AssetTrackingUtil;
             Boxes.Clear();
             foreach (ContentHolder box in util.GetContentHolders(CurrentLoss.GlobalId))
-                Boxes.Add(new ContentHolderItem { ContentHolderId = box.Row.GUID_TX, ContentHolderName = box.Row.HOLDER_NM, ContentHolderBarcode = box.Row.BARCODE, Active = true });
+                Boxes.Add(AssetModel.Item(box));
             SavedItems.Clear();
             foreach (Asset item in util.GetAssets(AssetTrackingUtil.CON_LOSS, CurrentLoss.GlobalId))
-                SavedItems.Add(new ContentHolderDetailsItem
-                {
-                    ContentHolderDetailsId = item.Row.GUID_TX,
-                    ContentHolderDetailsName = item.Row.ITEM_NM,
-                    ContentHolderDetailsParentId = item.Row.PARENT_ID,
-                    ContentHolderDetailsRefId = item.Row.REF_ID,
-                    ContentHolderDetailsRefType = item.Row.REF_TYPE,
-                    ContentHolderDetailsBarcode = item.Row.BARCODE,
-                    Active = true
-                });
+                SavedItems.Add(AssetModel.Item(item));
             CurrentBox = Boxes.FirstOrDefault(b => CurrentBox != null && b.ContentHolderId == CurrentBox.ContentHolderId) ?? Boxes.FirstOrDefault();
         }
 

@@ -5,7 +5,7 @@ namespace PADViewModel
     /// <summary>
     /// The base of the view models of a loss: the loss they show and the data manager they read it through.
     /// </summary>
-    public abstract class ViewModelBase : PropertyBase
+    public abstract partial class ViewModelBase : PropertyBase
     {
         protected ViewModelBase(Loss currentLoss, DataManager manager)
         {

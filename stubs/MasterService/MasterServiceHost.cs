@@ -65,7 +65,8 @@ namespace MasterService
                 { "GETWAUTH", WorkAuthorizations },
                 { "UPWAUTH", Record },
                 { "GETASSETS", r => Reply(true, string.Empty, Select("holders", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
-                    Select("assets", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"])) },
+                    Select("assets", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
+                    Select("comitems", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"])) },
                 { "ASSETTRANSFER", Record },
             };
             _dataFile = dataFile;

@@ -52,5 +52,40 @@ namespace PredictADry.BizLogic.Tests
             Assert.Contains("<bc>AM001</bc>", sent);
             Assert.Contains("<rid>L-1</rid>", sent);
         }
+
+        [Fact]
+        public void CommercialItemsArePutOnALossPerDayAndTakenOff()
+        {
+            _data.AssetTrackingUtil.SyncAssets();
+            CommercialUtil commercial = _data.CommercialUtil;
+            const string day = "2026-05-04";
+            // As the commercial model saves a quantity: the day's saved item of the user, then its line.
+            CommercialSavedItem saved = new CommercialSavedItem("L-1", day, "42", _db);
+            saved.Row.PROJECT_ID = "L-1";
+            saved.Row.TIMESTAMP = System.DateTime.Parse(day);
+            saved.Row.USER_ID = 42;
+            saved.Row.ACTIVE = true;
+            saved.Save();
+            CommercialSavedItems line = new CommercialSavedItems(saved.Row.GUID_TX, "C-2", _db);
+            line.Row.PARENT_ID = saved.Row.GUID_TX;
+            line.Row.ITEM_ID = "C-2";
+            line.Row.ITEM_QTY = 3;
+            line.Row.ACTIVE = true;
+            line.Save();
+
+            Assert.Equal(saved.Row.GUID_TX, new CommercialSavedItem("L-1", day + " 15:00", "42", _db).Row.GUID_TX);
+            System.Data.DataTable items = commercial.GetCommercialItemList("L-1", day, "42");
+            Assert.Equal(3, items.Rows.Count);
+            Assert.Equal(3d, items.Select("ID = 'C-2'")[0]["ITEM_QTY"]);
+            Assert.Equal(0d, commercial.GetCommercialItemList("L-1", "2026-05-05", "42").Select("ID = 'C-2'")[0]["ITEM_QTY"]);
+            Assert.Single(commercial.GetCommercialSavedItemListDates("L-1").Rows);
+            Assert.Equal("Plastic sheeting", commercial.GetCommercialSavedItemList("L-1", day).Rows[0]["NAME"]);
+            Assert.Single(commercial.GetCommercialSavedItemList("L-1", "All").Rows);
+
+            line.Row.ACTIVE = false;
+            line.Save();
+            Assert.False(commercial.IsOtherChildDataPresent(saved.Row.GUID_TX));
+            Assert.Empty(commercial.GetCommercialSavedItemList("L-1", day).Rows);
+        }
     }
 }

@@ -19,10 +19,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using WPFWindow;
-using Loss = PredictADry.BizLogic.Loss;
 
 namespace PAD.Mitigation
 {
+    using Loss = PredictADry.BizLogic.Loss;
+
     [ComVisible(true)]
     [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]    
     public partial class ucWorkAuthorization : UserControl, ILoss, PADViewModel.IWorkAuthorizationWindow

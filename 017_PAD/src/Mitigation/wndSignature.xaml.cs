@@ -8,10 +8,11 @@ using Panel = System.Windows.Forms.Panel;
 using Pen = System.Drawing.Pen;
 using System.Windows.Forms;
 using DataAccessors = PAD.DataAccessors;
-using Loss = PredictADry.BizLogic.Loss;
 
 namespace PAD.Mitigation
 {
+    using Loss = PredictADry.BizLogic.Loss;
+
     public partial class wndSignature 
     {
 

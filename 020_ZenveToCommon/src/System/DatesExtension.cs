@@ -5,7 +5,7 @@ namespace System
     /// <summary>
     /// Checks of the texts that the screens read from their boxes.
     /// </summary>
-    public static class DatesExtension
+    public static partial class DatesExtension
     {
         /// <summary>
         /// True when the text is a number (in the user's or the invariant format).

@@ -630,3 +630,29 @@ CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- Commercial items (issue 22): the equipment, materials and tools that can be put on a loss (from the asset sync), and
+-- what was put on a loss per day and user (a saved item and its lines).
+CREATE TABLE [dbo].[COMMERCIAL_ITEM](
+	[ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[NAME] [nvarchar](200) NULL,
+	[DESCRIPTION] [nvarchar](500) NULL,
+	[TYPE] [nvarchar](50) NULL,
+	[SUBTYPE] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PROJECT_ID] [nvarchar](50) NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[USER_ID] [bigint] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEMS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[ITEM_ID] [nvarchar](50) NULL,
+	[ITEM_QTY] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO

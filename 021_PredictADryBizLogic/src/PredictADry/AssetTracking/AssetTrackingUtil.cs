@@ -181,8 +181,9 @@ namespace PredictADry.AssetTracking.BizLogic
         }
 
         /// <summary>
-        /// Downloads the franchise's holders (holders: id, nm, bc, tp) and assets (assets: id, nm, bc, rtp, rid, ccd, cnm)
-        /// into this device; an asset whose move still waits to be sent keeps the place it was moved to.
+        /// Downloads the franchise's holders (holders: id, nm, bc, tp), assets (assets: id, nm, bc, rtp, rid, ccd, cnm) and
+        /// the catalogue of commercial items (comitems: id, nm, desc, tp, stp) into this device; an asset whose move still
+        /// waits to be sent keeps the place it was moved to.
         /// </summary>
         public ReturnMessage<int> SyncAssets()
         {
@@ -205,6 +206,13 @@ namespace PredictADry.AssetTracking.BizLogic
                         row["id"], row["nm"], row["bc"], row["tp"], handler.Header.FranId, handler.Header.PrimaryAccount);
                     db.ExecuteNonQuery(command);
                 }
+            if (data.Tables.Contains("comitems"))
+            {
+                db.ExecuteNonQuery("DELETE FROM COMMERCIAL_ITEM");
+                foreach (DataRow row in data.Tables["comitems"].Rows)
+                    db.ExecuteNonQuery(Command("INSERT INTO COMMERCIAL_ITEM (ID, NAME, DESCRIPTION, TYPE, SUBTYPE) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                        row["id"], row["nm"], row["desc"], row["tp"], row["stp"]));
+            }
             HashSet<string> waiting = new HashSet<string>(GetPendingTransfers().Select(a => a.Row.GUID_TX));
             if (data.Tables.Contains("assets"))
                 foreach (DataRow row in data.Tables["assets"].Rows)

@@ -5,6 +5,7 @@ namespace PredictADry.BizLogic
     public partial class DataManager
     {
         private AssetTrackingUtil _assetTrackingUtil;
+        private CommercialUtil _commercialUtil;
 
         /// <summary>
         /// Asset tracking: holders, assets and their moves.
@@ -12,6 +13,14 @@ namespace PredictADry.BizLogic
         public AssetTrackingUtil AssetTrackingUtil
         {
             get { return _assetTrackingUtil ?? (_assetTrackingUtil = new AssetTrackingUtil(this)); }
+        }
+
+        /// <summary>
+        /// Commercial items: the catalogue and what was put on a loss.
+        /// </summary>
+        public CommercialUtil CommercialUtil
+        {
+            get { return _commercialUtil ?? (_commercialUtil = new CommercialUtil(this)); }
         }
     }
 }
