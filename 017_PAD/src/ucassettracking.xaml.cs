@@ -680,8 +680,8 @@ namespace PAD
         private void pupSourceLoss_Opened(object sender, EventArgs e)
         {
             string franlist = PredictADry.GlobalShare.UserData.FranList;
-            cmbFranchises.SelectedIndex = 0;
             cmbFranchises.ItemsSource = franlist.Trim().Split(new char[] { ',' });
+            cmbFranchises.SelectedIndex = 0;
             if (cmbSourceLoss.SelectedItem == null && PADDataManager.DataUtil.LossExplorer.CurrentLoss != null)
                 Model.SetCurrentSourceLossItem(PADDataManager.DataUtil.LossExplorer.CurrentLoss.GlobalId);
             grdHeaders.Visibility = System.Windows.Visibility.Hidden;
@@ -728,8 +728,8 @@ namespace PAD
         private void pupTargetLoss_Opened(object sender, EventArgs e)
         {
             string franlist = PredictADry.GlobalShare.UserData.FranList;
-            cmbTargetFranchises.SelectedIndex = 0;
             cmbTargetFranchises.ItemsSource = franlist.Trim().Split(new char[] { ',' });
+            cmbTargetFranchises.SelectedIndex = 0;
             if (cmbTargetLoss.SelectedItem == null && PADDataManager.DataUtil.LossExplorer.CurrentLoss != null)
             {
                 string globalid = string.Empty;
