@@ -1,15 +1,9 @@
-using System.Windows.Controls;
-
 namespace PAD
 {
     /// <summary>
-    /// The busy indicator that the screens show while work runs in the background.
+    /// The busy indicator that the screens show while they wait: 019's wait control (ucWaitControl).
     /// </summary>
-    public class CircularProgressBar : UserControl
+    public class CircularProgressBar : WPFWindow.ucWaitControl
     {
-        public CircularProgressBar()
-        {
-            Content = new ProgressBar { IsIndeterminate = true, Width = 120, Height = 16 };
-        }
     }
 }

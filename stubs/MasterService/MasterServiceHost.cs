@@ -67,6 +67,12 @@ namespace MasterService
                 { "GETUPDATEDLOSSES", UpdatedLosses },
                 { "UPXADATE", Record },
                 { "GETLGR", r => Download(r, "lgr", "fid", null) },
+                { "GETWAUTH", WorkAuthorizations },
+                { "UPWAUTH", Record },
+                { "GETASSETS", r => Reply(true, string.Empty, Select("holders", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
+                    Select("assets", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
+                    Select("comitems", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"])) },
+                { "ASSETTRANSFER", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -262,6 +268,19 @@ namespace MasterService
             Dictionary<string, long> versions = body.Tables["LOSS"].Rows.Cast<DataRow>().ToDictionary(row => Text(row, "GUID_TX"), row => Convert.ToInt64(Text(row, "VERSION_ID_NB")));
             DataTable updated = Select("LOSS", row => versions.ContainsKey(Text(row, "GUID_TX")) && Convert.ToInt64(Text(row, "VERSION_ID_NB")) > versions[Text(row, "GUID_TX")]);
             return Reply(true, string.Empty, updated);
+        }
+
+        /// <summary>
+        /// GETWAUTH: the franchise's work-authorization templates (watypes), the kinds of signature (sigtypes) and the
+        /// signatures that those templates ask for (warels).
+        /// </summary>
+        private DataSet WorkAuthorizations(Request request)
+        {
+            DataTable templates = Select("watypes", row => Text(row, "fid") == request["FranId"] && Text(row, "pac") == request["PAC"]);
+            HashSet<string> ids = new HashSet<string>(templates.Rows.Cast<DataRow>().Select(row => Text(row, "id")));
+            DataTable relations = Select("warels", row => ids.Contains(Text(row, "waid")));
+            HashSet<string> kinds = new HashSet<string>(relations.Rows.Cast<DataRow>().Select(row => Text(row, "sid")));
+            return Reply(true, string.Empty, templates, Select("sigtypes", row => kinds.Contains(Text(row, "id"))), relations);
         }
 
         /// <summary>
