@@ -683,6 +683,37 @@ CREATE TABLE [dbo].[LGR_HUMIDITY](
 	[AHAM_NB] [bigint] NULL,
 	[TEMP1] [real] NULL,
 	[TEMP2] [real] NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
+	[DEHU_FACTOR] [nvarchar](20) NOT NULL,
+	[FACTOR_ITEM_ID] [int] NOT NULL,
+	[FACTOR_ITEM_NM] [nvarchar](100) NULL,
+	[FACTOR_ITEM_VALUE] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- The dates of a loss (021 PadDate), one row per date code, with their upload (TP_STATUS P pending, S sent).
+CREATE TABLE [dbo].[PAD_DATE](
+	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
+	[DT_CD] [nvarchar](5) NOT NULL,
+	[DT_NM] [nvarchar](100) NULL,
+	[DT_TS] [datetime] NULL,
+	[IS_TP_TS] [bit] NULL,
+	[DT_LAT] [nvarchar](50) NULL,
+	[DT_LON] [nvarchar](50) NULL,
+	[TP_STATUS] [nvarchar](5) NULL,
+	[TP_UPDATE_TS] [datetime] NULL,
+	[ACTIVE] [bit] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL
+)
+GO
 -- Work authorizations (issue 22): the templates and signature types downloaded from the master service, the manual
 -- data and check boxes filled in, the templates as signed, the signatures with their strokes, and the e-mail queue.
 CREATE TABLE [dbo].[WORKAUTH_TYPE](
@@ -779,30 +810,6 @@ CREATE TABLE [dbo].[CONTENT_HOLDER](
 	[ACTIVE] [bit] NULL
 )
 GO
-CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
-	[DEHU_FACTOR] [nvarchar](20) NOT NULL,
-	[FACTOR_ITEM_ID] [int] NOT NULL,
-	[FACTOR_ITEM_NM] [nvarchar](100) NULL,
-	[FACTOR_ITEM_VALUE] [float] NULL,
-	[ACTIVE] [bit] NULL
-)
-GO
--- The dates of a loss (021 PadDate), one row per date code, with their upload to XactAnalysis (TP_STATUS P pending, S sent).
-CREATE TABLE [dbo].[PAD_DATE](
-	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
-	[DT_CD] [nvarchar](5) NOT NULL,
-	[DT_NM] [nvarchar](100) NULL,
-	[DT_TS] [datetime] NULL,
-	[IS_TP_TS] [bit] NULL,
-	[DT_LAT] [nvarchar](50) NULL,
-	[DT_LON] [nvarchar](50) NULL,
-	[TP_STATUS] [nvarchar](5) NULL,
-	[TP_UPDATE_TS] [datetime] NULL,
-	[ACTIVE] [bit] NULL,
-	[CREATION_USER_ID] [bigint] NULL,
-	[CREATION_DT] [datetime] NULL,
-	[UPDATE_USER_ID] [bigint] NULL,
-	[UPDATE_DT] [datetime] NULL
 CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[ITEM_NM] [nvarchar](200) NULL,
