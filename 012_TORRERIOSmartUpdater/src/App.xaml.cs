@@ -20,6 +20,7 @@ namespace TORRERIOSmartUpdater{
     /// </summary>
     public partial class App : Application {
         private void Application_Startup(object sender, StartupEventArgs e) {
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             //Arguments for elevated Updater Call
             try {

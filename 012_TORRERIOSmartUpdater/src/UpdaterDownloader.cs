@@ -5,7 +5,6 @@ using System.Diagnostics;
 using ZenveTo.ServiceUtils.TORRERIOUpdaterService;
 using ZenveTo.ServiceUtils;
 using ZenveTo.Common.Utils;
-using ZenveTo.Common.Utils.WPFHelper;
 using System.ComponentModel;
 using System.Windows.Threading;
 using PredictADry.BizLogic;
@@ -151,6 +150,7 @@ namespace TORRERIOSmartUpdater
 
         public void DownloadFile(string fileName)
         {
+            FileStream fileStream = null;
             try
             {
                 if (String.IsNullOrEmpty(fileName))
@@ -169,7 +169,6 @@ namespace TORRERIOSmartUpdater
                     Directory.CreateDirectory(destFileLocation);
                 }
 
-                FileStream fileStream = null;
                 if (File.Exists(fileCompleteName))
                 {
                     fileStream = new FileStream(fileCompleteName, FileMode.Append, FileAccess.Write);
@@ -242,6 +241,12 @@ namespace TORRERIOSmartUpdater
             catch (Exception eX)
             {
                 this.OnProgressError(100, "We are unable to download the file at this moment, please try again later.", eX);
+            }
+            finally
+            {
+                // Closed on every path, so Resume can open the partly written file again.
+                if (fileStream != null)
+                    fileStream.Dispose();
             }
 
         }

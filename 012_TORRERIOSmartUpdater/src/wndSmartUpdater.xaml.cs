@@ -9,7 +9,6 @@ namespace TORRERIOSmartUpdater
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using UpdaterDownloader.DataUtil;
 
     /// <summary>
     /// Interaction logic for wndSmartUpdater.xaml
@@ -117,8 +116,8 @@ namespace TORRERIOSmartUpdater
                 prgStatus.Visibility = System.Windows.Visibility.Visible;
                 tbStatus.Visibility = System.Windows.Visibility.Visible;
 
-                string licenceno = CommonDataUtils.GetLicence();
-                bool bNeedLogin = UserManagement.NeedLogin;
+                string licenceno = UpdaterDownloader.DataUtil.CommonDataUtils.GetLicence();
+                bool bNeedLogin = UpdaterDownloader.DataUtil.UserManagement.NeedLogin;
                 UpdaterDownloader.LicenceNumber = licenceno;
 
                 if (bNeedLogin)
@@ -187,8 +186,8 @@ namespace TORRERIOSmartUpdater
         {
             try
             {
-                string licenceno = CommonDataUtils.GetLicence();
-                bool bNeedLogin = UserManagement.NeedLogin;
+                string licenceno = UpdaterDownloader.DataUtil.CommonDataUtils.GetLicence();
+                bool bNeedLogin = UpdaterDownloader.DataUtil.UserManagement.NeedLogin;
                 UpdaterDownloader.LicenceNumber = licenceno;
                 try
                 {
