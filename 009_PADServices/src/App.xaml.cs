@@ -37,6 +37,11 @@ namespace PAD.Services
         public static BackgroundServiceModel BackgroundServiceModel { get; set; }
 
         /// <summary>
+        /// The single-instance mutex "MICASERVICE", kept until the process ends.
+        /// </summary>
+        static System.Threading.Mutex InstanceMutex { get; set; }
+
+        /// <summary>
         /// Created once by OpenMainWindow and reused, because wndMain hides itself instead of
         /// closing.
         /// </summary>
@@ -63,7 +68,8 @@ namespace PAD.Services
             System.Threading.Mutex m = new System.Threading.Mutex(true, "MICASERVICE", out createdNew);
             try
             {
-                using (m)
+                // Held (not disposed) for the life of the program, so a second copy finds it.
+                InstanceMutex = m;
                 {
                     if (createdNew)
                     {

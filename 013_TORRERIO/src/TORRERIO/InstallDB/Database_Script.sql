@@ -516,3 +516,11 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
+CREATE TABLE [dbo].[RULE_STATUS](
+	[FRANID] [nvarchar](50) NOT NULL,
+	[RULE_ID] [nvarchar](50) NOT NULL,
+	[RULE_TYPE] [nvarchar](50) NULL,
+	[STATUS] [nvarchar](100) NULL
+)
+GO

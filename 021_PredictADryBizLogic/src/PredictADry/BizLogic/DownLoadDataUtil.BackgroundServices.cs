@@ -1,0 +1,109 @@
+using System;
+using System.Data;
+using PredictADry.BizLogic.Services;
+
+namespace PredictADry.BizLogic
+{
+    public partial class DownLoadDataUtil
+    {
+        #region Constants
+        private const string CON_ASSIGNED_LOSS_SERVICE = "GETASSIGNEDLOSS";
+        private const string CON_RULE_STATUS_SERVICE = "GETRULESTATUS";
+        #endregion
+
+        /// <summary>
+        /// Asks the master service for a request, for the signed-in user; null when it failed, and the message says why.
+        /// </summary>
+        private DataSet Request(string serviceName, string body, ReturnMessage<bool> failure)
+        {
+            ServiceHandlerUtil handler = new ServiceHandlerUtil(Bridge.MachineIdentification, Bridge.DBFactory);
+            handler.SetServiceHeader(serviceName);
+            handler.Body = body;
+            if (handler.ProcessService())
+                return handler.ReturnDataset;
+            failure.ExceptionMessage = failure.TextMessage = handler.Message;
+            return null;
+        }
+
+        /// <summary>
+        /// Downloads the losses that the server assigned to the user (table LOSS of the reply) and stores those that
+        /// are not on this device yet; the text says how many were added.
+        /// </summary>
+        public ReturnMessage<string> DownloadAssignedLoss()
+        {
+            ReturnMessage<string> result = new ReturnMessage<string>();
+            try
+            {
+                ReturnMessage<bool> failure = new ReturnMessage<bool>();
+                DataSet reply = Request(CON_ASSIGNED_LOSS_SERVICE, string.Empty, failure);
+                if (reply == null)
+                {
+                    result.ExceptionMessage = result.TextMessage = failure.TextMessage;
+                    return result;
+                }
+                int added = 0;
+                if (reply.Tables.Contains("LOSS"))
+                {
+                    foreach (DataRow row in reply.Tables["LOSS"].Rows)
+                    {
+                        Loss loss = new Loss(row["GUID_TX"].ToString(), Bridge.DBFactory);
+                        if (!loss.NewRow)
+                            continue;
+                        loss.Row.FRANID = row["FRANID"].ToString();
+                        loss.Row.PRI_ACCT_CD = row["PRI_ACCT_CD"].ToString();
+                        loss.Row.LOSS_NM = row["LOSS_NM"].ToString();
+                        loss.Save();
+                        added++;
+                    }
+                }
+                result.Status = true;
+                result.ReturnValue = added.ToString();
+                if (added > 0)
+                    result.TextMessage = string.Format("{0} new assigned loss(es) downloaded.", added);
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                result.ExceptionMessage = result.TextMessage = ex.Message;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Downloads the rule statuses of the franchise (table RULE_STATUS of the reply) in place of the stored ones.
+        /// </summary>
+        public ReturnMessage<bool> DownloadStatusRules(string franId)
+        {
+            ReturnMessage<bool> result = new ReturnMessage<bool>();
+            try
+            {
+                DataSet reply = Request(CON_RULE_STATUS_SERVICE, franId, result);
+                if (reply == null)
+                    return result;
+                IDbCommand delete = Bridge.DBFactory.GetCommand("DELETE FROM RULE_STATUS WHERE FRANID = @FranId");
+                Bridge.DBFactory.AddParameter(delete, "@FranId", DbType.String, franId);
+                Bridge.DBFactory.ExecuteNonQuery(delete);
+                if (reply.Tables.Contains("RULE_STATUS"))
+                {
+                    foreach (DataRow row in reply.Tables["RULE_STATUS"].Rows)
+                    {
+                        IDbCommand insert = Bridge.DBFactory.GetCommand("INSERT INTO RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES(@FranId, @RuleId, @RuleType, @Status)");
+                        Bridge.DBFactory.AddParameter(insert, "@FranId", DbType.String, franId);
+                        Bridge.DBFactory.AddParameter(insert, "@RuleId", DbType.String, row["RULE_ID"].ToString());
+                        Bridge.DBFactory.AddParameter(insert, "@RuleType", DbType.String, row["RULE_TYPE"].ToString());
+                        Bridge.DBFactory.AddParameter(insert, "@Status", DbType.String, row["STATUS"].ToString());
+                        Bridge.DBFactory.ExecuteNonQuery(insert);
+                    }
+                }
+                result.Status = true;
+                result.ReturnValue = true;
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                result.ExceptionMessage = result.TextMessage = ex.Message;
+            }
+            return result;
+        }
+    }
+}
