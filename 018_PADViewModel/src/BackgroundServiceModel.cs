@@ -172,7 +172,7 @@ namespace PADViewModel
             if (Dispatcher == null)
                 add();
             else
-                Dispatcher.Invoke(add);
+                Dispatcher.Invoke(DispatcherPriority.Normal, add);
             CurrentMessages = message;
         }
 

@@ -62,6 +62,8 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "GETASSIGNEDLOSS", r => Reply(true, string.Empty, Select("LOSS", row => Text(row, "FRANID") == r["FranId"] && Text(row, "PRI_ACCT_CD") == r["PAC"] && Text(row, "USER_NAME") == r["UN"])) },
+                { "GETRULESTATUS", r => Reply(true, string.Empty, Select("RULE_STATUS", row => Text(row, "FRANID") == r.Body.Trim())) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
