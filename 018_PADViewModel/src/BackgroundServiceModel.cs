@@ -99,10 +99,11 @@ namespace PADViewModel
         {
             Timer timer = new Timer(period);
             int running = 0;
-            // A run that takes longer than the period is not started a second time.
+            // A run that takes longer than the period is not started a second time, nor one that was due when
+            // the timers stopped.
             timer.Elapsed += (sender, e) =>
             {
-                if (Interlocked.Exchange(ref running, 1) == 1)
+                if (!timer.Enabled || Interlocked.Exchange(ref running, 1) == 1)
                     return;
                 try { work(); }
                 finally { running = 0; }

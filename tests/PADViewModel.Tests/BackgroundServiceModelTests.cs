@@ -97,6 +97,8 @@ namespace PADViewModel.Tests
             WaitFor(() => Count("LOSS") == 2 && Count("ServiceData", "IsProcessed = 1") == 1);
             Thread.Sleep(500);
             _model.StopTimers();
+            // A run under way when the timers stopped ends; no other starts.
+            Thread.Sleep(1000);
             Assert.Equal(new[] { "A-701", "A-702" }, _db.ExecuteTable("SELECT GUID_TX FROM LOSS ORDER BY GUID_TX").Rows.Cast<DataRow>().Select(row => row[0].ToString()));
             Assert.Equal("2 new assigned loss(es) downloaded.", _model.CurrentMessages);
             Assert.Single(_model.RecentMessages);
