@@ -12,17 +12,17 @@ namespace PredictADry.BizLogic
         #endregion
 
         /// <summary>
-        /// Asks the master service for a request, for the signed-in user; null when it failed, and the message says why.
+        /// Sends a request to the master service for the signed-in user: its reply; null when it failed, and the
+        /// message says why.
         /// </summary>
-        private DataSet Request(string serviceName, string body, ReturnMessage<bool> failure)
+        private DataSet Request(string serviceName, string body, out string message)
         {
             ServiceHandlerUtil handler = new ServiceHandlerUtil(Bridge.MachineIdentification, Bridge.DBFactory);
             handler.SetServiceHeader(serviceName);
             handler.Body = body;
-            if (handler.ProcessService())
-                return handler.ReturnDataset;
-            failure.ExceptionMessage = failure.TextMessage = handler.Message;
-            return null;
+            bool status = handler.ProcessService();
+            message = handler.Message;
+            return status ? handler.ReturnDataset : null;
         }
 
         /// <summary>
@@ -34,11 +34,11 @@ namespace PredictADry.BizLogic
             ReturnMessage<string> result = new ReturnMessage<string>();
             try
             {
-                ReturnMessage<bool> failure = new ReturnMessage<bool>();
-                DataSet reply = Request(CON_ASSIGNED_LOSS_SERVICE, string.Empty, failure);
+                string message;
+                DataSet reply = Request(CON_ASSIGNED_LOSS_SERVICE, string.Empty, out message);
                 if (reply == null)
                 {
-                    result.ExceptionMessage = result.TextMessage = failure.TextMessage;
+                    result.ExceptionMessage = result.TextMessage = message;
                     return result;
                 }
                 int added = 0;
@@ -77,9 +77,13 @@ namespace PredictADry.BizLogic
             ReturnMessage<bool> result = new ReturnMessage<bool>();
             try
             {
-                DataSet reply = Request(CON_RULE_STATUS_SERVICE, franId, result);
+                string message;
+                DataSet reply = Request(CON_RULE_STATUS_SERVICE, franId, out message);
                 if (reply == null)
+                {
+                    result.ExceptionMessage = result.TextMessage = message;
                     return result;
+                }
                 IDbCommand delete = Bridge.DBFactory.GetCommand("DELETE FROM RULE_STATUS WHERE FRANID = @FranId");
                 Bridge.DBFactory.AddParameter(delete, "@FranId", DbType.String, franId);
                 Bridge.DBFactory.ExecuteNonQuery(delete);
