@@ -73,6 +73,7 @@ namespace MasterService
                     Select("assets", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"]),
                     Select("comitems", row => Text(row, "fid") == r["FranId"] && Text(row, "pac") == r["PAC"])) },
                 { "ASSETTRANSFER", Record },
+                { "GETRULESTATUS", r => Reply(true, string.Empty, Select("RULE_STATUS", row => Text(row, "FRANID") == r.Body.Trim())) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

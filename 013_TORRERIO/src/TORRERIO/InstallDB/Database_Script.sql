@@ -608,6 +608,7 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+GO
 -- Losses (017 loss explorer): the steps of the mitigation workflow.
 CREATE TABLE [dbo].[WORKFLOW_STEP](
 	[PRIORITY] [int] NOT NULL,
@@ -696,7 +697,7 @@ CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
--- The dates of a loss (021 PadDate), one row per date code, with their upload (TP_STATUS P pending, S sent).
+-- The dates of a loss (021 PadDate), one row per date code, with their upload to XactAnalysis (TP_STATUS P pending, S sent).
 CREATE TABLE [dbo].[PAD_DATE](
 	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
 	[DT_CD] [nvarchar](5) NOT NULL,
@@ -852,5 +853,13 @@ CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEMS](
 	[ITEM_ID] [nvarchar](50) NULL,
 	[ITEM_QTY] [float] NULL,
 	[ACTIVE] [bit] NULL
+)
+GO
+-- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
+CREATE TABLE [dbo].[RULE_STATUS](
+	[FRANID] [nvarchar](50) NOT NULL,
+	[RULE_ID] [nvarchar](50) NOT NULL,
+	[RULE_TYPE] [nvarchar](50) NULL,
+	[STATUS] [nvarchar](100) NULL
 )
 GO

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PredictADry.BizLogic.Services;
 
 namespace PredictADry.BizLogic
@@ -17,15 +18,18 @@ namespace PredictADry.BizLogic
             {
                 ServiceHandlerUtil service = Bridge.LossExplorer.NewServiceHandler("GETASSIGNEDLOSSES");
                 result.Status = service.ProcessService();
-                result.TextMessage = service.Message;
+                result.ExceptionMessage = result.TextMessage = service.Message;
                 if (result.Status)
                 {
                     List<Exception> errors = new List<Exception>();
-                    result.ReturnValue = string.Join(",", Bridge.LossExplorer.ImportLossData(service.ReturnDataset, errors));
+                    List<string> ids = Bridge.LossExplorer.ImportLossData(service.ReturnDataset, errors).ToList();
+                    result.ReturnValue = string.Join(",", ids);
+                    result.ExceptionMessage = null;
+                    result.TextMessage = string.Format("{0} assigned loss(es) downloaded.", ids.Count);
                     if (errors.Count > 0)
                     {
                         result.Status = false;
-                        result.TextMessage = errors[0].Message;
+                        result.ExceptionMessage = result.TextMessage = errors[0].Message;
                     }
                 }
             }
@@ -33,7 +37,7 @@ namespace PredictADry.BizLogic
             {
                 ex.LogThis();
                 result.Status = false;
-                result.TextMessage = ex.Message;
+                result.ExceptionMessage = result.TextMessage = ex.Message;
             }
             return result;
         }
