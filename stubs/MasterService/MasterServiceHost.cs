@@ -62,6 +62,11 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "UPLOADNOTES", UploadNotes },
+                { "UPLOADIMAGE", UploadImage },
+                { "GETS3IMAGES", PictureAddresses },
+                { "GETLOSSMODULEURL", LossModuleAddress },
+                { "GETDOCUMENTS", r => Reply(true, string.Empty, Files(Select("Documents", row => true), "documents/", "NAME")) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -105,6 +110,11 @@ namespace MasterService
 
         private void Answer(HttpListenerContext context)
         {
+            if (context.Request.HttpMethod == "GET")
+            {
+                AnswerFile(context);
+                return;
+            }
             XElement reply;
             try
             {
@@ -143,6 +153,24 @@ namespace MasterService
         {
             XElement part = call.Elements().FirstOrDefault(e => e.Name.LocalName == name);
             return part == null ? string.Empty : part.Value;
+        }
+
+        /// <summary>
+        /// GET pictures/{id} and documents/{id}: the file kept for that id, as the addresses of GETS3IMAGES and
+        /// GETDOCUMENTS name it (the storage that the real service hands out addresses of).
+        /// </summary>
+        private void AnswerFile(HttpListenerContext context)
+        {
+            string[] parts = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            string tableName = parts.Length == 2 && parts[0] == "pictures" ? "Pictures" : parts.Length == 2 && parts[0] == "documents" ? "Documents" : null;
+            DataRow row;
+            lock (_data)
+                row = tableName == null ? null : _data.Tables[tableName].Rows.Cast<DataRow>().FirstOrDefault(r => Text(r, "ID") == Uri.UnescapeDataString(parts[1]));
+            byte[] bytes = row == null ? new byte[0] : Convert.FromBase64String(Text(row, "DATA"));
+            context.Response.StatusCode = row == null ? 404 : 200;
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         #endregion SOAP
@@ -220,6 +248,75 @@ namespace MasterService
                     if (Text(row, criteria[i, 1]).IndexOf(Text(search, criteria[i, 0]), StringComparison.OrdinalIgnoreCase) < 0) return false;
                 return true;
             }));
+        }
+
+        /// <summary>
+        /// UPLOADNOTES: keeps the notes of the body (a NOTES table) for the loss of the header (LS).
+        /// </summary>
+        private DataSet UploadNotes(Request request)
+        {
+            DataSet body = new DataSet();
+            body.ReadXml(new StringReader(request.Body), XmlReadMode.ReadSchema);
+            DataTable kept = _data.Tables["Notes"];
+            foreach (DataRow note in body.Tables["NOTES"].Rows)
+            {
+                foreach (DataRow old in kept.Rows.Cast<DataRow>().Where(r => Text(r, "GUID_TX") == Text(note, "GUID_TX")).ToList())
+                    kept.Rows.Remove(old);
+                kept.Rows.Add(request["LS"], Text(note, "GUID_TX"), Text(note, "COMMENT_TX"), Text(note, "CATEGORY_CD"), Text(note, "VISIBILITY_CD"), Text(note, "SENDTOXACT"));
+            }
+            _data.WriteXml(_dataFile, XmlWriteMode.WriteSchema);
+            return Reply(true, string.Empty);
+        }
+
+        /// <summary>
+        /// UPLOADIMAGE: keeps the picture of the body (its file, in base 64) with what the header says of it; a
+        /// picture sent again replaces the one kept.
+        /// </summary>
+        private DataSet UploadImage(Request request)
+        {
+            DataTable kept = _data.Tables["Pictures"];
+            foreach (DataRow old in kept.Rows.Cast<DataRow>().Where(r => Text(r, "ID") == request["ID"]).ToList())
+                kept.Rows.Remove(old);
+            kept.Rows.Add(request["ID"], request["LS"], request["PID"], request["PT"], request["MT"], request["NM"], request["TAG"], request["NOTE"], request.Body.Trim());
+            _data.WriteXml(_dataFile, XmlWriteMode.WriteSchema);
+            return Reply(true, string.Empty);
+        }
+
+        /// <summary>
+        /// GETS3IMAGES: the address (URL) and media type of each kept picture of the loss (LS), of one parent (PID)
+        /// when given, of the ids listed (IDS) when given.
+        /// </summary>
+        private DataSet PictureAddresses(Request request)
+        {
+            HashSet<string> ids = new HashSet<string>(request["IDS"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            DataTable pictures = Select("Pictures", row => Text(row, "LS") == request["LS"]
+                && (request["PID"] == string.Empty || Text(row, "PID") == request["PID"]) && (ids.Count == 0 || ids.Contains(Text(row, "ID"))));
+            DataTable addresses = Files(pictures, "pictures/", "MT");
+            addresses.Columns[1].ColumnName = "MEDIATYPE";
+            return Reply(true, string.Empty, addresses);
+        }
+
+        /// <summary>
+        /// GETLOSSMODULEURL: the address of the module (MN) for the loss (LS), in the message.
+        /// </summary>
+        private DataSet LossModuleAddress(Request request)
+        {
+            DataRow module = _data.Tables["LossModules"].Rows.Cast<DataRow>().FirstOrDefault(r => Text(r, "MN") == request["MN"]);
+            return module == null ? Reply(false, "Unknown module: " + request["MN"]) : Reply(true, string.Format(Text(module, "URL"), request["LS"]));
+        }
+
+        /// <summary>
+        /// A table of ID, the given column and URL: where each kept file can be fetched from this stand-in.
+        /// </summary>
+        private DataTable Files(DataTable kept, string path, string column)
+        {
+            DataTable files = new DataTable("files");
+            files.Columns.Add("ID", typeof(string));
+            files.Columns.Add(column, typeof(string));
+            files.Columns.Add("URL", typeof(string));
+            foreach (DataRow row in kept.Rows)
+                files.Rows.Add(Text(row, "ID"), Text(row, column), Url + path + Uri.EscapeDataString(Text(row, "ID")));
+            return files;
         }
 
         /// <summary>

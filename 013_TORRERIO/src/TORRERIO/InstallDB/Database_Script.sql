@@ -516,3 +516,69 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
+-- folder), notes and other comments (COMMENTS), the pick lists of note categories (27) and visibilities (75), and the
+-- document library (DOCUMENTS).
+CREATE TABLE [dbo].[CAMERA_IMAGES](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[PARENT_TYPE] [nvarchar](50) NULL,
+	[IMAGE_NM] [nvarchar](260) NULL,
+	[FILE_PATH] [nvarchar](max) NULL,
+	[MEDIA_TYPE] [int] NULL,
+	[SEQ_NB] [int] NULL,
+	[TAG] [nvarchar](100) NULL,
+	[NOTE] [nvarchar](max) NULL,
+	[LATITUDE] [float] NULL,
+	[LONGITUDE] [float] NULL,
+	[EDIT_STATUS] [nvarchar](50) NULL,
+	[CLOUD_UPLOAD_STATUS] [int] NULL,
+	[CREATION_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[COMMENTS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ParentId] [nvarchar](50) NULL,
+	[ParentType] [nvarchar](50) NULL,
+	[ProjectId] [nvarchar](50) NULL,
+	[COMMENT_TX] [nvarchar](max) NULL,
+	[CATEGORY_CD] [nvarchar](50) NULL,
+	[CATEGORY_NM] [nvarchar](200) NULL,
+	[VISIBILITY_CD] [nvarchar](50) NULL,
+	[SENDTOXACT] [bit] NULL,
+	[CREATED_BY] [nvarchar](200) NULL,
+	[TimeStamp] [datetime] NULL,
+	[UPLOADED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[PICKLIST](
+	[PLST_ID_NB] [int] NOT NULL,
+	[PLST_CD_TX] [nvarchar](50) NOT NULL,
+	[PLST_DS_TX] [nvarchar](200) NULL,
+	[SORT_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'GEN', 'General', 1, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'DRY', 'Drying', 2, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'CUST', 'Customer', 3, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'XN', 'XactAnalysis', 4, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'SYMBILITY', 'Symbility', 5, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PB', 'Public', 1, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PR', 'Private', 2, 1)
+GO
+CREATE TABLE [dbo].[DOCUMENTS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[DOCUMENT_NM] [nvarchar](260) NULL,
+	[DOCUMENT_URL] [nvarchar](max) NULL,
+	[FILE_PATH] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO

@@ -9,7 +9,7 @@ namespace PredictADry.BizLogic.Services
     /// The master service as the program reaches it: the address stored in the settings (ServiceUrl, SU), and
     /// headers that carry the signed-in user, this machine and this program's versions.
     /// </summary>
-    public class ServiceHandlerUtil : ServiceHandler
+    public partial class ServiceHandlerUtil : ServiceHandler
     {
         private const string CON_SOURCE = "TABPC";
 
