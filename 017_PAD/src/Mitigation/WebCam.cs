@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PAD.DataAccessors;
 using System.ComponentModel;
-using PAD.DataAccessors.PADDataManager.DataUtil;
 using PredictADry.BizLogic;
 
 namespace PAD.Mitigation
@@ -74,7 +73,7 @@ namespace PAD.Mitigation
         protected static extern bool DestroyWindow(int hwnd);
 
         [DllImport("kernel32.dll")]
-        public static extern long GetTickCount();
+        public static extern uint GetTickCount();
 
         #endregion
 
@@ -178,6 +177,11 @@ namespace PAD.Mitigation
 
             return true;
         }
+
+        /// <summary>
+        /// The program's log, which the camera check writes to.
+        /// </summary>
+        private static LoggerUtils LoggerUtils { get { return DataManager.Bridge.LoggerUtils; } }
 
         public bool IsExistCamera()
         {

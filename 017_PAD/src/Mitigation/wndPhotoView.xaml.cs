@@ -11,7 +11,7 @@ using WPFWindow;
 using System.Reflection;
 using System.Windows.Documents;
 using PADViewModel.Security;
-using PAD.DataAccessors.PADDataManager.DataUtil;
+using PredictADry.BizLogic;
 using System.Linq;
 
 namespace PAD.Mitigation
@@ -333,7 +333,7 @@ namespace PAD.Mitigation
             try
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-                string ext = imageLocation.Split('.')[1].ToString().ToUpper();
+                string ext = imageLocation.Split('.').Last().ToUpper();
 
                 tempSourcePath = DUMMYPath + this.imageName + this.SaveClickCount.ToString() + "." + ext.ToLower();
 

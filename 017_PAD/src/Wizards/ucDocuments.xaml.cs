@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PAD.Features;
 using PAD.DataAccessors;
 using PAD.Mitigation;
 

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.AssetClass;
 using PredictADry.GlobalShare;
 
 namespace PAD.Wizards

@@ -539,16 +539,16 @@ CREATE TABLE [dbo].[CAMERA_IMAGES](
 GO
 CREATE TABLE [dbo].[COMMENTS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
-	[ParentId] [nvarchar](50) NULL,
-	[ParentType] [nvarchar](50) NULL,
-	[ProjectId] [nvarchar](50) NULL,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[PARENT_TYPE] [nvarchar](50) NULL,
+	[PROJECT_ID_TX] [nvarchar](50) NULL,
 	[COMMENT_TX] [nvarchar](max) NULL,
 	[CATEGORY_CD] [nvarchar](50) NULL,
 	[CATEGORY_NM] [nvarchar](200) NULL,
 	[VISIBILITY_CD] [nvarchar](50) NULL,
 	[SENDTOXACT] [bit] NULL,
 	[CREATED_BY] [nvarchar](200) NULL,
-	[TimeStamp] [datetime] NULL,
+	[TIMESTAMP_DT] [datetime] NULL,
 	[UPLOADED] [bit] NULL
 )
 GO

@@ -11,7 +11,7 @@ namespace PredictADry.BizLogic
     /// A comment (table COMMENTS) on a parent of some type: a note of a loss in a category, the note of a trip, of an
     /// action item or of a drying chamber. ProjectId is the loss it belongs to.
     /// </summary>
-    public class Comment : BFTableRow<CommentsRow, CommentsDataTable>
+    public partial class Comment : BFTableRow<CommentsRow, CommentsDataTable>
     {
         public override void initialize()
         {
@@ -37,7 +37,7 @@ namespace PredictADry.BizLogic
         /// </summary>
         public Comment(string parentId, string parentType, GenericDataFactory dbFactory) : base(dbFactory)
         {
-            IDbCommand command = DBFactory.GetCommand("SELECT * FROM COMMENTS WHERE ParentId = @ParentId AND ParentType = @ParentType");
+            IDbCommand command = DBFactory.GetCommand("SELECT * FROM COMMENTS WHERE PARENT_ID_TX = @ParentId AND PARENT_TYPE = @ParentType");
             DBFactory.AddParameter(command, "@ParentId", DbType.String, parentId);
             DBFactory.AddParameter(command, "@ParentType", DbType.String, parentType);
             SetRow(command);
@@ -80,8 +80,8 @@ namespace PredictADry.BizLogic
 
         public DateTime Timestamp
         {
-            get { return Row.TimeStamp; }
-            set { Row.TimeStamp = value; }
+            get { return Row.TIMESTAMP_DT; }
+            set { Row.TIMESTAMP_DT = value; }
         }
         #endregion
 
@@ -92,8 +92,8 @@ namespace PredictADry.BizLogic
         {
             if (string.IsNullOrEmpty(Id))
                 Row.GUID_TX = Guid.NewGuid().ToString();
-            if (Row.IsNull("TimeStamp"))
-                Row.TimeStamp = DateTime.Now;
+            if (Row.IsNull("TIMESTAMP_DT"))
+                Row.TIMESTAMP_DT = DateTime.Now;
             Row.UPLOADED = false;
             base.Save();
         }

@@ -35,8 +35,8 @@ namespace PredictADry.BizLogic
             try
             {
                 DataManager bridge = DataManager.Bridge;
-                IDbCommand command = bridge.DBFactory.GetCommand("SELECT GUID_TX, ProjectId, COMMENT_TX, CATEGORY_CD, CATEGORY_NM, VISIBILITY_CD, SENDTOXACT, " +
-                    "CREATED_BY, TimeStamp FROM COMMENTS WHERE ProjectId = @LossId AND ParentType = @Notes AND ISNULL(UPLOADED, 0) = 0");
+                IDbCommand command = bridge.DBFactory.GetCommand("SELECT GUID_TX, PROJECT_ID_TX, COMMENT_TX, CATEGORY_CD, CATEGORY_NM, VISIBILITY_CD, SENDTOXACT, " +
+                    "CREATED_BY, TIMESTAMP_DT FROM COMMENTS WHERE PROJECT_ID_TX = @LossId AND PARENT_TYPE = @Notes AND ISNULL(UPLOADED, 0) = 0");
                 bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId);
                 bridge.DBFactory.AddParameter(command, "@Notes", DbType.String, PadNotesUtils.CON_NOTES);
                 DataTable notes = bridge.DBFactory.ExecuteTable(command);

@@ -28,7 +28,7 @@ namespace PredictADry.BizLogic
             {
                 GenericDataFactory dbFactory = DataManager.DbFactory;
                 IDbCommand command = dbFactory.GetCommand("SELECT P.PLST_ID_NB, P.PLST_CD_TX, P.PLST_DS_TX, P.SORT_NB, P.ACTIVE, " +
-                    "(SELECT COUNT(*) FROM COMMENTS C WHERE C.ProjectId = @LossId AND C.ParentType = @Notes AND C.CATEGORY_CD = P.PLST_CD_TX) AS COUNTER " +
+                    "(SELECT COUNT(*) FROM COMMENTS C WHERE C.PROJECT_ID_TX = @LossId AND C.PARENT_TYPE = @Notes AND C.CATEGORY_CD = P.PLST_CD_TX) AS COUNTER " +
                     "FROM PICKLIST P WHERE P.PLST_ID_NB = @PickListId AND ISNULL(P.ACTIVE, 1) = 1 ORDER BY P.SORT_NB");
                 dbFactory.AddParameter(command, "@LossId", DbType.String, lossId);
                 dbFactory.AddParameter(command, "@Notes", DbType.String, CON_NOTES);
@@ -51,8 +51,8 @@ namespace PredictADry.BizLogic
             {
                 GenericDataFactory dbFactory = DataManager.DbFactory;
                 IDbCommand command = dbFactory.GetCommand("SELECT GUID_TX, COMMENT_TX AS DESC_TX, CATEGORY_CD, CATEGORY_NM, VISIBILITY_CD, SENDTOXACT, " +
-                    "CREATED_BY, TimeStamp FROM COMMENTS WHERE ProjectId = @LossId AND ParentType = @Notes AND (@Category = @All OR CATEGORY_CD = @Category) " +
-                    "ORDER BY TimeStamp DESC");
+                    "CREATED_BY, TIMESTAMP_DT FROM COMMENTS WHERE PROJECT_ID_TX = @LossId AND PARENT_TYPE = @Notes AND (@Category = @All OR CATEGORY_CD = @Category) " +
+                    "ORDER BY TIMESTAMP_DT DESC");
                 dbFactory.AddParameter(command, "@LossId", DbType.String, lossId);
                 dbFactory.AddParameter(command, "@Notes", DbType.String, CON_NOTES);
                 dbFactory.AddParameter(command, "@Category", DbType.String, categoryCode);
