@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using PAD.DataAccessors;
 using Utils = PAD.DataAccessors.Utils;
-using PAD.DataAccessors.PADDataManager.DataUtil;
 using DataTable = System.Data.DataTable;
 using System.Collections.ObjectModel;
 using DataRow = System.Data.DataRow;
@@ -20,16 +19,11 @@ using ZenveTo.Common;
 using BF = ZenveTo.BaseClasses;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
-using PredictADry.BizLogic.CommonDataUtils;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
-using PAD.DataAccessors.PADDataManager;
 using PredictADry.BizLogic;
 using PAD.Mitigation;
 using PADViewModel;
-using PAD.Documents;
-using PAD.Documents.DataUtil;
-using ZenveTo.TemporaryData;
 using DataView = System.Data.DataView;
 using static System.LogExtensions;
 
@@ -287,7 +281,8 @@ namespace PAD.Wizards
             if (result.Status)
             {
                 IsNoteChanged = false;
-                ResetNotes(1);
+                if (string.IsNullOrEmpty(noteid))
+                    ResetNotes(1);
                 OnUpdateWorkflowStatus();
                 IsStatusDirty = true;
                 OnInvokeMessage("Note saved successfully", MessageSensitivity.CallwithMessage);
@@ -485,7 +480,7 @@ namespace PAD.Wizards
         {
             if (!Utils.IsConnectedToInternet)
             {
-                RunThread.OnInvokeCallBack(ZenveTo.Common.Utils.PADResources.GetItem("rKeynotConnected"));
+                RunThread.OnInvokeCallBack(new ReturnMessage<bool> { TextMessage = ZenveTo.Common.Utils.PADResources.GetItem("rKeynotConnected") });
             }
             else
             {
