@@ -136,14 +136,14 @@ namespace PAD.Wizards
             switch (tag)
             {
                 case "A":
-                    LogThis("Notes added called");
+                    "Notes added called".LogThis();
                     tbNotes.SetText("");
                     tbInstruction.Text = Application.Current.Resources["rKeynoteaddmsg"] as string;
                     addnotesStatus = true;
                     cmbNoteVisibility.SelectedIndex = 0;
                     break;
                 case "E":
-                    LogThis("Notes edit called");
+                    "Notes edit called".LogThis();
                     tbNotes.SetText(CurrentRow["DESC_TX"].ToString());
                     notevisiblity = GetData(CurrentRow.Row, "VISIBILITY_CD");
                     try { chkSendToXact.IsChecked = Convert.ToBoolean(CurrentRow.Row["SENDTOXACT"]); }
@@ -158,7 +158,7 @@ namespace PAD.Wizards
                     break;
                 case "D":
                 case "C":
-                    LogThis("Notes delete called");
+                    "Notes delete called".LogThis();
                     bool result = wndMessageBox.Instance.ShowDialog(this, Application.Current.Resources["rKeynotedeletemsg"] as string, WindowPopupBoxButton.YesNo, MessageBoxImage.Question) ?? false;
                     if (result)
                     {
@@ -194,7 +194,7 @@ namespace PAD.Wizards
             if (selected != null)
             {
                 var count = 0;
-                try { count = Convert.ToInt32(selected["COUNTER"]); } catch (Exception ex) { LogThis(ex); }
+                try { count = Convert.ToInt32(selected["COUNTER"]); } catch (Exception ex) { ex.LogThis(); }
                 selected["COUNTER"] = count + incr;
             }
         }
@@ -275,7 +275,7 @@ namespace PAD.Wizards
             }
 
             DataRowView selectedvisibility = cmbNoteVisibility.SelectedItem as System.Data.DataRowView;
-            try { notevisibilitycode = selectedvisibility.Row["ListCode"].ToString(); } catch (Exception ex) { LogThis(ex); }
+            try { notevisibilitycode = selectedvisibility.Row["ListCode"].ToString(); } catch (Exception ex) { ex.LogThis(); }
 
             ReturnMessage<bool> result = PadNotesUtils.SavePadInformation(noteid, Loss.GlobalId, notecategory, tbNotes.GetText(), notecode, notevisibilitycode,chkSendToXact.IsChecked.Value);
             if (result.Status)
@@ -406,7 +406,7 @@ namespace PAD.Wizards
 
         private void ucNotes_Loaded(object sender, RoutedEventArgs e)
         {
-            LogThis("ucNotesWiz loaded called");
+            "ucNotesWiz loaded called".LogThis();
             if(LicenceException !=null)
             {
                 this.grdMain.IsEnabled = Utils.IsMitigationInstalled;
@@ -491,7 +491,7 @@ namespace PAD.Wizards
 
         private void btnExportNotes_Click(object sender, RoutedEventArgs e)
         {
-            LogThis("Export Notes called");    
+            "Export Notes called".LogThis();    
             this.Cursor = Cursors.Wait;
             OnInvokeMessage(Application.Current.Resources["rKeylossexportwaitmsg"] as string, MessageSensitivity.CallwithMessage);
             cpb.Visibility = Visibility.Visible;
@@ -555,7 +555,7 @@ namespace PAD.Wizards
         {
             IsNoteChanged = true; string franid = UserData.FranId;
             try { franid = Loss.FranId; }
-            catch (Exception ex) { LogThis(ex); }
+            catch (Exception ex) { ex.LogThis(); }
             var hasAccess = UserManagement.DoesTokenExists("TORRERIO_XACTIMATE_EXPORT", UserData.Username, franid);
             var canExport = cmbNoteVisibility.SelectedIndex == 0 && hasAccess;
             chkSendToXact.Visibility = Loss.IsExactimateLoss ? Visibility.Visible : Visibility.Hidden;
