@@ -12,20 +12,9 @@
 using ZenveTo.BaseClasses;
 using ZenveTo.Common.Utils;
 using ZenveTo.CommonUtils;
-using ZenveTo.DynamicForms;
-using ZenveTo.Image.ObjectClasses;
 using ZenveTo.ServiceUtils;
-using ZenveTo.ServiceUtils.ClientSdk;
-using TORRERIO.IdentityServices.ClientSdk;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 using PAD.DataAccessors;
-using PAD.Export;
-using PAD.Losses;
 using PAD.Mitigation;
-using PAD.Modules.Assessment;
-using PAD.Modules.Logging;
-using PAD.Modules.Utility;
 using PAD.Properties;
 using PADViewModel;
 using PredictADry.BizLogic;
@@ -36,7 +25,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
-using System.Speech.Synthesis;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
@@ -46,10 +34,7 @@ using System.Windows.Threading;
 using static PredictADry.BizLogic.PredictADryDataModel;
 using System.Windows.Media;
 using WPFWindow;
-using PAD.Forms;
-using Microsoft.Web.WebView2.Core;
 using System.Windows.Interop;
-using VelviTro.Dash.B2C.TokenExchange.ClientSdk;
 using System.Windows.Media.Animation;
 
 namespace PAD.Loss
@@ -391,6 +376,7 @@ namespace PAD.Loss
             CommonDataUtils.OverwriteLocalChanges = chkOverwriteData.IsChecked.Value || chkDeleteDownloadData.IsChecked.Value;
             if (IsDownloadAll)
             {
+                IsDownloadAll = false;
                 cpb.Visibility = Visibility.Visible;
                 DownloadSelectedLosses();
             }
@@ -479,13 +465,13 @@ namespace PAD.Loss
                     {
                         cpb.Visibility = Visibility.Visible;
                         IEnumerable<PredictADry.BizLogic.Loss> enumerableSelected = GetCheckedLosses();
-                        List<string> list = new List<string>();
                         List<string> franchiseId = new List<string>();
                         foreach (PredictADry.BizLogic.Loss l in enumerableSelected)
                         {
                             try
                             {
                                 _currentloss = l;
+                                List<string> list = new List<string>();
                                 list.Add(l.GlobalId);
                                 franchiseId.Add(l.FranId);
                                 Func<string, IEnumerable<string>, string, ReturnMessage<string, List<System.Exception>>> invoker = PADDataManager.DataUtil.LossExplorer.GetLosses;
@@ -516,7 +502,7 @@ namespace PAD.Loss
 
         /// <summary>
         /// Chooses between the single-loss branch and the checked-losses branch in
-        /// btnDownloadOk_Click. Both download buttons set it to true.
+        /// btnDownloadOk_Click. Both download buttons set it to true; the OK resets it.
         /// </summary>
         public bool IsDownloadAll { get => _isDownloadAll; set => _isDownloadAll = value; }
 

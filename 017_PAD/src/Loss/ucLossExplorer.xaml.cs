@@ -1,11 +1,9 @@
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
-using ZenveTo.Drawing.Utils;
 using PAD.DataAccessors;
 using PAD.Mitigation;
-using PredictADry.AssetTracking.BizLogic;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.DataManager.Bridge;
+using static PredictADry.BizLogic.DataManager;
 using PredictADry.BizLogic.Services;
 using System;
 using System.Collections.Generic;
@@ -21,7 +19,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using WPFWindow;
 using System.Windows.Media.Effects;
-using ZenveTo.Service.Utils;
+using ZenveTo.ServiceUtils;
 using System.Net;
 using System.Runtime.Remoting.Messaging;
 
@@ -237,9 +235,9 @@ namespace PAD.Loss
                             {
                                 if (ServerUpdatedLossGuid.Equals(loss.GlobalId))
                                 {
+                                    loss.ISSERVERUPDATEAVAILABLE = true;
                                     if (!announceUpdates)
                                         announceUpdates = loss.ISSERVERUPDATEAVAILABLE;
-                                    loss.ISSERVERUPDATEAVAILABLE = true;
                                     loss.Save();
                                     break;
                                 }
@@ -451,16 +449,6 @@ namespace PAD.Loss
             if (!result.IsCompleted)
                 return;
 
-            this.Dispatcher.BeginInvoke((Action)delegate
-           {
-               MyLosses = null;
-               var losses = MyLosses;
-               ReloadLosses(losses);
-               ShowNoLossMsg();
-               PADDataManager.NeedMyLossReload = false;
-               OnInvokeMessage("Assigned losses has been successfully downloaded.", MessageSensitivity.InfoAlert);
-           });
-
             try
             {
                 var del = (result as AsyncResult).AsyncDelegate as Func<ReturnMessage<string>>;
@@ -470,6 +458,7 @@ namespace PAD.Loss
                 {
                     this.Dispatcher.BeginInvoke((Action)delegate
                     {
+                        MyLosses = null;
                         var losses = MyLosses;
                         ReloadLosses(losses);
                         ShowNoLossMsg();

@@ -114,7 +114,74 @@ CREATE TABLE [dbo].[LOSS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[FRANID] [nvarchar](50) NULL,
 	[PRI_ACCT_CD] [nvarchar](50) NULL,
-	[LOSS_NM] [nvarchar](200) NULL
+	[LOSS_NM] [nvarchar](200) NULL,
+	[LOSS_ID_NB] [bigint] NULL,
+	[LOSS_DT] [datetime] NULL,
+	[CLAIM_NB] [nvarchar](100) NULL,
+	[CAUSE_TX] [nvarchar](500) NULL,
+	[JOB_TYPE] [nvarchar](50) NULL,
+	[ASSIGNMENTTYPE] [nvarchar](100) NULL,
+	[CLAIM_SOURCE] [nvarchar](100) NULL,
+	[TIME_ZONE] [nvarchar](100) NULL,
+	[CONTACT_NM] [nvarchar](500) NULL,
+	[CONTACT_EMAIL_TX] [nvarchar](500) NULL,
+	[INSURANCE_NM] [nvarchar](200) NULL,
+	[ADDRESS_TX] [nvarchar](500) NULL,
+	[ADDRESS_CITY_NM] [nvarchar](200) NULL,
+	[ADDRESS_STATE_NM] [nvarchar](200) NULL,
+	[ADDRESS_ZIP_CD] [nvarchar](100) NULL,
+	[ADDRESS_COUNTRY_NM] [nvarchar](100) NULL,
+	[PHONE_NB] [nvarchar](100) NULL,
+	[PHONE_EXT] [nvarchar](50) NULL,
+	[WORK_PHONE_NB] [nvarchar](100) NULL,
+	[WORK_PHONE_EXT] [nvarchar](50) NULL,
+	[OTHER_PHONE_NB] [nvarchar](100) NULL,
+	[OTHER_PHONE_EXT] [nvarchar](50) NULL,
+	[ISDATAENCRYPTED] [bit] NULL,
+	[ENCRYPTIONLEVEL] [nvarchar](20) NULL,
+	[MOLD_PRESENT] [bit] NULL,
+	[SETTING] [int] NULL,
+	[LOSS_LOCK] [bit] NULL,
+	[EXACTIMATE_IN] [bit] NULL,
+	[DIRTY] [bit] NULL,
+	[ISSERVERUPDATEAVAILABLE] [bit] NULL,
+	[VERSION_ID_NB] [bigint] NULL,
+	[CLS_ID_NB] [int] NULL,
+	[CAT_ID_NB] [int] NULL,
+	[CLASS_FACTOR] [float] NULL,
+	[BOD_INDEX] [float] NULL,
+	[BOD_FACTOR] [float] NULL,
+	[BC_INDEX] [float] NULL,
+	[BC_FACTOR] [float] NULL,
+	[HVAC_INDEX] [float] NULL,
+	[HVAC_FACTOR] [float] NULL,
+	[TBE_INDEX] [float] NULL,
+	[TBE_FACTOR] [float] NULL,
+	[WC_INDEX] [float] NULL,
+	[WEATHER_FACTOR] [float] NULL,
+	[DTL_DEHHU_CALC] [bit] NULL,
+	[VIDEO_COUNT] [int] NULL,
+	[INSURED_CONTACTED_DT] [datetime] NULL,
+	[FIRST_ONSITE_DT] [datetime] NULL,
+	[INSPECTION_DT] [datetime] NULL,
+	[TARGET_START_DT] [datetime] NULL,
+	[TARGET_COMPLETION_DT] [datetime] NULL,
+	[VENDOR_RECEIVED_DT] [datetime] NULL,
+	[DRYOUT_DT] [datetime] NULL,
+	[COMPLETION_DT] [datetime] NULL,
+	[DRYOUT_CONFIRMED_IN] [bit] NULL,
+	[INSURED_CONTACTED_XA_SENT] [bit] NULL,
+	[INSURED_CONTACTED_XA_STATUS] [nvarchar](100) NULL,
+	[INSURED_CONTACTED_XA_STATUS_DT] [nvarchar](50) NULL,
+	[INSPECTION_XA_SENT] [bit] NULL,
+	[INSPECTION_XA_STATUS] [nvarchar](100) NULL,
+	[INSPECTION_XA_STATUS_DT] [nvarchar](50) NULL,
+	[JOB_STARTED_XA_SENT] [bit] NULL,
+	[JOB_STARTED_XA_STATUS] [nvarchar](100) NULL,
+	[JOB_STARTED_XA_STATUS_DT] [nvarchar](50) NULL,
+	[COMPLETION_XA_SENT] [bit] NULL,
+	[COMPLETION_XA_STATUS] [nvarchar](100) NULL,
+	[COMPLETION_XA_STATUS_DT] [nvarchar](50) NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_LEVEL](
@@ -516,9 +583,68 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Losses (017 loss explorer): the steps of the mitigation workflow.
+CREATE TABLE [dbo].[WORKFLOW_STEP](
+	[PRIORITY] [int] NOT NULL,
+	[ACTION_LABEL] [nvarchar](100) NULL,
+	[SOURCEDESC] [nvarchar](200) NULL,
+	[DESTDESC] [nvarchar](200) NULL,
+	[TARGET_STATE_ID] [nvarchar](50) NULL
+)
+GO
+-- Losses (017 loss explorer): the contacts of a loss with their addresses and phones, and comments (the mold note).
+CREATE TABLE [dbo].[CONTACT](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CONTACT_TYPE] [nvarchar](100) NULL,
+	[CONTACT_NM] [nvarchar](500) NULL,
+	[CONTACT_EMAIL_TX] [nvarchar](500) NULL,
+	[CONTACT_REF_TYPE] [nvarchar](50) NULL,
+	[CONTACT_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[ADDRESS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[ADDRESS_TYPE] [nvarchar](100) NULL,
+	[ADDRESS_TX] [nvarchar](500) NULL,
+	[ADDRESS_CITY_NM] [nvarchar](200) NULL,
+	[ADDRESS_STATE_NM] [nvarchar](200) NULL,
+	[ADDRESS_ZIP_CD] [nvarchar](100) NULL,
+	[ADDRESS_COUNTRY_NM] [nvarchar](100) NULL,
+	[ADDRESS_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[PHONE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[PHONE_TYPE] [nvarchar](100) NULL,
+	[PHONE_NB] [nvarchar](100) NULL,
+	[PHONE_EXT] [nvarchar](50) NULL,
+	[PHONE_PRI_IN] [bit] NULL,
+	[ISDATAENCRYPTED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[COMMENTS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[PARENT_TYPE] [nvarchar](50) NULL,
+	[PROJECT_ID_TX] [nvarchar](50) NULL,
+	[COMMENT_TX] [nvarchar](max) NULL,
+	[TIMESTAMP_DT] [datetime] NULL,
+	[CATEGORY_CD] [nvarchar](50) NULL,
+	[CATEGORY_NM] [nvarchar](200) NULL,
+	[VISIBILITY_CD] [nvarchar](50) NULL,
+	[SENDTOXACT] [bit] NULL,
+	[CREATED_BY] [nvarchar](200) NULL,
+	[UPLOADED] [bit] NULL
+)
+GO
 -- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
--- folder), notes and other comments (COMMENTS), the pick lists of note categories (27) and visibilities (75), and the
--- document library (DOCUMENTS).
+-- folder), the pick lists of note categories (27) and visibilities (75), and the document library (DOCUMENTS). The
+-- notes of a loss are COMMENTS rows (PARENT_TYPE NOTES) with their category, visibility and upload columns.
 CREATE TABLE [dbo].[CAMERA_IMAGES](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[LOSS_GUID] [nvarchar](50) NULL,
@@ -535,21 +661,6 @@ CREATE TABLE [dbo].[CAMERA_IMAGES](
 	[EDIT_STATUS] [nvarchar](50) NULL,
 	[CLOUD_UPLOAD_STATUS] [int] NULL,
 	[CREATION_DT] [datetime] NULL
-)
-GO
-CREATE TABLE [dbo].[COMMENTS](
-	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
-	[PARENT_ID_TX] [nvarchar](50) NULL,
-	[PARENT_TYPE] [nvarchar](50) NULL,
-	[PROJECT_ID_TX] [nvarchar](50) NULL,
-	[COMMENT_TX] [nvarchar](max) NULL,
-	[CATEGORY_CD] [nvarchar](50) NULL,
-	[CATEGORY_NM] [nvarchar](200) NULL,
-	[VISIBILITY_CD] [nvarchar](50) NULL,
-	[SENDTOXACT] [bit] NULL,
-	[CREATED_BY] [nvarchar](200) NULL,
-	[TIMESTAMP_DT] [datetime] NULL,
-	[UPLOADED] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[PICKLIST](
