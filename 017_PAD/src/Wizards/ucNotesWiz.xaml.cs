@@ -39,6 +39,10 @@ namespace PAD.Wizards
         {
             get { return UserData.FullName; }
         }
+        /// <summary>
+        /// The settings and pick lists of the program, as the screen reads them.
+        /// </summary>
+        private CommonDataUtils CommonDataUtils { get { return PADDataManager.DataUtil.CommonDataUtils; } }
         private bool isnotechanged = false;
         private bool addnotesStatus = false;
 

@@ -643,7 +643,8 @@ CREATE TABLE [dbo].[COMMENTS](
 )
 GO
 -- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
--- folder), the pick lists of note categories (27) and visibilities (75), and the document library (DOCUMENTS). The
+-- folder), the pick lists of note categories (27) and visibilities (75), the users' permission tokens by franchise
+-- (USER_TOKENS), and the document library (DOCUMENTS). The
 -- notes of a loss are COMMENTS rows (PARENT_TYPE NOTES) with their category, visibility and upload columns.
 CREATE TABLE [dbo].[CAMERA_IMAGES](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
@@ -684,6 +685,12 @@ GO
 INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PB', 'Public', 1, 1)
 GO
 INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PR', 'Private', 2, 1)
+GO
+CREATE TABLE [dbo].[USER_TOKENS](
+	[USER_NAME] [nvarchar](200) NOT NULL,
+	[FRANID] [nvarchar](50) NOT NULL,
+	[TOKEN_NM] [nvarchar](100) NOT NULL
+)
 GO
 CREATE TABLE [dbo].[DOCUMENTS](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,

@@ -200,6 +200,7 @@ namespace PredictADry.BizLogic
         public long VERSION_ID_NB
         {
             get { return Row.VERSION_ID_NB; }
+            set { Row.VERSION_ID_NB = value; }
         }
 
         #region Dates

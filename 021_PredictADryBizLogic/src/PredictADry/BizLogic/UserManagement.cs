@@ -11,7 +11,7 @@ namespace PredictADry.BizLogic
     /// Signs users in through the master service (service ISVALWOUSR, which checks the user, the password and the
     /// licence), keeps them in table USERS and makes the signed-in one the current user (UserData).
     /// </summary>
-    public class UserManagement
+    public partial class UserManagement
     {
         private const string CON_SIGN_IN = "ISVALWOUSR";
         private const string CON_USER_TABLE = "userinfo";
