@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Xunit;
 using ZenveTo.DataLayer;
 using ZenveTo.Tests.Shared;
@@ -44,7 +45,7 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
-        public void PicturesAreImportedAnnotatedUploadedAndDownloadedAgain()
+        public async Task PicturesAreImportedAnnotatedUploadedAndDownloadedAgain()
         {
             ImageUtils images = _data.ImageUtils;
             images.CurrentCameraParentGuid = "AREA-1";
@@ -60,7 +61,7 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(4, images.byteArrayToImage(File.ReadAllBytes(new CameraImage(first, _db).Row.FILE_PATH)).Width);
 
             var upload = images.CameraImages.Where(i => i.IsSavedImage).ToList();
-            ReturnMessage<bool> sent = _data.DownLoadDataUtil.UploadCameraImages(LossId, upload, null).Result;
+            ReturnMessage<bool> sent = await _data.DownLoadDataUtil.UploadCameraImages(LossId, upload, null);
             Assert.True(sent.Status, sent.TextMessage);
             Assert.True(new CameraImage(first, _db).IsUploaded);
             Assert.Contains("AREA-1", _server.LastReceived("UPLOADIMAGE")["Header"].ToString());
@@ -71,7 +72,7 @@ namespace PredictADry.BizLogic.Tests
             Assert.False(new CameraImage(first, _db).IsUploaded);
             Assert.Equal("ANNOTATE", new CameraImage(first, _db).Row.EDIT_STATUS);
             Assert.Equal("Water line at 20 in", ImageUtils.GetImageNote(second));
-            Assert.True(_data.DownLoadDataUtil.UploadCameraImages(LossId, new[] { new CameraImage(first, _db) }, null).Result.Status);
+            Assert.True((await _data.DownLoadDataUtil.UploadCameraImages(LossId, new[] { new CameraImage(first, _db) }, null)).Status);
 
             // The files are lost here: they are listed as absent, and fetched again from the addresses the service gives.
             Directory.Delete(_folder, true);
@@ -83,7 +84,7 @@ namespace PredictADry.BizLogic.Tests
             {
                 foreach (DataRow address in addresses.Rows)
                 {
-                    byte[] content = client.GetByteArrayAsync(address["URL"].ToString()).Result;
+                    byte[] content = await client.GetByteArrayAsync(address["URL"].ToString());
                     Assert.True(images.SaveDownloadedImage(address["ID"].ToString(), content, Convert.ToInt32(address["MEDIATYPE"]), ".png", _folder));
                 }
             }
