@@ -205,7 +205,24 @@ CREATE TABLE [dbo].[DRY_CHAMBER](
 	[GUID_TX] [nvarchar](50) NULL,
 	[PARENT_ID_TX] [nvarchar](50) NULL,
 	[COLOR] [nvarchar](50) NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[LOSS_ID_NB] [bigint] NULL,
+	[CHAMBER_NM] [nvarchar](100) NULL,
+	[CHAMBER_DESC] [nvarchar](500) NULL,
+	[DRYOUT_CONFIRM_IN] [bit] NULL,
+	[DRYOUT_TS] [datetime] NULL,
+	[BC_INDEX] [float] NULL,
+	[BC_FACTOR] [float] NULL,
+	[BOD_INDEX] [float] NULL,
+	[BOD_FACTOR] [float] NULL,
+	[HVAC_INDEX] [float] NULL,
+	[HVAC_FACTOR] [float] NULL,
+	[TBE_INDEX] [float] NULL,
+	[TBE_FACTOR] [float] NULL,
+	[WC_INDEX] [float] NULL,
+	[WEATHER_FACTOR] [float] NULL,
+	[CLASS_FACTOR] [float] NULL,
+	[DTL_DEHHU_CALC] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_CHAMBER_AREA](
@@ -267,7 +284,9 @@ CREATE TABLE [dbo].[DRY_LOG](
 	[LOSS_GUID_TX] [nvarchar](50) NULL,
 	[CHAMBER_GUID_TX] [nvarchar](50) NULL,
 	[LOG_TYPE] [nvarchar](5) NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[LOG_NM] [nvarchar](100) NULL,
+	[IS_REMOVED] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_LOG_DETAIL](
@@ -279,7 +298,10 @@ CREATE TABLE [dbo].[DRY_LOG_DETAIL](
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
 	[TRIPID] [bigint] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[GD_DC] [float] NULL,
+	[DEHU_ID_NB] [bigint] NULL,
+	[DEHU_READING] [float] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
@@ -291,7 +313,10 @@ CREATE TABLE [dbo].[DRY_OUTSIDE_LOG_DETAIL](
 	[GPP_DC] [float] NULL,
 	[TIMESTAMP] [datetime] NULL,
 	[TRIPID] [bigint] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[GD_DC] [float] NULL,
+	[DEHU_ID_NB] [bigint] NULL,
+	[DEHU_READING] [float] NULL
 )
 GO
 -- The rules and their messages (007 MitigationExceptionUtil): a rule with a FRANID applies to that franchise only.
@@ -697,6 +722,199 @@ CREATE TABLE [dbo].[DOCUMENTS](
 	[DOCUMENT_NM] [nvarchar](260) NULL,
 	[DOCUMENT_URL] [nvarchar](max) NULL,
 	[FILE_PATH] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Drying chambers and psychrometric logs (021 ChamberUtil): the dehumidifiers placed on dehumidifier logs (a log
+-- keeps each one it had; the latest is the current one), the franchise's dehumidifier models (LGR), and the factors
+-- of the dehumidifier calculation (DEHU_FACTOR CLASS by the chamber's highest class, WEATHER by weather and tightness).
+CREATE TABLE [dbo].[DRY_DEHU](
+	[DEHU_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[GUID_TX] [nvarchar](50) NOT NULL,
+	[LOG_GUID_TX] [nvarchar](50) NULL,
+	[LGR_ID_NB] [bigint] NULL,
+	[LGR_NM] [nvarchar](100) NULL,
+	[DEHU_LABEL] [nvarchar](100) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[START_READING] [float] NULL,
+	[END_READING] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[LGR_HUMIDITY](
+	[LGR_ID_NB] [bigint] NOT NULL PRIMARY KEY,
+	[LGR_NM] [nvarchar](100) NULL,
+	[AHAM_NB] [bigint] NULL,
+	[TEMP1] [real] NULL,
+	[TEMP2] [real] NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
+	[DEHU_FACTOR] [nvarchar](20) NOT NULL,
+	[FACTOR_ITEM_ID] [int] NOT NULL,
+	[FACTOR_ITEM_NM] [nvarchar](100) NULL,
+	[FACTOR_ITEM_VALUE] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- The dates of a loss (021 PadDate), one row per date code, with their upload (TP_STATUS P pending, S sent).
+CREATE TABLE [dbo].[PAD_DATE](
+	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
+	[DT_CD] [nvarchar](5) NOT NULL,
+	[DT_NM] [nvarchar](100) NULL,
+	[DT_TS] [datetime] NULL,
+	[IS_TP_TS] [bit] NULL,
+	[DT_LAT] [nvarchar](50) NULL,
+	[DT_LON] [nvarchar](50) NULL,
+	[TP_STATUS] [nvarchar](5) NULL,
+	[TP_UPDATE_TS] [datetime] NULL,
+	[ACTIVE] [bit] NULL,
+	[CREATION_USER_ID] [bigint] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[UPDATE_USER_ID] [bigint] NULL,
+	[UPDATE_DT] [datetime] NULL
+)
+GO
+-- Work authorizations (issue 22): the templates and signature types downloaded from the master service, the manual
+-- data and check boxes filled in, the templates as signed, the signatures with their strokes, and the e-mail queue.
+CREATE TABLE [dbo].[WORKAUTH_TYPE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[WORK_NM] [nvarchar](200) NULL,
+	[WA_TEMPLATE_DESCRIPTION] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[SIGNATURE_DETAILS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[SIG_NM] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKTYPE_SIGNTYPE_REL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[WORK_TYPE_GUID] [nvarchar](50) NULL,
+	[SIGN_TYPE_GUID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_MANUALDATA](
+	[TEMPLATE_ID] [nvarchar](50) NOT NULL,
+	[JOB_NO] [nvarchar](200) NOT NULL,
+	[FRANID] [nvarchar](50) NOT NULL,
+	[KEYCODE] [nvarchar](200) NOT NULL,
+	[VALUE] [nvarchar](max) NULL,
+	PRIMARY KEY ([TEMPLATE_ID], [JOB_NO], [FRANID], [KEYCODE])
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_TEMPLATE_STORE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[TEMPLATE_GUID] [nvarchar](50) NULL,
+	[TEMPLATE_DESC] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_SIGNATURE](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[REL_GUID] [nvarchar](50) NULL,
+	[SIGN_TYPE_GUID] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[TEMPLATE_STORE_GUID] [nvarchar](50) NULL,
+	[SIG_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[SKETCH_NAME](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[PARENT_GUID] [nvarchar](50) NULL,
+	[NOTE_TYPE] [nvarchar](50) NULL,
+	[SKETCH_NM] [nvarchar](200) NULL,
+	[USER_NM] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[SKETCH_DETAIL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[SKETCH_GUID] [nvarchar](50) NULL,
+	[LINE_NO] [bigint] NULL,
+	[COLOR] [nvarchar](50) NULL,
+	[POINTS] [nvarchar](max) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKAUTH_EMAIL](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[TemplateIds] [nvarchar](max) NULL,
+	[EMAIL_FROM] [nvarchar](max) NULL,
+	[EMAIL_TO] [nvarchar](max) NULL,
+	[EMAIL_CC] [nvarchar](max) NULL,
+	[EMAIL_BCC] [nvarchar](max) NULL,
+	[EMAIL_SUB_TX] [nvarchar](500) NULL,
+	[EMAIL_BODY] [nvarchar](max) NULL,
+	[EMAIL_TS] [datetime] NULL,
+	[SEND_STATUS] [bit] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Asset tracking and contents (issue 22): the holders of assets (trucks, warehouses, a loss's boxes of contents) and
+-- the assets and contents items with where they are (a truck, a warehouse, a loss, an employee) and the box they are
+-- in; SERVER_STATUS is 0 while a move waits to reach the master service.
+CREATE TABLE [dbo].[CONTENT_HOLDER](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[HOLDER_NM] [nvarchar](200) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[HOLDER_TYPE] [nvarchar](20) NULL,
+	[REF_ID] [nvarchar](50) NULL,
+	[NOTE_TX] [nvarchar](max) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[ITEM_NM] [nvarchar](200) NULL,
+	[BARCODE] [nvarchar](100) NULL,
+	[REF_ID] [nvarchar](50) NULL,
+	[REF_TYPE] [nvarchar](20) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[DAMAGED] [bit] NULL,
+	[ENTITY_CATEGORY_CD] [nvarchar](50) NULL,
+	[ENTITY_CATEGORY_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[USER_ID] [bigint] NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[SERVER_STATUS] [bit] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Commercial items (issue 22): the equipment, materials and tools that can be put on a loss (from the asset sync), and
+-- what was put on a loss per day and user (a saved item and its lines).
+CREATE TABLE [dbo].[COMMERCIAL_ITEM](
+	[ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[NAME] [nvarchar](200) NULL,
+	[DESCRIPTION] [nvarchar](500) NULL,
+	[TYPE] [nvarchar](50) NULL,
+	[SUBTYPE] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PROJECT_ID] [nvarchar](50) NULL,
+	[TIMESTAMP] [datetime] NULL,
+	[USER_ID] [bigint] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEMS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[ITEM_ID] [nvarchar](50) NULL,
+	[ITEM_QTY] [float] NULL,
 	[ACTIVE] [bit] NULL
 )
 GO
