@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using PAD.DataAccessors;
 using Utils = PAD.DataAccessors.Utils;
-using PAD.DataAccessors.PADDataManager.DataUtil;
 using DataTable = System.Data.DataTable;
 using System.Collections.ObjectModel;
 using DataRow = System.Data.DataRow;
@@ -20,16 +19,11 @@ using ZenveTo.Common;
 using BF = ZenveTo.BaseClasses;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
-using PredictADry.BizLogic.CommonDataUtils;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
-using PAD.DataAccessors.PADDataManager;
 using PredictADry.BizLogic;
 using PAD.Mitigation;
 using PADViewModel;
-using PAD.Documents;
-using PAD.Documents.DataUtil;
-using ZenveTo.TemporaryData;
 using DataView = System.Data.DataView;
 using static System.LogExtensions;
 
@@ -45,6 +39,10 @@ namespace PAD.Wizards
         {
             get { return UserData.FullName; }
         }
+        /// <summary>
+        /// The settings and pick lists of the program, as the screen reads them.
+        /// </summary>
+        private CommonDataUtils CommonDataUtils { get { return PADDataManager.DataUtil.CommonDataUtils; } }
         private bool isnotechanged = false;
         private bool addnotesStatus = false;
 
@@ -142,14 +140,14 @@ namespace PAD.Wizards
             switch (tag)
             {
                 case "A":
-                    LogThis("Notes added called");
+                    "Notes added called".LogThis();
                     tbNotes.SetText("");
                     tbInstruction.Text = Application.Current.Resources["rKeynoteaddmsg"] as string;
                     addnotesStatus = true;
                     cmbNoteVisibility.SelectedIndex = 0;
                     break;
                 case "E":
-                    LogThis("Notes edit called");
+                    "Notes edit called".LogThis();
                     tbNotes.SetText(CurrentRow["DESC_TX"].ToString());
                     notevisiblity = GetData(CurrentRow.Row, "VISIBILITY_CD");
                     try { chkSendToXact.IsChecked = Convert.ToBoolean(CurrentRow.Row["SENDTOXACT"]); }
@@ -164,7 +162,7 @@ namespace PAD.Wizards
                     break;
                 case "D":
                 case "C":
-                    LogThis("Notes delete called");
+                    "Notes delete called".LogThis();
                     bool result = wndMessageBox.Instance.ShowDialog(this, Application.Current.Resources["rKeynotedeletemsg"] as string, WindowPopupBoxButton.YesNo, MessageBoxImage.Question) ?? false;
                     if (result)
                     {
@@ -200,7 +198,7 @@ namespace PAD.Wizards
             if (selected != null)
             {
                 var count = 0;
-                try { count = Convert.ToInt32(selected["COUNTER"]); } catch (Exception ex) { LogThis(ex); }
+                try { count = Convert.ToInt32(selected["COUNTER"]); } catch (Exception ex) { ex.LogThis(); }
                 selected["COUNTER"] = count + incr;
             }
         }
@@ -281,13 +279,14 @@ namespace PAD.Wizards
             }
 
             DataRowView selectedvisibility = cmbNoteVisibility.SelectedItem as System.Data.DataRowView;
-            try { notevisibilitycode = selectedvisibility.Row["ListCode"].ToString(); } catch (Exception ex) { LogThis(ex); }
+            try { notevisibilitycode = selectedvisibility.Row["ListCode"].ToString(); } catch (Exception ex) { ex.LogThis(); }
 
             ReturnMessage<bool> result = PadNotesUtils.SavePadInformation(noteid, Loss.GlobalId, notecategory, tbNotes.GetText(), notecode, notevisibilitycode,chkSendToXact.IsChecked.Value);
             if (result.Status)
             {
                 IsNoteChanged = false;
-                ResetNotes(1);
+                if (string.IsNullOrEmpty(noteid))
+                    ResetNotes(1);
                 OnUpdateWorkflowStatus();
                 IsStatusDirty = true;
                 OnInvokeMessage("Note saved successfully", MessageSensitivity.CallwithMessage);
@@ -411,7 +410,7 @@ namespace PAD.Wizards
 
         private void ucNotes_Loaded(object sender, RoutedEventArgs e)
         {
-            LogThis("ucNotesWiz loaded called");
+            "ucNotesWiz loaded called".LogThis();
             if(LicenceException !=null)
             {
                 this.grdMain.IsEnabled = Utils.IsMitigationInstalled;
@@ -485,7 +484,7 @@ namespace PAD.Wizards
         {
             if (!Utils.IsConnectedToInternet)
             {
-                RunThread.OnInvokeCallBack(ZenveTo.Common.Utils.PADResources.GetItem("rKeynotConnected"));
+                RunThread.OnInvokeCallBack(new ReturnMessage<bool> { TextMessage = ZenveTo.Common.Utils.PADResources.GetItem("rKeynotConnected") });
             }
             else
             {
@@ -496,7 +495,7 @@ namespace PAD.Wizards
 
         private void btnExportNotes_Click(object sender, RoutedEventArgs e)
         {
-            LogThis("Export Notes called");    
+            "Export Notes called".LogThis();    
             this.Cursor = Cursors.Wait;
             OnInvokeMessage(Application.Current.Resources["rKeylossexportwaitmsg"] as string, MessageSensitivity.CallwithMessage);
             cpb.Visibility = Visibility.Visible;
@@ -560,7 +559,7 @@ namespace PAD.Wizards
         {
             IsNoteChanged = true; string franid = UserData.FranId;
             try { franid = Loss.FranId; }
-            catch (Exception ex) { LogThis(ex); }
+            catch (Exception ex) { ex.LogThis(); }
             var hasAccess = UserManagement.DoesTokenExists("TORRERIO_XACTIMATE_EXPORT", UserData.Username, franid);
             var canExport = cmbNoteVisibility.SelectedIndex == 0 && hasAccess;
             chkSendToXact.Visibility = Loss.IsExactimateLoss ? Visibility.Visible : Visibility.Hidden;

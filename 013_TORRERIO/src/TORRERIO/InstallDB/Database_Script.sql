@@ -609,6 +609,8 @@ CREATE TABLE [dbo].[ServerDate](
 )
 GO
 GO
+GO
+GO
 -- Losses (017 loss explorer): the steps of the mitigation workflow.
 CREATE TABLE [dbo].[WORKFLOW_STEP](
 	[PRIORITY] [int] NOT NULL,
@@ -659,7 +661,13 @@ CREATE TABLE [dbo].[COMMENTS](
 	[PARENT_TYPE] [nvarchar](50) NULL,
 	[PROJECT_ID_TX] [nvarchar](50) NULL,
 	[COMMENT_TX] [nvarchar](max) NULL,
-	[TIMESTAMP_DT] [datetime] NULL
+	[TIMESTAMP_DT] [datetime] NULL,
+	[CATEGORY_CD] [nvarchar](50) NULL,
+	[CATEGORY_NM] [nvarchar](200) NULL,
+	[VISIBILITY_CD] [nvarchar](50) NULL,
+	[SENDTOXACT] [bit] NULL,
+	[CREATED_BY] [nvarchar](200) NULL,
+	[UPLOADED] [bit] NULL
 )
 GO
 -- Drying chambers and psychrometric logs (021 ChamberUtil): the dehumidifiers placed on dehumidifier logs (a log
@@ -697,7 +705,7 @@ CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
--- The dates of a loss (021 PadDate), one row per date code, with their upload to XactAnalysis (TP_STATUS P pending, S sent).
+-- The dates of a loss (021 PadDate), one row per date code, with their upload (TP_STATUS P pending, S sent).
 CREATE TABLE [dbo].[PAD_DATE](
 	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
 	[DT_CD] [nvarchar](5) NOT NULL,
@@ -861,5 +869,63 @@ CREATE TABLE [dbo].[RULE_STATUS](
 	[RULE_ID] [nvarchar](50) NOT NULL,
 	[RULE_TYPE] [nvarchar](50) NULL,
 	[STATUS] [nvarchar](100) NULL
+)
+GO
+-- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
+-- folder), the pick lists of note categories (27) and visibilities (75), the users' permission tokens by franchise
+-- (USER_TOKENS), and the document library (DOCUMENTS). The
+-- notes of a loss are COMMENTS rows (PARENT_TYPE NOTES) with their category, visibility and upload columns.
+CREATE TABLE [dbo].[CAMERA_IMAGES](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_GUID] [nvarchar](50) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[PARENT_TYPE] [nvarchar](50) NULL,
+	[IMAGE_NM] [nvarchar](260) NULL,
+	[FILE_PATH] [nvarchar](max) NULL,
+	[MEDIA_TYPE] [int] NULL,
+	[SEQ_NB] [int] NULL,
+	[TAG] [nvarchar](100) NULL,
+	[NOTE] [nvarchar](max) NULL,
+	[LATITUDE] [float] NULL,
+	[LONGITUDE] [float] NULL,
+	[EDIT_STATUS] [nvarchar](50) NULL,
+	[CLOUD_UPLOAD_STATUS] [int] NULL,
+	[CREATION_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[PICKLIST](
+	[PLST_ID_NB] [int] NOT NULL,
+	[PLST_CD_TX] [nvarchar](50) NOT NULL,
+	[PLST_DS_TX] [nvarchar](200) NULL,
+	[SORT_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'GEN', 'General', 1, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'DRY', 'Drying', 2, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'CUST', 'Customer', 3, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'XN', 'XactAnalysis', 4, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (27, 'SYMBILITY', 'Symbility', 5, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PB', 'Public', 1, 1)
+GO
+INSERT INTO [dbo].[PICKLIST] ([PLST_ID_NB], [PLST_CD_TX], [PLST_DS_TX], [SORT_NB], [ACTIVE]) VALUES (75, 'PR', 'Private', 2, 1)
+GO
+CREATE TABLE [dbo].[USER_TOKENS](
+	[USER_NAME] [nvarchar](200) NOT NULL,
+	[FRANID] [nvarchar](50) NOT NULL,
+	[TOKEN_NM] [nvarchar](100) NOT NULL
+)
+GO
+CREATE TABLE [dbo].[DOCUMENTS](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[DOCUMENT_NM] [nvarchar](260) NULL,
+	[DOCUMENT_URL] [nvarchar](max) NULL,
+	[FILE_PATH] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL
 )
 GO
