@@ -62,6 +62,14 @@ namespace MasterService
                 { "TCACTS", Record },
                 { "FLYWO", Record },
                 { "UPDEFAULTLOSSJOB", Record },
+                { "GETPRICELIST", r => PriceLists(row => Text(row, "ZIP_CD") == r.Body.Trim()) },
+                { "GETCUSTPRICELIST", r => PriceLists(row => Text(row, "FRANID") == r.Body.Trim() && Text(row, "ZIP_CD") == string.Empty) },
+                { "GETADJUSTMENTS", r => Reply(true, string.Empty, Select("adjustment", row => true)) },
+                { "GETWORKSHEETS", Worksheets },
+                { "GETRULEDETAIL", r => Reply(true, string.Empty, Select("category", row => Text(row, "VENDOR_CODE") == r.Body.Trim()),
+                    Select("item", row => Text(row, "VENDOR_CODE") == r.Body.Trim())) },
+                { "GETACTIONITEMS", ActionItems },
+                { "UPACTIONITEMS", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);
@@ -220,6 +228,38 @@ namespace MasterService
                     if (Text(row, criteria[i, 1]).IndexOf(Text(search, criteria[i, 0]), StringComparison.OrdinalIgnoreCase) < 0) return false;
                 return true;
             }));
+        }
+
+        /// <summary>
+        /// GETPRICELIST (by zip code) and GETCUSTPRICELIST (a franchise's own): the price lists chosen, with their prices.
+        /// </summary>
+        private DataSet PriceLists(Func<DataRow, bool> keep)
+        {
+            DataTable lists = Select("pricelist", keep);
+            HashSet<string> ids = new HashSet<string>(lists.Rows.Cast<DataRow>().Select(row => Text(row, "PRICE_LIST_ID")));
+            return Reply(true, string.Empty, lists, Select("pricelistitem", row => ids.Contains(Text(row, "PRICE_LIST_ID"))));
+        }
+
+        /// <summary>
+        /// GETWORKSHEETS: the worksheets of the franchise and primary account in the body ("franId,account"), with their items.
+        /// </summary>
+        private DataSet Worksheets(Request request)
+        {
+            string[] owner = request.Body.Split(',');
+            DataTable worksheets = Select("worksheetmaster", row => Text(row, "FRANID") == owner[0].Trim() && owner.Length > 1 && Text(row, "PRI_ACCT_CD") == owner[1].Trim());
+            HashSet<string> ids = new HashSet<string>(worksheets.Rows.Cast<DataRow>().Select(row => Text(row, "WORKSHEET_ID")));
+            return Reply(true, string.Empty, worksheets, Select("worksheetdetail", row => ids.Contains(Text(row, "WORKSHEET_ID"))));
+        }
+
+        /// <summary>
+        /// GETACTIONITEMS: the action items of the losses in the body (ids separated by commas), with their statuses.
+        /// </summary>
+        private DataSet ActionItems(Request request)
+        {
+            HashSet<string> losses = new HashSet<string>(request.Body.Split(',').Select(id => id.Trim()));
+            DataTable items = Select("actionitems", row => losses.Contains(Text(row, "PROJECT_ID")));
+            HashSet<string> ids = new HashSet<string>(items.Rows.Cast<DataRow>().Select(row => Text(row, "GUID_TX")));
+            return Reply(true, string.Empty, items, Select("actionstatus", row => ids.Contains(Text(row, "ACT_ID"))));
         }
 
         /// <summary>

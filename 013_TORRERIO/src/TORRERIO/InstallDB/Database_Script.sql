@@ -516,3 +516,147 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Line items, macro rules, pricing and action items (021 LevelAreaLineItems, RuleManagement, LossPricing, ActionUtils).
+-- The estimate items of a vendor (insurance company): categories and their items, with the unit price of each.
+CREATE TABLE [dbo].[VENDOR](
+	[VENDOR_CODE] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[INSURANCE_COMPANY] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[ITEM_CATEGORY](
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[CAT_DESC] [nvarchar](200) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[ITEM_MASTER](
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL,
+	[ITEM_DESC] [nvarchar](500) NULL,
+	[UNIT_CD] [nvarchar](10) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL
+)
+GO
+-- The line items of a room (PARENT_ID_TX: the DRY_AREA's GUID_TX): quantity or its calculation, activity and notes.
+CREATE TABLE [dbo].[LINE_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CAT_CD] [nvarchar](20) NULL,
+	[ITEM_CD] [nvarchar](20) NULL,
+	[ACTIVITY] [nvarchar](20) NULL,
+	[NOTES] [nvarchar](max) NULL,
+	[CALC_TX] [nvarchar](200) NULL,
+	[QTY] [float] NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Macro rules: a named set of items that is applied to a room at once.
+CREATE TABLE [dbo].[RULE_NAME](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[RULE_NM] [nvarchar](200) NULL,
+	[RULE_DESC] [nvarchar](500) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[RULE_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CAT_CD] [nvarchar](20) NULL,
+	[ITEM_CD] [nvarchar](20) NULL,
+	[ITEM_DESC] [nvarchar](500) NULL,
+	[CALC_TX] [nvarchar](200) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Rules of the workflow by type (ACTITEM: an action item is created when QUERY_TX, with {0} the loss, returns a value).
+CREATE TABLE [dbo].[RULE_STATUS](
+	[RULE_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[RULE_TYPE_CD] [nvarchar](20) NOT NULL,
+	[TEXT_CODE] [nvarchar](50) NULL,
+	[TEXT_MESSAGE] [nvarchar](500) NULL,
+	[QUERY_TX] [nvarchar](max) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[RULE_STATUS] ([RULE_TYPE_CD], [TEXT_CODE], [TEXT_MESSAGE], [QUERY_TX], [ACTIVE]) VALUES ('ACTITEM', 'NOCHAMBER', 'Set up the drying chambers of the loss.', 'SELECT 1 FROM LOSS WHERE GUID_TX = ''{0}'' AND NOT EXISTS (SELECT 1 FROM DRY_CHAMBER WHERE PARENT_ID_TX = ''{0}'' AND IsNull(ACTIVE, 1) = 1)', 1)
+GO
+-- Price lists (downloaded), the default price list of a loss, adjustments and those applied to a loss.
+CREATE TABLE [dbo].[PRICE_LIST](
+	[PRICE_LIST_ID] [bigint] NOT NULL PRIMARY KEY,
+	[PRICE_LIST_NM] [nvarchar](200) NULL,
+	[ZIP_CD] [nvarchar](20) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[PRICE_LIST_ITEM](
+	[PRICE_LIST_ID] [bigint] NOT NULL,
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL,
+	[ACTIVITY] [nvarchar](20) NULL,
+	[UNIT_PRICE] [float] NULL
+)
+GO
+CREATE TABLE [dbo].[LOSS_PRICE_LIST](
+	[LOSS_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PRICE_LIST_ID] [bigint] NOT NULL
+)
+GO
+CREATE TABLE [dbo].[ADJUSTMENT](
+	[ADJ_ID] [bigint] NOT NULL PRIMARY KEY,
+	[ADJ_NM] [nvarchar](200) NULL,
+	[ADJ_TYPE] [nvarchar](10) NULL,
+	[RATE] [float] NULL
+)
+GO
+CREATE TABLE [dbo].[LOSS_ADJUSTMENT](
+	[LOSS_ID] [nvarchar](50) NOT NULL,
+	[ADJ_ID] [bigint] NOT NULL,
+	[RATE] [float] NULL
+)
+GO
+-- Worksheets (downloaded): named lists of category items to pick line items from.
+CREATE TABLE [dbo].[WORKSHEET_MASTER](
+	[WORKSHEET_ID] [bigint] NOT NULL PRIMARY KEY,
+	[WORKSHEET_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKSHEET_DETAIL](
+	[WORKSHEET_ID] [bigint] NOT NULL,
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL
+)
+GO
+-- Action items of a loss (PROJECT_ID) and the status each user gave them (C created, A acknowledged, D done, I ignored).
+CREATE TABLE [dbo].[ACTION_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PROJECT_ID] [nvarchar](50) NULL,
+	[ACT_NM] [nvarchar](500) NULL,
+	[ACT_DESC] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL,
+	[CREATED_BY] [nvarchar](100) NULL,
+	[IS_DEVICE] [bit] NULL,
+	[IS_PRIVATE] [bit] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[CREATION_USER_ID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ASSIGN_ID] [nvarchar](50) NULL,
+	[ASSIGN_NM] [nvarchar](200) NULL,
+	[DUE_DT] [datetime] NULL,
+	[IS_UPLOADED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[ACTION_ITEM_STATUS](
+	[ACT_ID] [nvarchar](50) NOT NULL,
+	[STATUS_CD] [nvarchar](5) NOT NULL,
+	[USER_NM] [nvarchar](100) NULL,
+	[STATUS_DT] [datetime] NULL,
+	[IS_UPLOADED] [bit] NULL
+)
+GO
