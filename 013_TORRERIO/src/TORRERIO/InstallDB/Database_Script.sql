@@ -660,3 +660,59 @@ CREATE TABLE [dbo].[ACTION_ITEM_STATUS](
 	[IS_UPLOADED] [bit] NULL
 )
 GO
+-- Smart forms (021 FormManager, ZenveTo.DynamicForms): forms of a type (LOSS, LINEITEM, ...), their fields (a field whose
+-- PARENT_FIELD_ID is set is an option of a radio, list or drop-down field), the expressions that a field's value sets off
+-- (Visibility of another field, Popup message), and the saved records with a value per field.
+CREATE TABLE [dbo].[SMART_FORM](
+	[FORM_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_NM] [nvarchar](200) NULL,
+	[FORM_DESC] [nvarchar](500) NULL,
+	[FORM_TYPE] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD](
+	[FIELD_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_ID] [nvarchar](50) NULL,
+	[PARENT_FIELD_ID] [nvarchar](50) NULL,
+	[CAPTION] [nvarchar](500) NULL,
+	[FIELD_TYPE] [nvarchar](20) NULL,
+	[TEXT_TYPE] [nvarchar](20) NULL,
+	[IS_MULTILINE] [bit] NULL,
+	[ATTRIBUTE_CD] [nvarchar](50) NULL,
+	[DATA_SOURCE_NM] [nvarchar](100) NULL,
+	[IS_READONLY] [bit] NULL,
+	[IS_REQUIRED] [bit] NULL,
+	[VALIDATION_EXP] [nvarchar](500) NULL,
+	[VALIDATION_MSG] [nvarchar](500) NULL,
+	[DEFAULT_VALUE] [nvarchar](500) NULL,
+	[ROW_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD_EXPRESSION](
+	[EXPRESSION_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[SOURCE_FIELD_ID] [nvarchar](50) NULL,
+	[FIELD_ID] [nvarchar](50) NULL,
+	[EXPRESSION_TYPE] [nvarchar](20) NULL,
+	[OPERATOR_CD] [nvarchar](10) NULL,
+	[EXPRESSION_VALUE] [nvarchar](500) NULL,
+	[EXPRESSION_MSG] [nvarchar](1000) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_RECORD](
+	[RECORD_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_ID] [nvarchar](50) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[PARENT_NM] [nvarchar](200) NULL,
+	[CREATION_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD_VALUE](
+	[RECORD_ID] [nvarchar](50) NOT NULL,
+	[FIELD_ID] [nvarchar](50) NOT NULL,
+	[FIELD_VALUE] [nvarchar](max) NULL
+)
+GO

@@ -6,6 +6,7 @@ namespace PredictADry.BizLogic
         private RuleManagement _ruleManagementUtils;
         private LossPricing _pricingUtil;
         private ActionUtils _actionUtils;
+        private FormManager _formManager;
 
         public LevelAreaLineItems ItemUtils
         {
@@ -25,6 +26,11 @@ namespace PredictADry.BizLogic
         public ActionUtils ActionUtils
         {
             get { return _actionUtils ?? (_actionUtils = new ActionUtils(this)); }
+        }
+
+        public FormManager FormManager
+        {
+            get { return _formManager ?? (_formManager = new FormManager(this)); }
         }
     }
 }

@@ -23,5 +23,19 @@ namespace ZenveTo.Common.Utils
         {
             return string.IsNullOrEmpty(encoded) ? string.Empty : Encoding.UTF8.GetString(Convert.FromBase64String(encoded));
         }
+
+        /// <summary>
+        /// A stored value of the given encoding level (ENCRYPTIONLEVEL): encoded to Base64 that many times (once
+        /// when the level is not a number above 0).
+        /// </summary>
+        public static string DecodeFrom64(this string encoded, string level)
+        {
+            int times;
+            if (!int.TryParse(level, out times) || times < 1)
+                times = 1;
+            for (int i = 0; i < times; i++)
+                encoded = DecodeFrom64(encoded);
+            return encoded;
+        }
     }
 }
