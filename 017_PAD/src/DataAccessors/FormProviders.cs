@@ -254,6 +254,14 @@ namespace PAD.DataAccessors
                             TextDataItem dtpDateTime = new TextDataItem();
                             dtpDateTime.Description = "DATE";
                             dtpDateTime.Value = dtditem.Value.ToString("MM/dd/yyyy hh:mm tt");
+                            // The text box edits this text item: a valid date typed there becomes the date item's value.
+                            dtpDateTime.IsInitialized = true;
+                            dtpDateTime.PropertyChanged += (s, args) =>
+                            {
+                                DateTime typed;
+                                if (args.PropertyName == "Value" && DateTime.TryParse(dtpDateTime.Value, out typed))
+                                    dtditem.Value = typed;
+                            };
                             TextBox dtpData = GetSmallTextBox(dtpDateTime);
 
                             dataelem = dtpData;

@@ -373,6 +373,7 @@ namespace PAD.Wizards
         /// as an error.
         /// </summary>
         void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> e) {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if(DownloadSource) {
                 if(e.Status) {
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(delegate {
@@ -511,11 +512,11 @@ namespace PAD.Wizards
 
         #endregion
         /// <summary>
-        /// Uses the selection of lstLineItems. The "as" cast gives null when nothing is selected or
+        /// Uses the selection of lstSavedItems. The "as" cast gives null when nothing is selected or
         /// the item is not IEstimatable, and the model receives that null.
         /// </summary>
         private void lstSavedItems_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-            CustomModel.CurrentCustomPriceItem = lstLineItems.SelectedItem as IEstimatable;
+            CustomModel.CurrentCustomPriceItem = lstSavedItems.SelectedItem as IEstimatable;
         }
 
 

@@ -1933,6 +1933,7 @@ namespace PAD.Wizards
         /// </summary>
         void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> e, bool IsWorkSheet)
         {
+            RunThread.CallBackSubmitted3Arg -= RunThread_CallBackSubmitted1Arg;
             try
             {
                 if (e.Status)
@@ -2064,7 +2065,7 @@ namespace PAD.Wizards
         /// Moves the notes from the description box onto Model.NewSavedItem and clears the box. It
         /// then saves the new item through the model and refreshes both the list and the host's
         /// workflow status. An item without a category code or an item code triggers the
-        /// rKeycategoryitemrequired message.
+        /// rKeycategoryitemrequired message and is not saved.
         /// </summary>
         private void btnSaveNewItem_Click(object sender, RoutedEventArgs e)
         {
@@ -2072,7 +2073,10 @@ namespace PAD.Wizards
             Model.NewSavedItem.LineItemNotes = txt_addnewnotes.Text;
             txt_addnewnotes.Text = string.Empty;
             if(string.IsNullOrEmpty(Model.NewSavedItem.CategoryCode) || string.IsNullOrEmpty(Model.NewSavedItem.ItemCode))
-            OnInvokeMessage(ZenveTo.Common.Utils.PADResources.GetItem("rKeycategoryitemrequired"), Mitigation.MessageSensitivity.INFO);
+            {
+                OnInvokeMessage(ZenveTo.Common.Utils.PADResources.GetItem("rKeycategoryitemrequired"), Mitigation.MessageSensitivity.INFO);
+                return;
+            }
 
             Model.SaveNewLineItem();
             UpdateDataSpace();

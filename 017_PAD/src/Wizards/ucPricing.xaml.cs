@@ -507,6 +507,7 @@ namespace PAD.Wizards
 
         private void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> e)
         {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if (DownloadSource)
             {
                 if (e.Status)
