@@ -1,5 +1,5 @@
 using ZenveTo.DynamicForms;
-using VallaNor.BizLogic;
+using PredictADry.BizLogic;
 using System;
 using System.Linq.Expressions;
 using System.ComponentModel;

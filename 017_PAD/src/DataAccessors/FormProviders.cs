@@ -1,7 +1,7 @@
 using ZenveTo.DynamicForms;
 using Microsoft.Windows.Controls;
 using PAD.ValueConverters;
-using PADDataManager;
+using static PAD.DataAccessors.PADDataManager;
 using PADViewModel;
 using PredictADry.BizLogic;
 using System;
@@ -566,8 +566,8 @@ namespace PAD.DataAccessors
                                             string strExpResult = expression.ExpressionMessage;
                                             if (!string.IsNullOrEmpty(strExpResult))
                                             {
-                                                EvaluateExpression evlator = new EvaluateExpression(dItem);
-                                                if (evlator.Evaluate(expression))
+                                                EvaluateExpression evaluator = new EvaluateExpression(dItem);
+                                                if (evaluator.Evaluate(expression))
                                                 {
 
                                                     try

@@ -716,3 +716,11 @@ CREATE TABLE [dbo].[SMART_FIELD_VALUE](
 	[FIELD_VALUE] [nvarchar](max) NULL
 )
 GO
+-- Words of a smart-form expression's message that are replaced before it is shown (SRCTXT by REPTXT).
+CREATE TABLE [dbo].[SMART_MSG_REPLACE](
+	[EXPRESSION_ID] [nvarchar](50) NOT NULL,
+	[SRCTXT] [nvarchar](200) NULL,
+	[REPTXT] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
