@@ -252,12 +252,13 @@ namespace MasterService
         }
 
         /// <summary>
-        /// GETACTIONITEMS: the action items of the losses in the body (ids separated by commas), with their statuses.
+        /// GETACTIONITEMS: the action items of the loss in the body, or of the header's primary account when the body is
+        /// empty, with their statuses.
         /// </summary>
         private DataSet ActionItems(Request request)
         {
-            HashSet<string> losses = new HashSet<string>(request.Body.Split(',').Select(id => id.Trim()));
-            DataTable items = Select("actionitems", row => losses.Contains(Text(row, "PROJECT_ID")));
+            string loss = request.Body.Trim();
+            DataTable items = Select("actionitems", row => loss.Length > 0 ? Text(row, "PROJECT_ID") == loss : Text(row, "PRI_ACCT_CD") == request["PAC"]);
             HashSet<string> ids = new HashSet<string>(items.Rows.Cast<DataRow>().Select(row => Text(row, "GUID_TX")));
             return Reply(true, string.Empty, items, Select("actionstatus", row => ids.Contains(Text(row, "ACT_ID"))));
         }

@@ -132,14 +132,14 @@ namespace PredictADry.BizLogic.Tests
 
             _data.ActionUtils.SaveActionItemStatus(item.ActionID, "A", DateTime.UtcNow);
             Assert.Equal("A", _data.ActionUtils.GetActionItems(LossId).Rows.Cast<DataRow>().Single()["STATUS_CD"]);
-            Assert.True(_data.DownLoadDataUtil.UploadActionItemData(LossId, false).Status);
+            Assert.True(_data.DownLoadDataUtil.UploadActionItemData(item.ActionID, false).Status);
             string body = _server.LastReceived("UPACTIONITEMS")["Body"].ToString();
             Assert.Contains(item.ActionID, body);
             Assert.Contains("<STATUS_CD>A</STATUS_CD>", body);
             Assert.Equal(0L, Convert.ToInt64(_db.ExecuteScalar("SELECT COUNT(*) FROM ACTION_ITEM_STATUS WHERE IS_UPLOADED = 0")));
 
-            // What is uploaded is not sent again; another user does not see the private item.
-            Assert.True(_data.DownLoadDataUtil.UploadActionItemData(LossId, false).Status);
+            // The global upload sends only what is not uploaded yet; another user does not see the private item.
+            Assert.True(_data.DownLoadDataUtil.UploadActionItemData(string.Empty, true).Status);
             Assert.DoesNotContain(item.ActionID, _server.LastReceived("UPACTIONITEMS")["Body"].ToString());
             UserData.Username = "other";
             Assert.Equal(0, _data.ActionUtils.GetActionItems(LossId).Rows.Count);
@@ -148,7 +148,7 @@ namespace PredictADry.BizLogic.Tests
         [Fact]
         public void ActionItemsAreDownloadedAndAFailedUploadKeepsThemToSend()
         {
-            Assert.True(_data.DownLoadDataUtil.DownloadActionItems(LossId).ReturnValue);
+            Assert.Equal(1, _data.DownLoadDataUtil.DownloadActionItems(LossId).Tag);
             DataRow downloaded = _data.ActionUtils.GetActionItems(LossId).Rows.Cast<DataRow>().Single();
             Assert.Equal("Call the adjuster", downloaded["ACT_NM"]);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Data;
 using ZenveTo.BaseClasses;
 using ZenveTo.DataLayer;
@@ -46,6 +47,16 @@ namespace PredictADry.BizLogic
         /// Ticked in the list of the action-item screen, for the status buttons.
         /// </summary>
         public bool IsChecked { get; set; }
+
+        /// <summary>
+        /// The status that the current user gave the item (C created, A acknowledged, D done, I ignored).
+        /// </summary>
+        public string Status { get; set; }
+
+        /// <summary>
+        /// The notes of the item, as the action-item screen shows them.
+        /// </summary>
+        public ObservableCollection<Comment> NoteList { get; set; }
 
         /// <summary>
         /// Saves the item; it is uploaded again with the next upload of its loss.

@@ -72,24 +72,24 @@ namespace PredictADry.BizLogic
 
         #region Action items
         /// <summary>
-        /// Uploads the action items and statuses not yet uploaded: those of the losses (ids separated by commas), or
-        /// all of them for the global list. What the server takes is marked uploaded.
+        /// Uploads the action items of the ids (separated by commas) with their statuses, or, for the global list,
+        /// every action item and status not yet uploaded. What the server takes is marked uploaded.
         /// </summary>
-        public ReturnMessage<bool> UploadActionItemData(string lossIds, bool isGlobalAction)
+        public ReturnMessage<bool> UploadActionItemData(string actionIds, bool isGlobalAction)
         {
             ReturnMessage<bool> result = new ReturnMessage<bool>();
             try
             {
-                string[] ids = Split(lossIds);
-                string filter = isGlobalAction ? string.Empty : " AND PROJECT_ID IN (" + string.Join(", ", ids.Select((id, i) => "@Loss" + i)) + ")";
+                string[] ids = Split(actionIds);
                 if (!isGlobalAction && ids.Length == 0)
                 {
                     result.Status = true;
                     return result;
                 }
+                string filter = isGlobalAction ? "IsNull(IS_UPLOADED, 0) = 0" : "GUID_TX IN (" + string.Join(", ", ids.Select((id, i) => "@Id" + i)) + ")";
                 DataSet upload = new DataSet("actiondata");
-                upload.Tables.Add(LossQuery("SELECT * FROM ACTION_ITEM WHERE IsNull(IS_UPLOADED, 0) = 0" + filter, ids, "actionitems"));
-                upload.Tables.Add(LossQuery("SELECT * FROM ACTION_ITEM_STATUS WHERE IsNull(IS_UPLOADED, 0) = 0 AND ACT_ID IN (SELECT GUID_TX FROM ACTION_ITEM WHERE 1 = 1" + filter + ")", ids, "actionstatus"));
+                upload.Tables.Add(IdQuery("SELECT * FROM ACTION_ITEM WHERE " + filter, ids, "actionitems"));
+                upload.Tables.Add(IdQuery("SELECT * FROM ACTION_ITEM_STATUS WHERE " + (isGlobalAction ? "IsNull(IS_UPLOADED, 0) = 0" : filter.Replace("GUID_TX", "ACT_ID")), ids, "actionstatus"));
 
                 ServiceHandlerUtil handler = Bridge.ServiceHandler;
                 handler.SetServiceHeader(CON_UPLOAD_ACTION_ITEMS);
@@ -113,11 +113,12 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// Downloads the action items of the losses (ids separated by commas) and the statuses of the current user.
+        /// Downloads the action items of the loss, or all of the user's (for the global list, with no loss), with their
+        /// statuses; Tag is how many were downloaded.
         /// </summary>
-        public ReturnMessage<bool> DownloadActionItems(string lossIds)
+        public ReturnMessage<bool> DownloadActionItems(string lossId)
         {
-            return Download(CON_DOWNLOAD_ACTION_ITEMS, lossIds, "Action items", "actionitems", "ACTION_ITEM", "GUID_TX", "actionstatus", "ACTION_ITEM_STATUS", "ACT_ID");
+            return Download(CON_DOWNLOAD_ACTION_ITEMS, lossId, "Action items", "actionitems", "ACTION_ITEM", "GUID_TX", "actionstatus", "ACTION_ITEM_STATUS", "ACT_ID");
         }
         #endregion
 
@@ -151,6 +152,7 @@ namespace PredictADry.BizLogic
                 }
                 result.Status = true;
                 result.ReturnValue = count > 0;
+                result.Tag = count;
                 result.TextMessage = string.Format("{0} downloaded: {1}.", what, count);
             }
             catch (Exception ex)
@@ -188,11 +190,11 @@ namespace PredictADry.BizLogic
             }
         }
 
-        private DataTable LossQuery(string sql, string[] lossIds, string tableName)
+        private DataTable IdQuery(string sql, string[] ids, string tableName)
         {
             IDbCommand command = DBFactory.GetCommand(sql);
-            for (int i = 0; i < lossIds.Length; i++)
-                DBFactory.AddParameter(command, "@Loss" + i, DbType.String, lossIds[i]);
+            for (int i = 0; i < ids.Length; i++)
+                DBFactory.AddParameter(command, "@Id" + i, DbType.String, ids[i]);
             DataTable table = DBFactory.ExecuteTable(command);
             table.TableName = tableName;
             return table;
