@@ -154,11 +154,28 @@ namespace PredictADry.BizLogic.Tests
 
             _data.ActionUtils.SaveActionItemStatus(downloaded["GUID_TX"].ToString(), "D", DateTime.UtcNow);
             _data.ServiceHandler.Url = "http://127.0.0.1:" + MasterServiceStandIn.FreePort() + "/service.asmx";
-            Assert.False(_data.DownLoadDataUtil.UploadActionItemData(LossId, true).Status);
+            Assert.False(_data.DownLoadDataUtil.UploadActionItemData(string.Empty, true).Status);
             Assert.Equal(1L, Convert.ToInt64(_db.ExecuteScalar("SELECT COUNT(*) FROM ACTION_ITEM_STATUS WHERE IS_UPLOADED = 0")));
 
             _data.ActionUtils.DeleteActionItem(downloaded["GUID_TX"].ToString());
             Assert.Equal(0, _data.ActionUtils.GetActionItems(LossId).Rows.Count);
+        }
+
+        [Fact]
+        public void TrackingItemsOfARoomAreCheckedSavedAndDeleted()
+        {
+            LevelAreaLineItems items = _data.ItemUtils;
+            // More demolished than affected, or nothing affected, is refused.
+            Assert.False(items.SaveTrackingItem("", "A-1", "M-1", "Drywall", 10, 12).Status);
+            Assert.False(items.SaveTrackingItem("", "A-1", "M-1", "Drywall", 0, 0).Status);
+            ReturnMessage<string> saved = items.SaveTrackingItem("", "A-1", "M-1", "Drywall", 40, 12.5);
+            Assert.True(saved.Status);
+            Assert.True(items.SaveTrackingItem(saved.ReturnValue, "A-1", "M-1", "Drywall", 40, 20).Status);
+            DataRow row = items.GetTrackingItems("A-1").Rows.Cast<DataRow>().Single();
+            Assert.Equal(20.0, Convert.ToDouble(row["DEMOLITION_VAL"]));
+            Assert.Empty(items.GetTrackingItems("A-2").Rows.Cast<DataRow>());
+            items.DeleteTrackingItem(saved.ReturnValue);
+            Assert.Equal(0, items.GetTrackingItems("A-1").Rows.Count);
         }
     }
 }

@@ -724,3 +724,14 @@ CREATE TABLE [dbo].[SMART_MSG_REPLACE](
 	[FRANID] [nvarchar](50) NULL
 )
 GO
+-- Tracking items (021 LevelAreaLineItems): the affected and demolished amount of a material (DRY_MOISTURE_CONTENT) in a room.
+CREATE TABLE [dbo].[TRACKING_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[AREA_ID] [nvarchar](50) NULL,
+	[MATERIAL_ID] [nvarchar](50) NULL,
+	[MATERIAL_NM] [nvarchar](200) NULL,
+	[AFFECTED_VAL] [float] NULL,
+	[DEMOLITION_VAL] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO

@@ -8,7 +8,7 @@ namespace PredictADry.BizLogic
     /// The line items of the rooms of a loss (LINE_ITEM), by level and room, and the category items they are
     /// picked from (ITEM_MASTER).
     /// </summary>
-    public class LevelAreaLineItems
+    public partial class LevelAreaLineItems
     {
         public LevelAreaLineItems(DataManager bridge)
         {
