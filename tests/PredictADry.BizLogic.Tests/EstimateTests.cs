@@ -151,6 +151,8 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(1, _data.DownLoadDataUtil.DownloadActionItems(LossId).Tag);
             DataRow downloaded = _data.ActionUtils.GetActionItems(LossId).Rows.Cast<DataRow>().Single();
             Assert.Equal("Call the adjuster", downloaded["ACT_NM"]);
+            Assert.True(_data.DownLoadDataUtil.UploadActionItemData(string.Empty, true).Status);
+            Assert.DoesNotContain(downloaded["GUID_TX"].ToString(), _server.LastReceived("UPACTIONITEMS")["Body"].ToString());
 
             _data.ActionUtils.SaveActionItemStatus(downloaded["GUID_TX"].ToString(), "D", DateTime.UtcNow);
             _data.ServiceHandler.Url = "http://127.0.0.1:" + MasterServiceStandIn.FreePort() + "/service.asmx";

@@ -118,7 +118,14 @@ namespace PredictADry.BizLogic
         /// </summary>
         public ReturnMessage<bool> DownloadActionItems(string lossId)
         {
-            return Download(CON_DOWNLOAD_ACTION_ITEMS, lossId, "Action items", "actionitems", "ACTION_ITEM", "GUID_TX", "actionstatus", "ACTION_ITEM_STATUS", "ACT_ID");
+            ReturnMessage<bool> result = Download(CON_DOWNLOAD_ACTION_ITEMS, lossId, "Action items", "actionitems", "ACTION_ITEM", "GUID_TX", "actionstatus", "ACTION_ITEM_STATUS", "ACT_ID");
+            // What comes from the server is not uploaded again.
+            if (result.Status)
+            {
+                DBFactory.ExecuteNonQuery("UPDATE ACTION_ITEM SET IS_UPLOADED = 1 WHERE IS_UPLOADED IS NULL");
+                DBFactory.ExecuteNonQuery("UPDATE ACTION_ITEM_STATUS SET IS_UPLOADED = 1 WHERE IS_UPLOADED IS NULL");
+            }
+            return result;
         }
         #endregion
 
