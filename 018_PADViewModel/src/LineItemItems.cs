@@ -1,0 +1,112 @@
+/*
+ * The items of the line-item screen: rooms, line items (saved, or picked from worksheets, categories, other rooms
+ * or a search), worksheets and their categories, item categories and the rooms to take items from.
+ */
+namespace PADViewModel
+{
+    /// <summary>
+    /// A line item as the line-item screen lists it: saved in a room, or offered to be added.
+    /// </summary>
+    public interface ILineItem
+    {
+        bool IsChecked { get; set; }
+        bool IsItemSelected { get; set; }
+        string CategoryCode { get; set; }
+        string ItemCode { get; set; }
+        string ItemDescription { get; set; }
+        string LineItemNotes { get; set; }
+    }
+
+    /// <summary>
+    /// A line item: LineItemId is empty for one that is offered and not saved yet.
+    /// </summary>
+    public class LineItemDataItem : PropertyBase, ILineItem
+    {
+        private bool _isChecked;
+        private string _lineItemNotes;
+        private string _activity;
+        private string _calculation;
+
+        public string LineItemId { get; set; }
+        public string CategoryCode { get; set; }
+        public string ItemCode { get; set; }
+        public string ItemDescription { get; set; }
+        public bool IsItemSelected { get; set; }
+
+        /// <summary>
+        /// True once the notes, activity or calculation of the item changed.
+        /// </summary>
+        public bool IsDirty { get; set; }
+
+        public bool IsChecked
+        {
+            get { return _isChecked; }
+            set { _isChecked = value; OnPropertyChanged("IsChecked"); }
+        }
+
+        public string LineItemNotes
+        {
+            get { return _lineItemNotes; }
+            set { _lineItemNotes = value; IsDirty = true; OnPropertyChanged("LineItemNotes"); }
+        }
+
+        public string Activity
+        {
+            get { return _activity; }
+            set { _activity = value; IsDirty = true; OnPropertyChanged("Activity"); }
+        }
+
+        public string Calculation
+        {
+            get { return _calculation; }
+            set { _calculation = value; IsDirty = true; OnPropertyChanged("Calculation"); }
+        }
+    }
+
+    /// <summary>
+    /// A room of the loss.
+    /// </summary>
+    public class AreaItem
+    {
+        public string AreaId { get; set; }
+        public string AreaName { get; set; }
+        public string LevelId { get; set; }
+    }
+
+    public class WorkSheetMasterItem
+    {
+        public long WorkSheetId { get; set; }
+        public string Name { get; set; }
+
+        public override string ToString() { return Name; }
+    }
+
+    /// <summary>
+    /// A category of the items of a worksheet.
+    /// </summary>
+    public class WorkSheetDetailItem
+    {
+        public string CategoryCode { get; set; }
+
+        public override string ToString() { return CategoryCode; }
+    }
+
+    public class ItemCategoryDataItem
+    {
+        public string CategoryCode { get; set; }
+        public string Description { get; set; }
+
+        public override string ToString() { return Description; }
+    }
+
+    /// <summary>
+    /// Another room of the loss, whose line items can be taken.
+    /// </summary>
+    public class ReferenceDataItem
+    {
+        public string AreaId { get; set; }
+        public string AreaName { get; set; }
+
+        public override string ToString() { return AreaName; }
+    }
+}
