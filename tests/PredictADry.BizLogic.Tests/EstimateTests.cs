@@ -77,6 +77,20 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void WorksheetsAndTheVendorsItemsAreDownloadedToPickLineItemsFrom()
+        {
+            Assert.True(_data.DownLoadDataUtil.DownloadWorksheets("1001", "PA01").ReturnValue);
+            Assert.True(_data.DownLoadDataUtil.DownloadRuleDetail("V100").Status);
+            Assert.Equal("1001,PA01", _server.LastReceived("GETWORKSHEETS")["Body"]);
+            DataRow worksheet = _data.ItemUtils.GetWorksheets("1001", "PA01").Rows.Cast<DataRow>().Single();
+            Assert.Empty(_data.ItemUtils.GetWorksheets("2002", "PA01").Rows.Cast<DataRow>());
+            DataTable items = _data.ItemUtils.GetWorksheetItems(Convert.ToInt64(worksheet["WORKSHEET_ID"]));
+            Assert.Equal(new[] { "Drying per square foot", "Air mover per day" }, items.Rows.Cast<DataRow>().Select(r => r["ITEM_DESC"].ToString()));
+            Assert.Equal("EQUIP", _data.ItemUtils.SearchItems("air mover", "V100").Rows.Cast<DataRow>().Single()["ITEM_CD"]);
+            Assert.Empty(_data.ItemUtils.SearchItems("air mover", "V200").Rows.Cast<DataRow>());
+        }
+
+        [Fact]
         public void APriceListIsDownloadedAndTheEstimateIsPricedWithAdjustments()
         {
             Assert.True(_data.DownLoadDataUtil.DownloadPriceList("62701").ReturnValue);
