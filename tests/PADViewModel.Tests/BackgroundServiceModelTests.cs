@@ -130,12 +130,12 @@ namespace PADViewModel.Tests
         [Fact]
         public void TheRuleStatusesOfTheFranchiseReplaceTheStoredOnes()
         {
-            _db.ExecuteNonQuery("INSERT INTO RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES('1001', 'R9', 'SLA', 'Active'), ('2002', 'R5', 'SLA', 'Active')");
+            _db.ExecuteNonQuery("INSERT INTO FRANCHISE_RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES('1001', 'R9', 'SLA', 'Active'), ('2002', 'R5', 'SLA', 'Active')");
 
             _model.DownloadRuleStatus("1001");
 
             Assert.Equal(new[] { "1001 R1 Active", "1001 R2 Inactive", "2002 R5 Active" },
-                _db.ExecuteTable("SELECT FRANID, RULE_ID, STATUS FROM RULE_STATUS ORDER BY FRANID, RULE_ID").Rows.Cast<DataRow>()
+                _db.ExecuteTable("SELECT FRANID, RULE_ID, STATUS FROM FRANCHISE_RULE_STATUS ORDER BY FRANID, RULE_ID").Rows.Cast<DataRow>()
                     .Select(row => string.Join(" ", row.ItemArray)));
             Assert.Equal("1001", _server.LastReceived("GETRULESTATUS")["Body"].ToString().Trim());
             Assert.Empty(_errors);
@@ -145,7 +145,7 @@ namespace PADViewModel.Tests
         public void WorkThatFailsGoesToTheUserAsAnErrorAndChangesNothing()
         {
             QueueRequest("FLYWO", "<wo/>");
-            _db.ExecuteNonQuery("INSERT INTO RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES('1001', 'R9', 'SLA', 'Active')");
+            _db.ExecuteNonQuery("INSERT INTO FRANCHISE_RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES('1001', 'R9', 'SLA', 'Active')");
             SetServiceUrl("http://127.0.0.1:" + MasterServiceStandIn.FreePort() + "/service.asmx");
 
             _model.DownloadAssignedLoss();
@@ -157,7 +157,7 @@ namespace PADViewModel.Tests
             Assert.Null(_model.CurrentMessages);
             Assert.Empty(_model.RecentMessages);
             Assert.Equal(0, Count("LOSS"));
-            Assert.Equal(1, Count("RULE_STATUS"));
+            Assert.Equal(1, Count("FRANCHISE_RULE_STATUS"));
             Assert.Equal(1, Count("ServiceData", "IsProcessed = 0"));
         }
     }

@@ -1,7 +1,7 @@
 using ZenveTo.DynamicForms;
 using Microsoft.Windows.Controls;
 using PAD.ValueConverters;
-using PADDataManager;
+using static PAD.DataAccessors.PADDataManager;
 using PADViewModel;
 using PredictADry.BizLogic;
 using System;
@@ -19,6 +19,8 @@ using TextCalc;
 
 namespace PAD.DataAccessors
 {
+    using Loss = PredictADry.BizLogic.Loss;
+
     public class FormProviders
     {
         private List<Packet> _elements;
@@ -254,6 +256,14 @@ namespace PAD.DataAccessors
                             TextDataItem dtpDateTime = new TextDataItem();
                             dtpDateTime.Description = "DATE";
                             dtpDateTime.Value = dtditem.Value.ToString("MM/dd/yyyy hh:mm tt");
+                            // The text box edits this text item: a valid date typed there becomes the date item's value.
+                            dtpDateTime.IsInitialized = true;
+                            dtpDateTime.PropertyChanged += (s, args) =>
+                            {
+                                DateTime typed;
+                                if (args.PropertyName == "Value" && DateTime.TryParse(dtpDateTime.Value, out typed))
+                                    dtditem.Value = typed;
+                            };
                             TextBox dtpData = GetSmallTextBox(dtpDateTime);
 
                             dataelem = dtpData;
@@ -558,8 +568,8 @@ namespace PAD.DataAccessors
                                             string strExpResult = expression.ExpressionMessage;
                                             if (!string.IsNullOrEmpty(strExpResult))
                                             {
-                                                EvaluateExpression evlator = new EvaluateExpression(dItem);
-                                                if (evlator.Evaluate(expression))
+                                                EvaluateExpression evaluator = new EvaluateExpression(dItem);
+                                                if (evaluator.Evaluate(expression))
                                                 {
 
                                                     try

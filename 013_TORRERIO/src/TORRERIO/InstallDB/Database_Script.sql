@@ -611,6 +611,7 @@ GO
 GO
 GO
 GO
+GO
 -- Losses (017 loss explorer): the steps of the mitigation workflow.
 CREATE TABLE [dbo].[WORKFLOW_STEP](
 	[PRIORITY] [int] NOT NULL,
@@ -863,12 +864,15 @@ CREATE TABLE [dbo].[COMMERCIAL_SAVED_ITEMS](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
+-- Rules of the workflow by type (ACTITEM: an action item is created when QUERY_TX, with {0} the loss, returns a value).
 CREATE TABLE [dbo].[RULE_STATUS](
-	[FRANID] [nvarchar](50) NOT NULL,
-	[RULE_ID] [nvarchar](50) NOT NULL,
-	[RULE_TYPE] [nvarchar](50) NULL,
-	[STATUS] [nvarchar](100) NULL
+	[RULE_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[RULE_TYPE_CD] [nvarchar](20) NOT NULL,
+	[TEXT_CODE] [nvarchar](50) NULL,
+	[TEXT_MESSAGE] [nvarchar](500) NULL,
+	[QUERY_TX] [nvarchar](max) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
 )
 GO
 -- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
@@ -927,5 +931,221 @@ CREATE TABLE [dbo].[DOCUMENTS](
 	[DOCUMENT_URL] [nvarchar](max) NULL,
 	[FILE_PATH] [nvarchar](max) NULL,
 	[ACTIVE] [bit] NULL
+)
+GO
+-- Line items, macro rules, pricing and action items (021 LevelAreaLineItems, RuleManagement, LossPricing, ActionUtils).
+-- The estimate items of a vendor (insurance company): categories and their items, with the unit price of each.
+CREATE TABLE [dbo].[VENDOR](
+	[VENDOR_CODE] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[INSURANCE_COMPANY] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[ITEM_CATEGORY](
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[CAT_DESC] [nvarchar](200) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[ITEM_MASTER](
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL,
+	[ITEM_DESC] [nvarchar](500) NULL,
+	[UNIT_CD] [nvarchar](10) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL
+)
+GO
+-- The line items of a room (PARENT_ID_TX: the DRY_AREA's GUID_TX): quantity or its calculation, activity and notes.
+CREATE TABLE [dbo].[LINE_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CAT_CD] [nvarchar](20) NULL,
+	[ITEM_CD] [nvarchar](20) NULL,
+	[ACTIVITY] [nvarchar](20) NULL,
+	[NOTES] [nvarchar](max) NULL,
+	[CALC_TX] [nvarchar](200) NULL,
+	[QTY] [float] NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Macro rules: a named set of items that is applied to a room at once.
+CREATE TABLE [dbo].[RULE_NAME](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[RULE_NM] [nvarchar](200) NULL,
+	[RULE_DESC] [nvarchar](500) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[RULE_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PARENT_ID_TX] [nvarchar](50) NULL,
+	[CAT_CD] [nvarchar](20) NULL,
+	[ITEM_CD] [nvarchar](20) NULL,
+	[ITEM_DESC] [nvarchar](500) NULL,
+	[CALC_TX] [nvarchar](200) NULL,
+	[VENDOR_CODE] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[RULE_STATUS] ([RULE_TYPE_CD], [TEXT_CODE], [TEXT_MESSAGE], [QUERY_TX], [ACTIVE]) VALUES ('ACTITEM', 'NOCHAMBER', 'Set up the drying chambers of the loss.', 'SELECT 1 FROM LOSS WHERE GUID_TX = ''{0}'' AND NOT EXISTS (SELECT 1 FROM DRY_CHAMBER WHERE PARENT_ID_TX = ''{0}'' AND IsNull(ACTIVE, 1) = 1)', 1)
+GO
+-- Price lists (downloaded), the default price list of a loss, adjustments and those applied to a loss.
+CREATE TABLE [dbo].[PRICE_LIST](
+	[PRICE_LIST_ID] [bigint] NOT NULL PRIMARY KEY,
+	[PRICE_LIST_NM] [nvarchar](200) NULL,
+	[ZIP_CD] [nvarchar](20) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[PRICE_LIST_ITEM](
+	[PRICE_LIST_ID] [bigint] NOT NULL,
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL,
+	[ACTIVITY] [nvarchar](20) NULL,
+	[UNIT_PRICE] [float] NULL
+)
+GO
+CREATE TABLE [dbo].[LOSS_PRICE_LIST](
+	[LOSS_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PRICE_LIST_ID] [bigint] NOT NULL
+)
+GO
+CREATE TABLE [dbo].[ADJUSTMENT](
+	[ADJ_ID] [bigint] NOT NULL PRIMARY KEY,
+	[ADJ_NM] [nvarchar](200) NULL,
+	[ADJ_TYPE] [nvarchar](10) NULL,
+	[RATE] [float] NULL
+)
+GO
+CREATE TABLE [dbo].[LOSS_ADJUSTMENT](
+	[LOSS_ID] [nvarchar](50) NOT NULL,
+	[ADJ_ID] [bigint] NOT NULL,
+	[RATE] [float] NULL
+)
+GO
+-- Worksheets (downloaded): named lists of category items to pick line items from.
+CREATE TABLE [dbo].[WORKSHEET_MASTER](
+	[WORKSHEET_ID] [bigint] NOT NULL PRIMARY KEY,
+	[WORKSHEET_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[WORKSHEET_DETAIL](
+	[WORKSHEET_ID] [bigint] NOT NULL,
+	[CAT_CD] [nvarchar](20) NOT NULL,
+	[ITEM_CD] [nvarchar](20) NOT NULL
+)
+GO
+-- Action items of a loss (PROJECT_ID) and the status each user gave them (C created, A acknowledged, D done, I ignored).
+CREATE TABLE [dbo].[ACTION_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[PROJECT_ID] [nvarchar](50) NULL,
+	[ACT_NM] [nvarchar](500) NULL,
+	[ACT_DESC] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL,
+	[CREATED_BY] [nvarchar](100) NULL,
+	[IS_DEVICE] [bit] NULL,
+	[IS_PRIVATE] [bit] NULL,
+	[CREATION_DT] [datetime] NULL,
+	[CREATION_USER_ID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[ASSIGN_ID] [nvarchar](50) NULL,
+	[ASSIGN_NM] [nvarchar](200) NULL,
+	[DUE_DT] [datetime] NULL,
+	[IS_UPLOADED] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[ACTION_ITEM_STATUS](
+	[ACT_ID] [nvarchar](50) NOT NULL,
+	[STATUS_CD] [nvarchar](5) NOT NULL,
+	[USER_NM] [nvarchar](100) NULL,
+	[STATUS_DT] [datetime] NULL,
+	[IS_UPLOADED] [bit] NULL
+)
+GO
+-- Smart forms (021 FormManager, ZenveTo.DynamicForms): forms of a type (LOSS, LINEITEM, ...), their fields (a field whose
+-- PARENT_FIELD_ID is set is an option of a radio, list or drop-down field), the expressions that a field's value sets off
+-- (Visibility of another field, Popup message), and the saved records with a value per field.
+CREATE TABLE [dbo].[SMART_FORM](
+	[FORM_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_NM] [nvarchar](200) NULL,
+	[FORM_DESC] [nvarchar](500) NULL,
+	[FORM_TYPE] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD](
+	[FIELD_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_ID] [nvarchar](50) NULL,
+	[PARENT_FIELD_ID] [nvarchar](50) NULL,
+	[CAPTION] [nvarchar](500) NULL,
+	[FIELD_TYPE] [nvarchar](20) NULL,
+	[TEXT_TYPE] [nvarchar](20) NULL,
+	[IS_MULTILINE] [bit] NULL,
+	[ATTRIBUTE_CD] [nvarchar](50) NULL,
+	[DATA_SOURCE_NM] [nvarchar](100) NULL,
+	[IS_READONLY] [bit] NULL,
+	[IS_REQUIRED] [bit] NULL,
+	[VALIDATION_EXP] [nvarchar](500) NULL,
+	[VALIDATION_MSG] [nvarchar](500) NULL,
+	[DEFAULT_VALUE] [nvarchar](500) NULL,
+	[ROW_NB] [int] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD_EXPRESSION](
+	[EXPRESSION_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[SOURCE_FIELD_ID] [nvarchar](50) NULL,
+	[FIELD_ID] [nvarchar](50) NULL,
+	[EXPRESSION_TYPE] [nvarchar](20) NULL,
+	[OPERATOR_CD] [nvarchar](10) NULL,
+	[EXPRESSION_VALUE] [nvarchar](500) NULL,
+	[EXPRESSION_MSG] [nvarchar](1000) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_RECORD](
+	[RECORD_ID] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[FORM_ID] [nvarchar](50) NULL,
+	[PARENT_ID] [nvarchar](50) NULL,
+	[PARENT_NM] [nvarchar](200) NULL,
+	[CREATION_DT] [datetime] NULL
+)
+GO
+CREATE TABLE [dbo].[SMART_FIELD_VALUE](
+	[RECORD_ID] [nvarchar](50) NOT NULL,
+	[FIELD_ID] [nvarchar](50) NOT NULL,
+	[FIELD_VALUE] [nvarchar](max) NULL
+)
+GO
+-- Words of a smart-form expression's message that are replaced before it is shown (SRCTXT by REPTXT).
+CREATE TABLE [dbo].[SMART_MSG_REPLACE](
+	[EXPRESSION_ID] [nvarchar](50) NOT NULL,
+	[SRCTXT] [nvarchar](200) NULL,
+	[REPTXT] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+-- Tracking items (021 LevelAreaLineItems): the affected and demolished amount of a material (DRY_MOISTURE_CONTENT) in a room.
+CREATE TABLE [dbo].[TRACKING_ITEM](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[AREA_ID] [nvarchar](50) NULL,
+	[MATERIAL_ID] [nvarchar](50) NULL,
+	[MATERIAL_NM] [nvarchar](200) NULL,
+	[AFFECTED_VAL] [float] NULL,
+	[DEMOLITION_VAL] [float] NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
+CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
+	[FRANID] [nvarchar](50) NOT NULL,
+	[RULE_ID] [nvarchar](50) NOT NULL,
+	[RULE_TYPE] [nvarchar](50) NULL,
+	[STATUS] [nvarchar](100) NULL
 )
 GO

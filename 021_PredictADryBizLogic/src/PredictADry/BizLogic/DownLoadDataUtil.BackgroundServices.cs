@@ -39,14 +39,14 @@ namespace PredictADry.BizLogic
                     result.ExceptionMessage = result.TextMessage = message;
                     return result;
                 }
-                IDbCommand delete = Bridge.DBFactory.GetCommand("DELETE FROM RULE_STATUS WHERE FRANID = @FranId");
+                IDbCommand delete = Bridge.DBFactory.GetCommand("DELETE FROM FRANCHISE_RULE_STATUS WHERE FRANID = @FranId");
                 Bridge.DBFactory.AddParameter(delete, "@FranId", DbType.String, franId);
                 Bridge.DBFactory.ExecuteNonQuery(delete);
                 if (reply.Tables.Contains("RULE_STATUS"))
                 {
                     foreach (DataRow row in reply.Tables["RULE_STATUS"].Rows)
                     {
-                        IDbCommand insert = Bridge.DBFactory.GetCommand("INSERT INTO RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES(@FranId, @RuleId, @RuleType, @Status)");
+                        IDbCommand insert = Bridge.DBFactory.GetCommand("INSERT INTO FRANCHISE_RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES(@FranId, @RuleId, @RuleType, @Status)");
                         Bridge.DBFactory.AddParameter(insert, "@FranId", DbType.String, franId);
                         Bridge.DBFactory.AddParameter(insert, "@RuleId", DbType.String, row["RULE_ID"].ToString());
                         Bridge.DBFactory.AddParameter(insert, "@RuleType", DbType.String, row["RULE_TYPE"].ToString());
