@@ -153,7 +153,13 @@ CREATE TABLE [dbo].[MOISTUREREADING](
 	[EMC] [float] NULL,
 	[TimeStamp] [datetime] NULL,
 	[TRIPID] [bigint] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[STANDARD_EMC] [float] NULL,
+	[Height] [float] NULL,
+	[Height_Tx] [nvarchar](20) NULL,
+	[Temperature] [float] NULL,
+	[VapourPressure] [float] NULL,
+	[METERID] [nvarchar](50) NULL
 )
 GO
 CREATE TABLE [dbo].[USERS](
@@ -514,5 +520,16 @@ GO
 CREATE TABLE [dbo].[ServerDate](
 	[ClientId] [nvarchar](100) NOT NULL PRIMARY KEY,
 	[TimeStamp] [datetime] NULL
+)
+GO
+-- Moisture mapping: the moisture meters of a franchise (a meter's readings are valid from LOW_RANGE to HIGH_RANGE).
+CREATE TABLE [dbo].[DRY_MOISTURE_METER](
+	[METER_ID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[METER_NM] [nvarchar](100) NULL,
+	[LOW_RANGE] [float] NULL,
+	[HIGH_RANGE] [float] NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
 )
 GO
