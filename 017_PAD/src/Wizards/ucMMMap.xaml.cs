@@ -28,6 +28,8 @@ using WPFWindow;
 
 namespace PAD.Wizards
 {
+    using Loss = PredictADry.BizLogic.Loss;
+
     /// <summary>
     /// Interaction logic for ucMMMap.xaml
     /// </summary>
@@ -370,6 +372,7 @@ namespace PAD.Wizards
 
         private void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
         {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if (Argument.Status)
             {
                 Dispatcher.Invoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
@@ -745,7 +748,6 @@ namespace PAD.Wizards
                             return;
                         }
 
-                        Model.CurrentAddedMMeter = null;
                         cmbMeterList1.Text = string.Empty;
                         mmp.PMETERID = string.Empty;
                     }

@@ -26,6 +26,8 @@ using WPFWindow;
 
 namespace PAD.Wizards
 {
+	using Loss = PredictADry.BizLogic.Loss;
+
 	/// <summary>
 	/// Interaction logic for ucMMWizQE.xaml
 	/// </summary>
@@ -288,6 +290,7 @@ namespace PAD.Wizards
 
 		void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
 		{
+			RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
 			if (Argument.Status)
 			{
 				this.Dispatcher.Invoke(DispatcherPriority.Normal,

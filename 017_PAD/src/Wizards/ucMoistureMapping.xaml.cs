@@ -873,6 +873,7 @@ namespace PAD.Wizards
 		}
 		void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
 		{
+			RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
 			if (Argument.Status)
 			{
 				Dispatcher.Invoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(

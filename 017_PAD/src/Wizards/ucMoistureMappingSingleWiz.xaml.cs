@@ -255,6 +255,7 @@ namespace PAD.Wizards
 
         void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
         {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if (Argument.Status == true)
             {
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>

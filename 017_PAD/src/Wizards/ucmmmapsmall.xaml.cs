@@ -371,6 +371,7 @@ namespace PAD.Wizards
         /// <param name="Argument"></param>
         private void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
         {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if (Argument.Status)  // Material Download Status
             {
                 this.Dispatcher.Invoke(
@@ -802,7 +803,6 @@ namespace PAD.Wizards
                         mmp.Height = dims.Dimension;
                         mmp.HeightText = GetHeightText(dims.Feet, dims.Inch);
                         if (dims.Feet == 0 && dims.Inch == 0 && Model.CurrentPoint.Header.ToUpper().Contains("WALL")) { WPFWindow.wndMessageBox.Instance.ShowError(  "Please enter valid point height"); return; }
-                        Model.CurrentAddedMMeter = null;
                         cmbMeterList1.Text = string.Empty; mmp.PMETERID = string.Empty;
 
                     }

@@ -1203,6 +1203,7 @@ namespace PAD.Wizards
 
         private void RunThread_CallBackSubmitted1Arg(ReturnMessage<bool> Argument)
         {
+            RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
             if (Argument.Status)
             {
                 this.Dispatcher.Invoke(DispatcherPriority.Normal,
