@@ -13,8 +13,8 @@ namespace ZenveTo.MoistureMapping.Utils
 {
     /// <summary>
     /// Keeps the moisture areas of one room (its floor, ceiling and wall strips) in step with
-    /// the room. Only the part that the floor planner uses is here: after the room changed
-    /// shape, RecreateMoistureAreas rebuilds its stored areas on the new walls.
+    /// the room: CreateMoistureAreas gives a room the areas it lacks (the moisture map), and
+    /// after the room changed shape, RecreateMoistureAreas rebuilds its stored areas on the new walls.
     /// </summary>
     public class MoistureMappingManager
     {
@@ -75,6 +75,43 @@ namespace ZenveTo.MoistureMapping.Utils
                     dataUtil.SaveFloorObject(area, true);
                     MoistureAreas.Add(area);
                 }
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
+
+        /// <summary>
+        /// Gives the stored room <paramref name="roomId"/> of the floor the moisture areas it lacks (its floor,
+        /// its ceiling and a strip on each wall, which carry the moisture points) and makes them the current ones.
+        /// </summary>
+        public void CreateMoistureAreas(string floorId, string roomId)
+        {
+            try
+            {
+                FloorPlannerDataUtil dataUtil = new FloorPlannerDataUtil { DBFactory = DBFactory };
+                IrregularShape room = dataUtil.CreateShape(roomId, 100f);
+                if (room == null) return;
+
+                List<int> stored = new List<int>();
+                foreach (MoistureAreaRow row in new MoistureAreaTable(floorId, roomId, DBFactory))
+                    stored.Add(row.AreaIndex);
+                for (int areaIndex = -1; areaIndex <= room.Walls.Count; areaIndex++)
+                {
+                    if (stored.Contains(areaIndex)) continue;
+                    MoistureArea area = CreateMoistureArea(room, areaIndex);
+                    area.UniqueId = Guid.NewGuid().ToString();
+                    area.FloorId = floorId;
+                    area.ParentId = roomId;
+                    area.DbFactory = DBFactory;
+                    area.DBFactory = DBFactory;
+                    dataUtil.SaveFloorObject(area, true);
+                }
+
+                CurrentFloorId = floorId;
+                CurrentObject = room;
+                RecreateMoistureAreas();
             }
             catch (Exception ex)
             {
