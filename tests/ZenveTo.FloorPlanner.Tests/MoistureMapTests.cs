@@ -33,8 +33,8 @@ namespace ZenveTo.FloorPlanner.Tests
         {
             Map.ShowArea(areaIndex);
             PointF[] corners = Map.CurrentArea.Points.Select(p => p.DrawingPoint).ToArray();
-            int x = (int)((corners.Min(p => p.X) + corners.Max(p => p.X)) / 2) + dx;
-            int y = (int)((corners.Min(p => p.Y) + corners.Max(p => p.Y)) / 2);
+            int x = (int)((corners.Min(p => p.X) + corners.Max(p => p.X)) / 2 + Map.MapOffset.X) + dx;
+            int y = (int)((corners.Min(p => p.Y) + corners.Max(p => p.Y)) / 2 + Map.MapOffset.Y);
             Mouse(Map, "OnMouseClick", x, y, MouseButtons.Left);
             return Map.CurrentPoint;
         }
@@ -54,7 +54,7 @@ namespace ZenveTo.FloorPlanner.Tests
             {
                 Map.DrawToBitmap(bitmap, new Rectangle(0, 0, Map.Width, Map.Height));
                 PointF at = point.MoisturePoint;
-                return bitmap.GetPixel((int)at.X - 1, (int)at.Y + 2);
+                return bitmap.GetPixel((int)(at.X + Map.MapOffset.X) - 1, (int)(at.Y + Map.MapOffset.Y) + 2);
             }
         }
 

@@ -20,6 +20,7 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
     public class MoistureMappingControl : Control, IParentControl, IMoistureMappingControl
     {
         #region Variables
+        private const int CON_MAP_MARGIN = 20;
         private readonly Drag _dragControl = new Drag(DragType.Normal);
         private readonly Drag _resizeLeft = new Drag(DragType.ResizeLeft);
         private readonly Drag _resizeTop = new Drag(DragType.ResizeTop);
@@ -55,6 +56,19 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
 
         /// <summary>The moisture area shown.</summary>
         public MoistureArea CurrentArea { get; private set; }
+
+        /// <summary>
+        /// Where the area shown is drawn: it is moved from its place on the floor plan to the top left of the map.
+        /// </summary>
+        public PointF MapOffset
+        {
+            get
+            {
+                if (CurrentArea == null || CurrentArea.Points.Count == 0) return PointF.Empty;
+                return new PointF(CON_MAP_MARGIN - CurrentArea.Points.Min(p => p.DrawingPoint.X),
+                    CON_MAP_MARGIN - CurrentArea.Points.Min(p => p.DrawingPoint.Y));
+            }
+        }
 
         public MoistureMappingPoint CurrentPoint
         {
@@ -115,7 +129,7 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
             Invalidate();
         }
 
-        /// <summary>Adds a moisture point at <paramref name="p"/> of the area shown; null where one stands already.</summary>
+        /// <summary>Adds a moisture point at <paramref name="p"/> (on the floor plan) of the area shown; null where one stands already.</summary>
         public MoistureMappingPoint AddPoint(Point p)
         {
             if (CurrentArea == null) return null;
@@ -194,6 +208,8 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
         {
             base.OnPaint(e);
             if (CurrentArea == null) return;
+            PointF offset = MapOffset;
+            e.Graphics.TranslateTransform(offset.X, offset.Y);
             CurrentArea.Draw(e.Graphics);
             CurrentArea.DrawPoints(e.Graphics);
         }
@@ -202,13 +218,15 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
         {
             base.OnMouseClick(e);
             if (CurrentArea == null || e.Button != MouseButtons.Left) return;
-            if (CurrentArea.IsExistingMoisturePoint(e.Location))
+            PointF offset = MapOffset;
+            Point location = new Point(e.X - (int)offset.X, e.Y - (int)offset.Y);
+            if (CurrentArea.IsExistingMoisturePoint(location))
             {
                 CurrentArea.SelectCurrentMoisturePoint();
                 OnPointChanged();
             }
-            else if (FloorPlannerCommonUtil.IsPointInsideTheArea(CurrentArea.Points, e.Location))
-                AddPoint(e.Location);
+            else if (FloorPlannerCommonUtil.IsPointInsideTheArea(CurrentArea.Points, location))
+                AddPoint(location);
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
