@@ -177,6 +177,18 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void AnAreaWithoutReadingsIsListedUntilItHasOneAndTheListIsReadAgain()
+        {
+            MitigationDataUtil alerts = _data.MitigationDataUtil;
+            Assert.Equal("A1", alerts.PupulateNoReadingsAreas("L1").Rows.Cast<DataRow>().Single()["AreaId"]);
+
+            SaveReading("p1", _trip1, 30, 10);
+            Assert.Single(alerts.PupulateNoReadingsAreas("L1").Rows);
+            alerts.NoReadingsAreas = null;
+            Assert.Empty(alerts.PupulateNoReadingsAreas("L1").Rows);
+        }
+
+        [Fact]
         public void SavedReadingsGiveThePointsTheirExceptionType()
         {
             // p1 dries (30, then 8 under its EMC), p2's second reading rises; a third point has no reading.
