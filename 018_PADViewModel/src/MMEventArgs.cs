@@ -1,10 +1,15 @@
+using ZenveTo.FloorPlanner.ObjectClasses;
 using System;
 
 namespace PADViewModel
 {
-    /// <summary>
-    /// The notice that the user asked a quick-entry screen's moisture map for the moisture-mapping step
-    /// (the CurrentMoistureMappingInvoker of its model).
-    /// </summary>
-    public class MMEventArgs : EventArgs { }
+    public class MMEventArgs : EventArgs
+    {
+        public FloorObject FloorObject { get; set; }
+    }
+    public class EQEventArgs : MMEventArgs
+    {
+        public int TabIndex { get; set; }
+        public EquipmentsModel Model { get; set; }
+    }
 }
