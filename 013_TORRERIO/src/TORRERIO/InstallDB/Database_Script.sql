@@ -120,7 +120,9 @@ GO
 CREATE TABLE [dbo].[DRY_LEVEL](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[PARENT_ID_TX] [nvarchar](50) NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[LEVEL_NM] [nvarchar](100) NULL,
+	[LEVEL_DESC] [nvarchar](255) NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_AREA](
@@ -130,7 +132,46 @@ CREATE TABLE [dbo].[DRY_AREA](
 	[AREA_NM] [nvarchar](100) NULL,
 	[CLS_ID_NB] [int] NULL,
 	[CAT_ID_NB] [int] NULL,
-	[ACTIVE] [bit] NULL
+	[ACTIVE] [bit] NULL,
+	[AREA_SQ_FEET_DC] [float] NULL,
+	[AREA_LN_FEET_DC] [float] NULL,
+	[AREA_CB_FEET_DC] [float] NULL,
+	[AREA_AFFECTED_SQ_FEET] [real] NULL,
+	[AREA_AFFECTED_LN_FEET] [real] NULL,
+	[AFF_SQ_FT_PERCENT_DC] [real] NULL,
+	[AFF_LN_FT_PERCENT_DC] [real] NULL,
+	[AREA_OBST_NB] [int] NULL,
+	[FLOOR_SQFT] [float] NULL,
+	[CEIL_SQFT] [float] NULL,
+	[WALL_SQFT] [float] NULL,
+	[LOWER_WALL_SQFT] [float] NULL,
+	[TOT_SQFT] [float] NULL,
+	[FLOOR_AFF_SQFT_DC] [float] NULL,
+	[FLOOR_AFF_SQFT_PER] [float] NULL,
+	[CEIL_AFF_SQFT_DC] [float] NULL,
+	[CEIL_AFF_SQFT_PER] [float] NULL,
+	[WALL_AFF_SQFT_DC] [float] NULL,
+	[WALL_AFF_SQFT_PER] [float] NULL,
+	[LOWER_WALL_AFF_SQFT_DC] [float] NULL,
+	[LOWER_WALL_AFF_SQFT_PER] [float] NULL,
+	[TOT_AFF_SQFT_DC] [float] NULL,
+	[TOT_AFF_SQFT_PER] [float] NULL,
+	[FLOOR_WET_ONLY] [bit] NULL,
+	[SIG_ABSORB] [bit] NULL,
+	[REC_CLASS] [int] NULL,
+	[CLASS_FACTOR] [float] NULL,
+	[BC_INDEX] [float] NULL,
+	[BC_FACTOR] [float] NULL,
+	[BOD_INDEX] [float] NULL,
+	[BOD_FACTOR] [float] NULL,
+	[HVAC_INDEX] [float] NULL,
+	[HVAC_FACTOR] [float] NULL,
+	[TBE_INDEX] [float] NULL,
+	[TBE_FACTOR] [float] NULL,
+	[WC_INDEX] [float] NULL,
+	[WEATHER_FACTOR] [float] NULL,
+	[DTL_DEHHU_CALC] [bit] NULL,
+	[NEED_MM_CREATION] [bit] NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_CHAMBER](

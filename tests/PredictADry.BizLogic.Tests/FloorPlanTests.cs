@@ -1,0 +1,96 @@
+using System.Data;
+using System.Linq;
+using Xunit;
+using ZenveTo.DataLayer;
+using ZenveTo.Tests.Shared;
+
+namespace PredictADry.BizLogic.Tests
+{
+    /// <summary>
+    /// The levels and rooms (areas) of a loss, with the class and category of their water damage, on a fresh stand-in
+    /// database.
+    /// </summary>
+    public class FloorPlanTests
+    {
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+
+        public FloorPlanTests()
+        {
+            _data = new DataManager(_db);
+        }
+
+        private Level SaveLevel(string id, string lossId, string name)
+        {
+            Level level = new Level(id, _db);
+            level.Row.PARENT_ID_TX = lossId;
+            level.Row.LEVEL_NM = name;
+            level.Save();
+            return level;
+        }
+
+        [Fact]
+        public void LevelsAreAddedRenamedAndRemoved()
+        {
+            SaveLevel("L2", "loss-1", "Main Level");
+            SaveLevel("L1", "loss-1", "Basement");
+            SaveLevel("L3", "loss-2", "Main Level");
+
+            LevelUtils levels = _data.LossExplorer.LevelUtils;
+            Assert.Equal(new[] { "L1", "L2" }, levels.GetLevels("loss-1").Select(l => l.Id));
+            Assert.Same(levels.Levels, _data.LossExplorer.LevelUtils.Levels);
+
+            Level basement = new Level("L1", _db);
+            basement.Row.LEVEL_NM = "Upper Level";
+            basement.Save();
+            Assert.Equal(new[] { "Main Level", "Upper Level" }, levels.GetLevels("loss-1").Select(l => l.Row.LEVEL_NM));
+
+            basement.Row.ACTIVE = false;
+            basement.Save();
+            Assert.Equal(new[] { "L2" }, levels.GetLevels("loss-1").Select(l => l.Id));
+        }
+
+        [Fact]
+        public void AreasKeepTheirClassAndCategory()
+        {
+            SaveLevel("L1", "loss-1", "Main Level");
+            Area kitchen = new Area("room-1", _db) { ParentId = "L1", AreaName = "Kitchen", ClassId = 2, CategoryId = 3 };
+            kitchen.Row.FLOOR_WET_ONLY = true;
+            kitchen.Save();
+            Area hall = new Area("room-2", _db) { ParentId = "L1", AreaName = "Hall" };
+            hall.Save();
+            new Area("room-3", _db) { ParentId = "L9", AreaName = "Elsewhere" }.Save();
+
+            Area stored = _data.LossExplorer.AreaUtils.GetArea("room-1");
+            Assert.True(stored.IsExists);
+            Assert.Equal(2, stored.ClassId);
+            Assert.Equal(3, stored.CategoryId);
+            Assert.Equal("Main Level", stored.LevelName);
+            Assert.Equal(new[] { "room-2", "room-1" }, _data.LossExplorer.AreaUtils.GetAreas("L1").Select(a => a.AreaId));
+
+            DataTable areas = _data.AreaUtil.GetAreasForClassCategory("loss-1");
+            Assert.Equal(2, areas.Rows.Count);
+            DataRow row = _data.AreaUtil.GetAreaForClassCategory("loss-1", "room-1").Rows.Cast<DataRow>().Single();
+            Assert.Equal("Kitchen", row["AREA_NM"]);
+            Assert.Equal("Main Level", row["LEVEL_NM"]);
+            Assert.True(System.Convert.ToBoolean(row["FLOOR_WET_ONLY"]));
+            Assert.Equal(0, _data.AreaUtil.GetAreaForClassCategory("loss-2", "room-1").Rows.Count);
+        }
+
+        [Fact]
+        public void AreaKnowsItsDrawnRoomAndMoistureAreas()
+        {
+            Area room = new Area("room-1", _db) { ParentId = "L1", AreaName = "Kitchen" };
+            room.Save();
+            Assert.False(room.HasMoistureAreas);
+            Assert.Equal(0f, room.Height);
+
+            _db.ExecuteNonQuery("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Height) VALUES ('room-1', 'L1', 'L1', 'IrregularShape', 8)");
+            _db.ExecuteNonQuery("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Active) VALUES ('ma-1', 'room-1', 'L1', 'MoistureArea', 0)");
+            Assert.False(room.HasMoistureAreas);
+            _db.ExecuteNonQuery("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type]) VALUES ('ma-2', 'room-1', 'L1', 'MoistureArea')");
+            Assert.True(room.HasMoistureAreas);
+            Assert.Equal(8f, room.Height);
+        }
+    }
+}
