@@ -1191,9 +1191,11 @@ namespace PAD.Loss
             byte[] data = null;
             FileInfo fInfo = new FileInfo(sPath);
             long numBytes = fInfo.Length;
-            FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(fStream);
-            data = br.ReadBytes((int)numBytes);
+            using (FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read))
+            {
+                BinaryReader br = new BinaryReader(fStream);
+                data = br.ReadBytes((int)numBytes);
+            }
             return data;
         }
         private void Button_Click_1(object sender, RoutedEventArgs e)

@@ -1323,13 +1323,13 @@ namespace PAD.Mitigation
 
         public void AddUndoStroke(Stroke currentStroke)
         {
-            if (UndoStrokes.Count > 10) UndoStrokes.Pop();
+            if (UndoStrokes.Count > 10) _undoStrokes = new Stack<Stroke>(UndoStrokes.Take(10).Reverse());
             UndoStrokes.Push(currentStroke);
         }
 
         public void DeleteUndoStroke(Stroke currentStroke)
         {
-            if (RedoStrokes.Count > 10) RedoStrokes.Pop();
+            if (RedoStrokes.Count > 10) _redoStrokes = new Stack<Stroke>(RedoStrokes.Take(10).Reverse());
 
             RedoStrokes.Push(currentStroke);
         }

@@ -157,10 +157,10 @@ namespace PAD.Wizards
                 Loss = loss;
                 CurrentMode = (HELPERTYPE)Enum.Parse(typeof(HELPERTYPE), type);
                 AMModel = amModel;
+                ClassCategoryItem _ClassCatItemHelperModel = LoadClassCategoryAreas(loss.GlobalId, amItemHelperModel.AreaId);
+                ClassCatItemHelperModel = _ClassCatItemHelperModel;
                 ClassCatItemHelperModel.AMOrgItem = amItemHelperModel;
                 ClassCatItemHelperModel.AreaId = ClassCatItemHelperModel.AMOrgItem.AreaId;
-                ClassCategoryItem _ClassCatItemHelperModel = LoadClassCategoryAreas(loss.GlobalId, ClassCatItemHelperModel.AMOrgItem.AreaId);
-                ClassCatItemHelperModel = _ClassCatItemHelperModel;
 
                 this.DataContext = ClassCatItemHelperModel;
                 ClassCatItemHelperModel.AMTempItem.IsFloorWet = ClassCatItemHelperModel.IsFloorWet;
@@ -208,9 +208,9 @@ namespace PAD.Wizards
                 CurrentFO = currentfo;
 
                 var areaid = currentfo.UniqueId;
-                ClassCatItemHelperModel.AreaId = areaid;
                 var item = LoadClassCategoryAreas(loss.GlobalId, areaid);
                 ClassCatItemHelperModel = item;
+                ClassCatItemHelperModel.AreaId = areaid;
                 this.DataContext = ClassCatItemHelperModel;
                 spClassCat1.DataContext = ClassCatHelperModel;
                 spClassCat2.DataContext = ClassCatHelperModel;
