@@ -92,5 +92,19 @@ namespace PredictADry.BizLogic.Tests
             Assert.True(room.HasMoistureAreas);
             Assert.Equal(8f, room.Height);
         }
+            [Fact]
+        public void OtherEquipmentIsOfferedByKindForTheFranchiseAndAccount()
+        {
+            string sql = "INSERT INTO OTHER_EQUIPMENT (FRANID, PRI_ACCT_CD, EQUIP_TYPE_NM, EQUIP_NM, ACTIVE) VALUES ('F1', 'A1', '{0}', '{1}', {2})";
+            _db.ExecuteNonQuery(string.Format(sql, "Heater", "Heater 5kW", 1));
+            _db.ExecuteNonQuery(string.Format(sql, "Heater", "Heater 10kW", 1));
+            _db.ExecuteNonQuery(string.Format(sql, "Fan", "Old fan", 0));
+            _db.ExecuteNonQuery("INSERT INTO OTHER_EQUIPMENT (FRANID, PRI_ACCT_CD, EQUIP_TYPE_NM, EQUIP_NM) VALUES ('F2', 'A1', 'Pump', 'Pump')");
+
+            DataTable others = _data.CommonDataUtils.GetOtherTypes("F1", "A1");
+            Assert.Equal(new[] { "Heater 10kW", "Heater 5kW" }, others.Rows.Cast<DataRow>().Select(r => r["EQUIP_NM"].ToString()));
+            Assert.Equal("Heater", others.Rows[0]["EQUIP_TYPE_NM"]);
+            Assert.Equal(new[] { "Heater" }, _data.CommonDataUtils.GetOtherEquipmentTypes("F1", "A1"));
+        }
     }
 }

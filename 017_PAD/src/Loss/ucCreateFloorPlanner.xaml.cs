@@ -1136,6 +1136,7 @@ namespace PAD.Loss
             var franchise_account = UserData.PrimaryAccount;
             var otherTypes = PADDataManager.DataUtil.CommonDataUtils.GetOtherEquipmentTypes(fran_id, franchise_account);
             floorplanner.OtherTypes = floorplanner.OtherTypes ?? new List<string>();
+            floorplanner.FloorObj.OtherTypesTable = PADDataManager.DataUtil.CommonDataUtils.GetOtherTypes(fran_id, franchise_account);
             foreach (var rowValue in otherTypes)
             {
                 floorplanner.OtherTypes.Add(rowValue);

@@ -1892,6 +1892,7 @@ namespace PAD.Mitigation
             IEnumerable<string> otherTypes = PADDataManager.DataUtil.CommonDataUtils.GetOtherEquipmentTypes(fanId, primaryaccount);
 
             if (floorplanner.OtherTypes == null) floorplanner.OtherTypes = new List<string>();
+            floorplanner.FloorObj.OtherTypesTable = PADDataManager.DataUtil.CommonDataUtils.GetOtherTypes(fanId, primaryaccount);
 
             foreach (string key in otherTypes)
             {

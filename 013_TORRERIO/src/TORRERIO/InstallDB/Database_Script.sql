@@ -557,3 +557,13 @@ CREATE TABLE [dbo].[ServerDate](
 	[TimeStamp] [datetime] NULL
 )
 GO
+-- Floor plan and equipment (issue 17): the "other" equipment of a franchise and account, by kind, which the floor
+-- planner's Other tool offers.
+CREATE TABLE [dbo].[OTHER_EQUIPMENT](
+	[FRANID] [nvarchar](50) NULL,
+	[PRI_ACCT_CD] [nvarchar](50) NULL,
+	[EQUIP_TYPE_NM] [nvarchar](100) NULL,
+	[EQUIP_NM] [nvarchar](100) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
