@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Xunit;
@@ -105,6 +106,33 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(new[] { "Heater 10kW", "Heater 5kW" }, others.Rows.Cast<DataRow>().Select(r => r["EQUIP_NM"].ToString()));
             Assert.Equal("Heater", others.Rows[0]["EQUIP_TYPE_NM"]);
             Assert.Equal(new[] { "Heater" }, _data.CommonDataUtils.GetOtherEquipmentTypes("F1", "A1"));
+        }
+            private void PlaceEquipment(string id, string roomId, string type, string stoppedAt)
+        {
+            _db.ExecuteNonQuery(string.Format("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type]) VALUES ('{0}', '{1}', 'L1', 'Equipment')", id, roomId));
+            _db.ExecuteNonQuery(string.Format("INSERT INTO FloorObjectProperties (ParentId, PropertyName, PropertyValue) VALUES ('{0}', 'EquipmentType', '{1}')", id, type));
+            if (stoppedAt != null)
+                _db.ExecuteNonQuery(string.Format("INSERT INTO FloorObjectProperties (ParentId, PropertyName, PropertyValue) VALUES ('{0}', 'StoppedAt', '{1}')", id, stoppedAt));
+        }
+
+        [Fact]
+        public void AirMoversPlacedInARoomAreCountedAgainstItsRange()
+        {
+            AreaUtils areas = _data.LossExplorer.AreaUtils;
+            PlaceEquipment("am-1", "room-1", "AIRMOVER", null);
+            PlaceEquipment("am-2", "room-1", "AIRMOVER", "");
+            PlaceEquipment("am-3", "room-1", "AIRMOVER", "12/18/2026 10:00");
+            PlaceEquipment("dh-1", "room-1", "DEHUMIDIFIER", null);
+            PlaceEquipment("am-4", "room-2", "AIRMOVER", null);
+            Assert.Equal(2, areas.GetAirMoverCount("room-1"));
+
+            // One air mover per 10 to 16 feet of affected wall, rounded up, unless the loss has its own.
+            Assert.Equal(new KeyValuePair<int, int>(3, 4), areas.GetAirMoverRange("loss-1", 33));
+            Assert.Equal(new KeyValuePair<int, int>(0, 0), areas.GetAirMoverRange("loss-1", 0));
+            _data.CommonDataUtils.SaveConfig("loss-1", "AMSEEDaxial", "12,20");
+            Assert.Equal(new KeyValuePair<string, string>("12", "20"), areas.GetAreaSeed("loss-1", "axial"));
+            Assert.Equal(new KeyValuePair<int, int>(2, 3), areas.GetAirMoverRange("loss-1", 33));
+            Assert.Equal(new KeyValuePair<int, int>(3, 4), areas.GetAirMoverRange("loss-2", 33));
         }
     }
 }

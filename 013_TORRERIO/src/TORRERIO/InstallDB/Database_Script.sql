@@ -171,7 +171,8 @@ CREATE TABLE [dbo].[DRY_AREA](
 	[WC_INDEX] [float] NULL,
 	[WEATHER_FACTOR] [float] NULL,
 	[DTL_DEHHU_CALC] [bit] NULL,
-	[NEED_MM_CREATION] [bit] NULL
+	[NEED_MM_CREATION] [bit] NULL,
+	[AM_NOTE_TX] [nvarchar](max) NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_CHAMBER](

@@ -20,7 +20,7 @@ namespace PredictADry.BizLogic
                 "CLASS_FACTOR", typeof(double), "BC_INDEX", typeof(double), "BC_FACTOR", typeof(double), "BOD_INDEX", typeof(double),
                 "BOD_FACTOR", typeof(double), "HVAC_INDEX", typeof(double), "HVAC_FACTOR", typeof(double), "TBE_INDEX", typeof(double),
                 "TBE_FACTOR", typeof(double), "WC_INDEX", typeof(double), "WEATHER_FACTOR", typeof(double), "DTL_DEHHU_CALC", typeof(bool),
-                "NEED_MM_CREATION", typeof(bool))
+                "NEED_MM_CREATION", typeof(bool), "AM_NOTE_TX", typeof(string))
             {
                 Columns["AREA_ID_NB"].AutoIncrement = true;
             }
@@ -80,6 +80,7 @@ namespace PredictADry.BizLogic
             public double WEATHER_FACTOR { get { return (double)this["WEATHER_FACTOR"]; } set { this["WEATHER_FACTOR"] = value; } }
             public bool DTL_DEHHU_CALC { get { return (bool)this["DTL_DEHHU_CALC"]; } set { this["DTL_DEHHU_CALC"] = value; } }
             public bool NEED_MM_CREATION { get { return (bool)this["NEED_MM_CREATION"]; } set { this["NEED_MM_CREATION"] = value; } }
+            public string AM_NOTE_TX { get { return (string)this["AM_NOTE_TX"]; } set { this["AM_NOTE_TX"] = value; } }
         }
         #endregion
     }
