@@ -1147,6 +1147,7 @@ namespace PAD.Loss
 
         private void AddFloorPlannerControl()
         {
+            floorPlannerContainer.Child = FloorPlannerControl;
         }
 
 
