@@ -33,22 +33,33 @@ namespace PredictADry.BizLogic.Tests
         [Fact]
         public void LevelsAreAddedRenamedAndRemoved()
         {
-            SaveLevel("L2", "loss-1", "Main Level");
-            SaveLevel("L1", "loss-1", "Basement");
-            SaveLevel("L3", "loss-2", "Main Level");
-
             LevelUtils levels = _data.LossExplorer.LevelUtils;
-            Assert.Equal(new[] { "L1", "L2" }, levels.GetLevels("loss-1").Select(l => l.Id));
+            ReturnMessage<string> main = levels.AddLevel("loss-1", "Main Level", "");
+            ReturnMessage<string> basement = levels.AddLevel("loss-1", "Basement", "stairs at the back");
+            Assert.True(main.Status && basement.Status);
+            Assert.False(levels.AddLevel("loss-1", "main level ", "").Status);
+            Assert.True(levels.AddLevel("loss-2", "Main Level", "").Status);
+            Assert.Equal(new[] { basement.ReturnValue, main.ReturnValue }, levels.GetLevels("loss-1").Select(l => l.Id));
             Assert.Same(levels.Levels, _data.LossExplorer.LevelUtils.Levels);
 
-            Level basement = new Level("L1", _db);
-            basement.Row.LEVEL_NM = "Upper Level";
-            basement.Save();
-            Assert.Equal(new[] { "Main Level", "Upper Level" }, levels.GetLevels("loss-1").Select(l => l.Row.LEVEL_NM));
+            Assert.False(levels.SaveLevel(basement.ReturnValue, "Main Level", "").Status);
+            Assert.True(levels.SaveLevel(basement.ReturnValue, "Upper Level", "new stairs").Status);
+            Level upper = new Level(basement.ReturnValue, _db);
+            Assert.Equal("Upper Level", upper.Row.LEVEL_NM);
+            Assert.Equal("new stairs", upper.Row.LEVEL_DESC);
+            Assert.True(levels.IsLevelNameExists("loss-1", "UPPER LEVEL", main.ReturnValue));
+            Assert.False(levels.IsLevelNameExists("loss-1", "Upper Level", basement.ReturnValue));
 
-            basement.Row.ACTIVE = false;
-            basement.Save();
-            Assert.Equal(new[] { "L2" }, levels.GetLevels("loss-1").Select(l => l.Id));
+            levels.SaveSketch(main.ReturnValue, "strokes", "<InkCanvas />", new byte[] { 1, 2, 3 });
+            Level sketched = new Level(main.ReturnValue, _db);
+            Assert.Equal("<InkCanvas />", sketched.Row.SKETCH_XAML);
+            Assert.Equal(new byte[] { 1, 2, 3 }, sketched.Row.SKETCH_IMAGE);
+
+            new Area("room-1", _db) { ParentId = basement.ReturnValue, AreaName = "Den" }.Save();
+            levels.RemoveLevel(basement.ReturnValue);
+            Assert.Equal(new[] { main.ReturnValue }, levels.GetLevels("loss-1").Select(l => l.Id));
+            Assert.Equal(0, _data.LossExplorer.AreaUtils.GetAreas(basement.ReturnValue).Count);
+            Assert.True(levels.AddLevel("loss-1", "Upper Level", "").Status);
         }
 
         [Fact]

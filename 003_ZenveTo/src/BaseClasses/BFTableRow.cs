@@ -253,7 +253,7 @@ namespace ZenveTo.BaseClasses
                 case TypeCode.Double: return DbType.Double;
                 case TypeCode.Decimal: return DbType.Decimal;
                 case TypeCode.DateTime: return DbType.DateTime;
-                default: return column.DataType == typeof(Guid) ? DbType.Guid : DbType.String;
+                default: return column.DataType == typeof(Guid) ? DbType.Guid : column.DataType == typeof(byte[]) ? DbType.Binary : DbType.String;
             }
         }
         #endregion

@@ -122,7 +122,10 @@ CREATE TABLE [dbo].[DRY_LEVEL](
 	[PARENT_ID_TX] [nvarchar](50) NULL,
 	[ACTIVE] [bit] NULL,
 	[LEVEL_NM] [nvarchar](100) NULL,
-	[LEVEL_DESC] [nvarchar](255) NULL
+	[LEVEL_DESC] [nvarchar](255) NULL,
+	[SKETCH_DATA] [nvarchar](max) NULL,
+	[SKETCH_XAML] [nvarchar](max) NULL,
+	[SKETCH_IMAGE] [varbinary](max) NULL
 )
 GO
 CREATE TABLE [dbo].[DRY_AREA](

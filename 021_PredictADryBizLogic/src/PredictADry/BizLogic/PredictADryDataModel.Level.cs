@@ -8,7 +8,8 @@ namespace PredictADry.BizLogic
         public class DRY_LEVELDataTable : ModelTable<DRY_LEVELRow>
         {
             public DRY_LEVELDataTable() : base("DRY_LEVEL", "GUID_TX", typeof(string), "PARENT_ID_TX", typeof(string), "ACTIVE", typeof(bool),
-                "LEVEL_NM", typeof(string), "LEVEL_DESC", typeof(string)) { }
+                "LEVEL_NM", typeof(string), "LEVEL_DESC", typeof(string), "SKETCH_DATA", typeof(string), "SKETCH_XAML", typeof(string),
+                "SKETCH_IMAGE", typeof(byte[])) { }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
             {
@@ -24,6 +25,9 @@ namespace PredictADry.BizLogic
             public bool ACTIVE { get { return (bool)this["ACTIVE"]; } set { this["ACTIVE"] = value; } }
             public string LEVEL_NM { get { return (string)this["LEVEL_NM"]; } set { this["LEVEL_NM"] = value; } }
             public string LEVEL_DESC { get { return (string)this["LEVEL_DESC"]; } set { this["LEVEL_DESC"] = value; } }
+            public string SKETCH_DATA { get { return (string)this["SKETCH_DATA"]; } set { this["SKETCH_DATA"] = value; } }
+            public string SKETCH_XAML { get { return (string)this["SKETCH_XAML"]; } set { this["SKETCH_XAML"] = value; } }
+            public byte[] SKETCH_IMAGE { get { return (byte[])this["SKETCH_IMAGE"]; } set { this["SKETCH_IMAGE"] = value; } }
         }
         #endregion
     }
