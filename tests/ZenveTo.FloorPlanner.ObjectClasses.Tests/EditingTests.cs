@@ -144,5 +144,23 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.Equal(150f, recreated.Points.Min(p => p.X));
             Assert.Equal(2, new MoistureMappingPoints(floor.UniqueId, "0", 100, _site.Factory).Count);
         }
+            [Fact]
+        public void MoistureAreasAreMadeOnceForAStoredRoom()
+        {
+            IrregularShape room = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            var manager = new ZenveTo.MoistureMapping.Utils.MoistureMappingManager { DBFactory = _site.Factory };
+
+            manager.CreateMoistureAreas(FloorSite.Floor, room.UniqueId);
+
+            List<MoistureAreaRow> rows = new MoistureAreaTable(FloorSite.Floor, room.UniqueId, _site.Factory).ToList();
+            Assert.Equal(new[] { -1, 0, 1, 2, 3, 4 }, rows.Select(r => r.AreaIndex).OrderBy(i => i));
+            MoistureArea floor = new FloorPlannerDataUtil { DBFactory = _site.Factory }.CreateMoistureArea(rows.Single(r => r.AreaIndex == 0), 100);
+            Assert.Equal(room.Walls.Count, floor.Walls.Count);
+            Assert.Equal(room.Walls[0].Start.X, floor.Walls[0].Start.X, 1);
+
+            manager.CreateMoistureAreas(FloorSite.Floor, room.UniqueId);
+            manager.CreateMoistureAreas(FloorSite.Floor, "no-such-room");
+            Assert.Equal(6, new MoistureAreaTable(FloorSite.Floor, room.UniqueId, _site.Factory).Count);
+        }
     }
 }

@@ -13,7 +13,8 @@ namespace ZenveTo.MoistureMapping.Utils
 {
     /// <summary>
     /// Keeps the moisture areas of one room (its floor, ceiling and wall strips) in step with
-    /// the room. Only the part that the floor planner uses is here: after the room changed
+    /// the room: CreateMoistureAreas makes them for a room that has none (and
+    /// CreateInsideWallMoistureAreas on its partition walls), and after the room changed
     /// shape, RecreateMoistureAreas rebuilds its stored areas on the new walls.
     /// </summary>
     public class MoistureMappingManager
@@ -21,6 +22,7 @@ namespace ZenveTo.MoistureMapping.Utils
         #region Variables
 
         private List<MoistureArea> _moistureAreas;
+        private const float CON_ZOOM = 100f;
 
         #endregion
 
@@ -32,6 +34,11 @@ namespace ZenveTo.MoistureMapping.Utils
         public IrregularShape CurrentObject { get; set; }
 
         public GenericDataFactory DBFactory { get; set; }
+
+        /// <summary>
+        /// Set by a screen whose room already has its moisture areas, so that none are made again.
+        /// </summary>
+        public static bool IsMoistureAreaPresent { get; set; }
 
         /// <summary>The moisture areas of the current room, as last rebuilt.</summary>
         public List<MoistureArea> MoistureAreas
@@ -80,6 +87,77 @@ namespace ZenveTo.MoistureMapping.Utils
             {
                 ex.LogThis();
             }
+        }
+
+        /// <summary>
+        /// Makes the moisture areas of a stored room that has none: the floor (index 0) and the ceiling (index -1) on
+        /// the room's outline, and wall strip n on the room's wall n, each saved as a child of the room on its floor.
+        /// </summary>
+        public void CreateMoistureAreas(string floorId, string roomId)
+        {
+            try
+            {
+                MoistureAreas.Clear();
+                FloorPlannerDataUtil dataUtil = new FloorPlannerDataUtil { DBFactory = DBFactory };
+                IrregularShape room = dataUtil.CreateShape(roomId, CON_ZOOM);
+                if (room == null || new MoistureAreaTable(floorId, roomId, DBFactory).Count > 0) return;
+
+                CurrentFloorId = floorId;
+                CurrentObject = room;
+                for (int areaIndex = -1; areaIndex <= room.Walls.Count; areaIndex++)
+                    SaveNewMoistureArea(dataUtil, CreateMoistureArea(room, areaIndex), floorId, roomId);
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
+
+        /// <summary>
+        /// Makes a moisture area on each wall of the partition walls inside a stored room that has none there yet,
+        /// numbered after the room's own walls.
+        /// </summary>
+        public void CreateInsideWallMoistureAreas(string roomId, float zoomFactor, GenericDataFactory dbFactory)
+        {
+            try
+            {
+                DBFactory = dbFactory;
+                FloorPlannerDataUtil dataUtil = new FloorPlannerDataUtil { DBFactory = dbFactory };
+                IrregularShape room = dataUtil.CreateShape(roomId, zoomFactor);
+                if (room == null) return;
+
+                List<int> existing = new List<int>();
+                foreach (MoistureAreaRow row in new MoistureAreaTable(room.FloorId, roomId, dbFactory))
+                    existing.Add(row.AreaIndex);
+                int areaIndex = room.Walls.Count;
+                foreach (PartitionWallRow row in new PartitionWallTable(room.FloorId, roomId, dbFactory))
+                {
+                    PartitionWall partition = dataUtil.CreatePartitionWall(room, row, zoomFactor);
+                    if (partition == null) continue;
+                    foreach (Wall wall in partition.Walls)
+                    {
+                        areaIndex++;
+                        if (!existing.Contains(areaIndex))
+                            SaveNewMoistureArea(dataUtil, new MoistureArea(areaIndex, wall, zoomFactor), room.FloorId, roomId);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
+
+        private void SaveNewMoistureArea(FloorPlannerDataUtil dataUtil, MoistureArea area, string floorId, string roomId)
+        {
+            if (area == null) return;
+            area.UniqueId = Guid.NewGuid().ToString();
+            area.FloorId = floorId;
+            area.ParentId = roomId;
+            area.DbFactory = DBFactory;
+            area.DBFactory = DBFactory;
+            dataUtil.SaveFloorObject(area, true);
+            MoistureAreas.Add(area);
         }
 
         private static MoistureArea CreateMoistureArea(IrregularShape room, int areaIndex)
