@@ -1,4 +1,3 @@
-using ZenveTo.FloorPlanner.FloorPlannerEventArgs;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using System;
 
