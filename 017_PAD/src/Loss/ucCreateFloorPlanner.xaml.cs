@@ -1136,6 +1136,7 @@ namespace PAD.Loss
             var franchise_account = UserData.PrimaryAccount;
             var otherTypes = PADDataManager.DataUtil.CommonDataUtils.GetOtherEquipmentTypes(fran_id, franchise_account);
             floorplanner.OtherTypes = floorplanner.OtherTypes ?? new List<string>();
+            floorplanner.FloorObj.OtherTypesTable = PADDataManager.DataUtil.CommonDataUtils.GetOtherTypes(fran_id, franchise_account);
             foreach (var rowValue in otherTypes)
             {
                 floorplanner.OtherTypes.Add(rowValue);
@@ -1146,6 +1147,7 @@ namespace PAD.Loss
 
         private void AddFloorPlannerControl()
         {
+            floorPlannerContainer.Child = FloorPlannerControl;
         }
 
 
@@ -1191,9 +1193,11 @@ namespace PAD.Loss
             byte[] data = null;
             FileInfo fInfo = new FileInfo(sPath);
             long numBytes = fInfo.Length;
-            FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(fStream);
-            data = br.ReadBytes((int)numBytes);
+            using (FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read))
+            {
+                BinaryReader br = new BinaryReader(fStream);
+                data = br.ReadBytes((int)numBytes);
+            }
             return data;
         }
         private void Button_Click_1(object sender, RoutedEventArgs e)
