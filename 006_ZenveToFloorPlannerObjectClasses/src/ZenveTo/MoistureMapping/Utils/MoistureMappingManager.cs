@@ -97,6 +97,7 @@ namespace ZenveTo.MoistureMapping.Utils
                 List<int> stored = new List<int>();
                 foreach (MoistureAreaRow row in new MoistureAreaTable(floorId, roomId, DBFactory))
                     stored.Add(row.AreaIndex);
+                MoistureAreas.Clear();
                 for (int areaIndex = -1; areaIndex <= room.Walls.Count; areaIndex++)
                 {
                     if (stored.Contains(areaIndex)) continue;
@@ -107,11 +108,13 @@ namespace ZenveTo.MoistureMapping.Utils
                     area.DbFactory = DBFactory;
                     area.DBFactory = DBFactory;
                     dataUtil.SaveFloorObject(area, true);
+                    MoistureAreas.Add(area);
                 }
 
                 CurrentFloorId = floorId;
                 CurrentObject = room;
-                RecreateMoistureAreas();
+                if (stored.Count > 0)
+                    RecreateMoistureAreas();
             }
             catch (Exception ex)
             {
