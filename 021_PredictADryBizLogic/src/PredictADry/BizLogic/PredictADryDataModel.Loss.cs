@@ -24,17 +24,7 @@ namespace PredictADry.BizLogic
                 "BOD_FACTOR", typeof(double), "BC_INDEX", typeof(double), "BC_FACTOR", typeof(double),
                 "HVAC_INDEX", typeof(double), "HVAC_FACTOR", typeof(double), "TBE_INDEX", typeof(double),
                 "TBE_FACTOR", typeof(double), "WC_INDEX", typeof(double), "WEATHER_FACTOR", typeof(double),
-                "DTL_DEHHU_CALC", typeof(bool), "VIDEO_COUNT", typeof(int), "INSURED_CONTACTED_DT", typeof(DateTime),
-                "FIRST_ONSITE_DT", typeof(DateTime), "INSPECTION_DT", typeof(DateTime),
-                "TARGET_START_DT", typeof(DateTime), "TARGET_COMPLETION_DT", typeof(DateTime),
-                "VENDOR_RECEIVED_DT", typeof(DateTime), "DRYOUT_DT", typeof(DateTime),
-                "COMPLETION_DT", typeof(DateTime), "DRYOUT_CONFIRMED_IN", typeof(bool),
-                "INSURED_CONTACTED_XA_SENT", typeof(bool), "INSURED_CONTACTED_XA_STATUS", typeof(string),
-                "INSURED_CONTACTED_XA_STATUS_DT", typeof(string), "INSPECTION_XA_SENT", typeof(bool),
-                "INSPECTION_XA_STATUS", typeof(string), "INSPECTION_XA_STATUS_DT", typeof(string),
-                "JOB_STARTED_XA_SENT", typeof(bool), "JOB_STARTED_XA_STATUS", typeof(string),
-                "JOB_STARTED_XA_STATUS_DT", typeof(string), "COMPLETION_XA_SENT", typeof(bool),
-                "COMPLETION_XA_STATUS", typeof(string), "COMPLETION_XA_STATUS_DT", typeof(string)) { }
+                "DTL_DEHHU_CALC", typeof(bool), "VIDEO_COUNT", typeof(int)) { }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
             {
@@ -98,27 +88,6 @@ namespace PredictADry.BizLogic
             public double WEATHER_FACTOR { get { return IsNull("WEATHER_FACTOR") ? default(double) : (double)this["WEATHER_FACTOR"]; } set { this["WEATHER_FACTOR"] = value; } }
             public bool DTL_DEHHU_CALC { get { return IsNull("DTL_DEHHU_CALC") ? default(bool) : (bool)this["DTL_DEHHU_CALC"]; } set { this["DTL_DEHHU_CALC"] = value; } }
             public int VIDEO_COUNT { get { return IsNull("VIDEO_COUNT") ? default(int) : (int)this["VIDEO_COUNT"]; } set { this["VIDEO_COUNT"] = value; } }
-            public DateTime INSURED_CONTACTED_DT { get { return IsNull("INSURED_CONTACTED_DT") ? default(DateTime) : (DateTime)this["INSURED_CONTACTED_DT"]; } set { this["INSURED_CONTACTED_DT"] = value; } }
-            public DateTime FIRST_ONSITE_DT { get { return IsNull("FIRST_ONSITE_DT") ? default(DateTime) : (DateTime)this["FIRST_ONSITE_DT"]; } set { this["FIRST_ONSITE_DT"] = value; } }
-            public DateTime INSPECTION_DT { get { return IsNull("INSPECTION_DT") ? default(DateTime) : (DateTime)this["INSPECTION_DT"]; } set { this["INSPECTION_DT"] = value; } }
-            public DateTime TARGET_START_DT { get { return IsNull("TARGET_START_DT") ? default(DateTime) : (DateTime)this["TARGET_START_DT"]; } set { this["TARGET_START_DT"] = value; } }
-            public DateTime TARGET_COMPLETION_DT { get { return IsNull("TARGET_COMPLETION_DT") ? default(DateTime) : (DateTime)this["TARGET_COMPLETION_DT"]; } set { this["TARGET_COMPLETION_DT"] = value; } }
-            public DateTime VENDOR_RECEIVED_DT { get { return IsNull("VENDOR_RECEIVED_DT") ? default(DateTime) : (DateTime)this["VENDOR_RECEIVED_DT"]; } set { this["VENDOR_RECEIVED_DT"] = value; } }
-            public DateTime DRYOUT_DT { get { return IsNull("DRYOUT_DT") ? default(DateTime) : (DateTime)this["DRYOUT_DT"]; } set { this["DRYOUT_DT"] = value; } }
-            public DateTime COMPLETION_DT { get { return IsNull("COMPLETION_DT") ? default(DateTime) : (DateTime)this["COMPLETION_DT"]; } set { this["COMPLETION_DT"] = value; } }
-            public bool DRYOUT_CONFIRMED_IN { get { return IsNull("DRYOUT_CONFIRMED_IN") ? default(bool) : (bool)this["DRYOUT_CONFIRMED_IN"]; } set { this["DRYOUT_CONFIRMED_IN"] = value; } }
-            public bool INSURED_CONTACTED_XA_SENT { get { return IsNull("INSURED_CONTACTED_XA_SENT") ? default(bool) : (bool)this["INSURED_CONTACTED_XA_SENT"]; } set { this["INSURED_CONTACTED_XA_SENT"] = value; } }
-            public string INSURED_CONTACTED_XA_STATUS { get { return IsNull("INSURED_CONTACTED_XA_STATUS") ? string.Empty : (string)this["INSURED_CONTACTED_XA_STATUS"]; } set { this["INSURED_CONTACTED_XA_STATUS"] = value; } }
-            public string INSURED_CONTACTED_XA_STATUS_DT { get { return IsNull("INSURED_CONTACTED_XA_STATUS_DT") ? string.Empty : (string)this["INSURED_CONTACTED_XA_STATUS_DT"]; } set { this["INSURED_CONTACTED_XA_STATUS_DT"] = value; } }
-            public bool INSPECTION_XA_SENT { get { return IsNull("INSPECTION_XA_SENT") ? default(bool) : (bool)this["INSPECTION_XA_SENT"]; } set { this["INSPECTION_XA_SENT"] = value; } }
-            public string INSPECTION_XA_STATUS { get { return IsNull("INSPECTION_XA_STATUS") ? string.Empty : (string)this["INSPECTION_XA_STATUS"]; } set { this["INSPECTION_XA_STATUS"] = value; } }
-            public string INSPECTION_XA_STATUS_DT { get { return IsNull("INSPECTION_XA_STATUS_DT") ? string.Empty : (string)this["INSPECTION_XA_STATUS_DT"]; } set { this["INSPECTION_XA_STATUS_DT"] = value; } }
-            public bool JOB_STARTED_XA_SENT { get { return IsNull("JOB_STARTED_XA_SENT") ? default(bool) : (bool)this["JOB_STARTED_XA_SENT"]; } set { this["JOB_STARTED_XA_SENT"] = value; } }
-            public string JOB_STARTED_XA_STATUS { get { return IsNull("JOB_STARTED_XA_STATUS") ? string.Empty : (string)this["JOB_STARTED_XA_STATUS"]; } set { this["JOB_STARTED_XA_STATUS"] = value; } }
-            public string JOB_STARTED_XA_STATUS_DT { get { return IsNull("JOB_STARTED_XA_STATUS_DT") ? string.Empty : (string)this["JOB_STARTED_XA_STATUS_DT"]; } set { this["JOB_STARTED_XA_STATUS_DT"] = value; } }
-            public bool COMPLETION_XA_SENT { get { return IsNull("COMPLETION_XA_SENT") ? default(bool) : (bool)this["COMPLETION_XA_SENT"]; } set { this["COMPLETION_XA_SENT"] = value; } }
-            public string COMPLETION_XA_STATUS { get { return IsNull("COMPLETION_XA_STATUS") ? string.Empty : (string)this["COMPLETION_XA_STATUS"]; } set { this["COMPLETION_XA_STATUS"] = value; } }
-            public string COMPLETION_XA_STATUS_DT { get { return IsNull("COMPLETION_XA_STATUS_DT") ? string.Empty : (string)this["COMPLETION_XA_STATUS_DT"]; } set { this["COMPLETION_XA_STATUS_DT"] = value; } }
         }
         #endregion
     }
