@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using ZenveTo.Controls;
 using Xunit;
 
@@ -9,7 +8,6 @@ namespace ZenveTo.Controls.Tests
         [Fact]
         public void ClickedItemHandsItsTypedValueAndTagToTheHandler()
         {
-            var menu = new ContextMenuStrip();
             var item = new BFMenuItem<int, string>("Edit", 3, "door");
             int value = 0;
             string tag = null;
@@ -20,9 +18,7 @@ namespace ZenveTo.Controls.Tests
                 value = clicked.Value;
                 tag = clicked.Tag;
             };
-            menu.Items.Add(item);
-
-            menu.Items[0].PerformClick();
+            item.PerformClick();
 
             Assert.Equal(3, value);
             Assert.Equal("door", tag);
