@@ -43,7 +43,7 @@ namespace PAD
             }
         }
 
-        public Loss GetLoss(string lossId)
+        public PredictADry.BizLogic.Loss GetLoss(string lossId)
         {
             return LossExplorer.GetLoss(lossId);
         }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PAD.DataAccessors;
 using PADViewModel;
-using PredictADry.BizLogic.Entities;
 
 namespace PAD.LossInfo
 {
