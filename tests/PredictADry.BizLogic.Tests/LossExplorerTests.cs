@@ -121,5 +121,47 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal("Ann Lee", read.OwnerName);
             Assert.Equal("1 Main St, Austin, TX 73301, US", read.GetFullAddress());
         }
+
+        [Fact]
+        public void TheSummaryChartsTheLosssMoistureReadingsAndChamberLogsOldestFirst()
+        {
+            NewLoss("L-1", "Smith basement", null);
+            foreach (string sql in new[] {
+                "INSERT INTO DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) VALUES ('L-1-L', 'L-1', 1)",
+                "INSERT INTO DRY_AREA (GUID_TX, PARENT_ID_TX, AREA_NM, ACTIVE) VALUES ('A1', 'L-1-L', 'Kitchen', 1)",
+                "INSERT INTO FloorObject (UniqueId, ParentId, [Type], Active) VALUES ('A1-W', 'A1', 'MoistureArea', 1)",
+                "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, ContentName, Active) VALUES ('p1', 'A1-W', 'Drywall', 1)",
+                "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, ContentName, Active) VALUES ('p2', 'A1-W', 'Oak', 0)",
+                "INSERT INTO MOISTUREREADING (UniqueId, ParentId, Reading, EMC, [TimeStamp], ACTIVE) VALUES ('r2', 'p1', 20, 10, '2026-12-02 08:00:00', 1)",
+                "INSERT INTO MOISTUREREADING (UniqueId, ParentId, Reading, EMC, [TimeStamp], ACTIVE) VALUES ('r1', 'p1', 30, 10, '2026-12-01 08:00:00', 1)",
+                "INSERT INTO MOISTUREREADING (UniqueId, ParentId, Reading, EMC, [TimeStamp], ACTIVE) VALUES ('r3', 'p1', 99, 10, '2026-12-03 08:00:00', 0)",
+                "INSERT INTO MOISTUREREADING (UniqueId, ParentId, Reading, EMC, [TimeStamp], ACTIVE) VALUES ('r4', 'p2', 50, 12, '2026-12-01 08:00:00', 1)",
+                "INSERT INTO DRY_CHAMBER (GUID_TX, PARENT_ID_TX, CHAMBER_NM, ACTIVE) VALUES ('C1', 'L-1', 'Chamber 1', 1)",
+                "INSERT INTO DRY_LOG (GUID_TX, LOSS_GUID_TX, CHAMBER_GUID_TX, LOG_TYPE, LOG_NM, ACTIVE) VALUES ('G1', 'L-1', 'C1', 'C', 'Chamber', 1)",
+                "INSERT INTO DRY_LOG_DETAIL (GUID_TX, PARENT_ID_TX, TEMP_DC, RH_DC, GPP_DC, GD_DC, [TIMESTAMP], ACTIVE) VALUES ('D2', 'G1', 70, 40, 44, 5, '2026-12-02 08:00:00', 1)",
+                "INSERT INTO DRY_LOG_DETAIL (GUID_TX, PARENT_ID_TX, TEMP_DC, RH_DC, GPP_DC, GD_DC, [TIMESTAMP], ACTIVE) VALUES ('D1', 'G1', 75, 60, 80, 0, '2026-12-01 08:00:00', 1)" })
+                _db.ExecuteNonQuery(sql);
+
+            // Removed points and readings are left out.
+            DataTable moisture = _data.LossExplorer.GetMoistureChartReadings("L-1");
+            Assert.Equal(new[] { 30d, 20d }, moisture.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["Reading"])));
+            Assert.Equal("Drywall", moisture.Rows[0]["ContentName"]);
+            DataTable logs = _data.LossExplorer.GetPsychrometricLogReadings("L-1");
+            Assert.Equal(new[] { 80d, 44d }, logs.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["GPP_DC"])));
+            Assert.Equal("Chamber 1", logs.Rows[0]["CHAMBER_NM"]);
+            Assert.Equal(0, _data.LossExplorer.GetMoistureChartReadings("L-2").Rows.Count);
+        }
+
+        [Fact]
+        public void TheScreensMarkTheCurrentLossAsChangedOnTheDevice()
+        {
+            NewLoss("L-1", "Smith basement", null);
+            _data.CommonDataUtils.ResetLossDirtyStatus(true);
+            Assert.False(_data.LossExplorer.GetLoss("L-1").Dirty);
+
+            _data.LossExplorer.CurrentLossId = "L-1";
+            _data.CommonDataUtils.ResetLossDirtyStatus(true);
+            Assert.True(new DataManager(_db).LossExplorer.GetLoss("L-1").Dirty);
+        }
     }
 }

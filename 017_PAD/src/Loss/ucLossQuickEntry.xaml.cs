@@ -16,7 +16,6 @@ using Microsoft.Windows.Controls;
 using WPFWindow;
 using System.Windows.Input;
 using System.Windows.Media;
-using Newtonsoft.Json;
 
 namespace PAD.Loss
 {

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 
 using ZenveTo.Common.Utils;
 using PADViewModel;
-using PADViewModel.Model;
 using WPFWindow;
 using PredictADry.BizLogic.Services;
 using PAD.Mitigation;

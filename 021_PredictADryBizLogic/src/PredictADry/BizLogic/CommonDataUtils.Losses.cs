@@ -32,6 +32,15 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
+        /// Stores whether the current loss has changes that the server does not have (nothing while no loss is chosen).
+        /// </summary>
+        public void ResetLossDirtyStatus(bool dirty)
+        {
+            if (Bridge.LossExplorer.CurrentLoss != null)
+                ResetLossDirtyStatus(Bridge.LossExplorer.CurrentLoss, dirty);
+        }
+
+        /// <summary>
         /// True for a loss in the United States (its country is US or United States).
         /// </summary>
         public bool IsCountryUS(string country)
