@@ -136,5 +136,29 @@ namespace PredictADry.BizLogic.Tests
             Assert.False(new Contact(owner.ContactID, _db).IsExists);
             Assert.False(new Phone(phone.GlobalId, _db).IsExists);
         }
+
+        [Fact]
+        public void TheUsersQueuedRequestsAreSentOnceAndMarkedSent()
+        {
+            foreach (string user in new[] { "jdoe", "other" })
+            {
+                IDbCommand command = _db.GetCommand("INSERT INTO ServiceData (ClientId, Header, Body, Footer, IsProcessed, TimeStamp) VALUES (@Id, @Header, @Body, '', 0, GetDate())");
+                _db.AddParameter(command, "@Id", DbType.String, "Q-" + user);
+                _db.AddParameter(command, "@Header", DbType.String, new TopInfo { UserName = user, ServiceName = "NOTIFYDISPATCHED", Chabikathi = TORRERIO.Timecard.Data.TableClasses.UserInfo.EncryptPassword("secret") }.ToString());
+                _db.AddParameter(command, "@Body", DbType.String, "moved by " + user);
+                _db.ExecuteNonQuery(command);
+            }
+
+            Services.ServiceDatas queued = new Services.ServiceDatas("jdoe", true, _db);
+            Assert.Equal(1, queued.Count);
+            Services.ServiceHandlerUtil handler = new Services.ServiceHandlerUtil("M1", _db);
+            Assert.True(handler.SynchronizeExternalEqpWithServer(queued));
+            Assert.Equal("moved by jdoe", _server.LastReceived("NOTIFYDISPATCHED")["Body"]);
+
+            // Sent once: the request stays in the queue, marked as sent.
+            Assert.Equal(0, new Services.ServiceDatas("jdoe", true, _db).Count);
+            Assert.Equal(1, new Services.ServiceDatas("jdoe", false, _db).Count);
+            Assert.False(handler.SynchronizeExternalEqpWithServer(new Services.ServiceDatas("jdoe", true, _db)));
+        }
     }
 }
