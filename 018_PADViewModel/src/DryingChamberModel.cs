@@ -14,7 +14,7 @@ namespace PADViewModel
     /// edited chamber, its deletion and the confirmation of its dry-out; and the factors of the dehumidifier
     /// calculation that the drying environment (step DRYINGENV) sets for the loss and its chambers.
     /// </summary>
-    public class DryingChamberModel : ViewModelBase
+    public partial class DryingChamberModel : ViewModelBase
     {
         #region Constants
         /// <summary>

@@ -1,6 +1,4 @@
 using ZenveTo.BaseClasses;
-using ZenveTo.DynamicForms.ObjectClasses;
-using ZenveTo.DynamicForms.Types;
 using ZenveTo.FloorPlanner;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
@@ -11,8 +9,6 @@ using PAD.DataAccessors;
 using PAD.Wizards;
 using PADViewModel;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.DataManager.Bridge;
-using PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
 using System;

@@ -14,17 +14,14 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
-using ZenveTo.FloorPlanner.ObjectClasses.SubClasses;
 using ZenveTo.MoistureMapping.Utils;
 using PAD.DataAccessors;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
-using PredictADry.BizLogic.Utility;
 using PADViewModel;
 using PADViewModel.Estimates;
 using WPFWindow;
-using ResourceBase;
 
 namespace PAD.Wizards
 {

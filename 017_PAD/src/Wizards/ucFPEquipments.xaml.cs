@@ -10,21 +10,14 @@ using System.Windows.Automation;
 using PAD.Mitigation;
 using PAD.Loss;
 using PAD.DataAccessors;
-using PAD.Common;
-using PAD.Controls;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.ListManager;
-using PredictADry.BizLogic.Sensors;
 using WPFWindow;
 using ZenveTo.Common.DataUtil.QueryBuilder;
 using ZenveTo.Common.Utils;
-using ZenveTo.Common.DataUtil;
 using ZenveTo.BaseClasses;
 using PADViewModel;
-using ZenveTo.Common;
-using ZenveTo.Common.DataModels;
 using PADViewModel.Pictures;
-using PAD.Controls;
+using ZenveTo.Common;
 
 namespace PAD.Wizards
 {

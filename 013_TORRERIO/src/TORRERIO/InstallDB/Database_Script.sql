@@ -1202,3 +1202,14 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
+-- Floor plan (issue 17): the text notes on the sketch pad of a level, with their place on it.
+CREATE TABLE [dbo].[ANNOTATION](
+	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[LOSS_ID_TX] [nvarchar](50) NULL,
+	[LEVEL_ID_TX] [nvarchar](50) NULL,
+	[AnnotationPointX] [float] NULL,
+	[AnnotationPointY] [float] NULL,
+	[ANNOTATION_TX] [nvarchar](max) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO

@@ -74,6 +74,58 @@ namespace PredictADry.BizLogic
             Bridge.DBFactory.AddParameter(command, "@AreaId", DbType.String, areaId);
             return Convert.ToInt32(Bridge.DBFactory.ExecuteScalar(command));
         }
+
+        /// <summary>
+        /// The equipment placed on the floor plan of a level (every level of the loss when levelId is empty), with
+        /// its room and the properties the planner stores: UniqueId, Name, AreaId, AREA_NM, EquipmentType, SubType,
+        /// Label, Barcode, Description, StoppedAt.
+        /// </summary>
+        public DataTable GetEquipments(string lossId, string levelId)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand(@"SELECT FO.UniqueId, FO.Name, FO.ParentId AS AreaId, A.AREA_NM, L.LEVEL_NM,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'EquipmentType') AS EquipmentType,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'SubType') AS SubType,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'Label') AS Label,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'Barcode') AS Barcode,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'Description') AS Description,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'StoppedAt') AS StoppedAt
+                FROM FloorObject FO INNER JOIN DRY_AREA A ON A.GUID_TX = FO.ParentId INNER JOIN DRY_LEVEL L ON L.GUID_TX = A.PARENT_ID_TX
+                WHERE FO.[Type] = 'Equipment' AND ISNULL(FO.Active, 1) = 1 AND L.PARENT_ID_TX = @LossId AND (@LevelId = '' OR L.GUID_TX = @LevelId)
+                ORDER BY L.LEVEL_NM, A.AREA_NM, FO.Name");
+            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId);
+            Bridge.DBFactory.AddParameter(command, "@LevelId", DbType.String, levelId ?? string.Empty);
+            return Bridge.DBFactory.ExecuteTable(command);
+        }
+        /// <summary>
+        /// Stores a property of a floor-plan object (FloorObjectProperties), as the planner stores it.
+        /// </summary>
+        public void SaveEquipmentProperty(string equipmentId, string propertyName, string propertyValue)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand("DELETE FROM FloorObjectProperties WHERE ParentId = @Id AND PropertyName = @Name");
+            Bridge.DBFactory.AddParameter(command, "@Id", DbType.String, equipmentId);
+            Bridge.DBFactory.AddParameter(command, "@Name", DbType.String, propertyName);
+            Bridge.DBFactory.ExecuteNonQuery(command);
+            command = Bridge.DBFactory.GetCommand(@"INSERT INTO FloorObjectProperties (ParentId, PropertyName, PropertyValue, FloorId, Active)
+                SELECT UniqueId, @Name, @Value, FloorId, 1 FROM FloorObject WHERE UniqueId = @Id");
+            Bridge.DBFactory.AddParameter(command, "@Id", DbType.String, equipmentId);
+            Bridge.DBFactory.AddParameter(command, "@Name", DbType.String, propertyName);
+            Bridge.DBFactory.AddParameter(command, "@Value", DbType.String, propertyValue ?? string.Empty);
+            Bridge.DBFactory.ExecuteNonQuery(command);
+        }
+        /// <summary>
+        /// Places a new piece of equipment in the room of this area, at the room's corner on its level's floor plan,
+        /// and gives its id.
+        /// </summary>
+        public string AddEquipment(string areaId, string name)
+        {
+            string equipmentId = Guid.NewGuid().ToString();
+            IDbCommand command = Bridge.DBFactory.GetCommand(@"INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Name, LeftValue, TopValue, Width, Length, Active)
+                SELECT @Id, R.UniqueId, R.FloorId, 'Equipment', @Name, R.LeftValue, R.TopValue, 20, 20, 1 FROM FloorObject R WHERE R.UniqueId = @AreaId");
+            Bridge.DBFactory.AddParameter(command, "@Id", DbType.String, equipmentId);
+            Bridge.DBFactory.AddParameter(command, "@Name", DbType.String, name ?? string.Empty);
+            Bridge.DBFactory.AddParameter(command, "@AreaId", DbType.String, areaId);
+            return Bridge.DBFactory.ExecuteNonQuery(command) > 0 ? equipmentId : string.Empty;
+        }
         #endregion
     }
 }

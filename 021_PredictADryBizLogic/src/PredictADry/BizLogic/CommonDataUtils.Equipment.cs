@@ -28,5 +28,50 @@ namespace PredictADry.BizLogic
             return GetOtherTypes(franId, primaryAccount).Rows.Cast<DataRow>().Select(row => row["EQUIP_TYPE_NM"].ToString()).Distinct().ToList();
         }
         #endregion
+        #region Recommendation mode
+        /// <summary>
+        /// Dehumidifiers are recommended the simple way (by the chamber's volume) rather than the detailed way (by
+        /// the factors of the dehumidifier calculation); option (OPT) SimpleRecommendation.
+        /// </summary>
+        public bool IsSimpleRecommendation
+        {
+            get { return GetFlag("SimpleRecommendation", true); }
+            set { SaveConfig("SimpleRecommendation", CON_OPTION_TYPE, value.ToString()); }
+        }
+
+        /// <summary>
+        /// Desiccant dehumidifiers are recommended rather than refrigerant ones; option (OPT) DesiccantRecommendation.
+        /// </summary>
+        public bool IsDehuTypeDesiccant
+        {
+            get { return GetFlag("DesiccantRecommendation", false); }
+            set { SaveConfig("DesiccantRecommendation", CON_OPTION_TYPE, value.ToString()); }
+        }
+
+        /// <summary>
+        /// Stores the recommendation mode on the selected loss: the detailed calculation (LOSS.DTL_DEHHU_CALC) unless
+        /// the simple one is chosen.
+        /// </summary>
+        public void SetLossRecommendationMode()
+        {
+            if (CurrentlySelectedLoss == null) return;
+            CurrentlySelectedLoss.Row.DTL_DEHHU_CALC = !IsSimpleRecommendation;
+            CurrentlySelectedLoss.Save();
+        }
+
+        /// <summary>
+        /// The equipment type of this program that a type of an outside equipment tracker maps to: air movers and
+        /// dehumidifiers by name, everything else OTHER.
+        /// </summary>
+        public string GetMappingTORRERIOEqpType(string equipmentType)
+        {
+            string type = (equipmentType ?? string.Empty).ToUpper().Replace(" ", string.Empty);
+            if (type.Contains("AIRMOVER") || type.Contains("FAN")) return "AIRMOVER";
+            if (type.Contains("DESICCANT")) return "DESICCANT";
+            if (type.Contains("DEHU")) return "DEHUMIDIFIER";
+            if (type.Contains("SCRUBBER")) return "AIRSCRUBBER";
+            return "OTHER";
+        }
+        #endregion
     }
 }
