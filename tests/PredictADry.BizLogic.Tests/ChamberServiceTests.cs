@@ -52,6 +52,41 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void TheDateRulesOfTheLossesFranchiseAreCheckedAndANoteIsKeptForABrokenOne()
+        {
+            _db.ExecuteNonQuery(@"INSERT INTO DATE_SLA_RULE (RULE_TYPE_CD, TYPE1_CD, TYPE2_CD, VALUE_TX, MESSAGE_TX, NOTE_REQUIRED, FRANID, ACTIVE)
+                VALUES ('SLA', 'LD', 'ID', '24', 'Contact the insured within a day.', 1, 'F1', 1)");
+            _db.ExecuteNonQuery("INSERT INTO DATE_SLA_RULE (RULE_TYPE_CD, DT_CD, VALUE_TX, FRANID, ACTIVE) VALUES ('BACKDATE', 'SD', '48', 'F2', 1)");
+            _db.ExecuteNonQuery("INSERT INTO DATE_SLA_RULE (RULE_TYPE_CD, DT_CD, VALUE_TX, ACTIVE) VALUES ('BACKDATE', 'CC', '72', 0)");
+
+            DataTable rules = _data.CommonDataUtils.GetDateSLAForLoss("L9");
+            Assert.Equal("LD", Assert.Single(rules.Rows.Cast<DataRow>())["Type1"]);
+            Assert.True(Convert.ToBoolean(rules.Rows[0]["NoteRequired"]));
+
+            DateTime lossDate = new DateTime(2026, 12, 1, 8, 0, 0);
+            Assert.True(_data.CommonDataUtils.IsDateSLARuleValid(lossDate.ToString(), lossDate.AddHours(24).ToString(), "24"));
+            Assert.False(_data.CommonDataUtils.IsDateSLARuleValid(lossDate.ToString(), lossDate.AddHours(25).ToString(), "24"));
+
+            _data.CommonDataUtils.AddComment(rules.Rows[0]["RuleId"].ToString(), "ID", "L9", "The insured was away.");
+            _data.CommonDataUtils.AddComment(rules.Rows[0]["RuleId"].ToString(), "ID", "L9", "The insured was abroad.");
+            Assert.Equal("The insured was abroad.", new Comment(rules.Rows[0]["RuleId"].ToString(), "ID", _db).CommentText);
+            Assert.Equal(1, Convert.ToInt32(_db.ExecuteScalar("SELECT COUNT(*) FROM COMMENTS WHERE PROJECT_ID_TX = 'L9'")));
+        }
+
+        [Fact]
+        public void TheEarliestEquipmentStartOfTheLossBoundsItsDates()
+        {
+            Assert.Null(_data.CommonDataUtils.GetMinEquipmentDate("L9"));
+            _db.ExecuteNonQuery("INSERT INTO DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) VALUES ('V1', 'L9', 1)");
+            _db.ExecuteNonQuery("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Active) VALUES ('E1', 'A1', 'V1', 'Equipment', 1)");
+            _db.ExecuteNonQuery("INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Active) VALUES ('E2', 'A1', 'V1', 'Equipment', 1)");
+            _db.ExecuteNonQuery("INSERT INTO FloorObjectProperties (ParentId, PropertyName, PropertyValue) VALUES ('E1', 'StartedAt', '" + new DateTime(2026, 12, 3, 9, 0, 0) + "')");
+            _db.ExecuteNonQuery("INSERT INTO FloorObjectProperties (ParentId, PropertyName, PropertyValue) VALUES ('E2', 'StartedAt', '" + new DateTime(2026, 12, 2, 15, 0, 0) + "')");
+
+            Assert.Equal(new DateTime(2026, 12, 2, 15, 0, 0), _data.CommonDataUtils.GetMinEquipmentDate("L9"));
+        }
+
+        [Fact]
         public void TheFranchisesDehumidifierModelsAreDownloadedAndReplaceTheStoredOnes()
         {
             _db.ExecuteNonQuery("INSERT INTO LGR_HUMIDITY (LGR_ID_NB, LGR_NM, AHAM_NB, FRANID, ACTIVE) VALUES (31, 'Old name', 100, '1001', 1)");

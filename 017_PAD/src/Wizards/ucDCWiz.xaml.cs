@@ -8,8 +8,6 @@ using System.Windows.Input;
 using ZenveTo.BaseClasses;
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
-using ZenveTo.Framework.Logging;
-using ZenveTo.ObjectClasses;
 using ZenveTo.ServiceUtils;
 using PAD.DataAccessors;
 using PAD.Mitigation;
@@ -17,10 +15,6 @@ using PADViewModel;
 using PredictADry.BizLogic;
 using WPFWindow;
 using System.Collections.ObjectModel;
-using ZenveTo.Interop.FloorPlanner.ObjectClasses.ADDXMLObjectClasses;
-using ZenveTo.UI.FloorPlanner.ObjectClasses.Data;
-using PredictADry.BizLogic.DataManager.Bridge;
-using ZenveTo.Enum;
 using PAD.Loss;
 
 namespace PAD.Wizards

@@ -660,8 +660,8 @@ namespace PAD.Wizards
             {
                 ZenveTo.CommonUtils.GeoLocation cs = new ZenveTo.CommonUtils.GeoLocation();
                 ZenveTo.CommonUtils.GeoLoc2 gl = cs.GetAlternativeGeoLocation();
-                lat = gl.Latitude;
-                lon = gl.Longitude;
+                lat = gl.Latitude.ToString();
+                lon = gl.Longitude.ToString();
             }
             catch { }
             

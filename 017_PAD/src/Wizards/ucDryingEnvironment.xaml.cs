@@ -2,7 +2,6 @@ using ZenveTo.BaseClasses;
 using PAD.DataAccessors;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic.Services;
 using PADViewModel;
 using PADViewModel.Estimates;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using PADViewModel;
 using PredictADry.BizLogic;
 using ZenveTo.Common;
-using PredictADry.BizLogic.ReceiptEditTable;
 using PAD.DataAccessors;
 using ZenveTo.BaseClasses;
 using WPFWindow;
@@ -16,7 +15,6 @@ using PAD.Mitigation;
 using PredictADry.BizLogic.Services;
 using System.Windows.Media;
 using System.Text.RegularExpressions;
-using ZenveTo.Common.UITools.Event;
 
 
 namespace PAD.Wizards

@@ -1202,3 +1202,19 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
+-- Dates of a loss (issue 18): the date rules of the dates screen. SLA: at most VALUE_TX hours from date TYPE1_CD to
+-- date TYPE2_CD; BACKDATE: date DT_CD at most VALUE_TX hours in the past. A rule with a FRANID applies to that
+-- franchise only; NOTE_REQUIRED lets the user go on with a note.
+CREATE TABLE [dbo].[DATE_SLA_RULE](
+	[RULE_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[RULE_TYPE_CD] [nvarchar](20) NOT NULL,
+	[TYPE1_CD] [nvarchar](5) NULL,
+	[TYPE2_CD] [nvarchar](5) NULL,
+	[DT_CD] [nvarchar](5) NULL,
+	[VALUE_TX] [nvarchar](20) NULL,
+	[MESSAGE_TX] [nvarchar](500) NULL,
+	[NOTE_REQUIRED] [bit] NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
