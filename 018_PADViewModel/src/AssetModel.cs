@@ -16,7 +16,7 @@ namespace PADViewModel
     /// and moved to a target (a truck, a loss, a warehouse, an employee), the moves sent to the master service; the
     /// commercial items of a loss.
     /// </summary>
-    public class AssetModel : ViewModelBase
+    public partial class AssetModel : ViewModelBase
     {
         #region Types
         public enum AssetSourceType { NA, None, Truck, Loss, Warehouse, Employee, Scan, DirectScan }

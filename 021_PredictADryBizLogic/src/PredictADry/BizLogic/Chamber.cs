@@ -157,6 +157,14 @@ namespace PredictADry.BizLogic
         {
             get { return Row.GetDataRowColumnValue("AREA_NM", string.Empty); }
         }
+
+        /// <summary>
+        /// The room itself.
+        /// </summary>
+        public Area Area
+        {
+            get { return new Area(AreaId, DBFactory); }
+        }
     }
 
     /// <summary>
