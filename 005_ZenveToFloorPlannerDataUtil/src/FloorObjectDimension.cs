@@ -13,6 +13,8 @@ namespace ZenveTo.FloorPlanner.DataUtil
         float _totalInches;
         float _inchFactor = 1;
         float _zoomFactor = 100;
+        public FloorObjectDimension() { }
+
         public FloorObjectDimension(float zoomFactor)
         {
             this.ZoomFactor = zoomFactor;

@@ -6,10 +6,8 @@ using ZenveTo.FloorPlanner.ObjectClasses;
 using ZenveTo.Common;
 using ZenveTo.FloorPlanner.DataUtil;
 using System.Data.SqlClient;
-using AssetTracking.BizLogic;
 using ZenveTo.BaseClasses;
 using ZenveTo.DynamicForms;
-using ZenveTo.Equipment_Manager;
 
 
 

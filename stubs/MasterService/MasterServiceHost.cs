@@ -87,6 +87,7 @@ namespace MasterService
                     Select("item", row => Text(row, "VENDOR_CODE") == r.Body.Trim())) },
                 { "GETACTIONITEMS", ActionItems },
                 { "UPACTIONITEMS", Record },
+                { "GETMOISTURECONTENT", r => Reply(true, string.Empty, Select("moisturecontent", row => Text(row, "FRANID") == r.Body.Trim())) },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

@@ -14,8 +14,6 @@ using PAD.Mitigation;
 using PredictADry.AssetTracking.BizLogic;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
-using PADViewModel.Pictures;
-using PredictADry.BizLogic.Faults;
 using PADViewModel;
 using ZenveTo.FloorPlanner.DataUtil;
 using WPFWindow;

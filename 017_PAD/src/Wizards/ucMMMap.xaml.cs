@@ -8,7 +8,6 @@ using PAD.Loss;
 using PAD.Mitigation;
 using PADViewModel;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
 using System;

@@ -1,7 +1,5 @@
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
-using ZenveTo.FloorPlanner.ObjectClasses.Enumerations;
-using ZenveTo.FloorPlanner.UtilityControls.MoistureMapping.Enumerations;
 using PAD.DataAccessors;
 using PAD.Loss;
 using PAD.Mitigation;
@@ -13,20 +11,16 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Mapping_Common = ZenveTo.Common.Utils;
 using PredictADry.BizLogic;
-using ZenveTo.FloorPlanner.UtilityControls.MoistureMapping.EventArguments;
 using Loss_Common = PredictADry.BizLogic;
 using Microsoft.Windows.Controls;
 using System.ComponentModel;
 using TextCalc;
-using ZenveTo.FloorPlanner.ObjectClasses.Interfaces;
 using PredictADry.BizLogic.Services;
 using ZenveTo.FloorPlanner.UtilityControls.MoistureMapping;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using PredictADry;
 using WPFWindow;
-using ZenveTo.Common.Processes;
-using ZenveTo.Common.GlobalShare;
 
 namespace PAD.Wizards
 {

@@ -688,8 +688,8 @@ namespace PAD.Wizards
 
         private void SelectPoint(string PointId)
         {
-            Func<MoistureAreaPoints, bool> predicateStatement = delegate (MoistureAreaPoints item)
-            { return item.Point.UniqueId.ToUpper().Equals(PointId.ToUpper()); };
+            Func<MoistureAreaPoints, bool> predicateStatement = delegate (MoistureAreaPoints p)
+            { return p.Point.UniqueId.ToUpper().Equals(PointId.ToUpper()); };
 
             var item = AreaPoints.FirstOrDefault<MoistureAreaPoints>(predicateStatement);
             CurrentAreaPoint = item;

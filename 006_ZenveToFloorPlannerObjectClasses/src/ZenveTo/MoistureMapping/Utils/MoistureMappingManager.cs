@@ -21,6 +21,7 @@ namespace ZenveTo.MoistureMapping.Utils
         #region Variables
 
         private List<MoistureArea> _moistureAreas;
+        private SortedList<string, List<MoistureArea>> _insideWallAreasList;
 
         #endregion
 
@@ -40,6 +41,19 @@ namespace ZenveTo.MoistureMapping.Utils
             {
                 if (_moistureAreas == null) _moistureAreas = new List<MoistureArea>();
                 return _moistureAreas;
+            }
+        }
+
+        /// <summary>The kind of moisture map the room is shown as.</summary>
+        public MoistureMappingType Type { get; set; }
+
+        /// <summary>The moisture areas on the room's inside (partition) walls, by wall id.</summary>
+        public SortedList<string, List<MoistureArea>> InsideWallAreasList
+        {
+            get
+            {
+                if (_insideWallAreasList == null) _insideWallAreasList = new SortedList<string, List<MoistureArea>>();
+                return _insideWallAreasList;
             }
         }
 
