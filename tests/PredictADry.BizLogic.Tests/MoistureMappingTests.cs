@@ -203,5 +203,50 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(MoistureMappingExceptionType.MoistureReadingNotDecreasing, exceptions.GetMMExceptionType_Point("p2", "L1"));
             Assert.Equal(MoistureMappingExceptionType.MoistureMappingPointReadingMissing, exceptions.GetMMExceptionType_Point("p3", "L1"));
         }
+
+        [Fact]
+        public void ANewPointStartsWithTheMeterLastSavedForItsMaterialAndTheMaterialsGoalReachesEveryPoint()
+        {
+            Assert.Equal(0, _data.MoistureMappingUtil.GetDefaultMeterDSForNewPoint("L1", 1).Rows.Count);
+            Execute("UPDATE MoistureMappingPoints SET PMETERID = 'M1', STANDARD_EMC = 14, UPDATE_DT = '2026-12-01 09:00:00' WHERE UniqueId = 'p1'");
+            Execute("UPDATE MoistureMappingPoints SET PMETERID = 'M2', STANDARD_EMC = 16, UPDATE_DT = '2026-12-02 09:00:00' WHERE UniqueId = 'p2'");
+
+            DataTable meter = _data.MoistureMappingUtil.GetDefaultMeterDSForNewPoint("L1", 1);
+            Assert.Equal("M2", meter.Rows.Cast<DataRow>().Single()["PMETERID"]);
+            Assert.Equal(16d, Convert.ToDouble(meter.Rows[0]["STANDARD_EMC"]));
+            Assert.Equal(0, _data.MoistureMappingUtil.GetDefaultMeterDSForNewPoint("L2", 1).Rows.Count);
+
+            _data.MoistureMappingUtil.SetEMCValueForMaterialInLoss("L1", 1, 11);
+            Assert.Equal(2, Convert.ToInt32(_db.ExecuteScalar("SELECT COUNT(*) FROM MoistureMappingPoints WHERE PEMC = 11")));
+            Assert.Equal(10d, _data.MoistureMappingUtil.GetGoalEMC("L1", 1));
+        }
+    }
+
+    /// <summary>
+    /// The materials of the moisture map downloaded from the stand-in master service.
+    /// </summary>
+    public class MoistureServiceTests : IClassFixture<MasterServiceStandIn>
+    {
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+
+        public MoistureServiceTests(MasterServiceStandIn server)
+        {
+            _data = new DataManager(_db);
+            _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
+        }
+
+        [Fact]
+        public void TheFranchisesMaterialsAreDownloadedInPlaceOfTheStoredOnes()
+        {
+            _db.ExecuteNonQuery("INSERT INTO DRY_MOISTURE_CONTENT (MAT_NM, EMC_VAL_DC, PRI_ACCT_CD, FRANID, ACTIVE) VALUES ('Old', 9, 'PA01', '1001', 1)");
+
+            ReturnMessage<bool> result = _data.DownLoadDataUtil.DownloadDryMoistureContent("1001");
+
+            Assert.True(result.Status, result.TextMessage);
+            MoistureContents contents = _data.MoistureMappingUtil.GetContents("1001", string.Empty, "PA01");
+            Assert.Equal(new[] { "Drywall", "Wood subfloor" }, contents.Select(c => c.Row.MAT_NM));
+            Assert.Equal(new[] { 501L, 502L }, contents.Select(c => c.Row.CONTENT_ID_NB));
+        }
     }
 }
