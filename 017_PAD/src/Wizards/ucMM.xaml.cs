@@ -23,6 +23,8 @@ using System.Text.RegularExpressions;
 
 namespace PAD.Wizards
 {
+    using MoistureMappingManager = ZenveTo.MoistureMapping.Utils.MoistureMappingManager;
+
     /// <summary>
     /// Interaction logic for ucMM.xaml
     /// </summary>

@@ -360,8 +360,8 @@ namespace PAD.Wizards
                     return;
                 }
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Success);
-                RunThread.Start<bool>(CallServer, false);
                 RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+                RunThread.Start<bool>(CallServer, false);
             }
             catch (Exception ex)
             {

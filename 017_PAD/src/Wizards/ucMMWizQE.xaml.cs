@@ -271,8 +271,8 @@ namespace PAD.Wizards
 					return;
 				}
 				OnInvokeMessage((Application.Current.Resources["rKeydownloadmaterial"] as string), MessageSensitivity.Confirmation);
-				RunThread.Start(CallServer, false);
 				RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+				RunThread.Start(CallServer, false);
 			}
 			catch (Exception ex)
 			{

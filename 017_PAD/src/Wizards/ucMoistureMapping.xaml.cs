@@ -863,8 +863,8 @@ namespace PAD.Wizards
 					return;
 				}
 				OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Success);
-				RunThread.Start<Boolean>(CallServer, false);
 				RunThread.CallBackSubmitted1Arg += new RunThread.CallBackDelegate<ReturnMessage<bool>>(RunThread_CallBackSubmitted1Arg);
+				RunThread.Start<Boolean>(CallServer, false);
 			}
 			catch (Exception exc)
 			{

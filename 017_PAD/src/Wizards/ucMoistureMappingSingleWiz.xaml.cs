@@ -237,8 +237,8 @@ namespace PAD.Wizards
                 }
 
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Information);
-                RunThread.Start(CallServer, false);
                 RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+                RunThread.Start(CallServer, false);
 
             }
             catch (Exception ex)

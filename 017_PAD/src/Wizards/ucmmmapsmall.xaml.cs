@@ -355,8 +355,8 @@ namespace PAD.Wizards
 
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Medium);
 
-                RunThread.Start(CallServer, false);
                 RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+                RunThread.Start(CallServer, false);
             }
             catch (Exception ex)
             {

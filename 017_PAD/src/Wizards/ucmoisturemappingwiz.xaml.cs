@@ -1191,8 +1191,8 @@ namespace PAD.Wizards
 
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Information);
                 cpb.Visibility = Visibility.Visible;
-                RunThread.Start<bool>(CallServer, false);
                 RunThread.CallBackSubmitted1Arg += new RunThread.CallBackDelegate<ReturnMessage<bool>>(RunThread_CallBackSubmitted1Arg);
+                RunThread.Start<bool>(CallServer, false);
             }
             catch (Exception ex)
             {

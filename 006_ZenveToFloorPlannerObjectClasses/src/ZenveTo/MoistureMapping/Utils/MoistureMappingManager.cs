@@ -44,6 +44,9 @@ namespace ZenveTo.MoistureMapping.Utils
             }
         }
 
+        /// <summary>Set while the moisture areas of the room being drawn are made already; the screens then make none.</summary>
+        public static bool IsMoistureAreaPresent { get; set; }
+
         /// <summary>The kind of moisture map the room is shown as.</summary>
         public MoistureMappingType Type { get; set; }
 
