@@ -21,6 +21,8 @@ namespace PADViewModel
         public string UniqueId { get; set; }
         public string NewItemString { get; set; }
         public string Timestamp { get; set; }
+        /// <summary>The time of the reading (Timestamp is its text).</summary>
+        public DateTime TS { get; set; }
         public string Temperature { get; set; }
         public string ReadingValue { get; set; }
         public string EMC { get; set; }

@@ -1,3 +1,7 @@
+using System;
+using System.Globalization;
+using ZenveTo.DataLayer;
+
 namespace PredictADry.BizLogic
 {
     public partial class CommonDataUtils
@@ -8,6 +12,37 @@ namespace PredictADry.BizLogic
         public bool MMAlternateLink
         {
             get { return GetFlag("MMAlternateLink", false); }
+        }
+
+        /// <summary>
+        /// Whether the quick-entry READINGS step opens the psychrometric log (true) or the moisture readings (false).
+        /// </summary>
+        public bool IsQuickEntryReading { get; set; }
+
+        /// <summary>
+        /// Whether a moisture point is selected in the quick-entry moisture readings.
+        /// </summary>
+        public bool IsMMPointSelected { get; set; }
+
+        /// <summary>
+        /// The height a new point on a wall starts with (option FPDefaultFloorHeight).
+        /// </summary>
+        public double FPDefaultFloorHeight
+        {
+            get
+            {
+                double value;
+                return double.TryParse(GetConfigValue("FPDefaultFloorHeight", CON_OPTION_TYPE, "0", Bridge.DBFactory), NumberStyles.Any, CultureInfo.InvariantCulture, out value) ? value : 0;
+            }
+            set { SaveConfig("FPDefaultFloorHeight", CON_OPTION_TYPE, value.ToString(CultureInfo.InvariantCulture)); }
+        }
+
+        /// <summary>
+        /// The material a new moisture point starts with (option DefaultMaterial); empty when none is chosen.
+        /// </summary>
+        public static string GetDefaultMaterial(GenericDataFactory dbFactory)
+        {
+            return GetConfigValue("DefaultMaterial", CON_OPTION_TYPE, string.Empty, dbFactory);
         }
     }
 }
