@@ -14,8 +14,6 @@ using PAD.Mitigation;
 using PredictADry.AssetTracking.BizLogic;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
-using PADViewModel.Pictures;
-using PredictADry.BizLogic.Faults;
 using PADViewModel;
 using ZenveTo.FloorPlanner.DataUtil;
 using WPFWindow;
@@ -25,6 +23,8 @@ using System.Text.RegularExpressions;
 
 namespace PAD.Wizards
 {
+    using MoistureMappingManager = ZenveTo.MoistureMapping.Utils.MoistureMappingManager;
+
     /// <summary>
     /// Interaction logic for ucMM.xaml
     /// </summary>

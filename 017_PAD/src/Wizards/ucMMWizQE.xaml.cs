@@ -7,17 +7,10 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using ZenveTo.Common.Utils;
 using ZenveTo.FloorPlanner.ObjectClasses;
-using ZenveTo.FloorPlanner.ObjectClasses.Enum;
-using ZenveTo.ServiceUtils.ServiceClient;
 using Microsoft.Windows.Controls;
-using ObjectClasses;
-using PAD.Alerts;
 using PAD.DataAccessors;
-using PAD.DataAccessors.Annotations;
 using PAD.Loss;
 using PAD.Mitigation;
-using PAD.Mitigation.Model;
-using PAD.Utilities;
 using PADViewModel;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
@@ -278,8 +271,8 @@ namespace PAD.Wizards
 					return;
 				}
 				OnInvokeMessage((Application.Current.Resources["rKeydownloadmaterial"] as string), MessageSensitivity.Confirmation);
-				RunThread.Start(CallServer, false);
 				RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+				RunThread.Start(CallServer, false);
 			}
 			catch (Exception ex)
 			{

@@ -688,8 +688,8 @@ namespace PAD.Wizards
 
         private void SelectPoint(string PointId)
         {
-            Func<MoistureAreaPoints, bool> predicateStatement = delegate (MoistureAreaPoints item)
-            { return item.Point.UniqueId.ToUpper().Equals(PointId.ToUpper()); };
+            Func<MoistureAreaPoints, bool> predicateStatement = delegate (MoistureAreaPoints p)
+            { return p.Point.UniqueId.ToUpper().Equals(PointId.ToUpper()); };
 
             var item = AreaPoints.FirstOrDefault<MoistureAreaPoints>(predicateStatement);
             CurrentAreaPoint = item;
@@ -1191,8 +1191,8 @@ namespace PAD.Wizards
 
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterial"] as string, MessageSensitivity.Information);
                 cpb.Visibility = Visibility.Visible;
-                RunThread.Start<bool>(CallServer, false);
                 RunThread.CallBackSubmitted1Arg += new RunThread.CallBackDelegate<ReturnMessage<bool>>(RunThread_CallBackSubmitted1Arg);
+                RunThread.Start<bool>(CallServer, false);
             }
             catch (Exception ex)
             {

@@ -21,6 +21,7 @@ namespace ZenveTo.MoistureMapping.Utils
         #region Variables
 
         private List<MoistureArea> _moistureAreas;
+        private SortedList<string, List<MoistureArea>> _insideWallAreasList;
 
         #endregion
 
@@ -40,6 +41,22 @@ namespace ZenveTo.MoistureMapping.Utils
             {
                 if (_moistureAreas == null) _moistureAreas = new List<MoistureArea>();
                 return _moistureAreas;
+            }
+        }
+
+        /// <summary>Set while the moisture areas of the room being drawn are made already; the screens then make none.</summary>
+        public static bool IsMoistureAreaPresent { get; set; }
+
+        /// <summary>The kind of moisture map the room is shown as.</summary>
+        public MoistureMappingType Type { get; set; }
+
+        /// <summary>The moisture areas on the room's inside (partition) walls, by wall id.</summary>
+        public SortedList<string, List<MoistureArea>> InsideWallAreasList
+        {
+            get
+            {
+                if (_insideWallAreasList == null) _insideWallAreasList = new SortedList<string, List<MoistureArea>>();
+                return _insideWallAreasList;
             }
         }
 
