@@ -1202,3 +1202,13 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
+-- Pictures (issue 20, picture wizard): the tags a picture may carry, in their order; a tag's guideline query lists
+-- the ids of the loss's entities (@LossId, @Type, @Code) that should have pictures of that tag.
+CREATE TABLE [dbo].[PICTURE_TAGS](
+	[TAG_CD] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[TAG_NM] [nvarchar](100) NULL,
+	[ENTITY_TYPE] [nvarchar](50) NULL,
+	[ENTITY_QUERY] [nvarchar](max) NULL,
+	[SORT_NB] [int] NULL
+)
+GO
