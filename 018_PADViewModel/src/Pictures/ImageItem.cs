@@ -83,7 +83,7 @@ namespace PADViewModel.Pictures
         /// <summary>
         /// The picture as a brush, to paint the drawing pane with.
         /// </summary>
-        public Brush BigImageBrush
+        public ImageBrush BigImageBrush
         {
             get { return new ImageBrush(ImageBitmapContent); }
         }

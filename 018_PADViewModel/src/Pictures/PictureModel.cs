@@ -117,8 +117,16 @@ namespace PADViewModel.Pictures
             set
             {
                 _moisturePointId = value;
-                if (!string.IsNullOrEmpty(value) && (CurrentTreeItem == null || CurrentTreeItem.Identifier != value))
-                    CurrentTreeItem = new PhotoTree { Identifier = value, ItemType = CON_MOISTURE_POINT, Name = "Images in point", ImageName = "MMPoint" };
+                if (string.IsNullOrEmpty(value) || (CurrentTreeItem != null && CurrentTreeItem.Identifier == value))
+                    return;
+                PhotoTree point = PhotoTreeList.FirstOrDefault(item => item.Identifier == value);
+                if (point == null)
+                {
+                    point = new PhotoTree { Identifier = value, ItemType = CON_MOISTURE_POINT, Name = "Images in point", ImageName = "MMPoint" };
+                    point.ImageCount = CountImages(value, CON_MOISTURE_POINT);
+                    PhotoTreeList.Add(point);
+                }
+                CurrentTreeItem = point;
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Windows.Controls;
 using ZenveTo.DataLayer;
 
 namespace PredictADry.BizLogic
@@ -19,9 +18,10 @@ namespace PredictADry.BizLogic
 
         #region Properties
         /// <summary>
-        /// The home window's status line, where the uploads show their progress.
+        /// The home window's status line (a TextBlock), where the uploads show their progress; kept untyped so that the
+        /// settings load where WPF does not.
         /// </summary>
-        public TextBlock HomeDisplay { get; set; }
+        public object HomeDisplay { get; set; }
 
         /// <summary>
         /// True when pictures are uploaded to and downloaded from the cloud store (the service lists their addresses).

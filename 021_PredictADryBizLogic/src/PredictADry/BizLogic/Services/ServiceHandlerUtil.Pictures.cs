@@ -3,6 +3,15 @@ namespace PredictADry.BizLogic.Services
     public partial class ServiceHandlerUtil
     {
         /// <summary>
+        /// Sets the header of a request that is sent as a web address (the service's event?header=...&amp;body=...
+        /// page, which answers with a file) instead of a SOAP call: the same fields as SetServiceHeader.
+        /// </summary>
+        public void SetServiceHeaderForWebClient(string serviceName)
+        {
+            SetServiceHeader(serviceName);
+        }
+
+        /// <summary>
         /// Asks the master service where the pictures of a loss (of one parent, or only those of the ids given,
         /// separated by commas) can be fetched: ReturnDataset's first table holds ID, URL and MEDIATYPE of each.
         /// </summary>
