@@ -47,31 +47,11 @@ namespace PADViewModel.Pictures
         public double Longitude { get; set; }
 
         /// <summary>
-        /// The picture as shown: a thumbnail until the screen sets the picture itself.
+        /// The picture as shown: its thumbnail once its page was shown, the picture itself once the screen set it.
         /// </summary>
         public ImageSource ImageBitmapContent
         {
-            get
-            {
-                if (_imageBitmapContent == null && MediaType == ImageUtils.CON_PICTURE && File.Exists(ImageLoc))
-                {
-                    try
-                    {
-                        BitmapImage thumbnail = new BitmapImage();
-                        thumbnail.BeginInit();
-                        thumbnail.CacheOption = BitmapCacheOption.OnLoad;
-                        thumbnail.DecodePixelWidth = 90;
-                        thumbnail.StreamSource = new MemoryStream(File.ReadAllBytes(ImageLoc));
-                        thumbnail.EndInit();
-                        _imageBitmapContent = thumbnail;
-                    }
-                    catch (Exception ex)
-                    {
-                        ex.LogThis();
-                    }
-                }
-                return _imageBitmapContent;
-            }
+            get { return _imageBitmapContent; }
             set
             {
                 _imageBitmapContent = value;
@@ -155,6 +135,29 @@ namespace PADViewModel.Pictures
         /// </summary>
         public bool LastStatus { get; set; }
         #endregion
+
+        /// <summary>
+        /// Reads the thumbnail of a picture that has none yet.
+        /// </summary>
+        public void LoadThumbnail()
+        {
+            if (_imageBitmapContent != null || MediaType != ImageUtils.CON_PICTURE || !File.Exists(ImageLoc))
+                return;
+            try
+            {
+                BitmapImage thumbnail = new BitmapImage();
+                thumbnail.BeginInit();
+                thumbnail.CacheOption = BitmapCacheOption.OnLoad;
+                thumbnail.DecodePixelWidth = 90;
+                thumbnail.StreamSource = new MemoryStream(File.ReadAllBytes(ImageLoc));
+                thumbnail.EndInit();
+                ImageBitmapContent = thumbnail;
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
 
         /// <summary>
         /// Gives the picture the tag it is stored with.

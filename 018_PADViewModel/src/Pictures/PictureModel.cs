@@ -32,12 +32,11 @@ namespace PADViewModel.Pictures
         #region Fields
         private readonly string _path;
         /// <summary>
-        /// All pictures of the current place and tag; ImageList holds those of the current page.
+        /// The pictures of the current place and tag (ImageList), null until they are read.
         /// </summary>
-        public List<ImageItem> _imageList;
+        public ObservableCollection<ImageItem> _imageList;
         public PhotoTree _currentTreeItem;
         public ImageTagItem selectedTag;
-        private ObservableCollection<ImageItem> _pageList;
         private ObservableCollection<PhotoTree> _photoTreeList;
         private List<ImageTagItem> _tags;
         private List<ImageTagItem> _tagGuidelineList;
@@ -100,7 +99,6 @@ namespace PADViewModel.Pictures
                     PADDataManager.ImageUtils.CurrentCameraParentType = value.ItemType;
                 }
                 _imageList = null;
-                _pageList = null;
                 Tags = null;
                 PageNo = 1;
                 OnPropertyChanged("CurrentTreeItem");
@@ -131,23 +129,24 @@ namespace PADViewModel.Pictures
         }
 
         /// <summary>
-        /// The pictures of the current page. Set to null to read the place's pictures again.
+        /// The pictures of the current place and tag; the pages (of PicPerPage) are the runs of them whose thumbnails
+        /// are shown. Set to null to read them again.
         /// </summary>
         public ObservableCollection<ImageItem> ImageList
         {
             get
             {
-                if (_pageList == null)
+                if (_imageList == null)
                     SetImageListByPage();
-                return _pageList;
+                return _imageList;
             }
             set
             {
-                _imageList = null;
-                _pageList = value;
+                _imageList = value;
                 if (value == null)
-                    _imageList = LoadImages();
-                OnPropertyChanged("ImageList");
+                    SetImageListByPage();
+                else
+                    OnPropertyChanged("ImageList");
             }
         }
 
@@ -250,7 +249,6 @@ namespace PADViewModel.Pictures
                 if (value != null)
                     PADDataManager.ImageUtils.CurrentCameraTag = value.Key;
                 _imageList = null;
-                _pageList = null;
                 PageNo = 1;
                 OnPropertyChanged("SelectedTag");
                 OnPropertyChanged("ImageList");
@@ -378,17 +376,20 @@ namespace PADViewModel.Pictures
         }
 
         /// <summary>
-        /// Fills ImageList with the pictures of the current page.
+        /// Shows the current page: the thumbnails of its pictures are read.
         /// </summary>
         public void SetImageListByPage()
         {
             if (_imageList == null)
+            {
                 _imageList = LoadImages();
+                OnPropertyChanged("ImageList");
+            }
             TotalPageNo = Math.Max(1, Math.Ceiling(_imageList.Count / (double)PicPerPage));
             if (PageNo > TotalPageNo)
                 PageNo = (int)TotalPageNo;
-            _pageList = new ObservableCollection<ImageItem>(_imageList.Skip((PageNo - 1) * PicPerPage).Take(PicPerPage));
-            OnPropertyChanged("ImageList");
+            foreach (ImageItem image in _imageList.Skip((PageNo - 1) * PicPerPage).Take(PicPerPage))
+                image.LoadThumbnail();
         }
 
         /// <summary>
@@ -396,7 +397,7 @@ namespace PADViewModel.Pictures
         /// </summary>
         public ImageItem LoadImage(string imageId)
         {
-            return ImageList.FirstOrDefault(image => image.ImageId == imageId) ?? (_imageList ?? new List<ImageItem>()).FirstOrDefault(image => image.ImageId == imageId);
+            return ImageList.FirstOrDefault(image => image.ImageId == imageId);
         }
 
         /// <summary>
@@ -476,12 +477,12 @@ namespace PADViewModel.Pictures
         /// <summary>
         /// The pictures of the current place that carry the selected tag (all of them for the first tag).
         /// </summary>
-        private List<ImageItem> LoadImages()
+        private ObservableCollection<ImageItem> LoadImages()
         {
             if (CurrentTreeItem == null)
-                return new List<ImageItem>();
+                return new ObservableCollection<ImageItem>();
             string key = SelectedTag == null ? string.Empty : SelectedTag.Key;
-            List<ImageItem> images = new List<ImageItem>();
+            ObservableCollection<ImageItem> images = new ObservableCollection<ImageItem>();
             foreach (DataRow row in GetImageRows(CurrentTreeItem.Identifier, CurrentTreeItem.ItemType))
             {
                 string tag = row["TAG"].ToString();
@@ -510,13 +511,14 @@ namespace PADViewModel.Pictures
         private void Reload(string imageId)
         {
             _imageList = null;
-            _pageList = null;
             Tags = null;
             if (CurrentTreeItem != null && _photoTreeList != null)
                 foreach (PhotoTree place in _photoTreeList)
                     place.ImageCount = CountImages(place.Identifier, place.ItemType);
             SetImageListByPage();
             CurrentImage = imageId == null ? ImageList.FirstOrDefault() : LoadImage(imageId);
+            if (CurrentImage != null)
+                CurrentImage.LoadThumbnail();
         }
         #endregion
 
@@ -579,6 +581,7 @@ namespace PADViewModel.Pictures
             item.IsCloudUploaded = false;
             item.CanSave = false;
             item.ImageBitmapContent = null;
+            item.LoadThumbnail();
         }
 
         /// <summary>
