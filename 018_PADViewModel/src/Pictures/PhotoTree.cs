@@ -69,7 +69,7 @@ namespace PADViewModel.Pictures
 
         public override string ToString()
         {
-            return string.Format("{0} ({1})", Name, ImageCount);
+            return Name;
         }
     }
 }
