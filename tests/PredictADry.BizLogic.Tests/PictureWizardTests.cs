@@ -62,6 +62,7 @@ namespace PredictADry.BizLogic.Tests
         {
             CommonDataUtils settings = _data.CommonDataUtils;
             Assert.True(settings.Whitelist_Path_Validation(Path.Combine(Path.GetTempPath(), "kitchen.JPG")));
+            Assert.True(settings.Whitelist_Path_Validation(Path.Combine(Path.GetTempPath(), "kitchen..png")));
             Assert.False(settings.Whitelist_Path_Validation("kitchen.jpg"));
             Assert.False(settings.Whitelist_Path_Validation(Path.Combine(Path.GetTempPath(), "..", "kitchen.jpg")));
             Assert.False(settings.Whitelist_Path_Validation(Path.Combine(Path.GetTempPath(), "notes.txt")));

@@ -104,7 +104,7 @@ namespace PredictADry.BizLogic
         /// </summary>
         public bool Whitelist_Path_Validation(string path)
         {
-            return ValidateCharacter(path) && Path.IsPathRooted(path) && !path.Contains("..")
+            return ValidateCharacter(path) && Path.IsPathRooted(path) && !path.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")
                 && PictureExtensions.Contains(Path.GetExtension(path).ToLower());
         }
 
