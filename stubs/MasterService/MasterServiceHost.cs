@@ -390,13 +390,14 @@ namespace MasterService
         }
 
         /// <summary>
-        /// GETPRICELIST (by zip code) and GETCUSTPRICELIST (a franchise's own): the price lists chosen, with their prices.
+        /// GETPRICELIST (by zip code) and GETCUSTPRICELIST (a franchise's own): the price lists chosen, with their prices (by item and by room category and class).
         /// </summary>
         private DataSet PriceLists(Func<DataRow, bool> keep)
         {
             DataTable lists = Select("pricelist", keep);
             HashSet<string> ids = new HashSet<string>(lists.Rows.Cast<DataRow>().Select(row => Text(row, "PRICE_LIST_ID")));
-            return Reply(true, string.Empty, lists, Select("pricelistitem", row => ids.Contains(Text(row, "PRICE_LIST_ID"))));
+            return Reply(true, string.Empty, lists, Select("pricelistitem", row => ids.Contains(Text(row, "PRICE_LIST_ID"))),
+                Select("pricelistclass", row => ids.Contains(Text(row, "PRICE_LIST_ID"))));
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ZenveTo.DataLayer;
-using ZenveTo.FloorPlanner.ObjectClasses.Common;
 using PAD.DataAccessors;
 using PAD.Loss;
 using PAD.Mitigation;

@@ -17,7 +17,6 @@ using PredictADry.BizLogic.Services;
 using TextCalc;
 using PAD.DataAccessors;
 using PAD.Mitigation;
-using PAD.EventHandlers;
 using PredictADry.BizLogic;
 using PADViewModel;
 using Application = System.Windows.Application;

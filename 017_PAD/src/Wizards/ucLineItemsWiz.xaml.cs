@@ -27,8 +27,6 @@ using PADViewModel;
 using System.Data;
 using System.ComponentModel;
 using PAD.Mitigation;
-using PredictADry.BizLogic.PredictADryDataModelTableAdapters;
-using WPFToolkit;
 using PredictADry.BizLogic.Services;
 using PAD.Loss;
 using ZenveTo.CommonUtils;

@@ -1202,3 +1202,12 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
+-- Pricing by room (issue 21, 017 ucPricing): a price list's price per affected square foot for the rooms of a water
+-- category and drying class (CAT_ID 0: the list's minimum charge for a room).
+CREATE TABLE [dbo].[PRICE_LIST_CLASS](
+	[PRICE_LIST_ID] [bigint] NOT NULL,
+	[CAT_ID] [bigint] NOT NULL,
+	[CLS_ID] [bigint] NOT NULL,
+	[UNIT_PRICE] [float] NULL
+)
+GO

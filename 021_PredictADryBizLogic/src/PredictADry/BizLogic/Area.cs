@@ -11,7 +11,7 @@ namespace PredictADry.BizLogic
     /// A room of a level (table DRY_AREA): the room drawn in the floor planner has the same global id, its class and
     /// category of water damage and its affected surfaces.
     /// </summary>
-    public class Area : BFTableRow<AreaRow, AreaDataTable>
+    public partial class Area : BFTableRow<AreaRow, AreaDataTable>
     {
         public override void initialize()
         {

@@ -36,7 +36,8 @@ namespace PredictADry.BizLogic
         /// </summary>
         public ReturnMessage<bool> DownloadPriceList(string zipCode)
         {
-            return Download(CON_PRICE_LIST, zipCode, "Price list", "pricelist", "PRICE_LIST", "PRICE_LIST_ID", "pricelistitem", "PRICE_LIST_ITEM", "PRICE_LIST_ID");
+            return Download(CON_PRICE_LIST, zipCode, "Price list", "pricelist", "PRICE_LIST", "PRICE_LIST_ID", "pricelistitem", "PRICE_LIST_ITEM", "PRICE_LIST_ID",
+                "pricelistclass", "PRICE_LIST_CLASS", "PRICE_LIST_ID");
         }
 
         /// <summary>
@@ -44,7 +45,8 @@ namespace PredictADry.BizLogic
         /// </summary>
         public ReturnMessage<bool> DownloadCustomPriceList(string franId)
         {
-            return Download(CON_CUSTOM_PRICE_LIST, franId, "Price list", "pricelist", "PRICE_LIST", "PRICE_LIST_ID", "pricelistitem", "PRICE_LIST_ITEM", "PRICE_LIST_ID");
+            return Download(CON_CUSTOM_PRICE_LIST, franId, "Price list", "pricelist", "PRICE_LIST", "PRICE_LIST_ID", "pricelistitem", "PRICE_LIST_ITEM", "PRICE_LIST_ID",
+                "pricelistclass", "PRICE_LIST_CLASS", "PRICE_LIST_ID");
         }
 
         public ReturnMessage<bool> DownloadAdjustmentList()
