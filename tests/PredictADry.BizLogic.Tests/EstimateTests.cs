@@ -121,6 +121,37 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void TheRoomsArePricedByCategoryAndClassWithTheMinimumChargeAndTaxOnTheAdjustedTotal()
+        {
+            Assert.True(_data.DownLoadDataUtil.DownloadPriceList("62701").ReturnValue);
+            Assert.True(_data.DownLoadDataUtil.DownloadCustomPriceList("1001").ReturnValue);
+            Assert.True(_data.DownLoadDataUtil.DownloadAdjustmentList().Status);
+            Assert.Equal(new[] { "Franchise 1001 custom", "Springfield 2026" },
+                _data.PricingUtil.GetFranchisePriceLists("PA01", "1001").Select(list => list.Row.PRL_NM));
+            Assert.Equal("62701", _data.PricingUtil.GetPriceListZipcodes(11).Table.Rows[0]["ZIP_CD"]);
+            Assert.Equal(0, _data.PricingUtil.GetPriceListZipcodes(12).Table.Rows.Count);
+            Assert.Equal(3, _data.PricingUtil.GetPriceList(11).Table.Rows.Count);
+
+            _db.ExecuteNonQuery("UPDATE DRY_AREA SET CAT_ID_NB = 1, CLS_ID_NB = 2, AREA_SQ_FEET_DC = 200 WHERE GUID_TX = 'A-1'");
+            _db.ExecuteNonQuery("UPDATE DRY_AREA SET CAT_ID_NB = 3, CLS_ID_NB = 2, AREA_SQ_FEET_DC = 80 WHERE GUID_TX = 'A-2'");
+            _data.PricingUtil.SaveDefaultPricelist(11, LossId);
+            _data.PricingUtil.SaveAffectedArea("A-1", 120);
+            _data.PricingUtil.SaveAffectedArea("A-2", 20);
+            // 120 sq ft at 1.50; 20 sq ft at 2.75 is below the minimum charge of a room.
+            Assert.Equal(new[] { 180.0, 150.0 }, _data.PricingUtil.GetEstimatedRooms(LossId).Rows.Cast<DataRow>().Select(r => (double)r["TOTAL"]));
+            _data.PricingUtil.SaveAffectedArea("A-2", 0);
+            Assert.Equal(0.0, _data.PricingUtil.GetEstimatedRooms(LossId).Rows[1]["TOTAL"]);
+
+            // Overhead (10%) raises the total; the tax (5%) is of the raised total, and there is none without a tax adjustment.
+            LossAdjustmentUtil adjustments = _data.PricingUtil.LossAdjustmentUtil;
+            adjustments.SaveAdjustment(LossId, 1, null);
+            Assert.Null(adjustments.GetTaxTotal(LossId, 198));
+            adjustments.SaveAdjustment(LossId, 2, null);
+            Assert.Equal(198, adjustments.GetGrandTotal(LossId, 180));
+            Assert.Equal(9.9, adjustments.GetTaxTotal(LossId, 198));
+        }
+
+        [Fact]
         public void ActionItemsAreCreatedFromTheRulesAcknowledgedAndUploaded()
         {
             // As ucActionItems.GenerateAutoActionItem does: each ACTITEM rule whose query holds for the loss.
