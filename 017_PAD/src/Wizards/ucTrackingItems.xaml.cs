@@ -106,7 +106,8 @@ namespace PAD.Wizards
         {
             try
             {
-                Model.CurrentTrackingItems.IsChecked = false;
+                if (Model.CurrentTrackingItems != null)
+                    Model.CurrentTrackingItems.IsChecked = false;
                 Model.CurrentTrackingItems = lstTrackingItems.SelectedItem as TrackingDataItem;
                 Model.CurrentTrackingItems.IsOpen = !Model.CurrentTrackingItems.IsOpen;
                 Model.CurrentTrackingItems.IsChecked = true;
