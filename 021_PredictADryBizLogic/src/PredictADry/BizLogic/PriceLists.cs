@@ -35,24 +35,21 @@ namespace PredictADry.BizLogic
             FillTable(command);
         }
 
-        /// <summary>
-        /// The zip codes of the price list (ZIP_CD); none for a franchise's own list.
-        /// </summary>
-        public FranchisePriceLists(long priceListId, GenericDataFactory dbFactory) : base(dbFactory)
+        protected FranchisePriceLists(GenericDataFactory dbFactory) : base(dbFactory) { }
+    }
+
+    /// <summary>
+    /// The zip codes that a price list is for (its Table's ZIP_CD); none for a franchise's own list.
+    /// </summary>
+    public class PriceListZipCodes : FranchisePriceLists
+    {
+        public PriceListZipCodes(long priceListId, GenericDataFactory dbFactory) : base(dbFactory)
         {
             IDbCommand command = DBFactory.GetCommand("SELECT PRICE_LIST_ID AS FRAN_PRL_ID_NB, PRICE_LIST_NM AS PRL_NM, ZIP_CD FROM PRICE_LIST " +
                 "WHERE PRICE_LIST_ID = @PriceListId AND IsNull(ZIP_CD, '') <> ''");
             DBFactory.AddParameter(command, "@PriceListId", DbType.Int64, priceListId);
             FillTable(command);
         }
-    }
-
-    /// <summary>
-    /// The zip codes that a price list is for (its Table's ZIP_CD).
-    /// </summary>
-    public class PriceListZipCodes : FranchisePriceLists
-    {
-        public PriceListZipCodes(long priceListId, GenericDataFactory dbFactory) : base(priceListId, dbFactory) { }
     }
 
     /// <summary>
