@@ -3,33 +3,21 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using ZenveTo.Common.SpeechUtilities;
 using System.Windows.Media.Effects;
 using System.Windows.Input;
 using System.Windows.Ink;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.Utils;
 using System.Windows.Controls;
-using Shields;
 using System.ComponentModel;
 using System.Collections.Generic;
-using ZenveTo.Common.SignatureControls;
-using ZenveTo.RuleEngine.CalculatedItems;
-using ZenveTo.FloorPlanner.Utils;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using System.Windows.Input;
 using PredictADry.AssetTracking.BizLogic;
-using PredictADry.UIServices;
 using System.Security;
 using ZenveTo.BaseClasses;
-using TORRERIO.Services.ClientSdk;
-using Newtonsoft.Json.Linq;
-using VelviTro.Web.OpenApi.ClientSdk;
-using SensorAndLocation.ClientSdk;
 using System.IO.IsolatedStorage;
 using PAD.Mitigation;
 using System.Windows.Threading;
-using TORRERIO.IdentityServices.ClientSdk.Agent.Services;
 using PredictADry.GlobalShare;
 using PredictADry.BizLogic.Services;
 using PADViewModel;
@@ -118,7 +106,8 @@ namespace PAD.Wizards
         {
             try
             {
-                Model.CurrentTrackingItems.IsChecked = false;
+                if (Model.CurrentTrackingItems != null)
+                    Model.CurrentTrackingItems.IsChecked = false;
                 Model.CurrentTrackingItems = lstTrackingItems.SelectedItem as TrackingDataItem;
                 Model.CurrentTrackingItems.IsOpen = !Model.CurrentTrackingItems.IsOpen;
                 Model.CurrentTrackingItems.IsChecked = true;
