@@ -3,11 +3,9 @@ using System.Reflection;
 using System.Threading;
 using System.Windows;
 
-using PAD.DataAccessors.PADDataManager;
-using PAD.Utility.Session;
+using PAD.DataAccessors;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
-using PredictADry.UtilityBLL.Events;
 using WPFWindow;
 
 namespace PAD
@@ -33,12 +31,25 @@ namespace PAD
                         RunDBScript();
                         // End - Execute the Sql Scripts
 
+                        // The program's application object, with its texts and styles, which the windows read
+                        Application anApplication = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+                        anApplication.Resources.MergedDictionaries.Add(Utils.GetLanguageResource());
+                        anApplication.Resources.MergedDictionaries.Add(Utils.GetStyleResource());
+
                         wndHome aWndHome = new wndHome(); //Start PAD Home Window
+                        anApplication.MainWindow = aWndHome;
                         aWndHome.NeedsLogin = PADDataManager.DataUtil.UserManagement.NeedLogin;
                         ServiceHandlerUtil.AssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
                         bool aIsValidated = PADDataManager.DataUtil.UserManagement.IsUserValidated;
-                        aWndHome.ShowDialog();
+                        try
+                        {
+                            aWndHome.ShowDialog();
+                        }
+                        finally
+                        {
+                            aMutexObj.ReleaseMutex();
+                        }
                     }
                     else
                     {
@@ -50,17 +61,6 @@ namespace PAD
             {
                 wndMessageBox.Instance.ShowDialog(string.Format(@"Exception : {0}", anException.Message), WPFWindow.WindowPopupBoxButton.OK, MessageBoxImage.Asterisk, DialogStyle.Info);
                 anException.LogThis();
-            }
-            finally
-            {
-                try
-                {
-                    aMutexObj.ReleaseMutex();
-                }
-                catch (Exception anException)
-                {
-                    anException.LogThis();
-                }
             }
         }
 

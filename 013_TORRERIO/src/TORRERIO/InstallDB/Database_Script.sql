@@ -18,6 +18,8 @@ CREATE TABLE [dbo].[UserConfigurations](
 	[CONFIG_VALUE] [nvarchar](max) NULL
 )
 GO
+INSERT INTO [dbo].[UserConfigurations] ([USER_ID], [TYPE], [CONFIG_VALUE]) VALUES ('APPID', 'APPID', 'TORRERIO_TABPC_7.1.5_DB_317')
+GO
 -- Floor plans (005 ZenveTo.FloorPlanner.DataUtil): every drawn object of a level is a FloorObject row (Type names the
 -- object), its settings are name/value rows in FloorObjectProperties and its walls are FloorObjectWalls rows.
 CREATE TABLE [dbo].[FloorObject](
@@ -1201,4 +1203,83 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[RULE_TYPE] [nvarchar](50) NULL,
 	[STATUS] [nvarchar](100) NULL
 )
+GO
+-- Start, home window and downloads (issue 23): the master data of the downloads screen and the workflows' steps
+-- (a franchise's own, else the default ones of no franchise), which the home window lists for a loss.
+CREATE TABLE [dbo].[WORKFLOW_STEPS](
+	[WORKFLOW_ID] [nvarchar](50) NOT NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[INSURANCE_ID] [nvarchar](50) NULL,
+	[JOB_TYPE] [nvarchar](50) NULL,
+	[STEP_ORDER] [int] NULL,
+	[WF_NAME] [nvarchar](100) NULL,
+	[WF_LINK] [nvarchar](100) NULL,
+	[IS_LOSS_SPECIFIC] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 1, 'Work Authorization', 'WORKAUTHORIZATION', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 2, 'Dates', 'DATES', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 3, 'Floor Plan', 'FLOORPLANNER', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 4, 'Drying Chambers', 'DRYCHAMBER', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 5, 'Moisture Map', 'MOISTUREMAP', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 6, 'Pictures', 'PICTURE', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 7, 'Notes', 'NOTES', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 8, 'Export', 'EXPORTLOSS', 0)
+GO
+CREATE TABLE [dbo].[FRANCHISE](
+	[FRANID] [nvarchar](50) NOT NULL,
+	[FRAN_NM] [nvarchar](200) NULL,
+	[ADDRESS_TX] [nvarchar](500) NULL,
+	[PHONE_NB] [nvarchar](50) NULL,
+	[EMAIL_ID] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[INSURANCE_COMPANY](
+	[INS_ID] [nvarchar](50) NOT NULL,
+	[INS_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[EQUIPMENT](
+	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
+	[EQUIPMENT_NM] [nvarchar](200) NULL,
+	[EQUIPMENT_TYPE] [nvarchar](100) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[EQUIPMENT_DETAIL](
+	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
+	[SERIAL_NB] [nvarchar](100) NULL,
+	[BARCODE_TX] [nvarchar](100) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[NOTE_MACRO](
+	[MACRO_ID] [nvarchar](50) NOT NULL,
+	[MACRO_NM] [nvarchar](200) NULL,
+	[MACRO_TX] [nvarchar](max) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[ASSET_TYPE](
+	[TYPE_ID] [nvarchar](50) NOT NULL,
+	[TYPE_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[COUNTRY](
+	[CODE] [nvarchar](10) NOT NULL,
+	[NAME] [nvarchar](100) NULL
+)
+GO
+INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('US', 'United States')
+GO
+INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('CA', 'Canada')
 GO

@@ -16,5 +16,10 @@ namespace PredictADry.BizLogic
         public T ReturnValue { get; set; }
 
         public object Tag { get; set; }
+
+        /// <summary>
+        /// A message of the server meant for the user (e.g. about the licence).
+        /// </summary>
+        public string ServerMessage { get; set; }
     }
 }
