@@ -1,9 +1,6 @@
 using ZenveTo.Common.Utils;
-using ZenveTo.Common.WPFControls;
-using ZenveTo.Common.WPFControls.AppExceptionHander;
 using ZenveTo.CommonUtils;
 using ZenveTo.DynamicForms;
-using ZenveTo.ServiceUtils.BackGround;
 using Microsoft.Win32;
 using Microsoft.Windows.Controls;
 using Newtonsoft.Json;
@@ -13,14 +10,9 @@ using PAD.Mitigation;
 using PAD.Options;
 using PAD.Wizards;
 using PADViewModel;
-using PADViewModel.Common;
 using PADViewModel.WorkFlow;
-using Predict.ExceptionManagment;
 using PredictADry.BizLogic;
-using PredictADry.BizLogic.DataManager.Bridge;
-using PredictADry.BizLogic.Imports;
 using PredictADry.BizLogic.Services;
-using PredictADry.BizLogic.WcfProviders;
 using PredictADry.GlobalShare;
 using System;
 using System.Collections.Generic;
@@ -35,10 +27,9 @@ using System.Windows.Input;
 using System.Windows.Media;  // for VisualBrush
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WindowsFormsApplication1;
-using WPFToolkit.Chart.DataVisualization.Charting;
 using WPFWindow;
 using GlobalShare = PredictADry.GlobalShare;
+using LogLevel = TORRERIO.InstallDB.LogLevel;
 
 namespace PAD
 {
@@ -1198,7 +1189,7 @@ namespace PAD
                 this.dpMain.Children.Add(_currentModule);
                 dpMain.UpdateLayout();
                 UIElement uScreenShot = PAD.DataAccessors.Utils.GetObject(_currentModule as FrameworkElement);
-                this.dpMain.Visibility = Visibility.Hidden;
+                this.dpMain.Visibility = Visibility.Visible;
             }
         }
 

@@ -51,6 +51,20 @@ namespace PADViewModel
                 Emails.Add(new ContactEmail { EmailId = address });
         }
 
+        /// <summary>
+        /// The addresses of the settings screen: the user's, with no loss.
+        /// </summary>
+        public ContactEmailModel(DataManager manager, PAD.Mitigation.InvokeMessageDelegate invoker) : base(null, manager)
+        {
+            Emails = new ObservableCollection<ContactEmail>();
+            SelectedListTo = new ObservableCollection<ContactEmail>();
+            SelectedListCC = new ObservableCollection<ContactEmail>();
+            SelectedListBCC = new ObservableCollection<ContactEmail>();
+            SavedTemplates = new ObservableCollection<ContactEmail>();
+            if (!string.IsNullOrEmpty(UserData.Email))
+                Emails.Add(new ContactEmail { EmailId = UserData.Email });
+        }
+
         public ObservableCollection<ContactEmail> Emails { get; private set; }
 
         public ObservableCollection<ContactEmail> SelectedListTo { get; private set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 
 namespace ZenveTo.DataLayer
 {
@@ -94,6 +95,18 @@ namespace ZenveTo.DataLayer
         public object ExecuteScalar(IDbCommand command)
         {
             return Run(command, c => c.ExecuteScalar());
+        }
+
+        /// <summary>
+        /// Runs SQL whose values are given by position (each ? in the text is the next value).
+        /// </summary>
+        public object ExecuteScalar(string sql, params object[] values)
+        {
+            string[] parts = sql.Split('?');
+            IDbCommand command = GetCommand(string.Concat(parts.Select((part, i) => i == 0 ? part : "@p" + (i - 1) + part)));
+            for (int i = 0; i < values.Length; i++)
+                AddParameter(command, "@p" + i, values[i] is string ? DbType.String : DbType.Object, values[i]);
+            return ExecuteScalar(command);
         }
 
         public DataTable ExecuteTable(string sql)

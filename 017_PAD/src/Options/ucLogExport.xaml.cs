@@ -19,6 +19,8 @@ using PredictADry.BizLogic;
 using ZenveTo.DataLayer;
 using System.Data.Common;
 using Utils = PAD.DataAccessors.Utils;
+using GlobalShare = PredictADry.GlobalShare;
+using LogLevel = TORRERIO.InstallDB.LogLevel;
 using PADResources = ZenveTo.Common.Utils.PADResources;
 
 namespace PAD.Options

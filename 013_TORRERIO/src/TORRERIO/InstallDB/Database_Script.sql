@@ -1283,3 +1283,9 @@ INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('US', 'United States')
 GO
 INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('CA', 'Canada')
 GO
+CREATE TABLE [dbo].[HelpLinks](
+	[SCREEN_NAME] [nvarchar](50) NOT NULL,
+	[URL_LINK] [nvarchar](500) NULL,
+	[VISIBLE] [bit] NULL
+)
+GO

@@ -27,7 +27,11 @@ namespace TORRERIO.InstallDB
         /// <summary>
         /// For recording error messages
         /// </summary>
-		Error       = 4
+		Error       = 4,
+        /// <summary>
+        /// For recording errors that stop a job
+        /// </summary>
+        Fatal       = 8
 
     }
 

@@ -12,7 +12,7 @@ namespace ZenveTo.CommonUtils
         /// The value of the column as text; an empty string when the row or the column is
         /// missing or the value is null.
         /// </summary>
-        public static string GetRowValue(DataRow row, string columnName)
+        public static string GetRowValue(this DataRow row, string columnName)
         {
             return DataUtil.GetDataRowColumnValue<object>(row, columnName, string.Empty).ToString();
         }

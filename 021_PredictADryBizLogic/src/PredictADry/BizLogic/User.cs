@@ -29,5 +29,14 @@ namespace PredictADry.BizLogic
             SetRow(command);
             Row.USER_ID = userId;
         }
+
+        /// <summary>
+        /// True while the user's screen is locked.
+        /// </summary>
+        public bool ISLOCKED
+        {
+            get { return Row.GetDataRowColumnValue("ISLOCKED", false); }
+            set { Row.ISLOCKED = value; }
+        }
     }
 }
