@@ -360,17 +360,21 @@ namespace PAD
                     usr.Row.ACCESS_TOKEN = login.User.Token;
                     usr.Save();
                     //download
+                    ReturnMessage<bool> ssoLogin = new ReturnMessage<bool>();
                     try
                     {
 
                         UserManagement uobj = new UserManagement(PADDataManager.DataUtil.UserManagement.Bridge);
                         uobj.UpdateUserData(usr);
                         PADDataManager.DataUtil.DownLoadDataUtil.DownloadFranchiseInfo();
-                        this.DoLoginSSO();
+                        ssoLogin = this.DoLoginSSO();
                     }
                     catch { }
                     ReSetLossUserInfo();
-                    OnMessageReceived(Application.Current.Resources["rKeyauthsuccess"] as string, true);
+                    if (ssoLogin.Status)
+                        OnMessageReceived(Application.Current.Resources["rKeyauthsuccess"] as string, true);
+                    else
+                        OnMessageReceived(ssoLogin.ExceptionMessage, false);
                 }
             }
             catch (MsalException ex)
@@ -629,11 +633,11 @@ namespace PAD
                 }
                 else if (responsedata.Contains("ERR_MFA_TOKEN_EXPIRED"))
                 {
-                    await wbvMFA.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.postMessage(MFA token has expired. Please login again.);");
+                    await wbvMFA.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.postMessage('MFA token has expired. Please login again.');");
                 }
                 else if (responsedata.Contains("ERR_MFA_REQUIRED"))
                 {
-                    await wbvMFA.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.postMessage(MFA token required. Please check.);");
+                    await wbvMFA.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.postMessage('MFA token required. Please check.');");
                 }
             }
             catch (Exception ex)

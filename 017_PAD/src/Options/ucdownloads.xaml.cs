@@ -258,8 +258,9 @@ namespace PAD.Options
             home.tbTimeZone.FontWeight = System.Windows.FontWeights.SemiBold;
             // CallServer receives the selected items; its progress and result strings arrive in
             // RunThread_CallBackSubmitted4Arg.
-            RunThread.Start<IEnumerable<DownloadItem>>(CallServer, selectedDownloadItems);
+            RunThread.CallBackSubmitted4Arg -= RunThread_CallBackSubmitted4Arg;
             RunThread.CallBackSubmitted4Arg += new RunThread.CallBackDelegate<string>(RunThread_CallBackSubmitted4Arg);
+            RunThread.Start<IEnumerable<DownloadItem>>(CallServer, selectedDownloadItems);
         }
 
         /// <summary>
