@@ -15,16 +15,13 @@ using System.Runtime.CompilerServices;
 using System.Speech.Synthesis;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using ZenveTo.Common;
 using ZenveTo.Common.Utils;
-using ZenveTo.ServiceUtils.LinkMethod;
 using Microsoft.Win32;
 using PAD.DataAccessors;
 using PAD.Mitigation;
-using PAD.Reporting;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
@@ -261,8 +258,9 @@ namespace PAD.Options
             home.tbTimeZone.FontWeight = System.Windows.FontWeights.SemiBold;
             // CallServer receives the selected items; its progress and result strings arrive in
             // RunThread_CallBackSubmitted4Arg.
-            RunThread.Start<IEnumerable<DownloadItem>>(CallServer, selectedDownloadItems);
+            RunThread.CallBackSubmitted4Arg -= RunThread_CallBackSubmitted4Arg;
             RunThread.CallBackSubmitted4Arg += new RunThread.CallBackDelegate<string>(RunThread_CallBackSubmitted4Arg);
+            RunThread.Start<IEnumerable<DownloadItem>>(CallServer, selectedDownloadItems);
         }
 
         /// <summary>
