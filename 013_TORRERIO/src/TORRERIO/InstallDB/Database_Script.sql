@@ -1202,6 +1202,7 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
+GO
 -- Floor plan (issue 17): the text notes on the sketch pad of a level, with their place on it.
 CREATE TABLE [dbo].[ANNOTATION](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
@@ -1211,5 +1212,127 @@ CREATE TABLE [dbo].[ANNOTATION](
 	[AnnotationPointY] [float] NULL,
 	[ANNOTATION_TX] [nvarchar](max) NULL,
 	[ACTIVE] [bit] NULL
+)
+GO
+-- Dates of a loss (issue 18): the date rules of the dates screen. SLA: at most VALUE_TX hours from date TYPE1_CD to
+-- date TYPE2_CD; BACKDATE: date DT_CD at most VALUE_TX hours in the past. A rule with a FRANID applies to that
+-- franchise only; NOTE_REQUIRED lets the user go on with a note.
+CREATE TABLE [dbo].[DATE_SLA_RULE](
+	[RULE_ID_NB] [bigint] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	[RULE_TYPE_CD] [nvarchar](20) NOT NULL,
+	[TYPE1_CD] [nvarchar](5) NULL,
+	[TYPE2_CD] [nvarchar](5) NULL,
+	[DT_CD] [nvarchar](5) NULL,
+	[VALUE_TX] [nvarchar](20) NULL,
+	[MESSAGE_TX] [nvarchar](500) NULL,
+	[NOTE_REQUIRED] [bit] NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[ACTIVE] [bit] NULL
+)
+GO
+-- Pictures (issue 20, picture wizard): the tags a picture may carry, in their order; a tag's guideline query lists
+-- the ids of the loss's entities (@LossId, @Type, @Code) that should have pictures of that tag.
+CREATE TABLE [dbo].[PICTURE_TAGS](
+	[TAG_CD] [nvarchar](50) NOT NULL PRIMARY KEY,
+	[TAG_NM] [nvarchar](100) NULL,
+	[ENTITY_TYPE] [nvarchar](50) NULL,
+	[ENTITY_QUERY] [nvarchar](max) NULL,
+	[SORT_NB] [int] NULL
+)
+GO
+-- Pricing by room (issue 21, 017 ucPricing): a price list's price per affected square foot for the rooms of a water
+-- category and drying class (CAT_ID 0: the list's minimum charge for a room).
+CREATE TABLE [dbo].[PRICE_LIST_CLASS](
+	[PRICE_LIST_ID] [bigint] NOT NULL,
+	[CAT_ID] [bigint] NOT NULL,
+	[CLS_ID] [bigint] NOT NULL,
+	[UNIT_PRICE] [float] NULL
+)
+GO
+INSERT INTO [dbo].[UserConfigurations] ([USER_ID], [TYPE], [CONFIG_VALUE]) VALUES ('APPID', 'APPID', 'TORRERIO_TABPC_7.1.5_DB_317')
+GO
+-- Start, home window and downloads (issue 23): the master data of the downloads screen and the workflows' steps
+-- (a franchise's own, else the default ones of no franchise), which the home window lists for a loss.
+CREATE TABLE [dbo].[WORKFLOW_STEPS](
+	[WORKFLOW_ID] [nvarchar](50) NOT NULL,
+	[FRANID] [nvarchar](50) NULL,
+	[INSURANCE_ID] [nvarchar](50) NULL,
+	[JOB_TYPE] [nvarchar](50) NULL,
+	[STEP_ORDER] [int] NULL,
+	[WF_NAME] [nvarchar](100) NULL,
+	[WF_LINK] [nvarchar](100) NULL,
+	[IS_LOSS_SPECIFIC] [bit] NULL
+)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 1, 'Work Authorization', 'WORKAUTHORIZATION', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 2, 'Dates', 'DATES', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 3, 'Floor Plan', 'FLOORPLANNER', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 4, 'Drying Chambers', 'DRYCHAMBER', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 5, 'Moisture Map', 'MOISTUREMAP', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 6, 'Pictures', 'PICTURE', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 7, 'Notes', 'NOTES', 0)
+GO
+INSERT INTO [dbo].[WORKFLOW_STEPS] ([WORKFLOW_ID], [FRANID], [INSURANCE_ID], [JOB_TYPE], [STEP_ORDER], [WF_NAME], [WF_LINK], [IS_LOSS_SPECIFIC]) VALUES ('DEFAULT', NULL, NULL, NULL, 8, 'Export', 'EXPORTLOSS', 0)
+GO
+CREATE TABLE [dbo].[FRANCHISE](
+	[FRANID] [nvarchar](50) NOT NULL,
+	[FRAN_NM] [nvarchar](200) NULL,
+	[ADDRESS_TX] [nvarchar](500) NULL,
+	[PHONE_NB] [nvarchar](50) NULL,
+	[EMAIL_ID] [nvarchar](200) NULL
+)
+GO
+CREATE TABLE [dbo].[INSURANCE_COMPANY](
+	[INS_ID] [nvarchar](50) NOT NULL,
+	[INS_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[EQUIPMENT](
+	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
+	[EQUIPMENT_NM] [nvarchar](200) NULL,
+	[EQUIPMENT_TYPE] [nvarchar](100) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[EQUIPMENT_DETAIL](
+	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
+	[SERIAL_NB] [nvarchar](100) NULL,
+	[BARCODE_TX] [nvarchar](100) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[NOTE_MACRO](
+	[MACRO_ID] [nvarchar](50) NOT NULL,
+	[MACRO_NM] [nvarchar](200) NULL,
+	[MACRO_TX] [nvarchar](max) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[ASSET_TYPE](
+	[TYPE_ID] [nvarchar](50) NOT NULL,
+	[TYPE_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
+CREATE TABLE [dbo].[COUNTRY](
+	[CODE] [nvarchar](10) NOT NULL,
+	[NAME] [nvarchar](100) NULL
+)
+GO
+INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('US', 'United States')
+GO
+INSERT INTO [dbo].[COUNTRY] ([CODE], [NAME]) VALUES ('CA', 'Canada')
+GO
+CREATE TABLE [dbo].[HelpLinks](
+	[SCREEN_NAME] [nvarchar](50) NOT NULL,
+	[URL_LINK] [nvarchar](500) NULL,
+	[VISIBLE] [bit] NULL
 )
 GO
