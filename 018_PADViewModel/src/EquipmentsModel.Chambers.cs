@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Windows.Threading;
 using PredictADry.BizLogic;
 
 namespace PADViewModel
@@ -11,15 +10,8 @@ namespace PADViewModel
     /// The equipment of a loss's floor plans (the part that the drying-chamber step uses: the equipment of a chamber's
     /// rooms, to be moved when the chamber is dried out).
     /// </summary>
-    public partial class EquipmentsModel : ViewModelBase
+    public partial class EquipmentsModel
     {
-        private readonly Dispatcher _dispatcher;
-
-        public EquipmentsModel(Loss loss, Dispatcher dispatcher, DataManager manager) : base(loss, manager)
-        {
-            _dispatcher = dispatcher;
-        }
-
         /// <summary>
         /// The equipment placed in these rooms (only what still runs, with no stop time, when
         /// <paramref name="runningOnly"/>), as assets by their barcode, checked.

@@ -17,7 +17,7 @@ namespace PADViewModel
     /// The equipment of a loss on its floor plan: what is placed per room, adding, moving and pulling out equipment,
     /// and the air-mover and dehumidifier checks of the rooms.
     /// </summary>
-    public class EquipmentsModel : ViewModelBase
+    public partial class EquipmentsModel : ViewModelBase
     {
         #region Fields
         private ObservableCollection<EquipmentDataItem> _equipments;

@@ -78,14 +78,6 @@ namespace PredictADry.BizLogic
             return minDate;
         }
 
-        /// <summary>
-        /// Marks the current loss changed (to be uploaded) or not.
-        /// </summary>
-        public void ResetLossDirtyStatus(bool dirty)
-        {
-            if (Bridge.LossExplorer.CurrentLoss != null)
-                ResetLossDirtyStatus(Bridge.LossExplorer.CurrentLoss, dirty);
-        }
         #endregion
     }
 }

@@ -41,18 +41,6 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// True when the dates of readings may lie after today (option DateValidation); the screens stop at today otherwise.
-        /// </summary>
-        public bool DateValidation
-        {
-            get
-            {
-                bool value;
-                return bool.TryParse(GetConfigValue("DateValidation", "OPT", Bridge.DBFactory), out value) && value;
-            }
-        }
-
-        /// <summary>
         /// True for a loss in the United States (its country is US or United States).
         /// </summary>
         public bool IsCountryUS(string country)

@@ -25,19 +25,6 @@ namespace PredictADry.BizLogic
         public bool IsMMPointSelected { get; set; }
 
         /// <summary>
-        /// The height a new point on a wall starts with (option FPDefaultFloorHeight).
-        /// </summary>
-        public double FPDefaultFloorHeight
-        {
-            get
-            {
-                double value;
-                return double.TryParse(GetConfigValue("FPDefaultFloorHeight", CON_OPTION_TYPE, "0", Bridge.DBFactory), NumberStyles.Any, CultureInfo.InvariantCulture, out value) ? value : 0;
-            }
-            set { SaveConfig("FPDefaultFloorHeight", CON_OPTION_TYPE, value.ToString(CultureInfo.InvariantCulture)); }
-        }
-
-        /// <summary>
         /// The material a new moisture point starts with (option DefaultMaterial); empty when none is chosen.
         /// </summary>
         public static string GetDefaultMaterial(GenericDataFactory dbFactory)

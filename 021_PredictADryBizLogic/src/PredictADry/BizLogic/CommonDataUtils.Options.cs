@@ -42,19 +42,13 @@ namespace PredictADry.BizLogic
 
         public bool IsReadingModuleAvailable { get; set; }
 
-        /// <summary>
-        /// True while the quick entry shows the psychrometric readings (false: the moisture readings).
-        /// </summary>
-        public bool IsQuickEntryReading { get; set; }
         #endregion
 
         #region Options
         public bool Disable3DAnimation { get { return GetFlag("Disable3DAnimation", true); } set { SaveFlag("Disable3DAnimation", value); } }
         public bool IsQuickEntryEnabled { get { return GetFlag("QuickEntry", false); } set { SaveFlag("QuickEntry", value); } }
-        public bool DateValidation { get { return GetFlag("DateValidation", false); } set { SaveFlag("DateValidation", value); } }
-        public bool IsS3Enabled { get { return GetFlag("S3Enabled", false); } set { SaveFlag("S3Enabled", value); } }
+        public bool IsS3Enabled { get { return GetFlag("S3Enabled", true); } set { SaveFlag("S3Enabled", value); } }
         public bool IsFailedImgDwnldOnlyEnabled { get { return GetFlag("FailedImageDownloadOnly", false); } set { SaveFlag("FailedImageDownloadOnly", value); } }
-        public bool IsDehuTypeDesiccant { get { return GetFlag("DehuDesiccant", false); } set { SaveFlag("DehuDesiccant", value); } }
 
         /// <summary>
         /// The links of the floor planner to the other steps, each shown unless switched off.

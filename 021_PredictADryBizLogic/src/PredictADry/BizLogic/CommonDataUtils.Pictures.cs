@@ -24,30 +24,6 @@ namespace PredictADry.BizLogic
         public object HomeDisplay { get; set; }
 
         /// <summary>
-        /// True when pictures are uploaded to and downloaded from the cloud store (the service lists their addresses).
-        /// </summary>
-        public bool IsS3Enabled
-        {
-            get { return GetFlag("S3Enabled", true); }
-        }
-
-        /// <summary>
-        /// True when a download fetches only the pictures whose files are missing here.
-        /// </summary>
-        public bool IsFailedImgDwnldOnlyEnabled
-        {
-            get { return GetFlag("FailedImgDwnldOnly", false); }
-        }
-
-        /// <summary>
-        /// How many pictures a download fetches at once.
-        /// </summary>
-        public int ImgDwnldBatchSize
-        {
-            get { return GetNumber("ImgDwnldBatchSize", 10); }
-        }
-
-        /// <summary>
         /// The largest file (in MB) that may be added as a picture or video.
         /// </summary>
         public int MaxVideoSizeLimit
@@ -69,15 +45,6 @@ namespace PredictADry.BizLogic
         {
             int value;
             return int.TryParse(GetConfigValue(key, CON_OPTION_TYPE, defaultValue.ToString(), Bridge.DBFactory), out value) ? value : defaultValue;
-        }
-
-        /// <summary>
-        /// Stores whether the selected loss has changes that the server does not have.
-        /// </summary>
-        public void ResetLossDirtyStatus(bool dirty)
-        {
-            if (CurrentlySelectedLoss != null)
-                ResetLossDirtyStatus(CurrentlySelectedLoss, dirty);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ namespace PredictADry.BizLogic
     public partial class DownLoadDataUtil
     {
         #region Moisture mapping
-        private const string CON_MOISTURE_CONTENT = "GETMOISTURECONTENT";
 
         /// <summary>
         /// Downloads the materials of the franchise (with the EMC each is dried to); they replace the stored ones.
