@@ -66,7 +66,7 @@ namespace PADViewModel
     /// <summary>
     /// A room of the loss.
     /// </summary>
-    public class AreaItem
+    public partial class AreaItem
     {
         public string AreaId { get; set; }
         public string AreaName { get; set; }

@@ -12,7 +12,6 @@ using PAD.Loss;
 using PAD.DataAccessors;
 using PredictADry.BizLogic;
 using WPFWindow;
-using ZenveTo.Common.DataUtil.QueryBuilder;
 using ZenveTo.Common.Utils;
 using ZenveTo.BaseClasses;
 using PADViewModel;
@@ -439,9 +438,9 @@ namespace PAD.Wizards
                             {
                                 if (Model.CurrentLgrType == null)
                                 {
-                                    DehuItem item = new DehuItem((CommonQueryBuilder)DataAccessors.PADDataManager.DataUtil.DBFactory);
+                                    PADViewModel.DehuItem item = new PADViewModel.DehuItem(DataAccessors.PADDataManager.DataUtil.DBFactory);
                                     PredictADry.BizLogic.LGRHumidities list = new PredictADry.BizLogic.LGRHumidities(
-                                        this.Loss.FranId, this.Loss.PrimaryAccount, (CommonQueryBuilder)DataAccessors.PADDataManager.DataUtil.DBFactory);
+                                        this.Loss.FranId, this.Loss.PrimaryAccount, DataAccessors.PADDataManager.DataUtil.DBFactory);
                                     foreach (LGRHumidity dh in list)
                                     {
                                         if (dh.DehumidifierName.ToUpper().Equals(equip.CurrentAirmoverType.ToUpper()))
