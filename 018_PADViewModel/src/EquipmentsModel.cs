@@ -195,7 +195,7 @@ namespace PADViewModel
 
         public PictureModel PicModel
         {
-            get { return _picModel ?? (_picModel = new PictureModel(CurrentLoss, PADDataManager)); }
+            get { return _picModel ?? (_picModel = new PictureModel(CurrentLoss, PADDataManager, AppDomain.CurrentDomain.BaseDirectory)); }
         }
         #endregion
 

@@ -16,7 +16,7 @@ namespace PADViewModel
     /// The quick links of a loss: a reading for a psychrometric log of its drying chambers, and readings for the
     /// moisture points of its rooms, taken without opening the floor plan.
     /// </summary>
-    public class QuickLinksModel : ViewModelBase
+    public partial class QuickLinksModel : ViewModelBase
     {
         #region Fields
         private List<PsychrometricDataItem> _psychrometricLogItem;
