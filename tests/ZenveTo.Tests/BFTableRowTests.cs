@@ -74,7 +74,7 @@ namespace ZenveTo.Tests
             loaded.Value = "http://127.0.0.1/b";
             loaded.Save();
             Assert.Equal("http://127.0.0.1/b", new Config("anna", "SU", _factory).Value);
-            Assert.Equal(1L, System.Convert.ToInt64(_factory.ExecuteScalar("SELECT COUNT(*) FROM UserConfigurations")));
+            Assert.Equal(1L, System.Convert.ToInt64(_factory.ExecuteScalar("SELECT COUNT(*) FROM UserConfigurations WHERE [TYPE] <> 'APPID'")));
 
             loaded.Remove();
             Assert.False(new Config("anna", "SU", _factory).IsExists);
@@ -99,7 +99,7 @@ namespace ZenveTo.Tests
 
             configs.RemoveAll();
             Assert.Equal(0, configs.Count);
-            Assert.Equal(1L, System.Convert.ToInt64(_factory.ExecuteScalar("SELECT COUNT(*) FROM UserConfigurations")));
+            Assert.Equal(1L, System.Convert.ToInt64(_factory.ExecuteScalar("SELECT COUNT(*) FROM UserConfigurations WHERE [TYPE] <> 'APPID'")));
         }
     }
 }
