@@ -87,6 +87,15 @@ namespace MasterService
                     Select("item", row => Text(row, "VENDOR_CODE") == r.Body.Trim())) },
                 { "GETACTIONITEMS", ActionItems },
                 { "UPACTIONITEMS", Record },
+                { "GETFRANINFO", r => Download(r, "franchise", "FRANID", null) },
+                { "GETINSCOMP", r => Download(r, "inscomp", "FRANID", null) },
+                { "GETMOISTURECONTENT", r => Download(r, "moisturecontent", "FRANID", null) },
+                { "GETMETERS", r => Download(r, "meter", "FRANID", null) },
+                { "GETEQUIPMENTS", r => Download(r, "equipment", "FRANID", null) },
+                { "GETNOTEMACRO", r => Download(r, "notemacro", "FRANID", null) },
+                { "GETFORMS", r => Download(r, "form", "FRANID", null) },
+                { "GETMASTERLISTS", r => Download(r, "workflow", "FRANID", null) },
+                { "UPLOADLOG", Record },
             };
             _dataFile = dataFile;
             _data.ReadXml(dataFile, XmlReadMode.ReadSchema);

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Windows;
 using ZenveTo.DataLayer;
 
 namespace PredictADry.BizLogic
@@ -15,7 +14,7 @@ namespace PredictADry.BizLogic
         /// <summary>
         /// The home window, which the screens reach.
         /// </summary>
-        public static Window ParentWindow { get; set; }
+        public static object ParentWindow { get; set; }
 
         /// <summary>
         /// True while a module is being opened from the home window's menu.
