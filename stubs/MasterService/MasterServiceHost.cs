@@ -90,7 +90,6 @@ namespace MasterService
                 { "GETMOISTURECONTENT", r => Reply(true, string.Empty, Select("moisturecontent", row => Text(row, "FRANID") == r.Body.Trim())) },
                 { "GETFRANINFO", r => Download(r, "franchise", "FRANID", null) },
                 { "GETINSCOMP", r => Download(r, "inscomp", "FRANID", null) },
-                { "GETMOISTURECONTENT", r => Download(r, "moisturecontent", "FRANID", null) },
                 { "GETMETERS", r => Download(r, "meter", "FRANID", null) },
                 { "GETEQUIPMENTS", r => Download(r, "equipment", "FRANID", null) },
                 { "GETNOTEMACRO", r => Download(r, "notemacro", "FRANID", null) },
