@@ -1202,7 +1202,6 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
-GO
 -- Floor plan (issue 17): the text notes on the sketch pad of a level, with their place on it.
 CREATE TABLE [dbo].[ANNOTATION](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
