@@ -9,5 +9,14 @@ namespace PAD
         {
             txtDescription.Focus();
         }
+
+        /// <summary>
+        /// The hint shown over the box (its tooltip); none when empty.
+        /// </summary>
+        public string Message
+        {
+            get { return txtDescription.ToolTip as string; }
+            set { txtDescription.ToolTip = string.IsNullOrEmpty(value) ? null : value; }
+        }
     }
 }

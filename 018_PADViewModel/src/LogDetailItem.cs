@@ -24,6 +24,8 @@ namespace PADViewModel
 
         public string ParentLogId { get; set; }
 
+        public LogTripItem ParentTripItem { get; set; }
+
         public string DetailId
         {
             get { return LogDetail == null ? string.Empty : LogDetail.LogDetailId; }

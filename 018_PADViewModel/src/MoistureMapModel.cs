@@ -36,6 +36,7 @@ namespace PADViewModel
         private double _emc;
         private double _goalEmc;
         private double _readingValue;
+        private List<MoistureAreaItem> _loadedAreasWithAll;
         #endregion
 
         public MoistureMapModel(Loss loss, DataManager manager, Dispatcher uiDispatcher, ResourceDictionary resources,
@@ -128,9 +129,32 @@ namespace PADViewModel
             get { return currentPoint; }
         }
 
+        /// <summary>Whether a point is selected; set false, no point is.</summary>
         public bool IsPointSelected
         {
             get { return currentPoint != null; }
+            set
+            {
+                if (!value)
+                    currentPoint = null;
+                OnPropertyChanged("CurrentPoint");
+            }
+        }
+
+        /// <summary>The rooms of the loss, after an entry "All" that stands for every room.</summary>
+        public List<MoistureAreaItem> LoadedAreasWithAll
+        {
+            get
+            {
+                if (_loadedAreasWithAll == null)
+                {
+                    _loadedAreasWithAll = new List<MoistureAreaItem> { new MoistureAreaItem(new Area { AreaName = "All" }, CurrentLoss.GlobalId, UIDispatcher, PADDataManager) };
+                    foreach (Level level in PADDataManager.LossExplorer.LevelUtils.GetLevels(CurrentLoss.GlobalId))
+                        foreach (Area area in PADDataManager.LossExplorer.AreaUtils.GetAreas(level.Id))
+                            _loadedAreasWithAll.Add(new MoistureAreaItem(area, CurrentLoss.GlobalId, UIDispatcher, PADDataManager));
+                }
+                return _loadedAreasWithAll;
+            }
         }
 
         /// <summary>Whether a point has just been placed and waits for its material and reading.</summary>
@@ -381,6 +405,20 @@ namespace PADViewModel
         public void SetEMCValueForMaterialInLoss(string lossId, long materialId, double emc)
         {
             PADDataManager.MoistureMappingUtil.SetEMCValueForMaterialInLoss(lossId, materialId, emc);
+        }
+
+        /// <summary>As above; with <paramref name="isCascade"/> the loss's readings take the new goal too.</summary>
+        public void SetEMCValueForMaterialInLoss(string lossId, long materialId, double emc, bool isCascade)
+        {
+            SetEMCValueForMaterialInLoss(lossId, materialId, emc);
+            if (isCascade)
+                PADDataManager.MoistureMappingUtil.SetMoistureEMCCascade(lossId, false);
+        }
+
+        /// <summary>Removes the points of the room shown that were placed and never given a material or a reading.</summary>
+        public void RemoveOrphanPoints()
+        {
+            MoistureMappingUtil.RemoveOrphanPoints(CurrentLoss.FranId, CurrentLoss.InsuranceCompany);
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ namespace PADViewModel
         public MoistureMeter Meter { get; set; }
         public string ParentId { get { return MoistureReading == null ? string.Empty : MoistureReading.ParentId; } }
         public string UniqueId { get; set; }
+        public string ContentID { get; set; }
         public string NewItemString { get; set; }
         public string Timestamp { get; set; }
         /// <summary>The time of the reading (Timestamp is its text).</summary>

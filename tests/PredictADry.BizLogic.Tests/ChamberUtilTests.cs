@@ -38,7 +38,7 @@ namespace PredictADry.BizLogic.Tests
         private ILogDetail Read(ILog log, double temperature, double relativeHumidity, DateTime time, long trip = 0)
         {
             ILogDetail detail = _chambers.GetNewLogDetail(log);
-            ((LogDetail)detail).TripId = trip;
+            detail.TripId = trip;
             detail.Temparature = temperature;
             detail.RelativeHumidity = relativeHumidity;
             detail.TimeStamp = time.ToString();

@@ -80,6 +80,21 @@ namespace ZenveTo.BaseClasses
             get { return !IsExists; }
         }
 
+        /// <summary>
+        /// True while the row has changes that are not saved.
+        /// </summary>
+        public bool Dirty
+        {
+            get { return Row.RowState != DataRowState.Unchanged; }
+            set
+            {
+                if (!value)
+                    Row.AcceptChanges();
+                else if (Row.RowState == DataRowState.Unchanged)
+                    Row.SetModified();
+            }
+        }
+
         public bool MaintainTransactionLog { get; set; }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace PAD.Loss
             if (resourceDictionary != null) Resources.MergedDictionaries.Add(resourceDictionary);
         }
 
-        PADViewModel.QuickLinksModel Model { get; set; }
+        PADViewModel.QEModel Model { get; set; }
 
         // readonly property to avoid casting exception
         public System.Drawing.Color FloorBackground
@@ -76,7 +76,7 @@ namespace PAD.Loss
 
             try
             {
-                PADViewModel.QuickLinksModel quickLinksModel = new QuickLinksModel(Loss, PAD.DataAccessors.PADDataManager.DataUtil, FloorBackground, FloorNCeilingColor, WallColor, PAD.DataAccessors.PADDataManager.GetDefaultDateTime);
+                PADViewModel.QEModel quickLinksModel = new QEModel(Loss, PAD.DataAccessors.PADDataManager.DataUtil, FloorBackground, FloorNCeilingColor, WallColor, PAD.DataAccessors.PADDataManager.GetDefaultDateTime);
                 quickLinksModel.UIDispatcher = base.Dispatcher;
                 quickLinksModel.MessageInvoker = OnInvokeMessage;
                 ((PropertyBase)quickLinksModel).PropertyChanged += omodel_PropertyChanged;
@@ -98,7 +98,7 @@ namespace PAD.Loss
             // Check for property name
             if (e.PropertyName.Equals("WaitCursor"))
             {
-                QuickLinksModel model = sender as QuickLinksModel;
+                QEModel model = sender as QEModel;
                 wndHome parentWindow = PAD.DataAccessors.Utils.TryFindParent<wndHome>(this);
                 if (model.WaitCursor)
                 {

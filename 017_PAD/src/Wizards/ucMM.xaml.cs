@@ -15,6 +15,7 @@ using PredictADry.AssetTracking.BizLogic;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
 using PADViewModel;
+using PADViewModel.Pictures;
 using ZenveTo.FloorPlanner.DataUtil;
 using WPFWindow;
 using Microsoft.Windows.Controls;

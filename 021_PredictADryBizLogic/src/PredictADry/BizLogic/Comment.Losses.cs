@@ -17,6 +17,11 @@ namespace PredictADry.BizLogic
             Load("PARENT_TYPE", parentId, parentType);
         }
 
+        /// <summary>
+        /// The note of a trip (DRY_TRIP), by its number.
+        /// </summary>
+        public Comment(long parentId, string parentType, GenericDataFactory dbFactory) : this(parentId.ToString(), parentType, dbFactory) { }
+
         public string CommentText
         {
             get { return Row.COMMENT_TX; }

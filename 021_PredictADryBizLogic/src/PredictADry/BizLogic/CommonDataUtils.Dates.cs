@@ -47,6 +47,11 @@ namespace PredictADry.BizLogic
         /// <summary>
         /// Adds the note of a parent (a trip, a date rule ...) of the loss, or replaces the one it has, and returns it.
         /// </summary>
+        public Comment AddComment(long parentId, string parentType, string lossId, string text)
+        {
+            return AddComment(parentId.ToString(), parentType, lossId, text);
+        }
+
         public Comment AddComment(string parentId, string parentType, string lossId, string text)
         {
             Comment comment = new Comment(parentId, parentType, Bridge.DBFactory);

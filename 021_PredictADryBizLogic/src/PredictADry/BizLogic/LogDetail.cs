@@ -33,6 +33,8 @@ namespace PredictADry.BizLogic
 
         string TimeStamp { get; set; }
 
+        long TripId { get; set; }
+
         bool IsExists { get; set; }
 
         DateTime GetTimeStamp();
@@ -43,7 +45,19 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// A reading of a chamber, inside, HVAC or dehumidifier log (table DRY_LOG_DETAIL), by its global id.
     /// </summary>
-    public class LogDetail : BFTableRow<LogDetailRow, LogDetailDataTable>, ILogDetail
+    public class LogDetail : LogDetail<LogDetailRow, LogDetailDataTable>
+    {
+        public LogDetail() { }
+
+        public LogDetail(string logDetailId, GenericDataFactory dbFactory) : base(logDetailId, dbFactory) { }
+    }
+
+    /// <summary>
+    /// A reading of a psychrometric log in the typed table of its kind (inside or outside readings).
+    /// </summary>
+    public class LogDetail<TRow, TTable> : BFTableRow<TRow, TTable>, ILogDetail
+        where TRow : LogDetailRow
+        where TTable : LogDetailDataTable, new()
     {
         public override void initialize()
         {
@@ -68,6 +82,12 @@ namespace PredictADry.BizLogic
                 Row.ACTIVE = true;
                 Row.TIMESTAMP = DateTime.Now;
             }
+        }
+
+        public bool DIRTY
+        {
+            get { return Dirty; }
+            set { Dirty = value; }
         }
 
         public string LogDetailId
@@ -162,14 +182,8 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// A reading of an outside or unaffected log: the same columns, kept in table DRY_OUTSIDE_LOG_DETAIL.
     /// </summary>
-    public class OutsideLogDetail : LogDetail
+    public class OutsideLogDetail : LogDetail<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>
     {
-        public override void initialize()
-        {
-            base.initialize();
-            TableName = "DRY_OUTSIDE_LOG_DETAIL";
-        }
-
         public OutsideLogDetail() { }
 
         public OutsideLogDetail(string logDetailId, GenericDataFactory dbFactory) : base(logDetailId, dbFactory) { }
@@ -181,6 +195,23 @@ namespace PredictADry.BizLogic
     public class LogDetails : BFTableRows<LogDetail, LogDetailDataTable, LogDetailRow>
     {
         public LogDetails() { }
+
+        /// <summary>
+        /// The active readings of a trip of a loss.
+        /// </summary>
+        public LogDetails(GenericDataFactory dbFactory, string lossId, string tripId) : base(dbFactory)
+        {
+            FillTable(TripCommand(dbFactory, "DRY_LOG_DETAIL", lossId, tripId));
+        }
+
+        internal static IDbCommand TripCommand(GenericDataFactory dbFactory, string table, string lossId, string tripId)
+        {
+            IDbCommand command = dbFactory.GetCommand("SELECT D.* FROM " + table + " D INNER JOIN DRY_LOG L ON L.GUID_TX = D.PARENT_ID_TX " +
+                "WHERE L.LOSS_GUID_TX = @LossId AND D.TRIPID = @TripId AND IsNull(D.ACTIVE, 1) = 1 ORDER BY D.TIMESTAMP DESC");
+            dbFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
+            dbFactory.AddParameter(command, "@TripId", DbType.String, tripId ?? string.Empty);
+            return command;
+        }
 
         public LogDetails(string logId, GenericDataFactory dbFactory) : base(dbFactory)
         {
@@ -214,9 +245,14 @@ namespace PredictADry.BizLogic
     /// <summary>
     /// The active readings of an outside or unaffected log, the latest first.
     /// </summary>
-    public class OutsideLogDetails : BFTableRows<OutsideLogDetail, LogDetailDataTable, LogDetailRow>
+    public class OutsideLogDetails : BFTableRows<OutsideLogDetail, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow>
     {
         public OutsideLogDetails() { }
+
+        public OutsideLogDetails(GenericDataFactory dbFactory, string lossId, string tripId) : base(dbFactory)
+        {
+            FillTable(LogDetails.TripCommand(dbFactory, "DRY_OUTSIDE_LOG_DETAIL", lossId, tripId));
+        }
 
         public OutsideLogDetails(string logId, GenericDataFactory dbFactory) : base(dbFactory)
         {

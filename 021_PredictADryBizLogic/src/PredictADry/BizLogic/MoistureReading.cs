@@ -134,20 +134,6 @@ namespace PredictADry.BizLogic
             set { Row.ACTIVE = value; }
         }
 
-        /// <summary>
-        /// True while the reading has changes that are not saved.
-        /// </summary>
-        public bool Dirty
-        {
-            get { return Row.RowState != DataRowState.Unchanged; }
-            set
-            {
-                if (!value)
-                    Row.AcceptChanges();
-                else if (Row.RowState == DataRowState.Unchanged)
-                    Row.SetModified();
-            }
-        }
         #endregion
 
         /// <summary>

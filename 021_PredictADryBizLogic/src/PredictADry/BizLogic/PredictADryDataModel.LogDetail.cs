@@ -43,6 +43,32 @@ namespace PredictADry.BizLogic
             public long DEHU_ID_NB { get { return (long)this["DEHU_ID_NB"]; } set { this["DEHU_ID_NB"] = value; } }
             public double DEHU_READING { get { return (double)this["DEHU_READING"]; } set { this["DEHU_READING"] = value; } }
         }
+
+        /// <summary>
+        /// The readings of the outside and unaffected logs: the columns of DRY_LOG_DETAIL.
+        /// </summary>
+        public class DRY_OUTSIDE_LOG_DETAILDataTable : DRY_LOG_DETAILDataTable
+        {
+            public DRY_OUTSIDE_LOG_DETAILDataTable()
+            {
+                TableName = "DRY_OUTSIDE_LOG_DETAIL";
+            }
+
+            protected override Type GetRowType()
+            {
+                return typeof(DRY_OUTSIDE_LOG_DETAILRow);
+            }
+
+            protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
+            {
+                return new DRY_OUTSIDE_LOG_DETAILRow(builder);
+            }
+        }
+
+        public class DRY_OUTSIDE_LOG_DETAILRow : DRY_LOG_DETAILRow
+        {
+            internal DRY_OUTSIDE_LOG_DETAILRow(DataRowBuilder builder) : base(builder) { }
+        }
         #endregion
     }
 }

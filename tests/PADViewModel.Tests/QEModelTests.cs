@@ -1,0 +1,69 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using PredictADry.BizLogic;
+using PredictADry.GlobalShare;
+using Xunit;
+using ZenveTo.DataLayer;
+using ZenveTo.Tests.Shared;
+
+namespace PADViewModel.Tests
+{
+    /// <summary>
+    /// The quick entry on a fresh stand-in database: a trip added, a moisture reading and a log reading entered in it,
+    /// saved and read back by trip.
+    /// </summary>
+    public class QEModelTests
+    {
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+
+        [Fact]
+        public void ReadingsEnteredInANewTripAreSavedInItAndReadBack()
+        {
+            DataManager data = new DataManager(_db);
+            UserData.Username = "jdoe";
+            foreach (string sql in new[] {
+                "INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')",
+                "INSERT INTO DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) VALUES ('L-1-L', 'L-1', 1)",
+                "INSERT INTO DRY_AREA (GUID_TX, PARENT_ID_TX, AREA_NM, ACTIVE) VALUES ('A1', 'L-1-L', 'Kitchen', 1)",
+                "INSERT INTO FloorObject (UniqueId, ParentId, [Type], Active) VALUES ('A1-W', 'A1', 'MoistureArea', 1)",
+                "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, Point_Tx, ContentName, PEMC, Active) VALUES ('p1', 'A1-W', '1', 'Drywall', 12, 1)",
+                "INSERT INTO DRY_CHAMBER (GUID_TX, PARENT_ID_TX, CHAMBER_NM, ACTIVE) VALUES ('C1', 'L-1', 'Chamber 1', 1)",
+                "INSERT INTO DRY_LOG (GUID_TX, LOSS_GUID_TX, CHAMBER_GUID_TX, LOG_TYPE, LOG_NM, ACTIVE) VALUES ('G1', 'L-1', 'C1', 'C', 'Chamber', 1)" })
+                _db.ExecuteNonQuery(sql);
+            QEModel model = new QEModel(new Loss("L-1", _db), data, Color.White, Color.Silver, Color.LightBlue, lossId => DateTime.Now);
+
+            DateTime time = new DateTime(2026, 12, 2, 9, 30, 0);
+            TripTable trip = model.AddTrip(time);
+            Assert.True(trip.Id > 0);
+            Assert.False(model.CheckTripTimeValidityForNewTrip(time));
+            model.CurrentMMTrip = model.AllTripList.Single();
+            Assert.True(model.CheckIfTripIsEmpty());
+
+            model.DisplayAllMMPRData();
+            MoistureReadingItem reading = model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single();
+            Assert.True(reading.IsNewEntry);
+            reading.ReadingValue = "25";
+            reading.IsChecked = true;
+            Assert.True(model.SaveAllMMReadingData());
+
+            model.DisplayAllLogPRData();
+            LogDetailItem log = model.AllLogPReadingDetails.Single().LogTripList.Single().LogList.Single();
+            log.Temparature = "70";
+            log.RelativeHumidity = "50";
+            Assert.True(model.SaveAllLogReadingData());
+
+            MoistureReading saved = new MoistureReadings(_db, "L-1", trip.Id.ToString()).Single();
+            Assert.Equal(25, saved.Reading);
+            Assert.Equal(time, DateTime.Parse(saved.TimeStamp));
+            LogDetail savedLog = new LogDetails(_db, "L-1", trip.Id.ToString()).Single();
+            Assert.Equal(ChamberUtil.RHtoGR(70, 50), savedLog.GrainsPerPound, 3);
+            Assert.False(model.CheckIfTripIsEmpty());
+
+            model.DisplayAllMMPRData();
+            Assert.Equal("25", model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single().ReadingValue);
+            model.DisplayAllLogPRData();
+            Assert.Equal("70", model.AllLogPReadingDetails.Single().LogTripList.Single().LogList.Single().Temparature);
+        }
+    }
+}
