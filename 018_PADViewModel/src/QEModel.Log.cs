@@ -15,6 +15,7 @@ namespace PADViewModel
         #region Fields
         private bool _isLogDirty;
         private TripDataItem _logSourceTrip;
+        private List<LogDetailItem> _movedItemList;
         #endregion
 
         #region Properties
@@ -37,7 +38,10 @@ namespace PADViewModel
         /// <summary>
         /// The readings to copy or move to another trip.
         /// </summary>
-        public List<LogDetailItem> MovedItemList { get; } = new List<LogDetailItem>();
+        public List<LogDetailItem> MovedItemList
+        {
+            get { return _movedItemList ?? (_movedItemList = new List<LogDetailItem>()); }
+        }
 
         public bool IsUnsavedLogRecordPresent
         {

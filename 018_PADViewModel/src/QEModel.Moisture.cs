@@ -190,7 +190,7 @@ namespace PADViewModel
                             MaterialUnit = point.MaterialUnit,
                             HeightValue = point.Height.ToString(),
                             HeightText = point.HeightText,
-                            WallName = point.MoistureArea.Name ?? string.Empty,
+                            WallName = WallName(point),
                             EMC = point.PEMC,
                             GOALEMC = point.PEMC
                         }
@@ -203,6 +203,17 @@ namespace PADViewModel
             }
             AllMMPoints = points;
             OnPropertyChanged("AllMMPoints");
+        }
+
+        /// <summary>
+        /// The name of the point's wall; when it has none, Floor, Ceiling or Wall n by its place.
+        /// </summary>
+        private static string WallName(MoistureMappingPoint point)
+        {
+            string name = point.MoistureArea.Row.GetDataRowColumnValue("Name", string.Empty);
+            int index;
+            int.TryParse(point.ParentType, out index);
+            return !string.IsNullOrEmpty(name) ? name : index == 0 ? "Floor" : index < 0 ? "Ceiling" : "Wall" + index;
         }
 
         /// <summary>

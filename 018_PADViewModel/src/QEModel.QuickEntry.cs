@@ -18,7 +18,7 @@ namespace PADViewModel
         private TripDataItem _currentTrip;
         private bool _isLogReading = true;
         private string _selectedDateTime;
-        private ObservableCollection<LogDetailItem> _allLogDetails = new ObservableCollection<LogDetailItem>();
+        private ObservableCollection<LogDetailItem> _allLogDetails;
         private ObservableCollection<MMDetailItem> _allMMDetails = new ObservableCollection<MMDetailItem>();
         private MoistureMappingManager _moistureMappingUtil;
         #endregion
@@ -68,7 +68,7 @@ namespace PADViewModel
 
         public ObservableCollection<LogDetailItem> AllLogDetails
         {
-            get { return _allLogDetails; }
+            get { return _allLogDetails ?? (_allLogDetails = new ObservableCollection<LogDetailItem>()); }
         }
 
         public ICollectionView AllLogDetailsView

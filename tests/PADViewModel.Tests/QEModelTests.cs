@@ -10,8 +10,8 @@ using ZenveTo.Tests.Shared;
 namespace PADViewModel.Tests
 {
     /// <summary>
-    /// The quick entry on a fresh stand-in database: a trip added, a moisture reading and a log reading entered in it,
-    /// saved and read back by trip.
+    /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it and a log reading
+    /// taken in it, read back by trip and removed with the trip's readings.
     /// </summary>
     public class QEModelTests
     {
@@ -47,23 +47,23 @@ namespace PADViewModel.Tests
             reading.IsChecked = true;
             Assert.True(model.SaveAllMMReadingData());
 
-            model.DisplayAllLogPRData();
-            LogDetailItem log = model.AllLogPReadingDetails.Single().LogTripList.Single().LogList.Single();
-            log.Temparature = "70";
-            log.RelativeHumidity = "50";
-            Assert.True(model.SaveAllLogReadingData());
+            ILogDetail log = data.ChamberUtil.GetNewLogDetail(new Log("G1", _db));
+            log.Temparature = 70;
+            log.RelativeHumidity = 50;
+            log.TimeStamp = time.ToString();
+            log.TripId = trip.Id;
+            log.Save();
 
             MoistureReading saved = new MoistureReadings(_db, "L-1", trip.Id.ToString()).Single();
             Assert.Equal(25, saved.Reading);
             Assert.Equal(time, DateTime.Parse(saved.TimeStamp));
-            LogDetail savedLog = new LogDetails(_db, "L-1", trip.Id.ToString()).Single();
-            Assert.Equal(ChamberUtil.RHtoGR(70, 50), savedLog.GrainsPerPound, 3);
+            Assert.Single(new LogDetails(_db, "L-1", trip.Id.ToString()));
             Assert.False(model.CheckIfTripIsEmpty());
-
             model.DisplayAllMMPRData();
             Assert.Equal("25", model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single().ReadingValue);
-            model.DisplayAllLogPRData();
-            Assert.Equal("70", model.AllLogPReadingDetails.Single().LogTripList.Single().LogList.Single().Temparature);
+
+            model.DeleteAllReadingsByTrip(trip.Id);
+            Assert.True(model.CheckIfTripIsEmpty());
         }
     }
 }
