@@ -103,7 +103,7 @@ namespace PADViewModel
 
         public bool IsUnsavedRecordPresent
         {
-            get { return MMReadings().Any(r => r.IsChecked); }
+            get { return MMReadings().Any(IsChanged); }
         }
         #endregion
 
@@ -294,7 +294,7 @@ namespace PADViewModel
         /// </summary>
         public void SaveMMReadingData(ObservableCollection<MoistureReadingItem> readings)
         {
-            foreach (MoistureReadingItem item in readings.Where(r => r.IsChecked).ToList())
+            foreach (MoistureReadingItem item in readings.Where(IsChanged).ToList())
                 SaveMMReading(item);
             RefreshReadings();
         }
@@ -305,9 +305,19 @@ namespace PADViewModel
         public bool SaveAllMMReadingData()
         {
             bool isSaved = true;
-            foreach (MoistureReadingItem item in MMReadings().Where(r => r.IsChecked).ToList())
+            foreach (MoistureReadingItem item in MMReadings().Where(IsChanged).ToList())
                 isSaved &= SaveMMReading(item);
             return isSaved;
+        }
+
+        /// <summary>
+        /// True when the reading was marked changed, or its value or EMC differ from the stored ones, or it was removed.
+        /// </summary>
+        private static bool IsChanged(MoistureReadingItem item)
+        {
+            MoistureReading reading = item.MoistureReading;
+            return item.IsChecked || (!item.Active && !item.IsNewEntry)
+                || item.ReadingValue != (item.IsNewEntry ? string.Empty : reading.Reading.ToString()) || item.EMC != reading.EMC.ToString();
         }
 
         private bool SaveMMReading(MoistureReadingItem item)

@@ -123,7 +123,7 @@ namespace PADViewModel
                 return;
             TripDataItem page = Trips.FirstOrDefault(t => t.Id == CurrentTrip.Id);
             _pageNo = Trips.IndexOf(page) / CON_TRIPS_PER_PAGE + 1;
-            AllTripList = null;
+            _allTripList = null;
             DisplayAllLogPRData();
             foreach (LogDetailItem item in LogReadings().Where(r => r.ParentTripItem.Id == CurrentTrip.Id))
                 AddLogDetail(item);
@@ -142,6 +142,7 @@ namespace PADViewModel
             item.DatePart = time.ToString("MM/dd/yyyy");
             item.TimePart = time.ToString("hh:mm tt");
             item.IsDirty = false;
+            item.PropertyChanged += (sender, e) => { if (e.PropertyName == "Temparature" || e.PropertyName == "RelativeHumidity") item.IsChecked = true; };
             AllLogDetails.Add(item);
         }
 
@@ -195,7 +196,9 @@ namespace PADViewModel
         /// </summary>
         public void UpdateMMDateTime(string time, string tripDay)
         {
-            CurrentTrip = Trips.FirstOrDefault(t => t.Id == CurrentTrip.Id);
+            _currentTrip = Trips.FirstOrDefault(t => t.Id == CurrentTrip.Id);
+            OnPropertyChanged("CurrentTrip");
+            LoadTripDetails();
         }
 
         /// <summary>

@@ -125,12 +125,18 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// The trips of the page shown.
+        /// The trips of the page shown; set to null, the trips are read again.
         /// </summary>
         public List<TripDataItem> AllTripList
         {
             get { return _allTripList ?? (_allTripList = Trips.Skip((PageNo - 1) * CON_TRIPS_PER_PAGE).Take(CON_TRIPS_PER_PAGE).ToList()); }
-            set { _allTripList = value; OnPropertyChanged("AllTripList"); }
+            set
+            {
+                _allTripList = value;
+                if (value == null)
+                    _trips = null;
+                OnPropertyChanged("AllTripList");
+            }
         }
         #endregion
 
@@ -161,7 +167,6 @@ namespace PADViewModel
         /// </summary>
         public void ResetTrips()
         {
-            _trips = null;
             AllTripList = null;
             OnPropertyChanged("TotalTrips");
         }

@@ -44,7 +44,6 @@ namespace PADViewModel.Tests
             MoistureReadingItem reading = model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single();
             Assert.True(reading.IsNewEntry);
             reading.ReadingValue = "25";
-            reading.IsChecked = true;
             Assert.True(model.SaveAllMMReadingData());
 
             ILogDetail log = data.ChamberUtil.GetNewLogDetail(new Log("G1", _db));
