@@ -107,7 +107,7 @@ namespace PADViewModel
                 ParentLogId = log.LogId,
                 ParentTripItem = trip,
                 SlNo = slNo,
-                Temparature = isNew ? string.Empty : detail.Temparature.ToString(),
+                Temparature = isNew ? string.Empty : PADDataManager.CommonDataUtils.GetConvertedTemp(detail.Temparature, true).ToString(),
                 RelativeHumidity = isNew ? string.Empty : detail.RelativeHumidity.ToString(),
                 GrainsPerPound = isNew ? string.Empty : detail.GrainsPerPound.ToString(),
                 GrainsDepression = isNew ? string.Empty : detail.GrainsDepression.ToString(),
@@ -156,7 +156,7 @@ namespace PADViewModel
             {
                 DateTime timeStamp = Convert.ToDateTime(item.TimeStamp);
                 detail.Active = true;
-                detail.Temparature = temperature;
+                detail.Temparature = PADDataManager.CommonDataUtils.GetConvertedTemp(temperature, false);
                 detail.RelativeHumidity = relativeHumidity;
                 detail.TimeStamp = timeStamp.ToString();
                 detail.TripId = tripId;

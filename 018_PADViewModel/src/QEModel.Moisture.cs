@@ -161,7 +161,7 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// Reads the loss's moisture points again.
+        /// Reads the loss's moisture points again: those of the room chosen on the map model, else all.
         /// </summary>
         public void RefreshPoints()
         {
@@ -170,9 +170,12 @@ namespace PADViewModel
             {
                 DataTable rows = PADDataManager.LossExplorer.GetMoisturePoints(CurrentLoss.GlobalId);
                 Dictionary<string, Area> areas = new Dictionary<string, Area>();
+                string filterAreaId = _mmModel == null || _mmModel.CurrentArea == null ? string.Empty : _mmModel.CurrentArea.AreaId;
                 foreach (DataRow row in rows.Rows)
                 {
                     string areaId = row["AreaId"].ToString();
+                    if (filterAreaId.Length > 0 && filterAreaId != areaId)
+                        continue;
                     if (!areas.ContainsKey(areaId))
                         areas[areaId] = new Area(areaId, PADDataManager.DBFactory);
                     Area area = areas[areaId];

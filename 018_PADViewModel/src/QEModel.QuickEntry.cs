@@ -100,9 +100,24 @@ namespace PADViewModel
 
         public Action<object, MMEventArgs> CurrentMoistureMappingInvoker { get; set; }
 
+        /// <summary>
+        /// The moisture map of the current room; a point chosen on it opens the room's moisture mapping.
+        /// </summary>
         public MoistureMappingManager MoistureMappingUtil
         {
-            get { return _moistureMappingUtil ?? (_moistureMappingUtil = new MoistureMappingManager(PADDataManager, FloorBackground, FloorNCeilingColor, WallColor)); }
+            get
+            {
+                if (_moistureMappingUtil == null)
+                {
+                    _moistureMappingUtil = new MoistureMappingManager(PADDataManager, FloorBackground, FloorNCeilingColor, WallColor);
+                    _moistureMappingUtil.AddReading += (sender, e) =>
+                    {
+                        if (CurrentMoistureMappingInvoker != null)
+                            CurrentMoistureMappingInvoker(this, new MMEventArgs { FloorObject = e.FloorObject });
+                    };
+                }
+                return _moistureMappingUtil;
+            }
         }
         #endregion
 
