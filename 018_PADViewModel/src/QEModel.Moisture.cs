@@ -170,7 +170,7 @@ namespace PADViewModel
             {
                 DataTable rows = PADDataManager.LossExplorer.GetMoisturePoints(CurrentLoss.GlobalId);
                 Dictionary<string, Area> areas = new Dictionary<string, Area>();
-                string filterAreaId = _mmModel == null || _mmModel.CurrentArea == null ? string.Empty : _mmModel.CurrentArea.AreaId;
+                string filterAreaId = _mmModel == null ? string.Empty : MMFilterAreaId();
                 foreach (DataRow row in rows.Rows)
                 {
                     string areaId = row["AreaId"].ToString();
@@ -206,6 +206,11 @@ namespace PADViewModel
             }
             AllMMPoints = points;
             OnPropertyChanged("AllMMPoints");
+        }
+
+        private string MMFilterAreaId()
+        {
+            return MMModel.CurrentArea == null ? string.Empty : MMModel.CurrentArea.AreaId;
         }
 
         /// <summary>
