@@ -31,6 +31,7 @@ namespace PADViewModel
         private ReferenceDataItem _currentReferenceItem;
         private ICollectionView _currentListView;
         private string _searchString = string.Empty;
+        private List<EquipmentUsageItem> _equipUsageAreas;
         #endregion
 
         public LineItemModel(DataManager dataManager, Loss loss, string vendorCode) : base(loss, dataManager)
@@ -273,6 +274,48 @@ namespace PADViewModel
         #endregion
 
         #region Lists
+        /// <summary>
+        /// The equipment that ran in the loss's rooms, with its days; read again once set to null.
+        /// </summary>
+        public List<EquipmentUsageItem> EquipUsageAreas
+        {
+            get
+            {
+                if (_equipUsageAreas == null)
+                    _equipUsageAreas = PADDataManager.LossExplorer.AreaUtils.GetEquipmentUsage(CurrentLoss.GlobalId, DateTime.Now).Rows.Cast<DataRow>()
+                        .Select(row => new EquipmentUsageItem
+                        {
+                            AreaId = row["AreaId"].ToString(),
+                            AreaName = row["AREA_NM"].ToString(),
+                            LevelName = row["LEVEL_NM"].ToString(),
+                            Name = string.IsNullOrEmpty(row["Label"].ToString()) ? row["Name"].ToString() : row["Label"].ToString(),
+                            EquipmentType = row["EquipmentType"].ToString(),
+                            Days = (int)row["Days"]
+                        }).ToList();
+                return _equipUsageAreas;
+            }
+            set { _equipUsageAreas = value; }
+        }
+
+        /// <summary>
+        /// The equipment usage by room.
+        /// </summary>
+        public ICollectionView GetCollectionViewEquipUsageArea()
+        {
+            ICollectionView view = new ListCollectionView(EquipUsageAreas);
+            view.GroupDescriptions.Add(new PropertyGroupDescription("AreaName"));
+            return view;
+        }
+
+        /// <summary>
+        /// The equipment usage by type: the units and their days together.
+        /// </summary>
+        public ICollectionView GetCollectionViewEquipUsageSummary()
+        {
+            return new ListCollectionView(EquipUsageAreas.GroupBy(item => item.EquipmentType)
+                .Select(group => new EquipmentUsageItem { EquipmentType = group.Key, Count = group.Count(), Days = group.Sum(item => item.Days) }).ToList());
+        }
+
         public ICollectionView GetCollectionViewArea()
         {
             return CollectionViewSource.GetDefaultView(Areas);

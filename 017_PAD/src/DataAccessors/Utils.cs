@@ -172,7 +172,7 @@ namespace PAD.DataAccessors
         /// <summary>
         /// The nearest parent of type T of the element, or null.
         /// </summary>
-        public static T TryFindParent<T>(DependencyObject child) where T : DependencyObject
+        public static T TryFindParent<T>(this DependencyObject child) where T : DependencyObject
         {
             DependencyObject parent = child is Visual ? VisualTreeHelper.GetParent(child) : LogicalTreeHelper.GetParent(child);
             if (parent == null && child is FrameworkElement)

@@ -39,6 +39,7 @@ using UserControl = System.Windows.Controls.UserControl;
 using WPFWindow;
 using ListBox = System.Windows.Controls.ListBox;
 using TextBox = System.Windows.Controls.TextBox;
+using ImageSource = System.Windows.Media.ImageSource;
 
 namespace PAD.Loss
 {

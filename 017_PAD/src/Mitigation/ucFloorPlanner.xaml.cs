@@ -27,6 +27,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using WPFWindow;
 using Utils = PAD.DataAccessors.Utils;
+using ImageSource = System.Windows.Media.ImageSource;
+using MoistureMappingManager = ZenveTo.MoistureMapping.Utils.MoistureMappingManager;
 
 namespace PAD.Mitigation
 {
@@ -103,7 +105,7 @@ namespace PAD.Mitigation
         {
             try
             {
-                bool isDirty = CommonDataUtils.CurrentlySelectedLoss.Dirty;
+                bool isDirty = PADDataManager.DataUtil.CommonDataUtils.CurrentlySelectedLoss.Dirty;
 
                 LogExtensions.LogThis("ucFloorPlanner Loaded here");
 
@@ -811,7 +813,7 @@ namespace PAD.Mitigation
         {
             try
             {
-                bool isDirty = CommonDataUtils.CurrentlySelectedLoss.Dirty;
+                bool isDirty = PADDataManager.DataUtil.CommonDataUtils.CurrentlySelectedLoss.Dirty;
 
                 CallSave();
                 OnUpdateWorkflowStatus();
@@ -1940,11 +1942,12 @@ namespace PAD.Mitigation
 
             long numBytes = fileInfo.Length;
 
-            FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read);
+            using (FileStream fStream = new FileStream(sPath, FileMode.Open, FileAccess.Read))
+            {
+                BinaryReader br = new BinaryReader(fStream);
 
-            BinaryReader br = new BinaryReader(fStream);
-
-            data = br.ReadBytes((int)numBytes);
+                data = br.ReadBytes((int)numBytes);
+            }
 
             return data;
         }
@@ -1978,7 +1981,7 @@ namespace PAD.Mitigation
         {
             try
             {
-                bool isDirty = CommonDataUtils.CurrentlySelectedLoss.Dirty;
+                bool isDirty = PADDataManager.DataUtil.CommonDataUtils.CurrentlySelectedLoss.Dirty;
 
                 CreateMoistureAreas();
 

@@ -22,6 +22,7 @@ using PredictADry.BizLogic.Services;
 using PADViewModel;
 using PADViewModel.Estimates;
 using WPFWindow;
+using MoistureMappingManager = ZenveTo.MoistureMapping.Utils.MoistureMappingManager;
 
 namespace PAD.Wizards
 {
@@ -1321,6 +1322,14 @@ namespace PAD.Wizards
         {
             tbtnMode.Content = "Click  for  details";
             SetFloorWetStatus();
+        }
+
+        /// <summary>
+        /// The value as T; T's default for an empty (DBNull or null) value.
+        /// </summary>
+        private static T GetItemData<T>(object value)
+        {
+            return value == null || value == DBNull.Value ? default(T) : (T)Convert.ChangeType(value, typeof(T));
         }
 
         public string GetAreaText(double d)

@@ -1229,6 +1229,13 @@ CREATE TABLE [dbo].[DATE_SLA_RULE](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- Floor plan and equipment (issue 17): the dehumidifier recommendation method that an insurance company's program
+-- prescribes for its losses (SIMPLE_FL 1 simple, 0 detailed).
+CREATE TABLE [dbo].[RECOMMENDATION_SLA](
+	[INSURANCE_NM] [nvarchar](200) NOT NULL PRIMARY KEY,
+	[SIMPLE_FL] [bit] NOT NULL
+)
+GO
 -- Pictures (issue 20, picture wizard): the tags a picture may carry, in their order; a tag's guideline query lists
 -- the ids of the loss's entities (@LossId, @Type, @Code) that should have pictures of that tag.
 CREATE TABLE [dbo].[PICTURE_TAGS](

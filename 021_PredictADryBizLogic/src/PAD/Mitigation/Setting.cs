@@ -19,6 +19,7 @@ namespace PAD.Mitigation
         MoistureModuleModern = MOISTUREMAPMODERN,
         Moisture = 16,
         Moisture_Was_Used = 32,
-        Drying = 64
+        Drying = 64,
+        IAP_HrsEditAccess = 128
     }
 }

@@ -96,6 +96,37 @@ namespace PredictADry.BizLogic
             Bridge.DBFactory.AddParameter(command, "@LevelId", DbType.String, levelId ?? string.Empty);
             return Bridge.DBFactory.ExecuteTable(command);
         }
+
+        /// <summary>
+        /// The equipment that ran in the rooms of the loss (placed and started on a floor plan, pulled out or not):
+        /// AreaId, AREA_NM, LEVEL_NM, Name, EquipmentType, Label, StartedAt, StoppedAt, and Days, the days it ran
+        /// from its start to its stop (to now while it runs), a day begun counting as a whole one.
+        /// </summary>
+        public DataTable GetEquipmentUsage(string lossId, DateTime now)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand(@"SELECT FO.ParentId AS AreaId, A.AREA_NM, L.LEVEL_NM, FO.Name,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'EquipmentType') AS EquipmentType,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'Label') AS Label,
+                S.PropertyValue AS StartedAt,
+                (SELECT PropertyValue FROM FloorObjectProperties P WHERE P.ParentId = FO.UniqueId AND P.PropertyName = 'StoppedAt') AS StoppedAt
+                FROM FloorObject FO INNER JOIN DRY_AREA A ON A.GUID_TX = FO.ParentId INNER JOIN DRY_LEVEL L ON L.GUID_TX = A.PARENT_ID_TX
+                INNER JOIN FloorObjectProperties S ON S.ParentId = FO.UniqueId AND S.PropertyName = 'StartedAt'
+                WHERE FO.[Type] = 'Equipment' AND L.PARENT_ID_TX = @LossId AND ISNULL(A.ACTIVE, 1) = 1
+                ORDER BY L.LEVEL_NM, A.AREA_NM, FO.Name");
+            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId);
+            DataTable usage = Bridge.DBFactory.ExecuteTable(command);
+            usage.Columns.Add("Days", typeof(int));
+            foreach (DataRow row in usage.Rows)
+            {
+                DateTime started, stopped;
+                if (!DateTime.TryParse(Convert.ToString(row["StartedAt"]), out started))
+                    row["Days"] = 0;
+                else
+                    row["Days"] = (int)Math.Ceiling(((DateTime.TryParse(Convert.ToString(row["StoppedAt"]), out stopped) ? stopped : now) - started).TotalDays);
+            }
+            return usage;
+        }
+
         /// <summary>
         /// Stores a property of a floor-plan object (FloorObjectProperties), as the planner stores it.
         /// </summary>

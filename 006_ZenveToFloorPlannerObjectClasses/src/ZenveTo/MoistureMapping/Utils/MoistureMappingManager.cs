@@ -139,6 +139,51 @@ namespace ZenveTo.MoistureMapping.Utils
             }
         }
 
+        /// <summary>
+        /// Gives each inside (partition) wall of the stored room <paramref name="roomId"/> the moisture areas it lacks
+        /// (a strip on each of its walls, which carry the wall's moisture points) and lists them by wall id in
+        /// InsideWallAreasList.
+        /// </summary>
+        public void CreateInsideWallMoistureAreas(string roomId, float zoomFactor, GenericDataFactory dbFactory)
+        {
+            try
+            {
+                DBFactory = dbFactory;
+                FloorPlannerDataUtil dataUtil = new FloorPlannerDataUtil { DBFactory = dbFactory };
+                IrregularShape room = dataUtil.CreateShape(roomId, zoomFactor);
+                if (room == null) return;
+
+                InsideWallAreasList.Clear();
+                foreach (PartitionWallRow row in new PartitionWallTable(room.FloorId, roomId, dbFactory))
+                {
+                    PartitionWall partition = dataUtil.CreatePartitionWall(room, row, zoomFactor);
+                    if (partition == null) continue;
+
+                    List<int> stored = new List<int>();
+                    foreach (MoistureAreaRow areaRow in new MoistureAreaTable(room.FloorId, partition.UniqueId, dbFactory))
+                        stored.Add(areaRow.AreaIndex);
+                    List<MoistureArea> areas = new List<MoistureArea>();
+                    for (int areaIndex = 1; areaIndex <= partition.Walls.Count; areaIndex++)
+                    {
+                        if (stored.Contains(areaIndex)) continue;
+                        MoistureArea area = new MoistureArea(areaIndex, partition.Walls[areaIndex - 1], zoomFactor, true);
+                        area.UniqueId = Guid.NewGuid().ToString();
+                        area.FloorId = room.FloorId;
+                        area.ParentId = partition.UniqueId;
+                        area.DbFactory = dbFactory;
+                        area.DBFactory = dbFactory;
+                        dataUtil.SaveFloorObject(area, true);
+                        areas.Add(area);
+                    }
+                    InsideWallAreasList[partition.UniqueId] = areas;
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+        }
+
         private static MoistureArea CreateMoistureArea(IrregularShape room, int areaIndex)
         {
             if (areaIndex > 0)
