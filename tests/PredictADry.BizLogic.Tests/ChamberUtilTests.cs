@@ -206,6 +206,27 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void ClassFactorsAndTheLossClassFollowTheRooms()
+        {
+            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "CLASS", "FACTOR_ITEM_ID", 3, "FACTOR_ITEM_VALUE", 1.2, "ACTIVE", true);
+            string basement = NewChamber("Basement");
+            _chambers.AddChamberArea(basement, "B1");
+            _chambers.AddChamberArea(basement, "B2");
+            string attic = NewChamber("Attic");
+            _chambers.AddChamberArea(attic, "B3");
+
+            // Basement's highest class is 3; class 1 has no factor, so the attic's is 1.
+            _chambers.ResetClassFactors("L2");
+            Assert.Equal(1.2, _chambers.GetChamber(basement).Row.CLASS_FACTOR);
+            Assert.Equal(1d, _chambers.GetChamber(attic).Row.CLASS_FACTOR);
+
+            _site.Db.ExecuteNonQuery("UPDATE DRY_AREA SET CAT_ID_NB = 2, ACTIVE = 0 WHERE GUID_TX = 'B2'");
+            _data.LossExplorer.SetLossMaxClassCatValue(new Loss("L2", _site.Db));
+            Assert.Equal(2, new Loss("L2", _site.Db).Row.CLS_ID_NB);
+            Assert.Equal(0, new Loss("L2", _site.Db).Row.CAT_ID_NB);
+        }
+
+        [Fact]
         public void DryOutIsConfirmedAndCountsTheMoistureGoalsNotMet()
         {
             // C1 holds A2 and A3, whose three points are still wet; A1's points are dry.

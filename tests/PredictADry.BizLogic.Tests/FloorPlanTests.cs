@@ -145,5 +145,56 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(new KeyValuePair<int, int>(2, 3), areas.GetAirMoverRange("loss-1", 33));
             Assert.Equal(new KeyValuePair<int, int>(3, 4), areas.GetAirMoverRange("loss-2", 33));
         }
+
+        [Fact]
+        public void ALevelOpensInTheClassicPlanWhenTheLossMayUseItAndByWhatItHolds()
+        {
+            SaveLevel("L1", "loss-1", "Main Level");
+            SaveLevel("L2", "loss-1", "Upper Level");
+            new Area("room-1", _db) { ParentId = "L2", AreaName = "Den" }.Save();
+            PlaceEquipment("am-1", "room-1", "AIRMOVER", null);
+            Assert.Equal(1, _data.CommonDataUtils.GetLevelDetails("L1"));
+            Assert.Equal(0, _data.CommonDataUtils.GetLevelDetails("L2"));
+            Assert.Equal(1, _data.CommonDataUtils.GetAreaDetails("L2"));
+            Assert.Equal(0, _data.CommonDataUtils.GetAreaDetails("L1"));
+
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, SETTING) VALUES ('loss-1', 0)");
+            _data.CommonDataUtils.CurrentlySelectedLoss = new Loss("loss-1", _db);
+            Assert.True(_data.CommonDataUtils.GetFloorPlanClassicAvailability());
+            _data.CommonDataUtils.CurrentlySelectedLoss.Setting = 2;
+            Assert.False(_data.CommonDataUtils.GetFloorPlanClassicAvailability());
+            _data.CommonDataUtils.CurrentlySelectedLoss.Setting = 3;
+            Assert.True(_data.CommonDataUtils.GetFloorPlanClassicAvailability());
+        }
+
+        [Fact]
+        public void TheRecommendationMethodIsTheOneTheLosssInsuranceCompanyPrescribes()
+        {
+            _db.ExecuteNonQuery("INSERT INTO RECOMMENDATION_SLA (INSURANCE_NM, SIMPLE_FL) VALUES ('Acme', 0)");
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, INSURANCE_NM) VALUES ('loss-1', 'Acme')");
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, INSURANCE_NM) VALUES ('loss-2', 'Other')");
+            Assert.False(_data.CommonDataUtils.GetSLARecommendation("loss-1"));
+            Assert.True(_data.CommonDataUtils.IsSLARecommendationPresent && !_data.CommonDataUtils.IsSLARecommendationSimple);
+            Assert.Null(_data.CommonDataUtils.GetSLARecommendation("loss-2"));
+            Assert.False(_data.CommonDataUtils.IsSLARecommendationPresent);
+            _db.ExecuteNonQuery("UPDATE RECOMMENDATION_SLA SET SIMPLE_FL = 1");
+            Assert.True(_data.CommonDataUtils.GetSLARecommendation("loss-1"));
+        }
+
+        [Fact]
+        public void EquipmentUsageCountsEachDayBegunFromStartToStopOrNow()
+        {
+            SaveLevel("L1", "loss-1", "Main Level");
+            new Area("room-1", _db) { ParentId = "L1", AreaName = "Den" }.Save();
+            PlaceEquipment("am-1", "room-1", "AIRMOVER", "2026-12-04 10:00");
+            PlaceEquipment("dh-1", "room-1", "DEHUMIDIFIER", null);
+            PlaceEquipment("am-2", "room-1", "AIRMOVER", null);
+            _data.LossExplorer.AreaUtils.SaveEquipmentProperty("am-1", "StartedAt", "2026-12-01 09:00");
+            _data.LossExplorer.AreaUtils.SaveEquipmentProperty("dh-1", "StartedAt", "2026-12-03 09:00");
+
+            // am-1 ran 3 days and an hour, dh-1 runs since 2 days and 3 hours; am-2 never started.
+            DataTable usage = _data.LossExplorer.AreaUtils.GetEquipmentUsage("loss-1", new System.DateTime(2026, 12, 5, 12, 0, 0));
+            Assert.Equal(new[] { "AIRMOVER:4", "DEHUMIDIFIER:3" }, usage.Rows.Cast<DataRow>().Select(r => r["EquipmentType"] + ":" + r["Days"]).OrderBy(t => t));
+        }
     }
 }
