@@ -11,6 +11,7 @@ namespace PADViewModel
         private const int CON_MAP_WIDTH = 400;
         private const int CON_MAP_HEIGHT = 300;
         private AreaItem _currentArea;
+        private object _currentMoistureMap;
 
         /// <summary>The room whose moisture map is shown; setting it draws the map into CurrentMoistureMap.</summary>
         public AreaItem CurrentArea
@@ -24,8 +25,13 @@ namespace PADViewModel
             }
         }
 
-        /// <summary>The picture of the current room's moisture map.</summary>
-        public ImageSource CurrentMoistureMap { get; set; }
+        /// <summary>The picture of the current room's moisture map (kept as an object, so that the model loads where
+        /// WPF does not).</summary>
+        public ImageSource CurrentMoistureMap
+        {
+            get { return (ImageSource)_currentMoistureMap; }
+            set { _currentMoistureMap = value; }
+        }
 
         /// <summary>
         /// The moisture map of the room (floor and ceiling, walls in this model's colours) drawn as a picture, frozen so
