@@ -662,13 +662,13 @@ namespace PAD.Loss
         }
 
         /// <summary>
-        /// The stack holds at most eleven strokes: with eleven held, the top one is popped before
+        /// The stack holds at most eleven strokes: with eleven held, the oldest one drops out before
         /// the new one is pushed.
         /// </summary>
         public void AddUndoStroke(Stroke currentStroke)
         {
             if (UndoStrokes.Count > 10)
-                UndoStrokes.Pop();
+                _undoStrokes = new Stack<Stroke>(UndoStrokes.Take(10).Reverse());
             UndoStrokes.Push(currentStroke);
         }
         /// <summary>
@@ -677,7 +677,7 @@ namespace PAD.Loss
         public void DeleteUndoStroke(Stroke currentStroke)
         {
             if (RedoStrokes.Count > 10)
-                RedoStrokes.Pop();
+                _redoStrokes = new Stack<Stroke>(RedoStrokes.Take(10).Reverse());
             RedoStrokes.Push(currentStroke);
         }
 
