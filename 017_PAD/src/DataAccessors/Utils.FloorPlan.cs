@@ -1,9 +1,7 @@
-using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
-using System.Xml.Linq;
+using System.Windows.Markup;
 
 namespace PAD.DataAccessors
 {
@@ -11,29 +9,24 @@ namespace PAD.DataAccessors
     {
         #region Sketch pad
         /// <summary>
-        /// The strokes of a sketch, with the size of its canvas, as XML (the strokes in Ink Serialized Format, Base64).
+        /// The strokes of a sketch as the XAML of a canvas of the given size that holds only them (XamlReader loads it
+        /// back as an InkCanvas).
         /// </summary>
         public static string Serialize(StrokeCollection strokes, double width, double height)
         {
-            using (MemoryStream stream = new MemoryStream())
-            {
-                strokes.Save(stream);
-                return new XElement("Sketch", new XAttribute("Width", width), new XAttribute("Height", height),
-                    Convert.ToBase64String(stream.ToArray())).ToString();
-            }
+            return XamlWriter.Save(new InkCanvas { Strokes = strokes.Clone(), Width = width, Height = height });
         }
 
         /// <summary>
-        /// Puts the strokes of a sketch that Serialize wrote onto the canvas and lays the canvas out to the saved size.
+        /// Puts the strokes of a saved canvas (its XAML) onto the canvas and lays the canvas out to the saved size.
         /// </summary>
-        public static void DeSerialize(string data, InkCanvas canvas)
+        public static void DeSerialize(string xaml, InkCanvas canvas)
         {
-            XElement sketch = XElement.Parse(data);
-            using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(sketch.Value)))
-                canvas.Strokes.Add(new StrokeCollection(stream));
-            canvas.Width = (double)sketch.Attribute("Width");
-            canvas.Height = (double)sketch.Attribute("Height");
-            canvas.Measure(new Size(canvas.Width, canvas.Height));
+            InkCanvas saved = (InkCanvas)XamlReader.Parse(xaml);
+            canvas.Strokes.Add(saved.Strokes);
+            canvas.Width = saved.Width;
+            canvas.Height = saved.Height;
+            canvas.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
         }
         #endregion
 

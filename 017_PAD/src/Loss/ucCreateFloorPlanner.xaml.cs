@@ -526,9 +526,9 @@ namespace PAD.Loss
                             icMainImage.Background = null;
                             try
                             {
-                                // Two forms are saved: Utils.Serialize output, which
-                                // OnLevelSelected reads first as DataXml, and full canvas XAML as
-                                // the fallback.
+                                // Two forms are saved: the full canvas XAML as DataXml, which
+                                // OnLevelSelected reads first, and Utils.Serialize output (the
+                                // strokes only) as Data, the fallback.
                                 string sxml = Utils.Serialize(icMainImage.Strokes, icMainImage.ActualWidth, icMainImage.ActualHeight);
                                 var data = sxml;
                                 string xml = XamlWriter.Save(icMainImage);
