@@ -39,6 +39,7 @@ using UserControl = System.Windows.Controls.UserControl;
 using WPFWindow;
 using ListBox = System.Windows.Controls.ListBox;
 using TextBox = System.Windows.Controls.TextBox;
+using ImageSource = System.Windows.Media.ImageSource;
 
 namespace PAD.Loss
 {
@@ -525,9 +526,9 @@ namespace PAD.Loss
                             icMainImage.Background = null;
                             try
                             {
-                                // Two forms are saved: Utils.Serialize output, which
-                                // OnLevelSelected reads first as DataXml, and full canvas XAML as
-                                // the fallback.
+                                // Two forms are saved: the full canvas XAML as DataXml, which
+                                // OnLevelSelected reads first, and Utils.Serialize output (the
+                                // strokes only) as Data, the fallback.
                                 string sxml = Utils.Serialize(icMainImage.Strokes, icMainImage.ActualWidth, icMainImage.ActualHeight);
                                 var data = sxml;
                                 string xml = XamlWriter.Save(icMainImage);
@@ -661,13 +662,13 @@ namespace PAD.Loss
         }
 
         /// <summary>
-        /// The stack holds at most eleven strokes: with eleven held, the top one is popped before
+        /// The stack holds at most eleven strokes: with eleven held, the oldest one drops out before
         /// the new one is pushed.
         /// </summary>
         public void AddUndoStroke(Stroke currentStroke)
         {
             if (UndoStrokes.Count > 10)
-                UndoStrokes.Pop();
+                _undoStrokes = new Stack<Stroke>(UndoStrokes.Take(10).Reverse());
             UndoStrokes.Push(currentStroke);
         }
         /// <summary>
@@ -676,7 +677,7 @@ namespace PAD.Loss
         public void DeleteUndoStroke(Stroke currentStroke)
         {
             if (RedoStrokes.Count > 10)
-                RedoStrokes.Pop();
+                _redoStrokes = new Stack<Stroke>(RedoStrokes.Take(10).Reverse());
             RedoStrokes.Push(currentStroke);
         }
 
