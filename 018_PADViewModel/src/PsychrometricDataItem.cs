@@ -6,10 +6,8 @@ using ZenveTo.RuleEngine;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using ZenveTo.Common;
 using System.Data.SqlClient;
-using AssetTracking.BizLogic;
 
 using ZenveTo.BaseClasses;
-using ZenveTo.Reports;
 using ZenveTo.DynamicForms;
 
 namespace PADViewModel

@@ -13,7 +13,7 @@ namespace PADViewModel
         {
             OutsideLog log = PADDataManager.ChamberUtil.GetOutsideLogs(CurrentLoss.GlobalId).Cast<OutsideLog>()
                 .FirstOrDefault(l => l.LogType.Trim().ToUpper() == ChamberUtil.CON_LOG_OUTSIDE);
-            SelectedLogItem = log == null ? null : new PsychrometricDataItem { PADDataManager = PADDataManager, Log = log };
+            SelectedLogItem = log == null ? null : new PsychrometricDataItem { PADDataManager = PADDataManager, Log = log, Type = LogType.Outside };
         }
     }
 }

@@ -179,7 +179,7 @@ namespace PADViewModel
             {
                 foreach (Chamber chamber in PADDataManager.ChamberUtil.GetChambers(CurrentLoss.GlobalId))
                     foreach (Log log in PADDataManager.ChamberUtil.GetChamberLogs(chamber.ChamberId))
-                        items.Add(new PsychrometricDataItem { PADDataManager = PADDataManager, CurrentChamber = chamber, Log = log });
+                        items.Add(new PsychrometricDataItem { PADDataManager = PADDataManager, CurrentChamber = chamber, Log = log, Type = LogType.Inside });
                 SelectedLogItem = items.FirstOrDefault(item => item.Log.LogId == InvokerLogId)
                     ?? items.FirstOrDefault(item => item.CurrentChamber.ChamberId == InvokerChamberId) ?? items.FirstOrDefault();
             }
