@@ -449,16 +449,15 @@ namespace PADViewModel
         /// </summary>
         public float GetTotalInchesFromHeight(string height)
         {
-            string[] parts = (height ?? string.Empty).Split('.');
-            int feet, inch;
-            int.TryParse(parts[0], out feet);
-            int.TryParse(parts.Length > 1 ? parts[1] : "0", out inch);
-            return feet * 12 + inch;
+            return new FloorObjectDimension(height ?? string.Empty, 100f).TotalInches;
         }
 
+        /// <summary>
+        /// A height as the moisture points show it, in the floor planner's feet and inches.
+        /// </summary>
         public string GetHeightText(int feet, int inch)
         {
-            return string.Format("{0}' {1}\"", feet, inch);
+            return new FloorObjectDimension(100f) { Feet = feet, Inch = inch }.ToString();
         }
         #endregion
     }
