@@ -26,6 +26,7 @@ namespace PADViewModel
         private string _lineItemNotes;
         private string _activity;
         private string _calculation;
+        private string _categoryItemCode;
 
         public string LineItemId { get; set; }
         public string CategoryCode { get; set; }
@@ -60,6 +61,21 @@ namespace PADViewModel
         {
             get { return _calculation; }
             set { _calculation = value; IsDirty = true; OnPropertyChanged("Calculation"); }
+        }
+
+        /// <summary>
+        /// The category and item codes as one text, the category first (e.g. WTR DRY), as the Add New popup takes them.
+        /// </summary>
+        public string CategoryItemCode
+        {
+            get { return _categoryItemCode; }
+            set
+            {
+                _categoryItemCode = value;
+                string[] codes = (value ?? string.Empty).Split(new[] { ' ' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
+                CategoryCode = codes.Length > 0 ? codes[0] : null;
+                ItemCode = codes.Length > 1 ? codes[1].Trim() : null;
+            }
         }
     }
 

@@ -32,6 +32,7 @@ namespace PADViewModel
         private ICollectionView _currentListView;
         private string _searchString = string.Empty;
         private List<EquipmentUsageItem> _equipUsageAreas;
+        private DataView _activities;
         #endregion
 
         public LineItemModel(DataManager dataManager, Loss loss, string vendorCode) : base(loss, dataManager)
@@ -60,9 +61,12 @@ namespace PADViewModel
             get { return PADDataManager.CommonDataUtils.GetDisableItems(); }
         }
 
+        /// <summary>
+        /// The activities of the downloaded price lists (ACTIVITY), read once: each listed item's combo shows them.
+        /// </summary>
         public DataView Activities
         {
-            get { return PADDataManager.ItemUtils.GetActivities().DefaultView; }
+            get { return _activities ?? (_activities = PADDataManager.ItemUtils.GetActivities().DefaultView); }
         }
 
         public List<AreaItem> Areas
@@ -91,7 +95,6 @@ namespace PADViewModel
             set
             {
                 _currentArea = value;
-                _currentListView = null;
                 OnPropertyChanged("CurrentArea");
                 OnPropertyChanged("ReferenceItems");
             }
@@ -159,8 +162,7 @@ namespace PADViewModel
             get
             {
                 if (_workSheetMaster == null)
-                    _workSheetMaster = new ObservableCollection<WorkSheetMasterItem>(PADDataManager.ItemUtils.GetWorksheets(CurrentLoss.FranId, CurrentLoss.PrimaryAccount)
-                        .Rows.Cast<DataRow>().Select(row => new WorkSheetMasterItem { WorkSheetId = Convert.ToInt64(row["WORKSHEET_ID"]), Name = row["WORKSHEET_NM"].ToString() }));
+                    _workSheetMaster = new ObservableCollection<WorkSheetMasterItem>(Worksheets());
                 return _workSheetMaster;
             }
         }
@@ -248,7 +250,8 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// Reloads the lists of the sources (worksheets, categories) with the load events raised on the screen.
+        /// Reloads the categories with the load events raised on the screen; the worksheets, which the download
+        /// refills, and the listed items, which Save adds to the new room, stay.
         /// </summary>
         public Action ResetDataSpace
         {
@@ -257,10 +260,7 @@ namespace PADViewModel
                 return () =>
                 {
                     Raise(DataLoadStarted);
-                    _workSheetMaster = null;
                     _itemCategories = null;
-                    _currentListView = null;
-                    OnPropertyChanged("WorkSheetMaster");
                     OnPropertyChanged("ItemCategories");
                     Raise(DataLoadComplete);
                 };
@@ -444,11 +444,15 @@ namespace PADViewModel
             CopyList.Clear();
         }
 
+        /// <summary>
+        /// Refills the worksheets that the screen's combo holds, after a download.
+        /// </summary>
         public void ReloadWorksheetMaster()
         {
-            _workSheetMaster = null;
             CurrentWorkSheetMasterItem = null;
-            OnPropertyChanged("WorkSheetMaster");
+            List<WorkSheetMasterItem> worksheets = Worksheets().ToList();
+            WorkSheetMaster.Clear();
+            worksheets.ForEach(WorkSheetMaster.Add);
         }
 
         public void Dispose()
@@ -463,6 +467,12 @@ namespace PADViewModel
         {
             return PADDataManager.ItemUtils.AddRuleItems(lineItemId, CurrentArea.AreaId, item.CategoryCode, item.ItemCode, item.Activity,
                 item.LineItemNotes, item.Calculation, _vendorCode);
+        }
+
+        private IEnumerable<WorkSheetMasterItem> Worksheets()
+        {
+            return PADDataManager.ItemUtils.GetWorksheets(CurrentLoss.FranId, CurrentLoss.PrimaryAccount).Rows.Cast<DataRow>()
+                .Select(row => new WorkSheetMasterItem { WorkSheetId = Convert.ToInt64(row["WORKSHEET_ID"]), Name = row["WORKSHEET_NM"].ToString() });
         }
 
         private IEnumerable<DataRow> WorksheetRows()
