@@ -41,6 +41,10 @@ namespace PADViewModel
         private ICollectionView _adjustmentsView;
         private List<AdjustmentItem> _estimatedAdjustment;
         private List<AdjustmentItem> _estimatedTaxAdjustment;
+        private string _currentCategory;
+        private string _searchText;
+        private List<AreaItem> _areas;
+        private AreaItem _currentArea;
         #endregion
 
         public CustomPricingModel(Loss loss, DataManager dataManager) : base(loss, dataManager) { }
@@ -66,13 +70,22 @@ namespace PADViewModel
         /// </summary>
         public bool IsNormalPricing { get; set; }
 
+        /// <summary>
+        /// The step shown; on a change every list and total of the step is read again (the estimate and its totals
+        /// on the total step). The screen's search step sets it once more, which changes nothing.
+        /// </summary>
         public etViewType PageView
         {
             get { return _pageView; }
             set
             {
+                if (_pageView == value)
+                    return;
                 _pageView = value;
+                if (value == etViewType.eTotal)
+                    LoadEstimate();
                 OnPropertyChanged("PageView");
+                OnPropertyChanged(string.Empty);
             }
         }
 
@@ -138,6 +151,83 @@ namespace PADViewModel
                 OnPropertyChanged("CustomCategories");
             }
         }
+
+        /// <summary>
+        /// The category whose items of the loss's default price list LineItems shows (category step).
+        /// </summary>
+        public string CurrentCategory
+        {
+            get { return _currentCategory; }
+            set
+            {
+                _currentCategory = value;
+                OnPropertyChanged("LineItems");
+            }
+        }
+
+        /// <summary>
+        /// The text that the category or item code of the items LineItems shows hold (search step).
+        /// </summary>
+        public string SearchText
+        {
+            get { return _searchText; }
+            set
+            {
+                _searchText = value;
+                OnPropertyChanged("LineItems");
+            }
+        }
+
+        /// <summary>
+        /// The items of the loss's default price list: those of the search text on the search step, else those of the
+        /// current category.
+        /// </summary>
+        public List<CustomPriceLineItem> LineItems
+        {
+            get
+            {
+                string text = (_searchText ?? string.Empty).ToUpperInvariant();
+                return PADDataManager.PricingUtil.GetPriceListItems(PADDataManager.PricingUtil.GetDefaultPricelistID(CurrentLoss.GlobalId)).Rows
+                    .Cast<DataRow>().Select(row => new CustomPriceLineItem(row))
+                    .Where(item => PageView == etViewType.eSearch ? (item.CategoryCode + " " + item.ItemCode).ToUpperInvariant().Contains(text)
+                        : item.CategoryCode == _currentCategory).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The rooms of the loss.
+        /// </summary>
+        public List<AreaItem> Areas
+        {
+            get { return _areas ?? (_areas = AreaItem.GetAreas(PADDataManager, CurrentLoss.GlobalId)); }
+        }
+
+        /// <summary>
+        /// The room whose saved line items SavedItems shows.
+        /// </summary>
+        public AreaItem CurrentArea
+        {
+            get { return _currentArea; }
+            set
+            {
+                _currentArea = value;
+                OnPropertyChanged("SavedItems");
+            }
+        }
+
+        public List<CustomPriceSavedItem> SavedItems
+        {
+            get
+            {
+                return _currentArea == null ? new List<CustomPriceSavedItem>()
+                    : PADDataManager.ItemUtils.GetLineItems(_currentArea.AreaId).Rows.Cast<DataRow>().Select(row => new CustomPriceSavedItem(row)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The loss's line items priced by its default price list, as the total step last read them.
+        /// </summary>
+        public List<CustomPriceSavedItem> Estimate { get; private set; }
 
         /// <summary>
         /// The chosen pricing reference, whose work-authorization form is signed.
@@ -294,6 +384,17 @@ namespace PADViewModel
         #endregion
 
         #region Methods
+        /// <summary>
+        /// Reads the estimate; its amounts give TotalPrice, and the loss's adjustments are read again.
+        /// </summary>
+        private void LoadEstimate()
+        {
+            Estimate = PADDataManager.PricingUtil.GetEstimate(CurrentLoss.GlobalId).Rows.Cast<DataRow>().Select(row => new CustomPriceSavedItem(row)).ToList();
+            TotalPrice = (float)Estimate.Sum(item => item.Amount.Value);
+            _estimatedAdjustment = null;
+            _estimatedTaxAdjustment = null;
+        }
+
         private List<AdjustmentItem> LossAdjustments(bool isTax)
         {
             return PADDataManager.PricingUtil.LossAdjustmentUtil.GetAdjustments(CurrentLoss.GlobalId).Rows.Cast<DataRow>()

@@ -2,6 +2,11 @@
  * The items of the line-item screen: rooms, line items (saved, or picked from worksheets, categories, other rooms
  * or a search), worksheets and their categories, item categories and the rooms to take items from.
  */
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using PredictADry.BizLogic;
+
 namespace PADViewModel
 {
     /// <summary>
@@ -87,6 +92,19 @@ namespace PADViewModel
         public string AreaId { get; set; }
         public string AreaName { get; set; }
         public string LevelId { get; set; }
+
+        /// <summary>
+        /// The rooms of the loss, by level.
+        /// </summary>
+        public static List<AreaItem> GetAreas(DataManager dataManager, string lossId)
+        {
+            return dataManager.ItemUtils.GetLevelDetails(lossId).Rows.Cast<DataRow>().Select(row => new AreaItem
+            {
+                AreaId = row["AREA_ID"].ToString(),
+                AreaName = row["AREA_NM"].ToString(),
+                LevelId = row["LEVEL_ID"].ToString()
+            }).ToList();
+        }
     }
 
     public class WorkSheetMasterItem

@@ -74,12 +74,7 @@ namespace PADViewModel
             get
             {
                 if (_areas == null)
-                    _areas = PADDataManager.ItemUtils.GetLevelDetails(CurrentLoss.GlobalId).Rows.Cast<DataRow>().Select(row => new AreaItem
-                    {
-                        AreaId = row["AREA_ID"].ToString(),
-                        AreaName = row["AREA_NM"].ToString(),
-                        LevelId = row["LEVEL_ID"].ToString()
-                    }).ToList();
+                    _areas = AreaItem.GetAreas(PADDataManager, CurrentLoss.GlobalId);
                 return _areas;
             }
         }
