@@ -114,11 +114,13 @@ namespace PredictADry.BizLogic.Tests
         {
             Assert.Equal("317", _data.CommonDataUtils.GetDatabaseVersion());
 
-            Assert.True(_data.CommonDataUtils.UpdateDatabase("318", "CREATE TABLE Patch318(ID int)\nGO\nINSERT INTO Patch318(ID) VALUES(1)"));
+            Assert.True(_data.CommonDataUtils.UpdateDatabase(318, "CREATE TABLE Patch318(ID int)\nGO\nINSERT INTO Patch318(ID) VALUES(1)"));
             Assert.Equal("318", _data.DatabaseVersion);
+            // The one row that the installer reads.
+            Assert.Equal(318, Convert.ToInt32(_db.ExecuteScalar("SELECT VersionNo FROM DatabaseVersion")));
             Assert.Equal(1, Count("Patch318"));
 
-            Assert.False(_data.CommonDataUtils.UpdateDatabase("319", "INSERT INTO NoSuchTable(ID) VALUES(1)"));
+            Assert.False(_data.CommonDataUtils.UpdateDatabase(319, "INSERT INTO NoSuchTable(ID) VALUES(1)"));
             Assert.Equal("318", _data.CommonDataUtils.GetDatabaseVersion());
         }
     }

@@ -24,7 +24,7 @@ namespace TORRERIOSmartUpdater.Tests
             typeof(UpdaterDownloader).GetField("_dataUtil", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DataManager(_db));
         }
 
-        private static Script Script(string version, string content)
+        private static Script Script(int version, string content)
         {
             return new Script { FileVersion = version, FileContent = content };
         }
@@ -39,14 +39,14 @@ namespace TORRERIOSmartUpdater.Tests
         {
             List<Script> scripts = new List<Script>
             {
-                Script("319", "INSERT INTO Patch318(ID) VALUES(2)"),
-                Script("318", "CREATE TABLE Patch318(ID int)\nGO\nINSERT INTO Patch318(ID) VALUES(1)"),
+                Script(1000, "INSERT INTO Patch999(ID) VALUES(2)"),
+                Script(999, "CREATE TABLE Patch999(ID int)\nGO\nINSERT INTO Patch999(ID) VALUES(1)"),
             };
 
             Assert.Null(_downloader.UpdateDatabaseScripts(scripts));
 
-            Assert.Equal("319", Version);
-            Assert.Equal(2, Convert.ToInt32(_db.ExecuteScalar("SELECT COUNT(*) FROM Patch318")));
+            Assert.Equal("1000", Version);
+            Assert.Equal(2, Convert.ToInt32(_db.ExecuteScalar("SELECT COUNT(*) FROM Patch999")));
         }
 
         [Fact]
@@ -54,8 +54,8 @@ namespace TORRERIOSmartUpdater.Tests
         {
             List<Script> scripts = new List<Script>
             {
-                Script("318", "CREATE TABLE Patch318(ID int)"),
-                Script("319", "INSERT INTO NoSuchTable(ID) VALUES(1)"),
+                Script(318, "CREATE TABLE Patch318(ID int)"),
+                Script(319, "INSERT INTO NoSuchTable(ID) VALUES(1)"),
             };
 
             Assert.Equal("Exception occurred on evaluating script", _downloader.UpdateDatabaseScripts(scripts));
@@ -68,9 +68,9 @@ namespace TORRERIOSmartUpdater.Tests
         {
             List<Script> scripts = new List<Script>
             {
-                Script("318", "CREATE TABLE Patch318(ID int)"),
-                Script("319", "CREATE TABLE Patch319(ID int)"),
-                Script("320", "CREATE TABLE Patch320(ID int)"),
+                Script(318, "CREATE TABLE Patch318(ID int)"),
+                Script(319, "CREATE TABLE Patch319(ID int)"),
+                Script(320, "CREATE TABLE Patch320(ID int)"),
             };
 
             _downloader.UpdateDatabaseScripts(scripts, 318, 319);

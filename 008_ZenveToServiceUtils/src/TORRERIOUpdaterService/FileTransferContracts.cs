@@ -108,13 +108,13 @@ namespace ZenveTo.ServiceUtils.TORRERIOUpdaterService {
     }
 
     /// <summary>
-    /// One database patch script: its number (as text) and its SQL.
+    /// One database patch script: its number and its SQL.
     /// </summary>
     [GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [DataContractAttribute(Name="Script", Namespace="http://tempuri.org/")]
     public partial class Script {
         [DataMemberAttribute()]
-        public string FileVersion { get; set; }
+        public int FileVersion { get; set; }
         [DataMemberAttribute()]
         public string FileContent { get; set; }
     }
