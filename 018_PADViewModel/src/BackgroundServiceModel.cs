@@ -115,11 +115,13 @@ namespace PADViewModel
 
         #region Work
         /// <summary>
-        /// Downloads the losses assigned to the user (assigned-loss timer).
+        /// Downloads the losses assigned to the user who last signed in on this machine (assigned-loss timer); nothing
+        /// while nobody has.
         /// </summary>
         public void DownloadAssignedLoss()
         {
-            Report(Bridge.DownLoadDataUtil.DownloadAssignedLoss());
+            if (Bridge.UserManagement.TakeOverLastUser())
+                Report(Bridge.DownLoadDataUtil.DownloadAssignedLoss());
         }
 
         /// <summary>

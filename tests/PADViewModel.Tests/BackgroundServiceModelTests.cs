@@ -20,7 +20,7 @@ namespace PADViewModel.Tests
     /// <summary>
     /// The background services' timers and their work (009's tray program, 017's rule-status download), on a fresh
     /// stand-in database and the stand-in master service. The stand-in refuses every licence, so the tests begin
-    /// behind the log-in: they set the signed-in user themselves.
+    /// behind the log-in: they store the signed-in user themselves.
     /// </summary>
     public class BackgroundServiceModelTests : IClassFixture<MasterServiceStandIn>
     {
@@ -35,10 +35,6 @@ namespace PADViewModel.Tests
             _server = server;
             _data = new DataManager(_db);
             SetServiceUrl(server.Host.Url + "service.asmx");
-            UserData.Username = "abaker";
-            UserData.UserChabikathi = Encodings.EncodeToBase64("secret");
-            UserData.FranId = "1001";
-            UserData.PrimaryAccount = "PA01";
             _model = new BackgroundServiceModel(_data);
             _model.Invoker = (message, sensitivity) => { lock (_errors) _errors.Add(sensitivity + ": " + message); };
         }
@@ -46,6 +42,21 @@ namespace PADViewModel.Tests
         private void SetServiceUrl(string url)
         {
             _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", url);
+        }
+
+        /// <summary>
+        /// What an accepted sign-in stores: the user's row, and that this user signed in last.
+        /// </summary>
+        private void SignIn(long userId, string userName)
+        {
+            User user = new User(userId, _db);
+            user.Row.USER_NAME = userName;
+            user.Row.USER_PWD = Encodings.EncodeToBase64("secret");
+            user.Row.FRANID = "1001";
+            user.Row.PRI_ACCT_CD = "PA01";
+            user.Row.USER_ACTIVE_IN = true;
+            user.Save();
+            _data.CommonDataUtils.SaveConfig("LASTUSER", "LU", userId.ToString());
         }
 
         private int Count(string table, string where = "1 = 1")
@@ -81,6 +92,7 @@ namespace PADViewModel.Tests
             _data.CommonDataUtils.SaveConfig("AssignedLoss", "FREQ", "0.002");
             _data.CommonDataUtils.SaveConfig("SynchDb", "FREQ", "0.002");
             _data.CommonDataUtils.SaveMaintenanceCallFreqency("45");
+            SignIn(7, "abaker");
             QueueRequest("FLYWO", "<wo>queued offline</wo>");
             List<string> changed = new List<string>();
             _model.PropertyChanged += (sender, e) => { lock (changed) changed.Add(e.PropertyName); };
@@ -110,6 +122,26 @@ namespace PADViewModel.Tests
             int requests = _server.LastReceived("GETASSIGNEDLOSSES").Table.Rows.Count;
             Thread.Sleep(500);
             Assert.Equal(requests, _server.LastReceived("GETASSIGNEDLOSSES").Table.Rows.Count);
+        }
+
+        [Fact]
+        public void TheAssignedLossTimerWorksAsTheUserWhoSignedInLastAndAsksNothingBefore()
+        {
+            // Nobody has signed in on this machine; a user left in memory does not count.
+            UserData.Username = "abaker";
+
+            _model.DownloadAssignedLoss();
+            Assert.Equal(0, Count("LOSS"));
+            Assert.Null(_model.CurrentMessages);
+
+            SignIn(7, "abaker");
+            SignIn(9, "cdunn");
+            _model.DownloadAssignedLoss();
+
+            Assert.Equal("A-703", _db.ExecuteScalar("SELECT GUID_TX FROM LOSS"));
+            Assert.Equal(1, Count("LOSS"));
+            Assert.Equal("cdunn", UserData.Username);
+            Assert.Empty(_errors);
         }
 
         [Fact]
@@ -144,6 +176,7 @@ namespace PADViewModel.Tests
         [Fact]
         public void WorkThatFailsGoesToTheUserAsAnErrorAndChangesNothing()
         {
+            SignIn(7, "abaker");
             QueueRequest("FLYWO", "<wo/>");
             _db.ExecuteNonQuery("INSERT INTO FRANCHISE_RULE_STATUS(FRANID, RULE_ID, RULE_TYPE, STATUS) VALUES('1001', 'R9', 'SLA', 'Active')");
             SetServiceUrl("http://127.0.0.1:" + MasterServiceStandIn.FreePort() + "/service.asmx");

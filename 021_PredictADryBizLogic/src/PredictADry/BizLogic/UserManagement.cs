@@ -92,6 +92,7 @@ namespace PredictADry.BizLogic
             {
                 UpdateUserData(user);
                 UserData.LicenceNumber = licence;
+                Bridge.CommonDataUtils.SaveConfig(CommonDataUtils.CON_LAST_USER_KEY, CommonDataUtils.CON_LAST_USER_TYPE, user.Row.USER_ID.ToString());
             }
             return true;
         }
@@ -111,6 +112,19 @@ namespace PredictADry.BizLogic
             UserData.PhoneNumber = user.Row.GetDataRowColumnValue("PHONE_N", string.Empty);
             UserData.FranList = user.Row.GetDataRowColumnValue("FRAN_LIST", string.Empty);
             UserData.AccessToken = user.Row.GetDataRowColumnValue("ACCESS_TOKEN", string.Empty);
+        }
+
+        /// <summary>
+        /// Makes the user who last signed in on this machine the current user, from what that sign-in stored (for the
+        /// tray program, which has no log-in of its own); false while nobody has signed in.
+        /// </summary>
+        public bool TakeOverLastUser()
+        {
+            long userId;
+            if (!long.TryParse(CommonDataUtils.GetConfigValue(CommonDataUtils.CON_LAST_USER_KEY, CommonDataUtils.CON_LAST_USER_TYPE, Bridge.DBFactory), out userId))
+                return false;
+            UpdateUserData(new User(userId, Bridge.DBFactory));
+            return true;
         }
 
         /// <summary>
