@@ -1395,6 +1395,8 @@ namespace PAD
         {
             DeselectCurrentLoss();
             PAD.Options.ucSettings settings = new PAD.Options.ucSettings();
+            settings.SettingsUpdate += new EventHandler<NotifySettingsEventArgs>(lossexport_SettingsUpdate);
+            settings.InvokeMessage += new InvokeMessageDelegate(lossModule_InvokeMessage);
             _currentModule = settings;
             ShowModule(_currentModule);
             this.txtPopup.Text = "";

@@ -1,4 +1,6 @@
+using System;
 using System.Windows.Controls;
+using PAD.Mitigation;
 
 namespace PAD.Options
 {
@@ -8,9 +10,25 @@ namespace PAD.Options
     /// </summary>
     public class ucSettings : UserControl
     {
+        private readonly ucLogExport _logExport = new ucLogExport();
+
         public ucSettings()
         {
-            Content = new ucLogExport();
+            Content = _logExport;
+        }
+
+        /// <summary>The log screen's settings changes (theme, full screen, workflow), passed on.</summary>
+        public event EventHandler<NotifySettingsEventArgs> SettingsUpdate
+        {
+            add { _logExport.SettingsUpdate += value; }
+            remove { _logExport.SettingsUpdate -= value; }
+        }
+
+        /// <summary>The log screen's messages, passed on.</summary>
+        public event InvokeMessageDelegate InvokeMessage
+        {
+            add { _logExport.InvokeMessage += value; }
+            remove { _logExport.InvokeMessage -= value; }
         }
     }
 }
