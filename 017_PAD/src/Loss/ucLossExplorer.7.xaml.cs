@@ -27,6 +27,7 @@ namespace PAD.Loss
         #region Fields
         internal ucLossAlert lossAlert;
         internal Button tbtnMold;
+        private Button btnEditLoss;
         private Button btnContacts;
         private Button btnDirections;
         private Button btnActions;
@@ -97,6 +98,8 @@ namespace PAD.Loss
             RegisterName("lossAlert", lossAlert);
             tbtnMold = new Button { Content = "Mold" };
             tbtnMold.Click += tbtnMold_Click;
+            btnEditLoss = new Button { Content = "Edit" };
+            btnEditLoss.Click += (s, e) => OnLossEdited();
             btnContacts = new Button { Content = "Contacts" };
             btnContacts.Click += btnContacts_Click;
             btnDirections = new Button { Content = "Directions" };
@@ -146,7 +149,7 @@ namespace PAD.Loss
             Add(spRightPanel, Row(rctDivider, ArrowLeft, ArrowRight), tbUserInfo, tbUserInfoWc, tbPrimaryAccount, tbFranId, tbTime, spWorkFlow,
                 Row(btnGlobalAI, imgGlobalAI), btnAsset, btnTimecard, Row(btnDeleteAll, tbtnDelete), btnDownloadSelected, btnDownloadAll, btnDownloadAssignedLoss,
                 cnvNoLossMsg, cpb);
-            Add(spWorkFlow, lossAlert, Row(tbtnMold, btnContacts, btnDirections, btnActions, btnReport), lossdirtystatus1, lossdirtystatus2, lossdirtystatus3,
+            Add(spWorkFlow, lossAlert, Row(btnEditLoss, tbtnMold, btnContacts, btnDirections, btnActions, btnReport), lossdirtystatus1, lossdirtystatus2, lossdirtystatus3,
                 lossimageexportstatus1, lossexportstatus1, lossupdatestatus1);
             spWorkFlow.Visibility = Visibility.Collapsed;
             StackPanel noLoss = new StackPanel();
