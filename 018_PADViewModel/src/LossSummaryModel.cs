@@ -18,9 +18,10 @@ namespace PADViewModel
         #region Fields
         private static readonly string[] CON_MENU = { "Floor Plans", "Drying Chamber Details", "Airmovers", "Psychrometric Logs",
             "Moisture Maps", "Loss Pricing", "Line Items", "Notes", "Price Lists", "Tripwise Readings", "Exceptions" };
-        private ListCollectionView _equipments;
+        private ICollectionView _equipments;
         private List<PsychrometricLogataItems> _psychrometricLogs;
         private List<MoistureReadingChartItem> _moistureChartItems = new List<MoistureReadingChartItem>();
+        private AlertModel _alerts;
         #endregion
 
         public LossSummaryModel(Loss currentLoss, DataManager manager, Dispatcher dispatcher) : base(currentLoss, manager)
@@ -45,7 +46,7 @@ namespace PADViewModel
         /// <summary>
         /// The rooms of the loss with their air movers, sorted by the columns the user clicks.
         /// </summary>
-        public ListCollectionView Equipments
+        public ICollectionView Equipments
         {
             get { return _equipments ?? (_equipments = new ListCollectionView(new AirMoverDataModel(CurrentLoss, PADDataManager).Equipments)); }
         }
@@ -77,6 +78,86 @@ namespace PADViewModel
         public List<PsychrometricLogataItems> PsychrometricLogs
         {
             get { return _psychrometricLogs ?? (_psychrometricLogs = LoadPsychrometricLogs()); }
+        }
+
+        /// <summary>
+        /// The alerts of the loss (moisture readings missing or not decreasing), read in the background when first asked.
+        /// </summary>
+        public IEnumerable<AlertDataItem> Alerts
+        {
+            get
+            {
+                if (_alerts == null)
+                {
+                    _alerts = new AlertModel(CurrentLoss, PADDataManager);
+                    _alerts.DispatchPopulateException(UIDispatcher);
+                }
+                return _alerts.Alerts;
+            }
+        }
+
+        /// <summary>
+        /// The rules that the loss fails.
+        /// </summary>
+        public List<ExportRuleStatus> RuleStatuses
+        {
+            get { return PADDataManager.LossExplorer.GetRuleStatuses(CurrentLoss.GlobalId); }
+        }
+
+        /// <summary>
+        /// The levels and rooms of the loss with their figures.
+        /// </summary>
+        public DataTable FloorPlans
+        {
+            get { return PADDataManager.LossExplorer.GetFloorPlanSummary(CurrentLoss.GlobalId); }
+        }
+
+        /// <summary>
+        /// The drying chambers of the loss with their rooms and dry-out.
+        /// </summary>
+        public DataTable DryingChambers
+        {
+            get { return PADDataManager.LossExplorer.GetChamberSummary(CurrentLoss.GlobalId); }
+        }
+
+        /// <summary>
+        /// The rooms of the loss priced by its default price list.
+        /// </summary>
+        public DataTable LossPricing
+        {
+            get { return PADDataManager.PricingUtil.GetEstimatedRooms(CurrentLoss.GlobalId); }
+        }
+
+        /// <summary>
+        /// The line items of the loss's rooms with their prices and amounts.
+        /// </summary>
+        public DataTable LineItems
+        {
+            get { return PADDataManager.PricingUtil.GetEstimate(CurrentLoss.GlobalId); }
+        }
+
+        /// <summary>
+        /// The notes of the loss, the latest first.
+        /// </summary>
+        public DataTable Notes
+        {
+            get { return PadNotesUtils.GetAllPadInformations(CurrentLoss.GlobalId, "ALL"); }
+        }
+
+        /// <summary>
+        /// The item prices of the loss's default price list.
+        /// </summary>
+        public DataTable PriceLists
+        {
+            get { return PADDataManager.PricingUtil.GetPriceListItems(PADDataManager.PricingUtil.GetDefaultPricelistID(CurrentLoss.GlobalId)); }
+        }
+
+        /// <summary>
+        /// The trips of the loss with the number of readings taken in each.
+        /// </summary>
+        public DataTable LossTrips
+        {
+            get { return PADDataManager.LossExplorer.GetTripSummary(CurrentLoss.GlobalId); }
         }
         #endregion
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 
 namespace PredictADry.BizLogic
@@ -41,6 +42,63 @@ namespace PredictADry.BizLogic
             IDbCommand command = Bridge.DBFactory.GetCommand("SELECT P.AreaId, P.PointId, MMP.Point_Tx, P.ContentName, MMP.PEMC FROM VW_TB_MM_POINTS P " +
                 "INNER JOIN MoistureMappingPoints MMP ON MMP.UniqueId = P.PointId WHERE P.LossId = @LossId AND IsNull(P.ACTIVE, 1) = 1 " +
                 "ORDER BY P.AreaId, MMP.Point_Tx");
+            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
+            return Bridge.DBFactory.ExecuteTable(command);
+        }
+
+        /// <summary>
+        /// The active levels of the loss with their active rooms and the rooms' figures (LEVEL_NM, AREA_NM, CLS_ID_NB,
+        /// CAT_ID_NB, square, linear and affected feet): the floor plans of the loss summary.
+        /// </summary>
+        public DataTable GetFloorPlanSummary(string lossId)
+        {
+            return Summary(lossId, "SELECT DL.LEVEL_NM, DA.AREA_NM, DA.CLS_ID_NB, DA.CAT_ID_NB, DA.AREA_SQ_FEET_DC, DA.AREA_LN_FEET_DC, " +
+                "DA.AREA_AFFECTED_SQ_FEET, DA.AREA_AFFECTED_LN_FEET FROM DRY_LEVEL DL LEFT JOIN DRY_AREA DA ON DA.PARENT_ID_TX = DL.GUID_TX " +
+                "AND IsNull(DA.ACTIVE, 1) = 1 WHERE DL.PARENT_ID_TX = @LossId AND IsNull(DL.ACTIVE, 1) = 1 ORDER BY DL.LEVEL_NM, DA.AREA_ID_NB");
+        }
+
+        /// <summary>
+        /// The active drying chambers of the loss with the number of their rooms, their class factor and dry-out
+        /// (CHAMBER_NM, CHAMBER_DESC, ROOMS, CLASS_FACTOR, DRYOUT_CONFIRM_IN, DRYOUT_TS).
+        /// </summary>
+        public DataTable GetChamberSummary(string lossId)
+        {
+            return Summary(lossId, "SELECT C.CHAMBER_NM, C.CHAMBER_DESC, (SELECT COUNT(*) FROM DRY_CHAMBER_AREA CA WHERE CA.CHAMBER_ID_NB = C.CHAMBER_ID_NB) AS ROOMS, " +
+                "C.CLASS_FACTOR, C.DRYOUT_CONFIRM_IN, C.DRYOUT_TS FROM DRY_CHAMBER C WHERE C.PARENT_ID_TX = @LossId AND IsNull(C.ACTIVE, 1) = 1 ORDER BY C.CHAMBER_NM");
+        }
+
+        /// <summary>
+        /// The active trips of the loss, in order, with the number of moisture and psychrometric readings taken in each
+        /// (TRIP_DAY, TRIP_NB, MIN_DT, MOISTURE_READINGS, LOG_READINGS).
+        /// </summary>
+        public DataTable GetTripSummary(string lossId)
+        {
+            return Summary(lossId, "SELECT T.TRIP_DAY, T.TRIP_NB, T.MIN_DT, " +
+                "(SELECT COUNT(*) FROM MOISTUREREADING MR WHERE MR.TRIPID = T.TRIP_ID_NB AND IsNull(MR.ACTIVE, 1) = 1) AS MOISTURE_READINGS, " +
+                "(SELECT COUNT(*) FROM DRY_LOG_DETAIL D WHERE D.TRIPID = T.TRIP_ID_NB AND IsNull(D.ACTIVE, 1) = 1) AS LOG_READINGS " +
+                "FROM DRY_TRIP T WHERE T.LOSS_GUID_TX = @LossId AND IsNull(T.ACTIVE, 1) = 1 ORDER BY T.TRIP_DAY, T.TRIP_NB");
+        }
+
+        /// <summary>
+        /// The rules (RULE_STATUS) that apply to the loss and that it fails: those whose stored query ({0} the loss id)
+        /// returns a value, by their code, with the loss as their parent and the rule's type.
+        /// </summary>
+        public List<ExportRuleStatus> GetRuleStatuses(string lossId)
+        {
+            List<ExportRuleStatus> statuses = new List<ExportRuleStatus>();
+            foreach (DataRow row in Summary(lossId, "SELECT R.RULE_TYPE_CD, R.TEXT_CODE, R.QUERY_TX FROM RULE_STATUS R WHERE IsNull(R.ACTIVE, 1) = 1 " +
+                "AND (IsNull(R.FRANID, '') = '' OR R.FRANID IN (SELECT L.FRANID FROM LOSS L WHERE L.GUID_TX = @LossId)) ORDER BY R.RULE_ID_NB").Rows)
+            {
+                string query = row["QUERY_TX"].ToString();
+                if (query.Length > 0 && Bridge.CommonDataUtils.GetQueryValue(query.Replace("{0}", lossId)))
+                    statuses.Add(new ExportRuleStatus { TextCode = row["TEXT_CODE"].ToString(), ParentId = lossId, ParentType = row["RULE_TYPE_CD"].ToString() });
+            }
+            return statuses;
+        }
+
+        private DataTable Summary(string lossId, string sql)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand(sql);
             Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
             return Bridge.DBFactory.ExecuteTable(command);
         }
