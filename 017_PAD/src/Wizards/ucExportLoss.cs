@@ -10,6 +10,7 @@ namespace PAD.Wizards
 {
     /// <summary>
     /// The export step of a loss (EXPORTLOSS): sends the loss's notes and what else waits on this device to the server.
+    /// The code names no service that takes a loss's own tables, so the loss itself is not sent and stays dirty.
     /// </summary>
     public class ucExportLoss : UserControl, ILoss
     {
@@ -46,7 +47,7 @@ namespace PAD.Wizards
                 }
                 ReturnMessage<bool> notes = DownLoadDataUtil.UploadNotes(Loss.GlobalId);
                 bool sent = notes.Status && PADDataManager.DataUtil.ServiceHandler.SynchronizeWithServer(false);
-                tbStatus.Text = sent ? "The loss was sent to the server." : notes.TextMessage ?? PADDataManager.DataUtil.ServiceHandler.Message;
+                tbStatus.Text = sent ? "The notes of the loss and the asset moves were sent to the server." : notes.TextMessage ?? PADDataManager.DataUtil.ServiceHandler.Message;
                 OnInvokeMessage(tbStatus.Text, sent ? MessageSensitivity.INFORM : MessageSensitivity.Medium);
             }
             catch (Exception ex)
