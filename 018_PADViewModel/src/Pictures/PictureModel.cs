@@ -646,13 +646,26 @@ namespace PADViewModel.Pictures
         }
 
         /// <summary>
-        /// Stores a picture or video fetched from the cloud store (extension without its dot, as "JPG").
+        /// Stores a picture or video fetched from the cloud store (extension without its dot, as "JPG"); one that is new
+        /// here goes to the loss and the current place.
         /// </summary>
         public bool SaveDownloadedImageAndVideoFromServerS3(string imageId, byte[] content, string mediaType, string extension, string folder)
         {
             int type;
             int.TryParse(mediaType, out type);
-            return PADDataManager.ImageUtils.SaveDownloadedImage(imageId, content, type, string.IsNullOrEmpty(extension) ? string.Empty : "." + extension.ToLower(), folder);
+            if (!PADDataManager.ImageUtils.SaveDownloadedImage(imageId, content, type, string.IsNullOrEmpty(extension) ? string.Empty : "." + extension.ToLower(), folder))
+                return false;
+            using (CameraImage image = new CameraImage(imageId, PADDataManager.DBFactory))
+            {
+                if (string.IsNullOrEmpty(image.Row.LOSS_GUID) && CurrentTreeItem != null)
+                {
+                    image.Row.LOSS_GUID = CurrentLoss.GlobalId;
+                    image.Row.PARENT_ID = CurrentTreeItem.Identifier;
+                    image.Row.PARENT_TYPE = CurrentTreeItem.ItemType;
+                    image.Save();
+                }
+            }
+            return true;
         }
 
         /// <summary>
