@@ -1049,6 +1049,7 @@ namespace PAD.Wizards
                 if (ld.RelativeHumidity!="0" && ld.RelativeHumidity!="")
                 {
                     btnLogNoteAdd.Tag = ld;
+                    lstNoteList.ItemsSource = new NotesModel("LOSS_ALERTNOTE", Model.CurrentLoss.FranId, Model.PADDataManager).Macros;
                     pupEditNote.IsOpen = true;          
                         txtLogNote.Text = ld.Note;
                     txtLogAlert.Text = ld.AlertNoteText;
