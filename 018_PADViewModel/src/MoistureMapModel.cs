@@ -37,6 +37,9 @@ namespace PADViewModel
         private double _goalEmc;
         private double _readingValue;
         private List<MoistureAreaItem> _loadedAreasWithAll;
+        private List<MoistureTripItem> _trips;
+        private List<MoistureMeter> _meters;
+        private string _emcVal;
         #endregion
 
         public MoistureMapModel(Loss loss, DataManager manager, Dispatcher uiDispatcher, ResourceDictionary resources,
@@ -46,7 +49,7 @@ namespace PADViewModel
             MessageInvoker = messageInvoker;
             _readingTimeStamp = defaultDateTime;
             MoistureMappingUtil = new MoistureMappingManager(manager, ResourceColor(resources, "FloorBackground", Color.White),
-                ResourceColor(resources, "FloorCeiling", Color.Silver), ResourceColor(resources, "FloorWall", Color.LightBlue));
+                ResourceColor(resources, "FloorCeiling", Color.Silver), ResourceColor(resources, "FloorWall", Color.LightBlue)) { LossId = loss.GlobalId };
             MoistureMappingUtil.AddReading += (sender, e) => OnPointSelected();
             MoistureMappingUtil.TagRemovedClicked += (sender, e) => { OnPointSelected(); IsMoistureDirty = true; OnUpdateWorkflowStatus(); };
             MMHeight = 300;
@@ -104,6 +107,29 @@ namespace PADViewModel
                     MoistureMappingUtil.ShowMoistureMapping(value.CurrentArea);
                 OnPointSelected();
                 OnPropertyChanged("CurrentArea");
+                OnPropertyChanged("Surfaces");
+            }
+        }
+
+        /// <summary>The floor, ceiling and walls of the room shown.</summary>
+        public List<string> Surfaces
+        {
+            get { return MoistureMappingUtil.Surfaces; }
+        }
+
+        /// <summary>The floor, ceiling or wall shown; choosing one shows it for points to be added or chosen on it.</summary>
+        public string CurrentSurface
+        {
+            get
+            {
+                MoistureArea area = MoistureMappingUtil.MoistureMapControl.MoistureMappingObj.CurrentArea;
+                return area == null ? null : area.Text;
+            }
+            set
+            {
+                MoistureMappingUtil.ShowSurface(value);
+                OnPointSelected();
+                OnPropertyChanged("CurrentSurface");
             }
         }
 
@@ -223,7 +249,11 @@ namespace PADViewModel
         public MoistureMeter CurrentAddedMMeter
         {
             get { return _currentAddedMMeter; }
-            set { _currentAddedMMeter = value; OnPropertyChanged("CurrentAddedMMeter"); }
+            set
+            {
+                _currentAddedMMeter = value == null ? null : Meters.FirstOrDefault(m => m.MeterID == value.MeterID) ?? value;
+                OnPropertyChanged("CurrentAddedMMeter");
+            }
         }
 
         /// <summary>The EMC of the point (on the meter's scale).</summary>
@@ -234,7 +264,11 @@ namespace PADViewModel
         }
 
         /// <summary>The EMC as typed.</summary>
-        public string EMCVAL { get; set; }
+        public string EMCVAL
+        {
+            get { return _emcVal; }
+            set { _emcVal = value; OnPropertyChanged("EMCVAL"); }
+        }
 
         /// <summary>The EMC the material is dried to.</summary>
         public double GoalEMC
@@ -268,6 +302,27 @@ namespace PADViewModel
 
         /// <summary>The trip the reading is taken in.</summary>
         public MoistureTripItem CurrentTrip { get; set; }
+
+        /// <summary>The trips of the loss that a reading may be taken in.</summary>
+        public List<MoistureTripItem> Trips
+        {
+            get
+            {
+                return _trips ?? (_trips = new TripTables(CurrentLoss.GlobalId, PADDataManager.DBFactory).Select(t => new MoistureTripItem
+                {
+                    Id = t.Id,
+                    TripDay = t.Trip,
+                    TripNo = t.Row.TRIP_NB,
+                    MinDate = t.Row.GetDataRowColumnValue("MIN_DT", DateTime.MinValue)
+                }).ToList());
+            }
+        }
+
+        /// <summary>The active moisture meters of the loss's franchise.</summary>
+        public List<MoistureMeter> Meters
+        {
+            get { return _meters ?? (_meters = new MoistureMeters(CurrentLoss.FranId, CurrentLoss.PrimaryAccount, true, PADDataManager.DBFactory).ToList()); }
+        }
 
         /// <summary>The readings of the selected point, the latest first (set to null to read them again).</summary>
         public ObservableCollection<MoistureReading> MMMapReadings
@@ -318,7 +373,8 @@ namespace PADViewModel
         public void SelectArea(string areaId)
         {
             if (string.IsNullOrEmpty(areaId)) return;
-            CurrentArea = new MoistureAreaItem(new Area(areaId, PADDataManager.DBFactory), CurrentLoss.GlobalId, UIDispatcher, PADDataManager);
+            CurrentArea = LoadedAreasWithAll.FirstOrDefault(a => a.AreaId == areaId)
+                ?? new MoistureAreaItem(new Area(areaId, PADDataManager.DBFactory), CurrentLoss.GlobalId, UIDispatcher, PADDataManager);
         }
 
         /// <summary>Takes the point selected on the map: its material, meter, EMC and readings.</summary>
@@ -342,6 +398,56 @@ namespace PADViewModel
             }
             OnPropertyChanged("CurrentPoint");
             OnPropertyChanged("MMMapReadings");
+        }
+
+        /// <summary>
+        /// Saves the reading entered for the selected point, with the point's material, meter, EMC and height: in the
+        /// trip chosen (at its time), else at the time selected. False when no point or material is chosen.
+        /// </summary>
+        public bool SaveReading()
+        {
+            if (currentPoint == null || currentPoint.Point == null || CurrentMoistureContentRow == null)
+                return false;
+            try
+            {
+                FloorObjectDimension height = new FloorObjectDimension(ReadingHeight ?? string.Empty, 100f);
+                MoistureMappingPoint point = new MoistureMappingPoint(currentPoint.Point.UniqueId, PADDataManager.DBFactory, CurrentLoss.GlobalId);
+                point.Active = true;
+                point.ContentId = CurrentMoistureContentRow.ContentId;
+                point.ContentName = CurrentMoistureContentRow.MaterialName;
+                point.MaterialUnit = CurrentMaterialUnit;
+                point.Height = height.Dimension;
+                point.HeightText = height.ToString();
+                point.PEMC = GoalEMC;
+                point.STANDARD_EMC = EMC;
+                if (CurrentAddedMMeter != null)
+                    point.PMETERID = CurrentAddedMMeter.MeterID;
+                point.Save();
+
+                MoistureReading reading = new MoistureReading(string.Empty, PADDataManager.DBFactory);
+                reading.ParentId = point.UniqueId;
+                reading.Reading = ReadingValue;
+                reading.EMC = GoalEMC;
+                reading.StandardEMC = EMC;
+                reading.Height = height.Dimension;
+                reading.HeightText = height.ToString();
+                reading.Temperature = ReadingTemperature;
+                reading.VapourPressure = VapourPressure;
+                reading.MeterID = point.PMETERID;
+                reading.TimeStamp = (CurrentTrip != null ? CurrentTrip.MinDate : GetSelectedDate != null ? GetSelectedDate() : DateTime.Now).ToString();
+                if (CurrentTrip != null)
+                    reading.Row.TRIPID = CurrentTrip.Id;
+                reading.Active = true;
+                reading.Save();
+                PADDataManager.MoistureMappingUtil.SetMoistureEMCCascade(CurrentLoss.GlobalId, false);
+                MMMapReadings = null;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+            }
+            return false;
         }
 
         /// <summary>Reads the materials of the franchise again (after they were downloaded).</summary>

@@ -38,6 +38,9 @@ namespace PADViewModel
         #region Properties
         public DataManager PADDataManager { get; private set; }
 
+        /// <summary>The loss whose readings colour the points (the loss explorer's current loss when none is given).</summary>
+        public string LossId { get; set; }
+
         public Dispatcher UIDispatcher { get; set; }
 
         /// <summary>The map control that the screens host.</summary>
@@ -63,6 +66,12 @@ namespace PADViewModel
         public List<MoistureArea> CeilingAreas
         {
             get { return MoistureMapControl.MoistureMappingObj.MoistureAreas.Where(a => a.AreaIndex < 0).ToList(); }
+        }
+
+        /// <summary>The names of the floor, ceiling and walls of the room shown.</summary>
+        public List<string> Surfaces
+        {
+            get { return MoistureMapControl.MoistureMappingObj.MoistureAreas.Select(a => a.Text).ToList(); }
         }
         #endregion
 
@@ -99,7 +108,7 @@ namespace PADViewModel
                 if (area == null) return;
                 CurrentArea = area;
                 MoistureMappingControl map = MoistureMapControl.MoistureMappingObj;
-                map.LossId = PADDataManager.LossExplorer.CurrentLossId;
+                map.LossId = LossId ?? PADDataManager.LossExplorer.CurrentLossId;
                 map.ShowRoom(area.ParentId, area.AreaId);
                 foreach (MoistureArea moistureArea in map.MoistureAreas)
                     moistureArea.BackgroundColor = moistureArea.AreaIndex == 0 ? _floorColor : moistureArea.AreaIndex < 0 ? _ceilingColor : _wallColor;
@@ -109,6 +118,14 @@ namespace PADViewModel
             {
                 ex.LogThis();
             }
+        }
+
+        /// <summary>Shows the floor, ceiling or wall of this name (one of Surfaces) for points to be added or chosen on it.</summary>
+        public void ShowSurface(string name)
+        {
+            MoistureArea area = MoistureMapControl.MoistureMappingObj.MoistureAreas.FirstOrDefault(a => a.Text == name);
+            if (area != null)
+                MoistureMapControl.MoistureMappingObj.ShowArea(area.AreaIndex);
         }
 
         /// <summary>Selects the point of this id (and shows its area).</summary>

@@ -109,7 +109,7 @@ namespace PADViewModel
             {
                 if (_moistureMappingUtil == null)
                 {
-                    _moistureMappingUtil = new MoistureMappingManager(PADDataManager, FloorBackground, FloorNCeilingColor, WallColor);
+                    _moistureMappingUtil = new MoistureMappingManager(PADDataManager, FloorBackground, FloorNCeilingColor, WallColor) { LossId = CurrentLoss.GlobalId };
                     _moistureMappingUtil.AddReading += (sender, e) =>
                     {
                         if (CurrentMoistureMappingInvoker != null)

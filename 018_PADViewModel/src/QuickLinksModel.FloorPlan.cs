@@ -39,7 +39,7 @@ namespace PADViewModel
         /// </summary>
         private ImageSource DrawMoistureMap(Area area)
         {
-            MoistureMappingManager map = new MoistureMappingManager(PADDataManager, FloorNCeilingColor, FloorNCeilingColor, WallColor);
+            MoistureMappingManager map = new MoistureMappingManager(PADDataManager, FloorNCeilingColor, FloorNCeilingColor, WallColor) { LossId = CurrentLoss.GlobalId };
             using (map.MoistureMapControl)
             using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(CON_MAP_WIDTH, CON_MAP_HEIGHT))
             using (MemoryStream stream = new MemoryStream())

@@ -310,6 +310,14 @@ namespace PAD.Wizards
             }
         }
 
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            if (Model.SaveReading())
+                OnInvokeMessage("Data for the selected point saved successfully", MessageSensitivity.Information);
+            else
+                wndMessageBox.Instance.ShowMessage("Please select a point and its material for adding a point reading.");
+        }
+
         private void btnClosepup_Click(object sender, RoutedEventArgs e)
         {
             puppoints.IsOpen = false;

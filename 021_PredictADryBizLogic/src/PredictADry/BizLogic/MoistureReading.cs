@@ -147,5 +147,13 @@ namespace PredictADry.BizLogic
                 Row.ACTIVE = true;
             base.Save();
         }
+
+        /// <summary>
+        /// The reading as the map screens list it: its time, reading, EMC, to go, temperature and vapour pressure.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Join("   ", TimeStamp, Reading, EMC, ToGo, Temperature, VapourPressure);
+        }
     }
 }
