@@ -95,6 +95,7 @@ namespace PADViewModel.WorkFlow
 
         /// <summary>
         /// The step shown; choosing one remembers the one before (Back) and sets the next and previous steps.
+        /// CurrentStep is raised first: the home window opens the step on it unless its own opening set it.
         /// </summary>
         public WorkFlowElement CurrentStep
         {
@@ -104,9 +105,9 @@ namespace PADViewModel.WorkFlow
                 if (_currentStep != null && value != _currentStep && !_isGoingBack)
                     _history.Push(_currentStep);
                 _currentStep = value;
+                OnPropertyChanged("CurrentStep");
                 PreviousStep = GetPrevousStep();
                 NextStep = GetNextStep();
-                OnPropertyChanged("CurrentStep");
                 OnPropertyChanged("IsNextEnabled");
                 OnPropertyChanged("IsPreviousEnabled");
             }
