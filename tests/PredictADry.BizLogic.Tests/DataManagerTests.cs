@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
 using TORRERIO.Timecard.Data;
 using Xunit;
@@ -107,6 +108,21 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal("LIC-8", TimecardConfigurations.Licence(_db));
             _data.ServiceHandler.SetServiceHeader("GETWOTYPES");
             Assert.Equal("LIC-8", _data.ServiceHandler.Header.LicenceNumber);
+        }
+
+        [Fact]
+        public void ALicenceStatusOpensTheScreensOfItsPartsOnly()
+        {
+            // As the home window's licence overlay reads the status of a new key and tests a screen's report with it.
+            _data.CommonDataUtils.SaveConfig("LICENCESTAT", "LS", "Mitigation");
+            LicenceOptions status = (LicenceOptions)Enum.Parse(typeof(LicenceOptions), _data.CommonDataUtils.GetLicenceStatus());
+
+            Assert.True(status.HasFlag(LicenceOptions.PAD));
+            Assert.True(status.HasFlag(LicenceOptions.PICTURE));
+            Assert.False(status.HasFlag(LicenceOptions.Asset));
+            Assert.False(status.HasFlag(LicenceOptions.TimeClock));
+            Assert.False(LicenceOptions.NONE.HasFlag(LicenceOptions.ASSET));
+            Assert.True(LicenceOptions.FullLicence.HasFlag(LicenceOptions.ShadowAdjuster));
         }
 
         [Fact]

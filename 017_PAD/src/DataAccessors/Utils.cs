@@ -86,7 +86,8 @@ namespace PAD.DataAccessors
 
         #region Licence
         /// <summary>
-        /// The licence the server gave at the last sign-in (CommonDataUtils.GetLicenceStatus).
+        /// The licence the server gave at the last sign-in (CommonDataUtils.GetLicenceStatus); the parts it holds are
+        /// its bits, as the home window's licence overlay tests them.
         /// </summary>
         private static LicenceOptions LicenceStatus
         {
@@ -99,17 +100,17 @@ namespace PAD.DataAccessors
 
         public static bool IsMitigationInstalled
         {
-            get { return new[] { LicenceOptions.FullLicence, LicenceOptions.Mitigation, LicenceOptions.MITIGATION }.Contains(LicenceStatus); }
+            get { return LicenceStatus.HasFlag(LicenceOptions.MITIGATION); }
         }
 
         public static bool IsAssetInstalled
         {
-            get { return new[] { LicenceOptions.FullLicence, LicenceOptions.Asset, LicenceOptions.ASSET }.Contains(LicenceStatus); }
+            get { return LicenceStatus.HasFlag(LicenceOptions.ASSET); }
         }
 
         public static bool IsTimecardInstalled
         {
-            get { return new[] { LicenceOptions.FullLicence, LicenceOptions.TIMECARD, LicenceOptions.TimeClock }.Contains(LicenceStatus); }
+            get { return LicenceStatus.HasFlag(LicenceOptions.TIMECARD); }
         }
         #endregion
 

@@ -72,7 +72,7 @@ namespace PAD.Loss
             //Set the licence login value
 
             if (LicenceException != null)
-                   LicenceException(PredictADry.BizLogic.Services.LicenceOptions.FullLicence, PAD.DataAccessors.Utils.IsMitigationInstalled);
+                   LicenceException(PredictADry.BizLogic.Services.LicenceOptions.Mitigation, PAD.DataAccessors.Utils.IsMitigationInstalled);
 
             try
             {
