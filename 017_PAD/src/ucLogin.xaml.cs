@@ -233,6 +233,8 @@ namespace PAD
         public async Task<Boolean> SignOutAsync()
         {
             IPublicClientApplication _publicClientApp = DataAccessors.PADDataManager.PublicClientApp;
+            if (_publicClientApp == null) // no SSO sign-in was started: no account is stored
+                return true;
             //clear cache
             IEnumerable<IAccount> accounts = await _publicClientApp.GetAccountsAsync();
             while (accounts.Any())
@@ -324,7 +326,6 @@ namespace PAD
         private async void SSOSignIn()
         {
             wndHome wh = Utils.TryFindParent<wndHome>(this);
-            IPublicClientApplication app = PADDataManager.PublicClientApp;
             string uid = this.txtUserName.Text;
             string token = string.Empty;
             try
@@ -384,7 +385,8 @@ namespace PAD
                     if (ex.Message.Contains("AADB2C90118"))
                     {
                         WPFWindow.wndMessageBox.Instance.ShowMessage("err");
-                        AuthenticationResult authResult = await app.AcquireTokenInteractive(B2CConstants.Scopes)
+                        // The client that the sign-in made (B2CAuthenticationService)
+                        AuthenticationResult authResult = await PADDataManager.PublicClientApp.AcquireTokenInteractive(B2CConstants.Scopes)
                                                     .WithParentActivityOrWindow(new System.Windows.Interop.WindowInteropHelper(wh).Handle)
                                                     .WithPrompt(Prompt.SelectAccount)
                                                     .WithB2CAuthority(B2CConstants.LocalB2CSignUpSignInAuthority)
@@ -877,8 +879,17 @@ namespace PAD
         {
             _debouncer.Run(async () =>
             {
-                int appid = PADDataManager.DataUtil.CommonDataUtils.GetAppIdFromSitecode(txtwebUrl.Text);
-                bool? ret = await _api.AuthenticationLinkageStatusGetAsync(appid, txtUserName.Text);
+                bool? ret = null;
+                try
+                {
+                    int appid = PADDataManager.DataUtil.CommonDataUtils.GetAppIdFromSitecode(txtwebUrl.Text);
+                    ret = await _api.AuthenticationLinkageStatusGetAsync(appid, txtUserName.Text);
+                }
+                catch (Exception ex)
+                {
+                    // The identity service cannot be reached: the ordinary log-in
+                    ex.LogThis();
+                }
                 LinkedStatus = ret ?? default(bool);
                 Console.WriteLine("Link status updated to: " + LinkedStatus.ToString());
                 if (LinkedStatus)

@@ -14,18 +14,21 @@ namespace PAD.SSO
     /// </summary>
     public class B2CAuthenticationService : IAuthenticationService
     {
-        public B2CAuthenticationService()
-        {
-            if (PADDataManager.PublicClientApp == null)
-                PADDataManager.PublicClientApp = PublicClientApplicationBuilder.Create(B2CConstants.ClientID)
-                    .WithB2CAuthority(B2CConstants.FederatedSignUpSignInAuthority)
-                    .WithRedirectUri(B2CConstants.RedirectUri)
-                    .Build();
-        }
-
+        /// <summary>
+        /// The public client application, made from the B2C settings when an SSO sign-in first needs it (so that the
+        /// log-in screen is built whatever the settings are, and a failure falls to the sign-in's own handling).
+        /// </summary>
         private IPublicClientApplication App
         {
-            get { return PADDataManager.PublicClientApp; }
+            get
+            {
+                if (PADDataManager.PublicClientApp == null)
+                    PADDataManager.PublicClientApp = PublicClientApplicationBuilder.Create(B2CConstants.ClientID)
+                        .WithB2CAuthority(B2CConstants.FederatedSignUpSignInAuthority)
+                        .WithRedirectUri(B2CConstants.RedirectUri)
+                        .Build();
+                return PADDataManager.PublicClientApp;
+            }
         }
 
         /// <summary>
