@@ -111,6 +111,17 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void ASitesIdInTheIdentityServiceIsItsOwnElseTheProgramsOne()
+        {
+            Assert.Equal(7, _data.CommonDataUtils.GetAppIdFromSitecode("demo"));
+
+            _data.CommonDataUtils.SaveConfig("DEMO", "AI", "42");
+
+            Assert.Equal(42, _data.CommonDataUtils.GetAppIdFromSitecode(" demo "));
+            Assert.Equal(7, _data.CommonDataUtils.GetAppIdFromSitecode("other"));
+        }
+
+        [Fact]
         public void ALicenceStatusOpensTheScreensOfItsPartsOnly()
         {
             // As the home window's licence overlay reads the status of a new key and tests a screen's report with it.

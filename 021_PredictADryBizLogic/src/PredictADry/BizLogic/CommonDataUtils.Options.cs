@@ -111,12 +111,15 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// The id of the site (its code, as the log-in asks for it) in the identity service; 0 when none is known.
+        /// The id of the site (its code, as the log-in asks for it) in the identity service: the site's own setting
+        /// (TYPE AI) where one is stored, else the program's (appSettings TORRERIOIdentityServiceAppId, beside the
+        /// identity service's address); 0 when none is known.
         /// </summary>
         public int GetAppIdFromSitecode(string siteCode)
         {
             int appId;
-            return int.TryParse(GetConfigValue((siteCode ?? string.Empty).Trim().ToUpper(), "AI", Bridge.DBFactory), out appId) ? appId : 0;
+            return int.TryParse(GetConfigValue((siteCode ?? string.Empty).Trim().ToUpper(), "AI",
+                System.Configuration.ConfigurationManager.AppSettings["TORRERIOIdentityServiceAppId"], Bridge.DBFactory), out appId) ? appId : 0;
         }
 
         /// <summary>
