@@ -2,6 +2,8 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Globalization;
+using System.Linq;
+using System.Windows.Input;
 using System.Windows.Threading;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
@@ -17,6 +19,8 @@ namespace PADViewModel
         #region Fields
         private ObservableCollection<DryClass> _classList;
         private ObservableCollection<Category> _categoryList;
+        private ObservableCollection<ClassCategoryItem> _areas;
+        private DryClass _prevClassItem;
         private DryClass _currentClassItem;
         private Category _currentCategoryItem;
         private bool _isClass4;
@@ -84,9 +88,14 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// The class that the room had when the helper opened.
+        /// The class chosen for the room (the helper's class combo), at first the class that the room had when the
+        /// helper opened; CurrentClassItem is the class that its affected share recommends.
         /// </summary>
-        public DryClass PrevClassItem { get; private set; }
+        public DryClass PrevClassItem
+        {
+            get { return _prevClassItem; }
+            set { _prevClassItem = value; OnPropertyChanged("PrevClassItem"); }
+        }
 
         /// <summary>
         /// Sets PrevClassItem from a class id as the room stores it ("-" or "0" for none).
@@ -98,6 +107,30 @@ namespace PADViewModel
                 int id;
                 PrevClassItem = int.TryParse(value, out id) && id >= 0 && id < ClassList.Count ? ClassList[id] : ClassList[0];
             }
+        }
+
+        /// <summary>
+        /// The rooms of the loss with their class and category; those checked are given the chosen ones by Apply.
+        /// </summary>
+        public ObservableCollection<ClassCategoryItem> Areas
+        {
+            get
+            {
+                return _areas ?? (_areas = new ObservableCollection<ClassCategoryItem>(PADDataManager.AreaUtil
+                    .GetAreasForClassCategory(CurrentLoss.GlobalId).Rows.Cast<DataRow>().Select(GetClassCategoryItem)));
+            }
+        }
+
+        /// <summary>Gives the checked rooms the chosen class and category.</summary>
+        public ICommand ApplyCategoryClassCommand
+        {
+            get { return new DelegateCommand(ApplyCategoryClass); }
+        }
+
+        /// <summary>Clears the chosen class and category and reads the rooms again.</summary>
+        public ICommand ResetCategoryClassCommand
+        {
+            get { return new DelegateCommand(ResetCategoryClass); }
         }
 
         /// <summary>
@@ -131,6 +164,50 @@ namespace PADViewModel
                 if (Invoker != null) Invoker(ex.Message, MessageSensitivity.Error);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Stores the chosen class and category on each checked room, then reads the rooms again.
+        /// </summary>
+        public void ApplyCategoryClass()
+        {
+            foreach (ClassCategoryItem item in Areas.Where(a => a.IsChecked))
+                OnUpdateClassCategoryHelper(item);
+            _areas = null;
+            OnPropertyChanged("Areas");
+        }
+
+        public void ResetCategoryClass()
+        {
+            CurrentClassItem = null;
+            CurrentCategoryItem = null;
+            _areas = null;
+            OnPropertyChanged("Areas");
+        }
+
+        /// <summary>
+        /// A room as DryArea.GetAreasForClassCategory gives it.
+        /// </summary>
+        public static ClassCategoryItem GetClassCategoryItem(DataRow row)
+        {
+            ClassCategoryItem item = new ClassCategoryItem
+            {
+                IsLoading = true,
+                AreaGuID = row["GUID_TX"].ToString(),
+                AreaId = row["GUID_TX"].ToString(),
+                AreaName = row["AREA_NM"].ToString(),
+                LevelName = row["LEVEL_NM"].ToString(),
+                Category = row["CAT_ID_NB"].ToString(),
+                RoomClass = row["CLS_ID_NB"].ToString(),
+                AreaAffected = row["AREA_AFFECTED_SQ_FEET"].ToString(),
+                LinearAffected = GetFeetInchesFromDimension(Convert.ToSingle(row["AREA_AFFECTED_LN_FEET"] == DBNull.Value ? 0 : row["AREA_AFFECTED_LN_FEET"])),
+                TotalSqArea = row["AREA_SQ_FEET_DC"].ToString(),
+                IsFloorWet = row["FLOOR_WET_ONLY"] != DBNull.Value && Convert.ToBoolean(row["FLOOR_WET_ONLY"]),
+                IsSigAbsorb = row["SIG_ABSORB"] != DBNull.Value && Convert.ToBoolean(row["SIG_ABSORB"])
+            };
+            item.IsLoading = false;
+            item.IsDirty = false;
+            return item;
         }
 
         /// <summary>

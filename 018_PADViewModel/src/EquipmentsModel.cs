@@ -31,6 +31,7 @@ namespace PADViewModel
         private AreaItem _currentArea;
         private string _levelId = string.Empty;
         private string _addDescription;
+        private string _addedEquipBarcode;
         private bool _waitMe;
         #endregion
 
@@ -101,7 +102,30 @@ namespace PADViewModel
 
         public string AddBarcode { get; set; }
 
-        public string AddedEquipBarcode { get; set; }
+        /// <summary>
+        /// A barcode entered to add equipment: the franchise's equipment of that barcode (EQUIPMENT_DETAIL) is placed
+        /// in CurrentArea.
+        /// </summary>
+        public string AddedEquipBarcode
+        {
+            get { return _addedEquipBarcode; }
+            set
+            {
+                _addedEquipBarcode = value;
+                DataRow row = PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId ?? UserData.FranId).Rows.Cast<DataRow>()
+                    .FirstOrDefault(r => r["BARCODE_TX"].ToString().Equals(value));
+                if (row == null)
+                {
+                    if (MethodInvoker != null) MethodInvoker("Equipment not found locally.", MessageSensitivity.Warning);
+                    return;
+                }
+                EquipmentId = string.Empty;
+                AddBarcode = value;
+                EquipmentName = row["EQUIPMENT_NM"].ToString();
+                CurrentLoadedEquipmentType = row["EQUIPMENT_TYPE"].ToString();
+                OnSaveEquipment();
+            }
+        }
 
         public string AddDescription
         {
@@ -171,10 +195,27 @@ namespace PADViewModel
             }
         }
 
-        /// <summary>The outside tracker's equipment found on the device; read again after null.</summary>
+        /// <summary>The outside trackers' equipment on the device (EXTERNAL_EQUIPMENT); read again after null.</summary>
         public ObservableCollection<ExternalEquipmentItem> ExternalEquipmentList
         {
-            get { return _externalEquipmentList ?? (_externalEquipmentList = new ObservableCollection<ExternalEquipmentItem>()); }
+            get
+            {
+                if (_externalEquipmentList == null)
+                {
+                    CommonDataUtils common = PADDataManager.CommonDataUtils;
+                    _externalEquipmentList = new ObservableCollection<ExternalEquipmentItem>();
+                    foreach (DataRow row in common.GetExternalEquipments(CurrentLoss.FranId ?? UserData.FranId).Rows)
+                        _externalEquipmentList.Add(new ExternalEquipmentItem
+                        {
+                            EquipmentUniqueId = row["EQUIPMENT_ID"].ToString(), BarCodeText = row["BARCODE_TX"].ToString(),
+                            EquipmentType = row["EQUIPMENT_TYPE"].ToString(),
+                            TORRERIOEquipmentType = common.GetMappingTORRERIOEqpType(row["EQUIPMENT_TYPE"].ToString()),
+                            TORRERIOEquipmentSubType = row["SUB_TYPE"].ToString().ToUpper(),
+                            SiteUniqueId = row["SITE_ID"].ToString(), SiteText = row["SITE_NM"].ToString()
+                        });
+                }
+                return _externalEquipmentList;
+            }
             set { _externalEquipmentList = value; OnPropertyChanged("ExternalEquipmentList"); }
         }
 
@@ -338,12 +379,14 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// The outside tracker's equipment is not kept on the device: the list is read again when it is next used.
+        /// Downloads the third-party equipment (GETTHIRDPARTYEQP) with the outside trackers' equipment; the list is
+        /// read again when it is next used.
         /// </summary>
         public ReturnMessage<bool> RefreshExternalEquipmentList()
         {
-            ExternalEquipmentList = null;
-            return new ReturnMessage<bool> { Status = true, ReturnValue = ExternalEquipmentList.Count > 0 };
+            ReturnMessage<bool> result = PADDataManager.DownLoadDataUtil.DownloadThirdPartyEquipments();
+            _externalEquipmentList = null;
+            return result;
         }
         #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
+using PredictADry.GlobalShare;
 using ZenveTo.DataLayer;
 using ZenveTo.FloorPlanner;
 using ZenveTo.FloorPlanner.ObjectClasses;
@@ -78,7 +80,12 @@ namespace PADViewModel
         public bool DoOpenPulloutPopup
         {
             get { return _doOpenPulloutPopup; }
-            set { _doOpenPulloutPopup = value; OnPropertyChanged("DoOpenPulloutPopup"); }
+            set
+            {
+                _doOpenPulloutPopup = value;
+                if (!value) _pendingPulloutId = null;
+                OnPropertyChanged("DoOpenPulloutPopup");
+            }
         }
 
         public string DoPulloutWarningMessage
@@ -89,7 +96,7 @@ namespace PADViewModel
 
         /// <summary>
         /// The pull-out time chosen for the equipment being pulled out; setting it stores it as the equipment's stop
-        /// time.
+        /// time, until the popup closes (DoOpenPulloutPopup false).
         /// </summary>
         public DateTime CurrentSelectedDateTime
         {
@@ -97,8 +104,6 @@ namespace PADViewModel
             {
                 if (string.IsNullOrEmpty(_pendingPulloutId)) return;
                 PADDataManager.LossExplorer.AreaUtils.SaveEquipmentProperty(_pendingPulloutId, "StoppedAt", value.ToString());
-                _pendingPulloutId = null;
-                DoOpenPulloutPopup = false;
                 RefreshFloorPlan();
             }
         }
@@ -123,6 +128,7 @@ namespace PADViewModel
                     floor.OnDeleting += Floor_OnDeleting;
                     floor.OnObjectSelected += Floor_OnObjectSelected;
                     _floorPlanner.PopulateShapes();
+                    PopulateEquipmentTypes(floor);
                 }
                 return _floorPlanner;
             }
@@ -139,7 +145,7 @@ namespace PADViewModel
             {
                 if (BeforeLoading != null) BeforeLoading(this, EventArgs.Empty);
                 LevelId = levelId;
-                FloorPlannerControl.FloorObj.AllScannedEquipmentList = null;
+                FloorPlannerControl.FloorObj.AllScannedEquipmentList = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
                 FloorPlannerControl.FloorObj.Create(levelId);
                 if (AfterLoaded != null) AfterLoaded(this, EventArgs.Empty);
             }
@@ -196,6 +202,35 @@ namespace PADViewModel
         #endregion
 
         #region The planner's requests
+        /// <summary>
+        /// The planner's settings and lists of the franchise, as the floor-plan screen has them: the recommendation
+        /// mode, the active dehumidifiers and air scrubbers, and the other equipment that the Other tool offers.
+        /// </summary>
+        private void PopulateEquipmentTypes(FloorControl floor)
+        {
+            CommonDataUtils common = PADDataManager.CommonDataUtils;
+            string franId = CurrentLoss.FranId;
+            floor.IsSLASimpleRecommendation = common.GetSLARecommendation(CurrentLoss.GlobalId);
+            floor.IsSimpleRecommendation = common.IsSimpleRecommendation;
+            floor.DehumidifierList = PADDataManager.ChamberUtil.GetActiveDehumidifiers(franId).Table;
+            floor.AirScrubberList = PADDataManager.ChamberUtil.GetActiveAirScrubbers(franId).Table;
+            floor.OtherTypesTable = common.GetOtherTypes(franId, UserData.PrimaryAccount);
+            _floorPlanner.OtherTypes = common.GetOtherEquipmentTypes(franId, UserData.PrimaryAccount).ToList();
+            _floorPlanner.AddOtherImages();
+        }
+
+        /// <summary>
+        /// The franchise's equipment (CommonDataUtils.GetEquipmentDetails) as the scan-in dialog lists and finds it.
+        /// </summary>
+        public static List<Equipment> GetScannedEquipment(DataTable equipmentDetails)
+        {
+            return equipmentDetails.Rows.Cast<DataRow>().Select(row => new Equipment
+            {
+                EquipmentCode = row["EQUIPMENT_ID"].ToString(), Barcode = row["BARCODE_TX"].ToString(),
+                EquipmentType = row["EQUIPMENT_TYPE"].ToString(), Text = row["EQUIPMENT_NM"].ToString()
+            }).ToList();
+        }
+
         private Equipment GetEquipment(string barcode)
         {
             return FloorPlannerControl.FloorObj.AllScannedEquipmentList == null ? null
@@ -233,24 +268,7 @@ namespace PADViewModel
         {
             DataTable table = PADDataManager.AreaUtil.GetAreaForClassCategory(CurrentLoss.GlobalId, e.AddedObject.UniqueId);
             if (table.Rows.Count == 0) return;
-            DataRow row = table.Rows[0];
-            AreaHelper = new ClassCategoryItem
-            {
-                IsLoading = true,
-                AreaGuID = row["GUID_TX"].ToString(),
-                AreaId = row["GUID_TX"].ToString(),
-                AreaName = row["AREA_NM"].ToString(),
-                LevelName = row["LEVEL_NM"].ToString(),
-                Category = row["CAT_ID_NB"].ToString(),
-                RoomClass = row["CLS_ID_NB"].ToString(),
-                AreaAffected = row["AREA_AFFECTED_SQ_FEET"].ToString(),
-                LinearAffected = ClassCategoryModel.GetFeetInchesFromDimension(Convert.ToSingle(row["AREA_AFFECTED_LN_FEET"] == DBNull.Value ? 0 : row["AREA_AFFECTED_LN_FEET"])),
-                TotalSqArea = row["AREA_SQ_FEET_DC"].ToString(),
-                IsFloorWet = row["FLOOR_WET_ONLY"] != DBNull.Value && Convert.ToBoolean(row["FLOOR_WET_ONLY"]),
-                IsSigAbsorb = row["SIG_ABSORB"] != DBNull.Value && Convert.ToBoolean(row["SIG_ABSORB"])
-            };
-            AreaHelper.IsLoading = false;
-            AreaHelper.IsDirty = false;
+            AreaHelper = ClassCategoryModel.GetClassCategoryItem(table.Rows[0]);
             OnPropertyChanged("AreaHelper");
         }
 
@@ -282,7 +300,7 @@ namespace PADViewModel
             if (area == null || area.NewRow) return;
             double affected = area.Row.GetDataRowColumnValue("AREA_AFFECTED_LN_FEET", 0d);
             var range = PADDataManager.LossExplorer.AreaUtils.GetAirMoverRange(CurrentLoss.GlobalId, affected);
-            int active = PADDataManager.LossExplorer.AreaUtils.GetAirMoverCount(area.AreaId) + 1;
+            int active = PADDataManager.LossExplorer.AreaUtils.GetAirMoverCount(area.AreaId);
             OnAddAirMover(range.Key, range.Value, active, active, active < range.Key || active > range.Value);
         }
 

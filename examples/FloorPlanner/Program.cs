@@ -2,16 +2,22 @@
  * Example: the floor planner as the program hosts it. It does the host's part of 017's ucFloorPlanner and
  * no more: a database (Database_Script.sql on the SQL Server stand-in, in one folder under the temp folder,
  * made with one loss and one level on the first start and kept), the planner's database, its shapes list and
- * menus, and the saved level loaded with Create(levelId).
+ * menus, the franchise's equipment that the scan-in dialog lists and finds by barcode (one air mover, barcode
+ * AM-0001), and the saved level loaded with Create(levelId).
  */
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZenveTo.DataLayer;
+using PADViewModel;
+using PredictADry.BizLogic;
 using ZenveTo.FloorPlanner;
+using ZenveTo.FloorPlanner.ObjectClasses;
 
 namespace FloorPlanner.Example
 {
@@ -28,14 +34,19 @@ namespace FloorPlanner.Example
             if (isNew)
             {
                 string lossId = Guid.NewGuid().ToString();
-                Insert(dbFactory, "Insert Into LOSS (GUID_TX, FRANID) Values (@Id, @Value)", lossId, "1");
-                Insert(dbFactory, "Insert Into DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) Values (@Id, @Value, 1)", Guid.NewGuid().ToString(), lossId);
+                Insert(dbFactory, "Insert Into LOSS (GUID_TX, FRANID) Values (@p0, @p1)", lossId, "1");
+                Insert(dbFactory, "Insert Into DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) Values (@p0, @p1, 1)", Guid.NewGuid().ToString(), lossId);
+                Insert(dbFactory, "Insert Into EQUIPMENT (EQUIPMENT_ID, EQUIPMENT_NM, EQUIPMENT_TYPE, FRANID) Values (@p0, @p1, @p2, @p3)", "E-1", "Air mover 1", "AIRMOVER", "1");
+                Insert(dbFactory, "Insert Into EQUIPMENT_DETAIL (EQUIPMENT_ID, BARCODE_TX, FRANID) Values (@p0, @p1, @p2)", "E-1", "AM-0001", "1");
             }
             string levelId = Convert.ToString(dbFactory.ExecuteScalar("Select GUID_TX From DRY_LEVEL Where ACTIVE = 1"));
 
             ZenveToFloorPlanner planner = new ZenveToFloorPlanner();
             planner.Dock = DockStyle.Fill;
             planner.FloorObj.DbFactory = dbFactory;
+            List<Equipment> scanned = FloorPlanManager.GetScannedEquipment(new DataManager(dbFactory).CommonDataUtils.GetEquipmentDetails("1"));
+            planner.FloorObj.AllScannedEquipmentList = scanned;
+            planner.FloorObj.GetEquipment = barcode => scanned.FirstOrDefault(e => barcode.Equals(e.Barcode));
             planner.PopulateShapes();
             planner.HideMenus();
 
@@ -78,11 +89,11 @@ namespace FloorPlanner.Example
             return true;
         }
 
-        private static void Insert(GenericDataFactory dbFactory, string sql, string id, string value)
+        private static void Insert(GenericDataFactory dbFactory, string sql, params string[] values)
         {
             IDbCommand command = dbFactory.GetCommand(sql);
-            dbFactory.AddParameter(command, "@Id", DbType.String, id);
-            dbFactory.AddParameter(command, "@Value", DbType.String, value);
+            for (int i = 0; i < values.Length; i++)
+                dbFactory.AddParameter(command, "@p" + i, DbType.String, values[i]);
             dbFactory.ExecuteNonQuery(command);
         }
     }

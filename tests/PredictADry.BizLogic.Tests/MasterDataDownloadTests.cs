@@ -53,6 +53,23 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void EquipmentDetailsThirdPartyEquipmentAssetTypesAndSettingsAreDownloaded()
+        {
+            DownLoadDataUtil downloads = _data.DownLoadDataUtil;
+
+            Assert.True(downloads.DownloadEquipmentDetailsList().ReturnValue);
+            Assert.True(downloads.DownloadThirdPartyEquipments().ReturnValue);
+            Assert.True(downloads.DownloadAssetTypes().ReturnValue);
+            Assert.True(downloads.SynchItems().ReturnValue);
+
+            Assert.Equal("AM-0001", _db.ExecuteScalar("SELECT BARCODE_TX FROM EQUIPMENT_DETAIL WHERE EQUIPMENT_ID = 'E-1'"));
+            Assert.Equal(new[] { "Heater" }, _data.CommonDataUtils.GetOtherEquipmentTypes("1001", "PA01"));
+            Assert.Equal(1, Count("EXTERNAL_EQUIPMENT WHERE BARCODE_TX = 'EXT-100'"));
+            Assert.Equal(1, Count("ASSET_TYPE"));
+            Assert.False(_data.CommonDataUtils.IsSimpleRecommendation);
+        }
+
+        [Fact]
         public void DownloadAllStopsAtTheFirstFailure()
         {
             _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", "http://127.0.0.1:1/service.asmx");

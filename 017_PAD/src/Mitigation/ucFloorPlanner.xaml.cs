@@ -989,7 +989,10 @@ namespace PAD.Mitigation
                 DateTime pulloutdatetime = GetPulloutDateTime(this.dpTimestampDate.SelectedDate, this.tpTimestampTime.SelectedDateTime);
 
                 if (pulloutdatetime <= CurrentDateTime)
+                {
                     FloorPlanManager.CurrentSelectedDateTime = pulloutdatetime;
+                    FloorPlanManager.DoOpenPulloutPopup = false;
+                }
                 else
                     OnInvokeMessage("Future datetime is not allowed", MessageSensitivity.Information);
             }

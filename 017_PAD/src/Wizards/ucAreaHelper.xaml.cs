@@ -106,6 +106,8 @@ namespace PAD.Wizards
                 SetAMValues();
                 SetDisplayMode();
                 bmpMMAP.DataContext = omodel;
+                selectedareapos = AllAreas.IndexOf(AllAreas.FirstOrDefault(a => a.AreaId == ClassCatItemHelperModel.AreaId));
+                PopulateAreas();
             }
             catch
             {

@@ -1194,6 +1194,17 @@ CREATE TABLE [dbo].[OTHER_EQUIPMENT](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- Equipment of outside equipment trackers (issue 29), downloaded with the third-party equipment (GETTHIRDPARTYEQP).
+CREATE TABLE [dbo].[EXTERNAL_EQUIPMENT](
+	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
+	[BARCODE_TX] [nvarchar](100) NULL,
+	[EQUIPMENT_TYPE] [nvarchar](100) NULL,
+	[SUB_TYPE] [nvarchar](100) NULL,
+	[SITE_ID] [nvarchar](50) NULL,
+	[SITE_NM] [nvarchar](200) NULL,
+	[FRANID] [nvarchar](50) NULL
+)
+GO
 -- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
 CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[FRANID] [nvarchar](50) NOT NULL,

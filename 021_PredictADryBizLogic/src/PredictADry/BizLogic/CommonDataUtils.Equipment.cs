@@ -27,6 +27,29 @@ namespace PredictADry.BizLogic
         {
             return GetOtherTypes(franId, primaryAccount).Rows.Cast<DataRow>().Select(row => row["EQUIP_TYPE_NM"].ToString()).Distinct().ToList();
         }
+
+        /// <summary>
+        /// The franchise's own equipment by barcode (EQUIPMENT_DETAIL, downloaded with GETEQUIPMENTDETAILS), with its
+        /// type and name from EQUIPMENT: EQUIPMENT_ID, BARCODE_TX, EQUIPMENT_TYPE, EQUIPMENT_NM.
+        /// </summary>
+        public DataTable GetEquipmentDetails(string franId)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand(@"SELECT D.EQUIPMENT_ID, D.BARCODE_TX, E.EQUIPMENT_TYPE, E.EQUIPMENT_NM
+                FROM EQUIPMENT_DETAIL D INNER JOIN EQUIPMENT E ON E.EQUIPMENT_ID = D.EQUIPMENT_ID WHERE D.FRANID = @FranId");
+            Bridge.DBFactory.AddParameter(command, "@FranId", DbType.String, franId);
+            return Bridge.DBFactory.ExecuteTable(command);
+        }
+
+        /// <summary>
+        /// The equipment of outside equipment trackers that the franchise may place (EXTERNAL_EQUIPMENT, downloaded with
+        /// the third-party equipment): EQUIPMENT_ID, BARCODE_TX, EQUIPMENT_TYPE (the tracker's), SUB_TYPE, SITE_ID, SITE_NM.
+        /// </summary>
+        public DataTable GetExternalEquipments(string franId)
+        {
+            IDbCommand command = Bridge.DBFactory.GetCommand("SELECT * FROM EXTERNAL_EQUIPMENT WHERE FRANID = @FranId ORDER BY BARCODE_TX");
+            Bridge.DBFactory.AddParameter(command, "@FranId", DbType.String, franId);
+            return Bridge.DBFactory.ExecuteTable(command);
+        }
         #endregion
         #region Recommendation mode
         /// <summary>

@@ -70,9 +70,14 @@ namespace PredictADry.BizLogic
             return Download(CON_EQUIPMENT_DETAILS, UserData.FranId, "Equipment details", "equipmentdetail", "EQUIPMENT_DETAIL", "EQUIPMENT_ID");
         }
 
+        /// <summary>
+        /// Downloads the franchise's other equipment (OTHER_EQUIPMENT) and the equipment of outside trackers
+        /// (EXTERNAL_EQUIPMENT).
+        /// </summary>
         public ReturnMessage<bool> DownloadThirdPartyEquipments()
         {
-            return Download(CON_THIRD_PARTY_EQUIPMENTS, UserData.FranId, "Third-party equipment", "otherequipment", "OTHER_EQUIPMENT", "FRANID");
+            return Download(CON_THIRD_PARTY_EQUIPMENTS, UserData.FranId, "Third-party equipment", "otherequipment", "OTHER_EQUIPMENT", "FRANID",
+                "externalequipment", "EXTERNAL_EQUIPMENT", "FRANID");
         }
 
         public ReturnMessage<bool> DownloadNoteMacro()

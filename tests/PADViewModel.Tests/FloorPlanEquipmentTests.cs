@@ -1,0 +1,134 @@
+using System;
+using System.Linq;
+using PredictADry.BizLogic;
+using PredictADry.GlobalShare;
+using Xunit;
+using ZenveTo.DataLayer;
+using ZenveTo.FloorPlanner;
+using ZenveTo.FloorPlanner.DataUtil;
+using ZenveTo.FloorPlanner.ObjectClasses;
+using ZenveTo.Tests.Shared;
+
+namespace PADViewModel.Tests
+{
+    /// <summary>
+    /// The floor-plan screen's host of the planner and the equipment screen's model on a fresh stand-in database (one
+    /// loss, one level and a kitchen, the franchise's equipment) and the stand-in master service.
+    /// </summary>
+    public class FloorPlanEquipmentTests : IClassFixture<MasterServiceStandIn>, IDisposable
+    {
+        private readonly GenericDataFactory _db = StandInDatabase.Create();
+        private readonly DataManager _data;
+        private readonly FloorPlanManager _manager;
+        private readonly EquipmentsModel _model;
+
+        public FloorPlanEquipmentTests(MasterServiceStandIn server)
+        {
+            _data = new DataManager(_db);
+            _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
+            UserData.Username = "jdoe";
+            UserData.FranId = "1001";
+            UserData.PrimaryAccount = "PA01";
+            foreach (string sql in new[] {
+                "INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')",
+                "INSERT INTO DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) VALUES ('L-1-L', 'L-1', 1)",
+                "INSERT INTO DRY_AREA (GUID_TX, PARENT_ID_TX, AREA_NM, AREA_AFFECTED_LN_FEET, ACTIVE) VALUES ('A1', 'L-1-L', 'Kitchen', 20, 1)",
+                "INSERT INTO FloorObject (UniqueId, ParentId, FloorId, [Type], Active) VALUES ('A1', 'L-1-L', 'L-1-L', 'IrregularShape', 1)",
+                "INSERT INTO OTHER_EQUIPMENT (FRANID, PRI_ACCT_CD, EQUIP_TYPE_NM, EQUIP_NM, ACTIVE) VALUES ('1001', 'PA01', 'Heater', 'Electric heater', 1)",
+                "INSERT INTO EQUIPMENT (EQUIPMENT_ID, EQUIPMENT_NM, EQUIPMENT_TYPE, FRANID) VALUES ('E-1', 'Air mover 1', 'AIRMOVER', '1001')",
+                "INSERT INTO EQUIPMENT_DETAIL (EQUIPMENT_ID, BARCODE_TX, FRANID) VALUES ('E-1', 'AM-0001', '1001')" })
+                _db.ExecuteNonQuery(sql);
+            _manager = new FloorPlanManager(new Loss("L-1", _db), _data, System.Drawing.Color.White, null);
+            _model = new EquipmentsModel(new Loss("L-1", _db), null, _data);
+        }
+
+        private FloorControl Floor
+        {
+            get { return _manager.FloorPlannerControl.FloorObj; }
+        }
+
+        private Equipment PlaceEquipment(Equipment equipment)
+        {
+            equipment.ParentId = "A1";
+            Floor.Creating(equipment, true);
+            return equipment;
+        }
+
+        [Fact]
+        public void TheHostedPlannerOffersTheFranchisesOtherEquipment()
+        {
+            Assert.Equal(new[] { "Heater" }, _manager.FloorPlannerControl.OtherTypes);
+            Assert.Equal("Electric heater", Floor.OtherTypesTable.Rows[0]["EQUIP_NM"]);
+        }
+
+        [Fact]
+        public void AScannedBarcodeIsFoundInTheFranchisesEquipment()
+        {
+            _manager.Load("L-1-L");
+
+            Equipment found = Floor.GetEquipment("AM-0001");
+            Assert.Equal("AIRMOVER", found.EquipmentType);
+            Assert.Equal("AM-0001", Floor.AllScannedEquipmentList.Single().Barcode);
+            Assert.Null(Floor.GetEquipment("XX-9"));
+        }
+
+        [Fact]
+        public void TheFirstAirMoverOfARoomCountsOne()
+        {
+            double actual = -1;
+            _manager.OnAddAirMover = (min, max, count, active, open) => actual = count;
+            _manager.Load("L-1-L");
+
+            PlaceEquipment(new AirMover(AirMoverTypes.Axial, 10, 10, "AM", 1f));
+
+            Assert.Equal(1, actual);
+        }
+
+        [Fact]
+        public void ThePullOutTimeChosenInThePopupIsStored()
+        {
+            _manager.Load("L-1-L");
+            Equipment equipment = PlaceEquipment(new Equipment("DEHUMIDIFIER", 10, 10, "Dehu", 1f));
+            Floor.DeleteFloorObject(equipment, false, true, false);
+
+            _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 18, 9, 0, 0);
+            _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 17, 16, 30, 0);
+            _manager.DoOpenPulloutPopup = false;
+            _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 18, 10, 0, 0);
+
+            Assert.Equal(new DateTime(2026, 12, 17, 16, 30, 0).ToString(), _data.LossExplorer.AreaUtils.GetEquipments("L-1", string.Empty)
+                .Rows.Cast<System.Data.DataRow>().Single(r => r["UniqueId"].ToString() == equipment.UniqueId)["StoppedAt"]);
+        }
+
+        [Fact]
+        public void AnEnteredBarcodePlacesThatEquipmentInTheCurrentRoom()
+        {
+            _model.CurrentArea = _model.AvailableAreas.Single();
+
+            _model.AddedEquipBarcode = "AM-0001";
+
+            EquipmentDataItem placed = _model.Equipments.Single();
+            Assert.Equal("Kitchen", placed.AreaName);
+            Assert.Equal("AIRMOVER", placed.EquipmentType);
+            Assert.Equal("AM-0001", placed.BarCode);
+        }
+
+        [Fact]
+        public void TheExternalEquipmentListIsRefreshedFromTheServer()
+        {
+            Assert.Empty(_model.ExternalEquipmentList);
+
+            Assert.True(_model.RefreshExternalEquipmentList().Status);
+
+            ExternalEquipmentItem item = _model.ExternalEquipmentList.Single();
+            Assert.Equal("EXT-100", item.BarCodeText);
+            Assert.Equal("AIRMOVER", item.TORRERIOEquipmentType);
+            Assert.Equal("AXIAL", item.TORRERIOEquipmentSubType);
+        }
+
+        public void Dispose()
+        {
+            _manager.Dispose();
+        }
+    }
+}
