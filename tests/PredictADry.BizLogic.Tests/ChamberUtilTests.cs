@@ -178,8 +178,6 @@ namespace PredictADry.BizLogic.Tests
         [Fact]
         public void TheDryingEnvironmentFactorsAreSavedForTheLossAndItsChamber()
         {
-            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "CLASS", "FACTOR_ITEM_ID", 3, "FACTOR_ITEM_VALUE", 1.2, "ACTIVE", true);
-            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "WEATHER", "FACTOR_ITEM_ID", 4, "FACTOR_ITEM_VALUE", 1.1, "ACTIVE", true);
             string chamberId = NewChamber("Basement");
             _chambers.AddChamberArea(chamberId, "B1");
             _chambers.AddChamberArea(chamberId, "B2");
@@ -187,7 +185,7 @@ namespace PredictADry.BizLogic.Tests
             // As the drying environment saves them: the weather factor by weather and tightness, the class factor by
             // the chamber's highest class.
             Loss loss = new Loss("L2", _site.Db);
-            loss.Row.WC_INDEX = 1;
+            loss.Row.WC_INDEX = 2;
             loss.Row.TBE_INDEX = 1;
             loss.Row.WEATHER_FACTOR = Convert.ToDouble(_site.Db.ExecuteScalar("SELECT FACTOR_ITEM_VALUE FROM DEHU_CALC_FACTOR_DETAILS WHERE DEHU_FACTOR='WEATHER'" +
                 " AND FACTOR_ITEM_ID=" + (loss.Row.WC_INDEX + loss.Row.TBE_INDEX * 3).ToString() + " AND ACTIVE=1"));
@@ -199,23 +197,23 @@ namespace PredictADry.BizLogic.Tests
                 " WHERE DEHU_FACTOR='CLASS' AND FACTOR_ITEM_ID=" + _chambers.GetMaxClassId(chamberId).ToString() + " AND ACTIVE=1"));
             chamber.Save();
 
-            Assert.Equal(1.1, new Loss("L2", _site.Db).Row.WEATHER_FACTOR);
+            Assert.Equal(1.4, new Loss("L2", _site.Db).Row.WEATHER_FACTOR);
             Assert.True(new Loss("L2", _site.Db).Row.DTL_DEHHU_CALC);
             Assert.Equal(1.2, _chambers.GetChamber(chamberId).Row.CLASS_FACTOR);
-            Assert.Equal(1.1, _chambers.GetChamber(chamberId).Row.WEATHER_FACTOR);
+            Assert.Equal(1.4, _chambers.GetChamber(chamberId).Row.WEATHER_FACTOR);
         }
 
         [Fact]
         public void ClassFactorsAndTheLossClassFollowTheRooms()
         {
-            _site.Insert("DEHU_CALC_FACTOR_DETAILS", "DEHU_FACTOR", "CLASS", "FACTOR_ITEM_ID", 3, "FACTOR_ITEM_VALUE", 1.2, "ACTIVE", true);
+            _site.Db.ExecuteNonQuery("UPDATE DEHU_CALC_FACTOR_DETAILS SET ACTIVE = 0 WHERE DEHU_FACTOR = 'CLASS' AND FACTOR_ITEM_ID = 1");
             string basement = NewChamber("Basement");
             _chambers.AddChamberArea(basement, "B1");
             _chambers.AddChamberArea(basement, "B2");
             string attic = NewChamber("Attic");
             _chambers.AddChamberArea(attic, "B3");
 
-            // Basement's highest class is 3; class 1 has no factor, so the attic's is 1.
+            // Basement's highest class is 3; class 1's factor is inactive, so the attic's is 1.
             _chambers.ResetClassFactors("L2");
             Assert.Equal(1.2, _chambers.GetChamber(basement).Row.CLASS_FACTOR);
             Assert.Equal(1d, _chambers.GetChamber(attic).Row.CLASS_FACTOR);

@@ -738,6 +738,40 @@ CREATE TABLE [dbo].[DEHU_CALC_FACTOR_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
+-- The reference rows of the dehumidifier calculation's factors (no download names this table): build-out density,
+-- building construction, HVAC running (0 yes), building tightness (TBE) and weather (WC) that the drying environment
+-- lists; WEATHER by weather and tightness (id WC + 3 * TBE); CLASS by the highest class of a chamber's rooms.
+INSERT INTO [dbo].[DEHU_CALC_FACTOR_DETAILS] ([DEHU_FACTOR], [FACTOR_ITEM_ID], [FACTOR_ITEM_NM], [FACTOR_ITEM_VALUE], [ACTIVE]) VALUES
+('BOD', 0, 'Very light', 0.8, 1),
+('BOD', 1, 'Light', 0.9, 1),
+('BOD', 2, 'Average', 1.0, 1),
+('BOD', 3, 'Dense', 1.1, 1),
+('BOD', 4, 'Very dense', 1.2, 1),
+('BC', 0, 'Wood frame', 1.0, 1),
+('BC', 1, 'Masonry', 1.1, 1),
+('BC', 2, 'Concrete and steel', 1.2, 1),
+('HVAC', 0, 'Yes', 1.0, 1),
+('HVAC', 1, 'No', 1.1, 1),
+('TBE', 0, 'Tight', 1.0, 1),
+('TBE', 1, 'Average', 1.1, 1),
+('TBE', 2, 'Loose', 1.2, 1),
+('WC', 0, 'Dry', 1.0, 1),
+('WC', 1, 'Moderate', 1.1, 1),
+('WC', 2, 'Humid', 1.2, 1),
+('WEATHER', 0, NULL, 1.0, 1),
+('WEATHER', 1, NULL, 1.1, 1),
+('WEATHER', 2, NULL, 1.2, 1),
+('WEATHER', 3, NULL, 1.0, 1),
+('WEATHER', 4, NULL, 1.2, 1),
+('WEATHER', 5, NULL, 1.4, 1),
+('WEATHER', 6, NULL, 1.0, 1),
+('WEATHER', 7, NULL, 1.3, 1),
+('WEATHER', 8, NULL, 1.6, 1),
+('CLASS', 1, 'Class 1', 0.8, 1),
+('CLASS', 2, 'Class 2', 1.0, 1),
+('CLASS', 3, 'Class 3', 1.2, 1),
+('CLASS', 4, 'Class 4', 1.1, 1)
+GO
 -- The dates of a loss (021 PadDate), one row per date code, with their upload (TP_STATUS P pending, S sent).
 CREATE TABLE [dbo].[PAD_DATE](
 	[LOSS_GUID_TX] [nvarchar](50) NOT NULL,
