@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using PredictADry.BizLogic;
 
@@ -14,6 +15,19 @@ namespace PADViewModel
             OutsideLog log = PADDataManager.ChamberUtil.GetOutsideLogs(CurrentLoss.GlobalId).Cast<OutsideLog>()
                 .FirstOrDefault(l => l.LogType.Trim().ToUpper() == ChamberUtil.CON_LOG_OUTSIDE);
             SelectedLogItem = log == null ? null : new PsychrometricDataItem { PADDataManager = PADDataManager, Log = log, Type = LogType.Outside };
+        }
+
+        /// <summary>
+        /// The stored readings of the selected outside log, the latest first; none when another log is selected.
+        /// </summary>
+        public List<OutsideLogDetail> OutsideReadings
+        {
+            get
+            {
+                if (SelectedLogItem == null || SelectedLogItem.Type != LogType.Outside)
+                    return new List<OutsideLogDetail>();
+                return PADDataManager.ChamberUtil.GetOutsideLogDetail(SelectedLogItem.Log.LogId).Cast<OutsideLogDetail>().ToList();
+            }
         }
     }
 }

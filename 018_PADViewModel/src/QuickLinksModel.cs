@@ -219,13 +219,14 @@ namespace PADViewModel
                 ILog log = SelectedLogItem.Log;
                 ILogDetail detail = PADDataManager.ChamberUtil.GetNewLogDetail(log);
                 detail.Active = true;
-                detail.Temparature = SelectedLogDetail.Temperature;
+                detail.Temparature = PADDataManager.CommonDataUtils.GetConvertedTemp(SelectedLogDetail.Temperature, false);
                 detail.RelativeHumidity = SelectedLogDetail.RelativeHumidity;
                 detail.TimeStamp = SelectedLogDetail.TimeStamp.ToString();
                 ChamberUtil.SetPsychrometricReadingValues(CurrentLoss.GlobalId, log, detail, SelectedLogDetail.TimeStamp, PADDataManager.DBFactory);
                 detail.Save();
                 SelectedLogDetail = new QuickLinkLogReading { TimeStamp = DefaultDateTime };
                 IsPsychrometricDirty = true;
+                OnPropertyChanged("OutsideReadings");
                 OnReadingsSaved();
             }
             catch (Exception ex)
@@ -330,6 +331,7 @@ namespace PADViewModel
     {
         private double _temperature;
         private double _relativeHumidity;
+        private DateTime _timeStamp;
 
         public double Temperature
         {
@@ -343,7 +345,11 @@ namespace PADViewModel
             set { _relativeHumidity = value; IsDirty = true; OnPropertyChanged("RelativeHumidity"); }
         }
 
-        public DateTime TimeStamp { get; set; }
+        public DateTime TimeStamp
+        {
+            get { return _timeStamp; }
+            set { _timeStamp = value; OnPropertyChanged("TimeStamp"); }
+        }
 
         public bool IsDirty { get; private set; }
     }
