@@ -11,11 +11,12 @@ namespace PADViewModel
     public partial class AssetModel
     {
         /// <summary>
-        /// The target loss.
+        /// The target loss; a loss chosen becomes the working loss (none chosen leaves it).
         /// </summary>
         public Loss SelectedLossItem
         {
             get { return new Loss(WorkingLossId, PADDataManager.DBFactory); }
+            set { if (value != null) WorkingLossId = value.GlobalId; }
         }
 
         /// <summary>

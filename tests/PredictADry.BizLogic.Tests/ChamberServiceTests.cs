@@ -30,12 +30,14 @@ namespace PredictADry.BizLogic.Tests
         {
             DateTime contacted = new DateTime(2026, 12, 1, 10, 30, 0);
             DateTime lossDate = new DateTime(2026, 11, 30, 22, 0, 0);
-            _data.LossExplorer.SaveDates("L9", contacted, contacted.AddHours(2), null, lossDate, null, null, null, null, null);
+            // The dates screen gives 0001-01-01 as the dry-out date of a loss with no dry-out.
+            _data.LossExplorer.SaveDates("L9", contacted, contacted.AddHours(2), null, lossDate, null, null, null, DateTime.MinValue, null);
 
             Loss loss = new Loss("L9", _db);
             Assert.Equal(contacted, loss.InsuredContactectedDate);
             Assert.Equal(contacted.AddHours(2), loss.FirstOnsiteDate);
             Assert.Null(loss.InspectionDate);
+            Assert.True(new PadDate("L9", Loss.CON_DATE_DRYOUT, _db).NewRow);
             Assert.Equal(lossDate.Date, Convert.ToDateTime(loss.LossDate));
 
             _data.LossExplorer.SaveDates("L9", null, contacted.AddHours(3), null, lossDate, null, null, null, null, null);

@@ -5,7 +5,8 @@ namespace PredictADry.BizLogic
     public partial class LossUtils
     {
         /// <summary>
-        /// Stores the dates of the loss (PadDate, by code; the date of the loss on the loss itself); a date left empty is cleared.
+        /// Stores the dates of the loss (PadDate, by code; the date of the loss on the loss itself); a date left empty (the
+        /// dry-out date also when 0001-01-01, which the dates screen gives for none) is cleared.
         /// </summary>
         public void SaveDates(string lossId, DateTime? insuredContactedDate, DateTime? firstOnsiteDate, DateTime? inspectionDate, DateTime? lossDate,
             DateTime? targetStartDate, DateTime? targetCompletionDate, DateTime? vendorReceivedDate, DateTime? dryoutConfirmDate, DateTime? completionDate)
@@ -19,7 +20,7 @@ namespace PredictADry.BizLogic
             SaveDate(lossId, Loss.CON_DATE_TARGET_START, "Target Start Date", targetStartDate);
             SaveDate(lossId, Loss.CON_DATE_TARGET_COMPLETION, "Target Completion Date", targetCompletionDate);
             SaveDate(lossId, Loss.CON_DATE_VENDOR_RECEIVED, "Vendor Received Date", vendorReceivedDate);
-            SaveDate(lossId, Loss.CON_DATE_DRYOUT, "Dryout Confirm Date", dryoutConfirmDate);
+            SaveDate(lossId, Loss.CON_DATE_DRYOUT, "Dryout Confirm Date", dryoutConfirmDate == DateTime.MinValue ? null : dryoutConfirmDate);
             SaveDate(lossId, Loss.CON_DATE_COMPLETION, "Completion Date", completionDate);
         }
 
