@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using PAD.Mitigation;
 using PredictADry.BizLogic;
+using ZenveTo.FloorPlanner.ObjectClasses;
 
 namespace PADViewModel
 {
@@ -282,6 +283,17 @@ namespace PADViewModel
             InitializeChamber();
             if (chamberId != null)
                 CurrentDC = DCList.FirstOrDefault(c => c.ChamberId == chamberId);
+        }
+
+        /// <summary>
+        /// Reads the chambers and selects the one that holds the room chosen on the floor plan (none when no chamber does).
+        /// </summary>
+        public void SetCurrentChamber(FloorObject floorObject)
+        {
+            InitializeChamber();
+            ChamberAreaItem area = AllChamberAreas.FirstOrDefault(a => floorObject != null && a.AreaId == floorObject.UniqueId);
+            CurrentDC = CurrentDryingChamber = area == null ? null : DCList.FirstOrDefault(c => c.ChamberId == area.ChamberId);
+            OnPropertyChanged("CurrentDryingChamber");
         }
 
         /// <summary>

@@ -281,6 +281,8 @@ namespace PADViewModel
                     id = areaUtils.AddEquipment(CurrentArea.AreaId, string.IsNullOrEmpty(EquipmentName) ? type : EquipmentName);
                     if (string.IsNullOrEmpty(id)) return;
                     areaUtils.SaveEquipmentProperty(id, "StartedAt", DateTime.Now.ToString());
+                    if (type == "DEHUMIDIFIER" || type == "DESICCANT")
+                        AddDehuLog(CurrentArea.AreaId);
                 }
                 string subType = type == "AIRMOVER" ? CurrentAddAirMoversType
                     : (type == "DEHUMIDIFIER" || type == "DESICCANT") && CurrentLgrType != null ? CurrentLgrType.DehuName
@@ -344,6 +346,22 @@ namespace PADViewModel
         {
             ExternalEquipmentList = null;
             return new ReturnMessage<bool> { Status = true, ReturnValue = ExternalEquipmentList.Count > 0 };
+        }
+
+        /// <summary>
+        /// A dehumidifier placed in a chamber's room gets a dehumidifier log in that chamber, of its model where one is chosen.
+        /// </summary>
+        private void AddDehuLog(string areaId)
+        {
+            foreach (Chamber chamber in PADDataManager.ChamberUtil.GetChambers(CurrentLoss.GlobalId))
+                if (PADDataManager.ChamberUtil.GetChamberAreas(chamber.ChamberId).Any(area => area.AreaId == areaId))
+                {
+                    if (CurrentLgrType != null && CurrentLgrType.Dehumidifier != null)
+                        PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId, CurrentLgrType.Dehumidifier, 1);
+                    else
+                        PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
+                    return;
+                }
         }
         #endregion
     }

@@ -2,7 +2,7 @@ using PAD.Mitigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PredictADry.BizLogic.PredictADryDataModel;
+using static PredictADry.BizLogic.PredictADryDataModel;
 using PredictADry.BizLogic;
 using PredictADry.BizLogic.Services;
 using System.Windows;
