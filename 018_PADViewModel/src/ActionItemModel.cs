@@ -88,8 +88,7 @@ namespace PADViewModel
                     DataTable rows = PADDataManager.ActionUtils.GetActionItems(IsGlobalAction || CurrentLoss == null ? string.Empty : CurrentLoss.GlobalId);
                     _actionItemList = rows.Rows.Cast<DataRow>().Select(row => new ActionItem(row["GUID_TX"].ToString(), PADDataManager.DBFactory)
                     {
-                        Status = row["STATUS_CD"].ToString(),
-                        NoteList = new System.Collections.ObjectModel.ObservableCollection<Comment>()
+                        Status = row["STATUS_CD"].ToString()
                     }).ToList();
                 }
                 return _actionItemList;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Linq;
 using ZenveTo.BaseClasses;
 using ZenveTo.DataLayer;
 using ActionItemDataTable = PredictADry.BizLogic.PredictADryDataModel.ACTION_ITEMDataTable;
@@ -14,6 +15,8 @@ namespace PredictADry.BizLogic
     /// </summary>
     public class ActionItem : BFTableRow<ActionItemRow, ActionItemDataTable>
     {
+        private ObservableCollection<Comment> _noteList;
+
         public override void initialize()
         {
             AddKey("GUID_TX");
@@ -54,9 +57,25 @@ namespace PredictADry.BizLogic
         public string Status { get; set; }
 
         /// <summary>
-        /// The notes of the item, as the action-item screen shows them.
+        /// The notes of the item (its COMMENTS of type ACTIONITEM), as the action-item screen shows them; set to null to
+        /// read them again.
         /// </summary>
-        public ObservableCollection<Comment> NoteList { get; set; }
+        public ObservableCollection<Comment> NoteList
+        {
+            get
+            {
+                if (_noteList == null)
+                {
+                    IDbCommand command = DBFactory.GetCommand("SELECT GUID_TX FROM COMMENTS WHERE PARENT_ID_TX = @ActionId AND PARENT_TYPE = @ActionItem ORDER BY TIMESTAMP_DT");
+                    DBFactory.AddParameter(command, "@ActionId", DbType.String, ActionID);
+                    DBFactory.AddParameter(command, "@ActionItem", DbType.String, "ACTIONITEM");
+                    _noteList = new ObservableCollection<Comment>(DBFactory.ExecuteTable(command).Rows.Cast<DataRow>()
+                        .Select(row => new Comment(row["GUID_TX"].ToString(), DBFactory)));
+                }
+                return _noteList;
+            }
+            set { _noteList = value; }
+        }
 
         /// <summary>
         /// Saves the item; it is uploaded again with the next upload of its loss.
