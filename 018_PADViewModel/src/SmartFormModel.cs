@@ -257,7 +257,8 @@ namespace PADViewModel
 
         /// <summary>
         /// Sets the item's value from its stored text (dates in CON_DATE_FORMAT; a radio, list or drop-down field
-        /// stores the id of the option chosen).
+        /// stores the id of the option chosen). An empty text stays null, so that the screen fills a field tied to a loss
+        /// column from the loss.
         /// </summary>
         private static void SetValue(IDataItem item, string value)
         {
@@ -277,7 +278,7 @@ namespace PADViewModel
                 radio.Value = value;
             }
             else if (item is SmartDataItem<string>)
-                ((SmartDataItem<string>)item).Value = value;
+                ((SmartDataItem<string>)item).Value = value.Length == 0 ? null : value;
         }
 
         private static string GetValue(IDataItem item)
