@@ -64,6 +64,9 @@ namespace PredictADry.BizLogic.Tests
             _utils.CurrentLossId = CON_LOSS;
             string body = _utils.TemplateWithReplaceValue(_utils.GetPickListItems(30), new WorkAuthType("WA-1", _db).Row.WA_TEMPLATE_DESCRIPTION, "Smith flood", "1001", CON_LOSS);
             Assert.Contains("Owner of Smith flood authorizes", body);
+            // An encrypted loss's owner is written as the screens show it, not as it is stored.
+            _db.ExecuteNonQuery("UPDATE LOSS SET CONTACT_NM = 'T2xnYSBPd25lcg==', ISDATAENCRYPTED = 1 WHERE GUID_TX = 'L-1'");
+            Assert.Equal("Olga Owner", _utils.TemplateWithReplaceValue(_utils.GetPickListItems(30), "@@CONTACT_NM@@", "Smith flood", "1001", CON_LOSS));
             DataTable manual = new DataTable();
             foreach (string column in new[] { "Id", "TemplateId", "JobNo", "Franchise", "KEY", "VALUE" })
                 manual.Columns.Add(column);

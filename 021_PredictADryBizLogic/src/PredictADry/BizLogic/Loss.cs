@@ -14,6 +14,11 @@ namespace PredictADry.BizLogic
     /// </summary>
     public partial class Loss : BFTableRow<LossRow, LossDataTable>
     {
+        /// <summary>
+        /// The columns stored in Base64 when the loss's data is encrypted, which the screens show decoded.
+        /// </summary>
+        private static readonly string[] EncodedColumns = { "CONTACT_NM", "CONTACT_EMAIL_TX", "ADDRESS_TX", "ADDRESS_CITY_NM", "ADDRESS_STATE_NM", "ADDRESS_ZIP_CD", "PHONE_NB" };
+
         public override void initialize()
         {
             AddKey("GUID_TX");
@@ -211,6 +216,15 @@ namespace PredictADry.BizLogic
         {
             return string.Join(", ", new[] { Address, Decoded(Row.ADDRESS_CITY_NM), (Decoded(Row.ADDRESS_STATE_NM) + " " + Decoded(Row.ADDRESS_ZIP_CD)).Trim(), Country }
                 .Where(part => !string.IsNullOrEmpty(part)));
+        }
+
+        /// <summary>
+        /// The value of a column of the loss as the screens show it (an encoded column decoded); null for no such column.
+        /// </summary>
+        public object GetShownValue(string column)
+        {
+            object value = GetDataValue(column);
+            return value is string && EncodedColumns.Contains(column.ToUpperInvariant()) ? Decoded((string)value) : value;
         }
 
         private string Decoded(string value)

@@ -94,7 +94,7 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// Writes the loss's values where the template names them (@@COLUMN@@ of the pick list).
+        /// Writes the loss's values where the template names them (@@COLUMN@@ of the pick list), as the screens show them.
         /// </summary>
         public string TemplateWithReplaceValue(DataTable pickListItems, string body, string lossNo, string franId, string lossId)
         {
@@ -104,7 +104,7 @@ namespace PredictADry.BizLogic
             foreach (DataRow item in pickListItems.Rows)
             {
                 string column = item["KEYCODE"].ToString();
-                object value = loss.GetDataValue(column);
+                object value = loss.GetShownValue(column);
                 body = body.Replace(string.Format(CON_PICKLIST_TAG, column), WebUtility.HtmlEncode(value == null ? string.Empty : value.ToString()));
             }
             return body;
