@@ -54,6 +54,23 @@ namespace PredictADry.BizLogic.Tests
         }
 
         [Fact]
+        public void ContentsBoxesOutliveASyncAndTheirItemsAreSent()
+        {
+            AssetTrackingUtil assets = _data.AssetTrackingUtil;
+            ContentHolder box = assets.AddContentHolder("L-1", "Kitchen 1", "BX01", string.Empty).ReturnValue;
+            assets.AddContentItem("L-1", box.Row.GUID_TX, "Toaster", true);
+            assets.SyncAssets();
+            Assert.Equal("Kitchen 1", assets.GetContentHolders("L-1").Single().Row.HOLDER_NM);
+            Assert.Single(assets.GetHolders(AssetTrackingUtil.CON_TRUCK));
+
+            Assert.Equal(1, assets.SendToServer().ReturnValue);
+            string sent = _server.LastReceived("ASSETTRANSFER")["Body"].ToString();
+            Assert.Contains("<nm>Toaster</nm>", sent);
+            Assert.Contains("<pid>" + box.Row.GUID_TX + "</pid>", sent);
+            Assert.Contains("<dmg>True</dmg>", sent);
+        }
+
+        [Fact]
         public void CommercialItemsArePutOnALossPerDayAndTakenOff()
         {
             _data.AssetTrackingUtil.SyncAssets();

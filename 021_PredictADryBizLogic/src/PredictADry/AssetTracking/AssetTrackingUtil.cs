@@ -148,7 +148,8 @@ namespace PredictADry.AssetTracking.BizLogic
         }
 
         /// <summary>
-        /// Sends the waiting moves (assets: id, bc, rtp, rid, uid, ts); once the service has them they are no longer waiting.
+        /// Sends the waiting moves and contents items (assets: id, bc, nm, rtp, rid, pid the box, dmg, uid, ts); once the
+        /// service has them they are no longer waiting.
         /// </summary>
         public ReturnMessage<int> SendToServer()
         {
@@ -160,10 +161,11 @@ namespace PredictADry.AssetTracking.BizLogic
                 return result;
             }
             DataTable moves = new DataTable("assets");
-            foreach (string column in new[] { "id", "bc", "rtp", "rid", "uid", "ts" })
+            foreach (string column in new[] { "id", "bc", "nm", "rtp", "rid", "pid", "dmg", "uid", "ts" })
                 moves.Columns.Add(column, typeof(string));
             foreach (Asset asset in pending)
-                moves.Rows.Add(asset.Row.GUID_TX, asset.Row.BARCODE, asset.Row.REF_TYPE, asset.Row.REF_ID, asset.Row.USER_ID.ToString(), asset.Row.TIMESTAMP.ToString("o"));
+                moves.Rows.Add(asset.Row.GUID_TX, asset.Row.BARCODE, asset.Row.ITEM_NM, asset.Row.REF_TYPE, asset.Row.REF_ID, asset.Row.PARENT_ID,
+                    asset.Row.DAMAGED.ToString(), asset.Row.USER_ID.ToString(), asset.Row.TIMESTAMP.ToString("o"));
 
             ServiceHandlerUtil handler = Bridge.ServiceHandler;
             handler.SetServiceHeader(CON_UPLOAD_TRANSFERS);
@@ -183,7 +185,7 @@ namespace PredictADry.AssetTracking.BizLogic
         /// <summary>
         /// Downloads the franchise's holders (holders: id, nm, bc, tp), assets (assets: id, nm, bc, rtp, rid, ccd, cnm) and
         /// the catalogue of commercial items (comitems: id, nm, desc, tp, stp) into this device; an asset whose move still
-        /// waits to be sent keeps the place it was moved to.
+        /// waits to be sent keeps the place it was moved to. The boxes of the losses' contents, which are made on this device, stay.
         /// </summary>
         public ReturnMessage<int> SyncAssets()
         {
@@ -198,7 +200,7 @@ namespace PredictADry.AssetTracking.BizLogic
 
             DataSet data = handler.ReturnDataset;
             GenericDataFactory db = Bridge.DBFactory;
-            db.ExecuteNonQuery("DELETE FROM CONTENT_HOLDER");
+            db.ExecuteNonQuery(Command("DELETE FROM CONTENT_HOLDER WHERE HOLDER_TYPE <> @p0", CON_BOX));
             if (data.Tables.Contains("holders"))
                 foreach (DataRow row in data.Tables["holders"].Rows)
                 {
