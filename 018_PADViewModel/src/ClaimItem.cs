@@ -12,7 +12,7 @@ namespace PADViewModel
         public ClaimItem(Loss loss)
         {
             Id = loss.GlobalId;
-            LossId = loss.LossId;
+            LossId = loss.Row.LOSS_ID_NB.ToString();
             LossName = loss.LossName;
             ContactName = loss.OwnerName;
         }

@@ -29,7 +29,7 @@ namespace PADViewModel.Tests
             UserData.FranId = "1001";
             UserData.PrimaryAccount = "PA01";
             UserData.UserChabikathi = Encodings.EncodeToBase64("secret");
-            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')");
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM, LOSS_ID_NB) VALUES ('L-1', '1001', 'PA01', 'Smith flood', 701)");
         }
 
         [Fact]
@@ -37,6 +37,9 @@ namespace PADViewModel.Tests
         {
             WorkOrderModel model = new WorkOrderModel(new Loss("L-1", _db), _data);
             Assert.Empty(model.WorkOrders);
+            // As the screen's search button starts: the jobs of the current loss, by its number on the master service.
+            model.AddJob(new ClaimItem(new Loss("L-1", _db)).LossId);
+            Assert.Equal(2, model.Jobs.Count);
 
             model.SearchLosses("Smith flood", string.Empty, string.Empty, string.Empty);
             model.SelectedLoss = model.Losses.Single();
