@@ -122,9 +122,12 @@ namespace PADViewModel
             get { return CurrentItems.Any(item => item.IsChecked); }
         }
 
+        /// <summary>
+        /// True while a listed item is selected or ticked (the screen then offers Save and Copy).
+        /// </summary>
         public bool IsItemSelected
         {
-            get { return CurrentLineItem != null; }
+            get { return CurrentLineItem != null || HasCheckedItems; }
         }
 
         /// <summary>
