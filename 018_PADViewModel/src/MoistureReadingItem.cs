@@ -11,6 +11,7 @@ namespace PADViewModel
     public class MoistureReadingItem : PropertyBase
     {
         private bool _isChecked;
+        private string _readingValue;
 
         #region Properties
         public DataManager PADDataManager { get; set; }
@@ -25,7 +26,12 @@ namespace PADViewModel
         /// <summary>The time of the reading (Timestamp is its text).</summary>
         public DateTime TS { get; set; }
         public string Temperature { get; set; }
-        public string ReadingValue { get; set; }
+        /// <summary>The reading as typed; typing one makes the reading active again, clearing it removes it.</summary>
+        public string ReadingValue
+        {
+            get { return _readingValue; }
+            set { _readingValue = value; Active = !string.IsNullOrEmpty(value); }
+        }
         public string EMC { get; set; }
         public string StandardEMC { get; set; }
         public string GOALEMC { get; set; }

@@ -10,7 +10,7 @@ using ZenveTo.Tests.Shared;
 namespace PADViewModel.Tests
 {
     /// <summary>
-    /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it and a log reading
+    /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it (in a box once left empty) and a log reading
     /// taken in it, read back by trip and removed with the trip's readings.
     /// </summary>
     public class QEModelTests
@@ -43,6 +43,7 @@ namespace PADViewModel.Tests
             model.DisplayAllMMPRData();
             MoistureReadingItem reading = model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single();
             Assert.True(reading.IsNewEntry);
+            reading.Active = false;
             reading.ReadingValue = "25";
             Assert.True(model.SaveAllMMReadingData());
 
