@@ -115,13 +115,13 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// When the reading was taken, as text in the culture of the screens; empty when not set.
-        /// </summary>
-        /// <summary>
         /// The reading as typed on the map screen, before it is taken as the Reading (not stored).
         /// </summary>
         public string ReadingVal { get; set; }
 
+        /// <summary>
+        /// When the reading was taken, as text in the culture of the screens; empty when not set.
+        /// </summary>
         public string TimeStamp
         {
             get { return Row.IsNull("TimeStamp") ? string.Empty : Row.TimeStamp.ToString(); }
