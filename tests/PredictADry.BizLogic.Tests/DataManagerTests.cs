@@ -48,7 +48,8 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(0, Count("USERS"));
             DataRow request = _server.LastReceived("ISVALWOUSR");
             Assert.Contains("jdoe", request["Header"].ToString());
-            Assert.Equal(string.Empty, _data.CommonDataUtils.GetLicenceStatus());
+            // A refused key leaves no licence, which the home window's overlay reads by name (Enum.Parse).
+            Assert.Equal(LicenceOptions.NONE, Enum.Parse(typeof(LicenceOptions), _data.CommonDataUtils.GetLicenceStatus()));
         }
 
         [Fact]
