@@ -145,15 +145,16 @@ namespace PADViewModel
 
         #region Methods
         /// <summary>
-        /// Gives the room of the item the chosen class and category and stores its values; false when no room is given.
+        /// Gives the room of the item the chosen class and category (none chosen keeps the room's) and stores its values;
+        /// false when no room is given.
         /// </summary>
         public bool OnUpdateClassCategoryHelper(ClassCategoryItem item)
         {
             if (item == null) return false;
             try
             {
-                item.RoomClass = CurrentClassItem == null ? "0" : CurrentClassItem.Id.ToString();
-                if (CurrentCategoryItem != null && CurrentCategoryItem.Id >= 0) item.Category = CurrentCategoryItem.Id.ToString();
+                if (CurrentClassItem != null && CurrentClassItem.Id > 0) item.RoomClass = CurrentClassItem.Id.ToString();
+                if (CurrentCategoryItem != null && CurrentCategoryItem.Id > 0) item.Category = CurrentCategoryItem.Id.ToString();
                 item.SetAreaValues();
                 if (UpdateWorkflowStatus != null) UpdateWorkflowStatus();
                 return true;

@@ -34,6 +34,14 @@ namespace PADViewModel.Tests
             ClassCategoryItem kitchen = model.Areas.Single(a => a.AreaName == "Kitchen");
             Assert.Equal(new[] { "3", "2", "40" }, new[] { kitchen.RoomClass, kitchen.Category, kitchen.AreaAffected });
             Assert.NotEqual("3", model.Areas.Single(a => a.AreaName == "Hall").RoomClass);
+
+            // A category alone ("-" as the class) keeps the room's class.
+            model.Areas.Single(a => a.AreaName == "Kitchen").IsChecked = true;
+            model.CurrentClassItem = model.ClassList[0];
+            model.CurrentCategoryItem = model.CategoryList[1];
+            model.ApplyCategoryClassCommand.Execute(null);
+            kitchen = model.Areas.Single(a => a.AreaName == "Kitchen");
+            Assert.Equal(new[] { "3", "1" }, new[] { kitchen.RoomClass, kitchen.Category });
         }
     }
 }
