@@ -12,11 +12,9 @@ namespace PredictADry.BizLogic
         /// </summary>
         public DataTable GetMoistureChartReadings(string lossId)
         {
-            IDbCommand command = Bridge.DBFactory.GetCommand("SELECT P.ContentName, MR.Reading, MR.EMC, MR.[TimeStamp] FROM VW_TB_MM_POINTS P " +
+            return Summary(lossId, "SELECT P.ContentName, MR.Reading, MR.EMC, MR.[TimeStamp] FROM VW_TB_MM_POINTS P " +
                 "INNER JOIN MOISTUREREADING MR ON MR.ParentId = P.PointId AND IsNull(MR.ACTIVE, 1) = 1 " +
                 "WHERE P.LossId = @LossId AND IsNull(P.ACTIVE, 1) = 1 ORDER BY MR.[TimeStamp]");
-            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
-            return Bridge.DBFactory.ExecuteTable(command);
         }
 
         /// <summary>
@@ -25,12 +23,10 @@ namespace PredictADry.BizLogic
         /// </summary>
         public DataTable GetPsychrometricLogReadings(string lossId)
         {
-            IDbCommand command = Bridge.DBFactory.GetCommand("SELECT C.CHAMBER_NM, L.LOG_NM, D.TEMP_DC, D.RH_DC, D.GPP_DC, D.GD_DC, D.[TIMESTAMP] " +
+            return Summary(lossId, "SELECT C.CHAMBER_NM, L.LOG_NM, D.TEMP_DC, D.RH_DC, D.GPP_DC, D.GD_DC, D.[TIMESTAMP] " +
                 "FROM DRY_CHAMBER C INNER JOIN DRY_LOG L ON L.CHAMBER_GUID_TX = C.GUID_TX AND IsNull(L.ACTIVE, 1) = 1 " +
                 "INNER JOIN DRY_LOG_DETAIL D ON D.PARENT_ID_TX = L.GUID_TX AND IsNull(D.ACTIVE, 1) = 1 " +
                 "WHERE C.PARENT_ID_TX = @LossId AND IsNull(C.ACTIVE, 1) = 1 ORDER BY C.CHAMBER_NM, L.LOG_NM, D.[TIMESTAMP]");
-            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
-            return Bridge.DBFactory.ExecuteTable(command);
         }
 
         /// <summary>
@@ -39,11 +35,9 @@ namespace PredictADry.BizLogic
         /// </summary>
         public DataTable GetMoisturePoints(string lossId)
         {
-            IDbCommand command = Bridge.DBFactory.GetCommand("SELECT P.AreaId, P.PointId, MMP.Point_Tx, P.ContentName, MMP.PEMC FROM VW_TB_MM_POINTS P " +
+            return Summary(lossId, "SELECT P.AreaId, P.PointId, MMP.Point_Tx, P.ContentName, MMP.PEMC FROM VW_TB_MM_POINTS P " +
                 "INNER JOIN MoistureMappingPoints MMP ON MMP.UniqueId = P.PointId WHERE P.LossId = @LossId AND IsNull(P.ACTIVE, 1) = 1 " +
                 "ORDER BY P.AreaId, MMP.Point_Tx");
-            Bridge.DBFactory.AddParameter(command, "@LossId", DbType.String, lossId ?? string.Empty);
-            return Bridge.DBFactory.ExecuteTable(command);
         }
 
         /// <summary>
@@ -96,6 +90,9 @@ namespace PredictADry.BizLogic
             return statuses;
         }
 
+        /// <summary>
+        /// Runs a query of the loss summary with the loss's id as @LossId.
+        /// </summary>
         private DataTable Summary(string lossId, string sql)
         {
             IDbCommand command = Bridge.DBFactory.GetCommand(sql);
