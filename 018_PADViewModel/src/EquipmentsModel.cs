@@ -396,15 +396,13 @@ namespace PADViewModel
         /// </summary>
         private void AddDehuLog(string areaId)
         {
-            foreach (Chamber chamber in PADDataManager.ChamberUtil.GetChambers(CurrentLoss.GlobalId))
-                if (PADDataManager.ChamberUtil.GetChamberAreas(chamber.ChamberId).Any(area => area.AreaId == areaId))
-                {
-                    if (CurrentLgrType != null && CurrentLgrType.Dehumidifier != null)
-                        PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId, CurrentLgrType.Dehumidifier, 1);
-                    else
-                        PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
-                    return;
-                }
+            Chamber chamber = PADDataManager.ChamberUtil.GetChamberOfArea(CurrentLoss.GlobalId, areaId);
+            if (chamber == null)
+                return;
+            if (CurrentLgrType != null && CurrentLgrType.Dehumidifier != null)
+                PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId, CurrentLgrType.Dehumidifier, 1);
+            else
+                PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
         }
         #endregion
     }

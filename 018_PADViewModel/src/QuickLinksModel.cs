@@ -195,16 +195,12 @@ namespace PADViewModel
         /// </summary>
         public void SetCurrentChamber(FloorObject floorObject)
         {
-            if (floorObject == null)
+            Chamber chamber = floorObject == null ? null : PADDataManager.ChamberUtil.GetChamberOfArea(CurrentLoss.GlobalId, floorObject.UniqueId);
+            if (chamber == null)
                 return;
-            foreach (Chamber chamber in PADDataManager.ChamberUtil.GetChambers(CurrentLoss.GlobalId))
-                if (PADDataManager.ChamberUtil.GetChamberAreas(chamber.ChamberId).Any(area => area.AreaId == floorObject.UniqueId))
-                {
-                    InvokerChamberId = chamber.ChamberId;
-                    _psychrometricLogItem = null;
-                    OnPropertyChanged("PsychrometricLogItem");
-                    return;
-                }
+            InvokerChamberId = chamber.ChamberId;
+            _psychrometricLogItem = null;
+            OnPropertyChanged("PsychrometricLogItem");
         }
 
         /// <summary>

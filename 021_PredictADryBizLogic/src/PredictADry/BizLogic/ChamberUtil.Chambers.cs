@@ -102,6 +102,14 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
+        /// The chamber of the loss that holds the room; null when none does.
+        /// </summary>
+        public Chamber GetChamberOfArea(string lossId, string areaId)
+        {
+            return GetChambers(lossId).Cast<Chamber>().FirstOrDefault(chamber => GetChamberAreas(chamber.ChamberId).Any(area => area.AreaId == areaId));
+        }
+
+        /// <summary>
         /// The active rooms of the loss that are in no chamber (GUID_TX, AREA_NM).
         /// </summary>
         public DataTable AvailableAreasforDC(string chamberId, string lossId)
