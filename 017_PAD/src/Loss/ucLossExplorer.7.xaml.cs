@@ -28,6 +28,8 @@ namespace PAD.Loss
         internal ucLossAlert lossAlert;
         internal Button tbtnMold;
         private Button btnEditLoss;
+        private Button btnSummary;
+        internal Button btnRequired;
         private Button btnContacts;
         private Button btnDirections;
         private Button btnActions;
@@ -100,6 +102,9 @@ namespace PAD.Loss
             tbtnMold.Click += tbtnMold_Click;
             btnEditLoss = new Button { Content = "Edit" };
             btnEditLoss.Click += (s, e) => OnLossEdited();
+            btnSummary = new Button { Content = "Summary" };
+            btnSummary.Click += (s, e) => LoadSummary();
+            btnRequired = new Button { Content = "Required forms" };
             btnContacts = new Button { Content = "Contacts" };
             btnContacts.Click += btnContacts_Click;
             btnDirections = new Button { Content = "Directions" };
@@ -149,7 +154,7 @@ namespace PAD.Loss
             Add(spRightPanel, Row(rctDivider, ArrowLeft, ArrowRight), tbUserInfo, tbUserInfoWc, tbPrimaryAccount, tbFranId, tbTime, spWorkFlow,
                 Row(btnGlobalAI, imgGlobalAI), btnAsset, btnTimecard, Row(btnDeleteAll, tbtnDelete), btnDownloadSelected, btnDownloadAll, btnDownloadAssignedLoss,
                 cnvNoLossMsg, cpb);
-            Add(spWorkFlow, lossAlert, Row(btnEditLoss, tbtnMold, btnContacts, btnDirections, btnActions, btnReport), lossdirtystatus1, lossdirtystatus2, lossdirtystatus3,
+            Add(spWorkFlow, lossAlert, Row(btnEditLoss, btnSummary, btnRequired, tbtnMold, btnContacts, btnDirections, btnActions, btnReport), lossdirtystatus1, lossdirtystatus2, lossdirtystatus3,
                 lossimageexportstatus1, lossexportstatus1, lossupdatestatus1);
             spWorkFlow.Visibility = Visibility.Collapsed;
             StackPanel noLoss = new StackPanel();
