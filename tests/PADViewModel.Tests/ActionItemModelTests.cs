@@ -36,5 +36,23 @@ namespace PADViewModel.Tests
             Assert.Equal("Left a message", item.NoteList.Single().CommentText);
             Assert.Equal("Left a message", new ActionItemModel(new Loss("L-1", _db), new DataManager(_db)).ActionItemList.Single().NoteList.Single().CommentText);
         }
+
+        [Fact]
+        public void TheLossExplorersStatusButtonsActOnTheCheckedActionItemsOnly()
+        {
+            UserData.Username = "jdoe";
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')");
+            ActionItemModel items = new ActionItemModel(new Loss("L-1", _db), new DataManager(_db));
+            items.SaveActionItem(false, "Call the adjuster", null);
+            items.SaveActionItem(false, "Order the dumpster", null);
+
+            // As the explorer's popup does: the list is read, one item is checked through its check box, Done is pressed.
+            ActionModel model = new ActionModel(new Loss("L-1", _db), new DataManager(_db));
+            model.Load();
+            model.ActionItemList.Single(i => i.ActionName == "Call the adjuster").IsChecked = true;
+            model.SaveActionItemsStatus("D");
+            Assert.Equal("D", model.ActionItemList.Single(i => i.ActionName == "Call the adjuster").Status);
+            Assert.Equal("C", model.ActionItemList.Single(i => i.ActionName == "Order the dumpster").Status);
+        }
     }
 }

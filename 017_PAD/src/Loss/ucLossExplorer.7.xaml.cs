@@ -127,7 +127,7 @@ namespace PAD.Loss
             grdLoss.Children.Add(lstMyLosses);
             grdLoss.Children.Add(tbNoLocalLoss);
             tbNoLocalLoss.Text = "There are no losses on this device.";
-            lstMyLosses.DisplayMemberPath = "LossName";
+            lstMyLosses.ItemTemplate = CheckedItem("LossName");
             Add(spDelMain, btnDeleteAll1, tbtnDelete1, tbtnChat, tbtnFrgtPwd);
             spDelMain.Orientation = Orientation.Horizontal;
 
@@ -195,7 +195,7 @@ namespace PAD.Loss
             Caption(btnActionIgnore, "Ignore"); Caption(btnActionDelete, "Delete"); Caption(btnActionItemClose, "Close");
             rbActionPublic.Content = "Public"; rbActionPrivate.Content = "Private"; chkExcludeIgnored.Content = "Exclude ignored";
             lstOptions.ItemsSource = new[] { "This loss", "All losses" };
-            lvActionItems.DisplayMemberPath = lvAllActionItems.DisplayMemberPath = "ActionName";
+            lvActionItems.ItemTemplate = lvAllActionItems.ItemTemplate = CheckedItem("ActionName");
             Add(spOption, lstOptions);
             Add(spAll, cmbFilterType, btnDownloadAI, chkExcludeIgnored);
             Add(spDevice, rbActionPublic, rbActionPrivate, duedate, duetime, txtActionName, btnActionAdd);
@@ -280,6 +280,22 @@ namespace PAD.Loss
         private static void TwoWay(FrameworkElement element, DependencyProperty property, string path)
         {
             element.SetBinding(property, new System.Windows.Data.Binding(path) { Mode = System.Windows.Data.BindingMode.TwoWay, UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged });
+        }
+
+        /// <summary>
+        /// An item of a list that is checked to act on: a check box bound to the item's IsChecked beside its name.
+        /// </summary>
+        private static DataTemplate CheckedItem(string namePath)
+        {
+            FrameworkElementFactory row = new FrameworkElementFactory(typeof(StackPanel));
+            row.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            FrameworkElementFactory check = new FrameworkElementFactory(typeof(CheckBox));
+            check.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding("IsChecked") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            FrameworkElementFactory name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding(namePath));
+            row.AppendChild(check);
+            row.AppendChild(name);
+            return new DataTemplate { VisualTree = row };
         }
 
         private void Filter(RadioButton filter, int tag, string caption)
