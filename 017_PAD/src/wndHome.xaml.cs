@@ -1791,6 +1791,7 @@ namespace PAD
             if (summaryModule != null)
             {
                 summaryModule.Loss = this.SelectedLoss;
+                summaryModule.LicenceException = InvokeLicenceException;
                 summaryModule.InvokeMessage += new InvokeMessageDelegate(lossModule_InvokeMessage);
                 leCurrent.NeedContentLoading = false;
                 pupMessage.IsOpen = false;

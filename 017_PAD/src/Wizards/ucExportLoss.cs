@@ -24,6 +24,7 @@ namespace PAD.Wizards
             panel.Children.Add(tbStatus);
             Content = panel;
             btnExport.Click += btnExport_Click;
+            Loaded += (s, e) => { if (LicenceException != null) LicenceException(LicenceOptions.Mitigation, Utils.IsMitigationInstalled); };
         }
 
         #region ILoss
