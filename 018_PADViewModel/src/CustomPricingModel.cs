@@ -131,6 +131,27 @@ namespace PADViewModel
         }
 
         /// <summary>
+        /// The loss's default price list among CustomPriceLists; the list picked on the price-list step becomes it,
+        /// and the categories and their items are read again.
+        /// </summary>
+        public FranchisePriceList CurrentPriceList
+        {
+            get
+            {
+                long priceListId = PADDataManager.PricingUtil.GetDefaultPricelistID(CurrentLoss.GlobalId);
+                return CustomPriceLists.FirstOrDefault(list => list.Row.FRAN_PRL_ID_NB == priceListId);
+            }
+            set
+            {
+                if (value == null)
+                    return;
+                PADDataManager.PricingUtil.SaveDefaultPricelist(value.Row.FRAN_PRL_ID_NB, CurrentLoss.GlobalId);
+                CustomCategories = null;
+                OnPropertyChanged("LineItems");
+            }
+        }
+
+        /// <summary>
         /// The item categories of the loss's default price list, read again after being set to null.
         /// </summary>
         public List<string> CustomCategories

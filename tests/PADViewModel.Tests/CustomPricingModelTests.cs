@@ -46,5 +46,23 @@ namespace PADViewModel.Tests
             Assert.Equal(561, model.GrandTotal);
             Assert.Equal("Overhead (10%)", model.EstimatedAdjustment.Single().ToString());
         }
+
+        [Fact]
+        public void APickedPriceListBecomesTheLossDefaultAndItsCategoriesAreListed()
+        {
+            foreach (string sql in new[] {
+                "INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')",
+                "INSERT INTO PRICE_LIST (PRICE_LIST_ID, PRICE_LIST_NM, FRANID) VALUES (11, 'Franchise', '1001')",
+                "INSERT INTO PRICE_LIST (PRICE_LIST_ID, PRICE_LIST_NM, FRANID) VALUES (12, 'Zip 30301', '1001')",
+                "INSERT INTO PRICE_LIST_ITEM (PRICE_LIST_ID, CAT_CD, ITEM_CD, ACTIVITY, UNIT_PRICE) VALUES (12, 'WTR', 'EQUIP', 'R', 35)" })
+                _db.ExecuteNonQuery(sql);
+            CustomPricingModel model = new CustomPricingModel(new Loss("L-1", _db), new DataManager(_db));
+            Assert.Null(model.CurrentPriceList);
+            Assert.Empty(model.CustomCategories);
+
+            model.CurrentPriceList = model.CustomPriceLists.Last();
+            Assert.Equal("Zip 30301", model.CurrentPriceList.Row.PRL_NM);
+            Assert.Equal(new[] { "WTR" }, model.CustomCategories);
+        }
     }
 }
