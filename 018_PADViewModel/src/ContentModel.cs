@@ -96,7 +96,7 @@ namespace PADViewModel
             foreach (ContentHolder box in util.GetContentHolders(CurrentLoss.GlobalId))
                 Boxes.Add(AssetModel.Item(box));
             SavedItems.Clear();
-            foreach (Asset item in util.GetAssets(AssetTrackingUtil.CON_LOSS, CurrentLoss.GlobalId))
+            foreach (Asset item in util.GetContentItems(CurrentLoss.GlobalId))
                 SavedItems.Add(AssetModel.Item(item));
             CurrentBox = Boxes.FirstOrDefault(b => CurrentBox != null && b.ContentHolderId == CurrentBox.ContentHolderId) ?? Boxes.FirstOrDefault();
         }

@@ -38,5 +38,18 @@ namespace PADViewModel.Tests
             Assert.Equal("Toaster", item.ContentHolderDetailsName);
             Assert.Equal(reloaded.Boxes.Single().ContentHolderId, item.ContentHolderDetailsParentId);
         }
+
+        [Fact]
+        public void TheLossContentsAndTheFranchisesEquipmentAtItAreListedApart()
+        {
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')");
+            _db.ExecuteNonQuery("INSERT INTO CONTENT_HOLDER_DETAILS (GUID_TX, ITEM_NM, BARCODE, REF_TYPE, REF_ID, ACTIVE) VALUES ('E-1', 'Air mover 1', 'AM001', 'LOSS', 'L-1', 1)");
+            DataManager data = new DataManager(_db);
+            ContentModel contents = new ContentModel(new Loss("L-1", _db), data);
+            contents.AddItem("Table lamp", false);
+
+            Assert.Equal("Table lamp", contents.SavedItems.Single().ContentHolderDetailsName);
+            Assert.Equal("AM001", new AssetModel(new Loss("L-1", _db), data, null).AssetListForCurrentLoss.Single().ContentHolderDetailsBarcode);
+        }
     }
 }

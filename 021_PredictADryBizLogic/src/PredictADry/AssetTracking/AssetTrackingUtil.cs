@@ -92,12 +92,13 @@ namespace PredictADry.AssetTracking.BizLogic
         }
 
         /// <summary>
-        /// The assets at a place: a holder's id, a loss's global id or an employee's id.
+        /// The franchise's assets (those with a barcode, not a loss's contents) at a place: a holder's id, a loss's global
+        /// id or an employee's id.
         /// </summary>
         public List<Asset> GetAssets(string refType, string refId)
         {
             return Rows<Asset, Model.CONTENT_HOLDER_DETAILSDataTable, Model.CONTENT_HOLDER_DETAILSRow>(
-                "SELECT * FROM CONTENT_HOLDER_DETAILS WHERE REF_TYPE = @p0 AND REF_ID = @p1 AND ACTIVE = 1 ORDER BY ITEM_NM", refType, refId);
+                "SELECT * FROM CONTENT_HOLDER_DETAILS WHERE REF_TYPE = @p0 AND REF_ID = @p1 AND IsNull(BARCODE, '') <> '' AND ACTIVE = 1 ORDER BY ITEM_NM", refType, refId);
         }
 
         /// <summary>
@@ -250,6 +251,15 @@ namespace PredictADry.AssetTracking.BizLogic
         {
             return Rows<ContentHolder, Model.CONTENT_HOLDERDataTable, Model.CONTENT_HOLDERRow>(
                 "SELECT * FROM CONTENT_HOLDER WHERE HOLDER_TYPE = @p0 AND REF_ID = @p1 AND ACTIVE = 1 ORDER BY HOLDER_NM", CON_BOX, lossId);
+        }
+
+        /// <summary>
+        /// The items of a loss's contents (those without a barcode), by name.
+        /// </summary>
+        public List<Asset> GetContentItems(string lossId)
+        {
+            return Rows<Asset, Model.CONTENT_HOLDER_DETAILSDataTable, Model.CONTENT_HOLDER_DETAILSRow>(
+                "SELECT * FROM CONTENT_HOLDER_DETAILS WHERE REF_TYPE = @p0 AND REF_ID = @p1 AND IsNull(BARCODE, '') = '' AND ACTIVE = 1 ORDER BY ITEM_NM", CON_LOSS, lossId);
         }
 
         /// <summary>
