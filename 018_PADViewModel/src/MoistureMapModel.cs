@@ -38,6 +38,7 @@ namespace PADViewModel
         private double _readingValue;
         private List<MoistureAreaItem> _loadedAreasWithAll;
         private List<MoistureTripItem> _trips;
+        private MoistureTripItem _currentTrip;
         private List<MoistureMeter> _meters;
         private string _emcVal;
         #endregion
@@ -301,9 +302,13 @@ namespace PADViewModel
         public MoistureReading CurrentMMapReading { get; set; }
 
         /// <summary>The trip the reading is taken in.</summary>
-        public MoistureTripItem CurrentTrip { get; set; }
+        public MoistureTripItem CurrentTrip
+        {
+            get { return _currentTrip; }
+            set { _currentTrip = value; OnPropertyChanged("CurrentTrip"); }
+        }
 
-        /// <summary>The trips of the loss that a reading may be taken in.</summary>
+        /// <summary>The trips of the loss that a reading may be taken in (set to null to read them again).</summary>
         public List<MoistureTripItem> Trips
         {
             get
@@ -316,6 +321,7 @@ namespace PADViewModel
                     MinDate = t.Row.GetDataRowColumnValue("MIN_DT", DateTime.MinValue)
                 }).ToList());
             }
+            set { _trips = value; OnPropertyChanged("Trips"); }
         }
 
         /// <summary>The active moisture meters of the loss's franchise.</summary>
@@ -393,7 +399,7 @@ namespace PADViewModel
                 CurrentAddedMMeter = string.IsNullOrEmpty(point.PMETERID) ? null : new MoistureMeter(point.PMETERID, PADDataManager.DBFactory);
                 EMC = point.STANDARD_EMC;
                 GoalEMC = point.PEMC;
-                ReadingHeight = point.HeightText;
+                ReadingHeight = new FloorObjectDimension((float)point.Height, 100f).ToActualString();
                 ReadingTimeStamp = GetDefaultDateTime != null ? GetDefaultDateTime(CurrentLoss.FranId) : DateTime.Now;
             }
             OnPropertyChanged("CurrentPoint");

@@ -134,7 +134,11 @@ namespace PADViewModel
             {
                 _allTripList = value;
                 if (value == null)
+                {
                     _trips = null;
+                    if (_mmModel != null)
+                        _mmModel.Trips = null;
+                }
                 OnPropertyChanged("AllTripList");
             }
         }
