@@ -2144,6 +2144,7 @@ namespace PAD.Wizards
                 newPoint.ContentId = Convert.ToInt64(Model.CurrentMat.MaterialId);
                 newPoint.ContentName = Model.CurrentMat.Name;
                 newPoint.MaterialUnit = Model.CurrentMat.Unit;
+                newPoint.PEMC = newPoint.STANDARD_EMC = txtEMC.Text.IsNumber() ? Convert.ToDouble(txtEMC.Text) : Model.CurrentMat.Quantity;
                 newPoint.ParentId = Model.CurrentWall.Id;
                 newPoint.ParentType = Model.CurrentWall.AreaIndex.ToString();
                 int pointNo = 0;
