@@ -13,6 +13,8 @@ namespace PADViewModel
         }
 
         public MoisturePointDataItem MMPItem { get; set; }
+        /// <summary>The meter the point is read with; its new readings start with it.</summary>
+        public string MeterId { get; set; }
         public IEnumerable<MoistureTripItem> MTripList { get; set; }
         public bool IsMMCurrentPoint { get; set; }
         public bool IsMMNewPoint { get; set; }

@@ -195,8 +195,10 @@ namespace PADViewModel
                             HeightText = point.HeightText,
                             WallName = WallName(point),
                             EMC = point.PEMC,
-                            GOALEMC = point.PEMC
-                        }
+                            GOALEMC = point.PEMC,
+                            StandardEMC = point.STANDARD_EMC.ToString()
+                        },
+                        MeterId = point.PMETERID
                     });
                 }
             }
@@ -251,6 +253,8 @@ namespace PADViewModel
                             MoistureReading reading = new MoistureReading(string.Empty, PADDataManager.DBFactory);
                             reading.ParentId = point.MMPItem.Id;
                             reading.EMC = point.MMPItem.EMC;
+                            reading.StandardEMC = ToDouble(point.MMPItem.StandardEMC);
+                            reading.MeterID = point.MeterId;
                             list.Add(NewReadingItem(reading, point, pointTrip, true));
                         }
                         pointTrip.MRList = list;

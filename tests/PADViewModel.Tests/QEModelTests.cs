@@ -11,7 +11,7 @@ namespace PADViewModel.Tests
 {
     /// <summary>
     /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it (in a box once left empty) and a log reading
-    /// taken in it, read back by trip and removed with the trip's readings.
+    /// taken in it, read back by trip and removed with the trip's readings; a point's new reading takes the point's meter and standard EMC.
     /// </summary>
     public class QEModelTests
     {
@@ -64,6 +64,30 @@ namespace PADViewModel.Tests
 
             model.DeleteAllReadingsByTrip(trip.Id);
             Assert.True(model.CheckIfTripIsEmpty());
+        }
+
+        [Fact]
+        public void ANewReadingOfAPointIsTakenWithThePointsMeterAndStandardEMC()
+        {
+            foreach (string sql in new[] {
+                "INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM) VALUES ('L-1', '1001', 'PA01', 'Smith flood')",
+                "INSERT INTO DRY_LEVEL (GUID_TX, PARENT_ID_TX, ACTIVE) VALUES ('L-1-L', 'L-1', 1)",
+                "INSERT INTO DRY_AREA (GUID_TX, PARENT_ID_TX, AREA_NM, ACTIVE) VALUES ('A1', 'L-1-L', 'Kitchen', 1)",
+                "INSERT INTO FloorObject (UniqueId, ParentId, [Type], Active) VALUES ('A1-W', 'A1', 'MoistureArea', 1)",
+                "INSERT INTO DRY_MOISTURE_METER (METER_ID_TX, METER_NM, LOW_RANGE, HIGH_RANGE, PRI_ACCT_CD, FRANID, ACTIVE) VALUES ('M1', 'Pin meter', 5, 40, 'PA01', '1001', 1)",
+                "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, Point_Tx, ContentName, PEMC, STANDARD_EMC, PMETERID, Active) VALUES ('p1', 'A1-W', '1', 'Drywall', 12, 15, 'M1', 1)" })
+                _db.ExecuteNonQuery(sql);
+            QEModel model = new QEModel(new Loss("L-1", _db), new DataManager(_db), Color.White, Color.Silver, Color.LightBlue, lossId => DateTime.Now);
+            TripTable trip = model.AddTrip(new DateTime(2026, 12, 2, 9, 30, 0));
+
+            model.DisplayAllMMPRData();
+            MoistureReadingItem reading = model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single();
+            Assert.Equal(40, reading.Meter.HighRange);
+            Assert.Equal("15", reading.StandardEMC);
+            reading.ReadingValue = "25";
+            Assert.True(model.SaveAllMMReadingData());
+
+            Assert.Equal("M1", new MoistureReadings(_db, "L-1", trip.Id.ToString()).Single().MeterID);
         }
     }
 }
