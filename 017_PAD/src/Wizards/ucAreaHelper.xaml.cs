@@ -155,6 +155,9 @@ namespace PAD.Wizards
             try
             {
                 Loss = loss;
+                // The room list first: the air mover's values below replace those that selecting its room loads.
+                selectedareapos = AllAreas.IndexOf(AllAreas.FirstOrDefault(a => a.AreaId == amItemHelperModel.AreaId));
+                PopulateAreas();
                 CurrentMode = (HELPERTYPE)Enum.Parse(typeof(HELPERTYPE), type);
                 AMModel = amModel;
                 ClassCategoryItem _ClassCatItemHelperModel = LoadClassCategoryAreas(loss.GlobalId, amItemHelperModel.AreaId);
