@@ -33,6 +33,7 @@ namespace PADViewModel
         private string _addDescription;
         private string _addedEquipBarcode;
         private bool _waitMe;
+        private bool _isLoadingfromBarcode;
         #endregion
 
         public EquipmentsModel(Loss currentLoss, Dispatcher dispatcher, DataManager manager) : base(currentLoss, manager)
@@ -104,7 +105,7 @@ namespace PADViewModel
 
         /// <summary>
         /// A barcode entered to add equipment: the franchise's equipment of that barcode (EQUIPMENT_DETAIL) is placed
-        /// in CurrentArea.
+        /// in CurrentArea, without the label and subtype of a move before.
         /// </summary>
         public string AddedEquipBarcode
         {
@@ -119,7 +120,7 @@ namespace PADViewModel
                     if (MethodInvoker != null) MethodInvoker("Equipment not found locally.", MessageSensitivity.Warning);
                     return;
                 }
-                EquipmentId = string.Empty;
+                ClearMovedValues();
                 AddBarcode = value;
                 EquipmentName = row["EQUIPMENT_NM"].ToString();
                 CurrentLoadedEquipmentType = row["EQUIPMENT_TYPE"].ToString();
@@ -154,7 +155,25 @@ namespace PADViewModel
 
         public bool IsExternalAdd { get; set; }
 
-        public bool IsLoadingfromBarcode { get; set; }
+        /// <summary>
+        /// True while an outside equipment's values are loaded (a move's values are cleared first); when the load ends
+        /// with CurrentLoadedExternalEquipment set, that equipment is placed in CurrentArea.
+        /// </summary>
+        public bool IsLoadingfromBarcode
+        {
+            get { return _isLoadingfromBarcode; }
+            set
+            {
+                _isLoadingfromBarcode = value;
+                if (value)
+                    ClearMovedValues();
+                else if (CurrentLoadedExternalEquipment != null)
+                {
+                    EquipmentName = CurrentLoadedExternalEquipment.EquipmentType;
+                    OnSaveEquipment();
+                }
+            }
+        }
 
         /// <summary>Equipment dates may be set before the first on-site date only when validations are on.</summary>
         public bool DisableValidations
@@ -389,6 +408,17 @@ namespace PADViewModel
             ReturnMessage<bool> result = PADDataManager.DownLoadDataUtil.DownloadThirdPartyEquipments();
             _externalEquipmentList = null;
             return result;
+        }
+
+        /// <summary>
+        /// A new piece is saved, not the moved one, and without its label and subtype.
+        /// </summary>
+        private void ClearMovedValues()
+        {
+            EquipmentId = string.Empty;
+            AddLabel = null;
+            CurrentAddAirMoversType = null;
+            CurrentLgrType = null;
         }
 
         /// <summary>

@@ -114,6 +114,35 @@ namespace PADViewModel.Tests
         }
 
         [Fact]
+        public void ABarcodeEnteredAfterAMoveKeepsNoneOfTheMovedLabelAndSubtype()
+        {
+            _model.CurrentArea = _model.AvailableAreas.Single();
+            _model.AddLabel = "MOVED-LBL";
+            _model.CurrentAddAirMoversType = "Axial";
+
+            _model.AddedEquipBarcode = "AM-0001";
+
+            EquipmentDataItem placed = _model.Equipments.Single();
+            Assert.Equal(new[] { "", "" }, new[] { placed.Label, placed.CurrentAirmoverType });
+        }
+
+        [Fact]
+        public void OutsideEquipmentLoadedFromItsBarcodeIsPlacedInTheCurrentRoom()
+        {
+            _model.CurrentArea = _model.AvailableAreas.Single();
+            _model.CurrentLoadedExternalEquipment = new ExternalEquipmentItem { BarCodeText = "EXT-100", EquipmentType = "Fan", TORRERIOEquipmentType = "AIRMOVER" };
+
+            _model.IsLoadingfromBarcode = true;
+            _model.CurrentLoadedEquipmentType = "AIRMOVER";
+            _model.AddBarcode = "EXT-100";
+            _model.CurrentAddAirMoversType = "Axial";
+            _model.IsLoadingfromBarcode = false;
+
+            EquipmentDataItem placed = _model.Equipments.Single();
+            Assert.Equal(new[] { "Kitchen", "AIRMOVER", "Axial", "EXT-100" }, new[] { placed.AreaName, placed.EquipmentType, placed.CurrentAirmoverType, placed.BarCode });
+        }
+
+        [Fact]
         public void TheExternalEquipmentListIsRefreshedFromTheServer()
         {
             Assert.Empty(_model.ExternalEquipmentList);
