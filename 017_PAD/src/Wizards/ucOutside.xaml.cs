@@ -104,7 +104,7 @@ namespace PAD.Wizards
             PADViewModel.AlertModel.ResetTripDatas();
             if (!objQuickLinks.DateValidation)
             {
-                dpTimestampDate.DisplayDateEnd = dpTimestampDateDef.DisplayDateStart = DateTime.Now;
+                dpTimestampDate.DisplayDateEnd = dpTimestampDateDef.DisplayDateEnd = DateTime.Now;
             }
         }
 
