@@ -347,6 +347,15 @@ namespace PADViewModel
             set { _timeStamp = value; OnPropertyChanged("TimeStamp"); }
         }
 
+        /// <summary>
+        /// The day of TimeStamp, for a date picker: choosing a day keeps the time of day.
+        /// </summary>
+        public DateTime? TimeStampDate
+        {
+            get { return _timeStamp.Date; }
+            set { if (value.HasValue) TimeStamp = value.Value.Date + _timeStamp.TimeOfDay; }
+        }
+
         public bool IsDirty { get; private set; }
     }
 

@@ -81,6 +81,20 @@ namespace PADViewModel.Tests
         }
 
         [Fact]
+        public void AnOutsideReadingsPickedDateKeepsItsPickedTime()
+        {
+            _db.ExecuteNonQuery("INSERT INTO DRY_LOG (GUID_TX, LOSS_GUID_TX, CHAMBER_GUID_TX, LOG_TYPE, LOG_NM, ACTIVE) VALUES ('G0', 'L-1', 'C1', 'O', 'Outside', 1)");
+            _model.SetOutsideLog();
+
+            _model.SelectedLogDetail.TimeStamp = new DateTime(2026, 12, 1, 14, 30, 0);
+            _model.SelectedLogDetail.TimeStampDate = new DateTime(2026, 3, 1);
+            _model.SelectedLogDetail.Temperature = 70;
+            _model.SavePsychrometricLogs.Execute(null);
+
+            Assert.Equal(new DateTime(2026, 3, 1, 14, 30, 0), Assert.Single(_model.OutsideReadings).GetTimeStamp());
+        }
+
+        [Fact]
         public void MoistureReadingsEnteredForPointsAreSavedAtTheChosenTime()
         {
             QuickLinkPointReading point = _model.Areas.Single().Points.Single();
