@@ -168,12 +168,14 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// Stores the chosen class and category on each checked room, then reads the rooms again.
+        /// Stores the chosen class and category on each checked room and the highest of the rooms' on the loss, then
+        /// reads the rooms again.
         /// </summary>
         public void ApplyCategoryClass()
         {
             foreach (ClassCategoryItem item in Areas.Where(a => a.IsChecked))
                 OnUpdateClassCategoryHelper(item);
+            PADDataManager.LossExplorer.SetLossMaxClassCatValue(CurrentLoss);
             _areas = null;
             OnPropertyChanged("Areas");
         }

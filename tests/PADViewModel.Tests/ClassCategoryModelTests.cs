@@ -43,5 +43,22 @@ namespace PADViewModel.Tests
             kitchen = model.Areas.Single(a => a.AreaName == "Kitchen");
             Assert.Equal(new[] { "3", "1" }, new[] { kitchen.RoomClass, kitchen.Category });
         }
+
+        [Fact]
+        public void TheAppliedClassAndCategoryBecomeTheLosssOverallOnes()
+        {
+            foreach (string sql in QuickLinksModelTests.LossWithChamber)
+                _db.ExecuteNonQuery(sql);
+            DataManager.Bridge = new DataManager(_db);
+            ClassCategoryModel model = new ClassCategoryModel(new Loss("L-1", _db), null, null, DataManager.Bridge);
+
+            model.Areas.Single().IsChecked = true;
+            model.CurrentClassItem = model.ClassList[2];
+            model.CurrentCategoryItem = model.CategoryList[3];
+            model.ApplyCategoryClassCommand.Execute(null);
+
+            Loss loss = new Loss("L-1", _db);
+            Assert.Equal(new[] { 2, 3 }, new[] { loss.Row.CLS_ID_NB, loss.Row.CAT_ID_NB });
+        }
     }
 }
