@@ -207,31 +207,31 @@ namespace PADViewModel
         public DehuCalcFactorItem CurrentDFBuildOutDensity
         {
             get { return _currentDFBuildOutDensity; }
-            set { _currentDFBuildOutDensity = value; IsDirty = true; }
+            set { _currentDFBuildOutDensity = value; IsDirty = true; OnPropertyChanged("CurrentDFBuildOutDensity"); }
         }
 
         public DehuCalcFactorItem CurrentDFBuildingConstruction
         {
             get { return _currentDFBuildingConstruction; }
-            set { _currentDFBuildingConstruction = value; IsDirty = true; }
+            set { _currentDFBuildingConstruction = value; IsDirty = true; OnPropertyChanged("CurrentDFBuildingConstruction"); }
         }
 
         public DehuCalcFactorItem CurrentDFHVAC
         {
             get { return _currentDFHVAC; }
-            set { _currentDFHVAC = value; IsDirty = true; }
+            set { _currentDFHVAC = value; IsDirty = true; OnPropertyChanged("CurrentDFHVAC"); }
         }
 
         public DehuCalcFactorItem CurrentDFBuildingTightness
         {
             get { return _currentDFBuildingTightness; }
-            set { _currentDFBuildingTightness = value; IsDirty = true; }
+            set { _currentDFBuildingTightness = value; IsDirty = true; OnPropertyChanged("CurrentDFBuildingTightness"); }
         }
 
         public DehuCalcFactorItem CurrentDFWeather
         {
             get { return _currentDFWeather; }
-            set { _currentDFWeather = value; IsDirty = true; }
+            set { _currentDFWeather = value; IsDirty = true; OnPropertyChanged("CurrentDFWeather"); }
         }
 
         /// <summary>
