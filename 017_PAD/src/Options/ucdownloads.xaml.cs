@@ -367,7 +367,7 @@ namespace PAD.Options
 
         /// <summary>
         /// Maps one item to its server calls by comparing its name with the key fields. It returns
-        /// the success resource text, the ReturnMessage's TextMessage on failure, or the
+        /// the success resource text, the ReturnMessage's TextMessage (else its ExceptionMessage) on failure, or the
         /// unsuccessful resource text when reading the result throws.
         /// </summary>
         protected string DownloadAll(DownloadItem type)
@@ -482,7 +482,7 @@ namespace PAD.Options
                 if (downloadResult.Status)
                     status = Application.Current.Resources["rKeydownloadsuccess"] as string;
                 else
-                    status = downloadResult.TextMessage;
+                    status = downloadResult.TextMessage ?? downloadResult.ExceptionMessage;
             }
             catch (Exception e)
             {
