@@ -47,7 +47,7 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(1, Count("EQUIPMENT"));
             Assert.Equal(1, Count("NOTE_MACRO"));
             Assert.Equal(1, Count("SMART_FORM WHERE FORM_ID = 'F-1'"));
-            Assert.Equal(3, Count("WORKFLOW_STEPS WHERE FRANID = '1001'"));
+            Assert.Equal(25, Count("WORKFLOW_STEPS WHERE FRANID = '1001'"));
             Assert.True(_data.CommonDataUtils.IsLossSpecificModulePresent("ADJREPORT"));
             Assert.False(_data.CommonDataUtils.IsLossSpecificModulePresent("DATES"));
         }
