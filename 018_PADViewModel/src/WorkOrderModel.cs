@@ -28,12 +28,6 @@ namespace PADViewModel
 
         public WorkOrderModel(Loss loss, DataManager manager) : base(loss, manager)
         {
-            CurrentTimecardUser.Id = UserData.UserId;
-            CurrentTimecardUser.UserId = UserData.Username;
-            CurrentTimecardUser.Name = UserData.FullName;
-            CurrentTimecardUser.FranId = UserData.FranId;
-            CurrentTimecardUser.PrimaryAccount = UserData.PrimaryAccount;
-            CurrentTimecardUser.TimecardChabikathi = UserInfo.EncryptPassword(ZenveTo.Common.Utils.Encodings.DecodeFrom64(UserData.UserChabikathi ?? string.Empty));
             WorkOrders = new ObservableCollection<Workorder>();
             ClockedInCrews = new ObservableCollection<CrewMember>();
             ClockedOutCrews = new ObservableCollection<CrewMember>();

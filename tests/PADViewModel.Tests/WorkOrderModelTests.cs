@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using PredictADry.BizLogic;
-using PredictADry.GlobalShare;
 using Xunit;
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
@@ -23,12 +22,15 @@ namespace PADViewModel.Tests
         {
             _data = new DataManager(_db);
             _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
-            UserData.UserId = 42;
-            UserData.Username = "jdoe";
-            UserData.FullName = "Jane Doe";
-            UserData.FranId = "1001";
-            UserData.PrimaryAccount = "PA01";
-            UserData.UserChabikathi = Encodings.EncodeToBase64("secret");
+            // As an accepted sign-in makes its user the current one.
+            User user = new User(42, _db);
+            user.Row.USER_NAME = "jdoe";
+            user.Row.USER_PWD = Encodings.EncodeToBase64("secret");
+            user.Row.FIRST_NAME = "Jane";
+            user.Row.LAST_NAME = "Doe";
+            user.Row.FRANID = "1001";
+            user.Row.PRI_ACCT_CD = "PA01";
+            _data.UserManagement.UpdateUserData(user);
             _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID, PRI_ACCT_CD, LOSS_NM, LOSS_ID_NB) VALUES ('L-1', '1001', 'PA01', 'Smith flood', 701)");
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PredictADry.GlobalShare;
 using Xunit;
 using ZenveTo.DataLayer;
+using ZenveTo.ServiceUtils;
 using ZenveTo.Tests.Shared;
 
 namespace PredictADry.BizLogic.Tests
@@ -13,11 +14,13 @@ namespace PredictADry.BizLogic.Tests
     /// </summary>
     public class MasterDataDownloadTests : IClassFixture<MasterServiceStandIn>
     {
+        private readonly MasterServiceStandIn _server;
         private readonly GenericDataFactory _db = StandInDatabase.Create();
         private readonly DataManager _data;
 
         public MasterDataDownloadTests(MasterServiceStandIn server)
         {
+            _server = server;
             _data = new DataManager(_db);
             _data.CommonDataUtils.SaveConfig("ServiceUrl", "SU", server.Host.Url + "service.asmx");
             UserData.FranId = "1001";
@@ -67,6 +70,24 @@ namespace PredictADry.BizLogic.Tests
             Assert.Equal(1, Count("EXTERNAL_EQUIPMENT WHERE BARCODE_TX = 'EXT-100'"));
             Assert.Equal(1, Count("ASSET_TYPE"));
             Assert.False(_data.CommonDataUtils.IsSimpleRecommendation);
+        }
+
+        [Fact]
+        public void RolodexAndUtilitiesAreDownloadedAsTheSignedInUser()
+        {
+            User user = new User(42, _db);
+            user.Row.USER_NAME = "jdoe";
+            user.Row.FRANID = "1001";
+            user.Row.PRI_ACCT_CD = "PA01";
+            _data.UserManagement.UpdateUserData(user);
+
+            // As the downloads screen's Rolodex and Utilities rows run them.
+            Assert.Equal(string.Empty, _data.TimecardBridge.DownloadRolodex());
+            Assert.Equal(string.Empty, _data.TimecardBridge.DownloadWorkorderTypes());
+
+            Assert.Equal("jdoe", new TopInfo(_server.LastReceived("GETMEMBERS")["Header"].ToString()).UserName);
+            Assert.Equal(2, Count("ROLODEX"));
+            Assert.NotEqual(0, Count("WorkOrderTypes"));
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using PredictADry.BizLogic.Services;
 using PredictADry.GlobalShare;
+using TORRERIO.Timecard.Data;
+using TORRERIO.Timecard.Data.TableClasses;
 using ZenveTo.Common.Utils;
 using ZenveTo.DataLayer;
 
@@ -98,7 +100,7 @@ namespace PredictADry.BizLogic
         }
 
         /// <summary>
-        /// Makes the stored user the current user.
+        /// Makes the stored user the current user, of the timecard data layer too (its requests' header).
         /// </summary>
         public void UpdateUserData(User user)
         {
@@ -112,6 +114,12 @@ namespace PredictADry.BizLogic
             UserData.PhoneNumber = user.Row.GetDataRowColumnValue("PHONE_N", string.Empty);
             UserData.FranList = user.Row.GetDataRowColumnValue("FRAN_LIST", string.Empty);
             UserData.AccessToken = user.Row.GetDataRowColumnValue("ACCESS_TOKEN", string.Empty);
+            CurrentTimecardUser.Id = UserData.UserId;
+            CurrentTimecardUser.UserId = UserData.Username;
+            CurrentTimecardUser.Name = UserData.FullName;
+            CurrentTimecardUser.FranId = UserData.FranId;
+            CurrentTimecardUser.PrimaryAccount = UserData.PrimaryAccount;
+            CurrentTimecardUser.TimecardChabikathi = UserInfo.EncryptPassword(Encodings.DecodeFrom64(UserData.UserChabikathi));
         }
 
         /// <summary>
