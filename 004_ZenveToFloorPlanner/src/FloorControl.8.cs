@@ -152,7 +152,7 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// After an edit dialog: tells the host and saves what the dialog changed.
+        /// After an edit dialog: tells the host, saves what the dialog changed and tells the host what was edited (OnEditing).
         /// </summary>
         private void AfterClosing(FloorObject floorObject, bool isCallEvent)
         {
@@ -162,6 +162,8 @@ namespace ZenveTo.FloorPlanner
                 if (isCallEvent && OnAfterPopupClose != null)
                     OnAfterPopupClose(floorObject, new FloorPlannerEventArgs<FloorObject>(floorObject));
                 floorObject.SaveDirty(true);
+                if (isCallEvent && OnEditing != null)
+                    OnEditing(this, new FloorPlannerEventArgs<FloorObject>(floorObject));
             }
             catch (Exception ex)
             {

@@ -10,6 +10,7 @@ using PredictADry.BizLogic;
 using PredictADry.GlobalShare;
 using ZenveTo.DataLayer;
 using ZenveTo.FloorPlanner;
+using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
 
 namespace PADViewModel
@@ -125,6 +126,7 @@ namespace PADViewModel
                     floor.OnAreaDetails += Floor_OnAreaDetails;
                     floor.OnOtherMenuItemClicked += Floor_OnOtherMenuItemClicked;
                     floor.OnCreating += Floor_OnCreating;
+                    floor.OnEditing += Floor_OnEditing;
                     floor.OnDeleting += Floor_OnDeleting;
                     floor.OnObjectSelected += Floor_OnObjectSelected;
                     _floorPlanner.PopulateShapes();
@@ -217,18 +219,44 @@ namespace PADViewModel
             floor.OtherTypesTable = common.GetOtherTypes(franId, UserData.PrimaryAccount);
             _floorPlanner.OtherTypes = common.GetOtherEquipmentTypes(franId, UserData.PrimaryAccount).ToList();
             _floorPlanner.AddOtherImages();
+            SetEquipmentTypes(floor, GetScannedEquipment(common.GetEquipmentDetails(franId)));
         }
 
         /// <summary>
-        /// The franchise's equipment (CommonDataUtils.GetEquipmentDetails) as the scan-in dialog lists and finds it.
+        /// The types of the franchise's equipment that the scan-in dialog offers, and the sub-types of a type: the kinds
+        /// of air mover, else the names of the franchise's equipment of that type.
+        /// </summary>
+        public static void SetEquipmentTypes(FloorControl floor, List<Equipment> scannedEquipment)
+        {
+            floor.AllEquipmentTypes = scannedEquipment.Select(e => e.EquipmentType).Distinct().ToList();
+            floor.SelectedEquipSubTypes = type => "AIRMOVER".Equals(type) ? Enum.GetNames(typeof(AirMoverTypes)).ToList()
+                : scannedEquipment.Where(e => e.EquipmentType == type).Select(e => e.Text).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// The franchise's equipment (CommonDataUtils.GetEquipmentDetails) as the scan-in dialog lists and finds it,
+        /// each of its kind.
         /// </summary>
         public static List<Equipment> GetScannedEquipment(DataTable equipmentDetails)
         {
-            return equipmentDetails.Rows.Cast<DataRow>().Select(row => new Equipment
+            return equipmentDetails.Rows.Cast<DataRow>().Select(row =>
             {
-                EquipmentCode = row["EQUIPMENT_ID"].ToString(), Barcode = row["BARCODE_TX"].ToString(),
-                EquipmentType = row["EQUIPMENT_TYPE"].ToString(), Text = row["EQUIPMENT_NM"].ToString()
+                Equipment equipment = CreateEquipment(row["EQUIPMENT_TYPE"].ToString(), row["EQUIPMENT_NM"].ToString());
+                equipment.EquipmentCode = row["EQUIPMENT_ID"].ToString();
+                equipment.Barcode = row["BARCODE_TX"].ToString();
+                return equipment;
             }).ToList();
+        }
+
+        private static Equipment CreateEquipment(string type, string name)
+        {
+            switch (type.ToUpper())
+            {
+                case "AIRMOVER": return new AirMover(AirMoverTypes.Other, 0, 0, name, 100f);
+                case "DEHUMIDIFIER": return new Dehumidifier(0, 0, name, 100f);
+                case "AIRSCRUBBER": return new AirScrubber(0, 0, name, 100f);
+                default: return new Other(type, 0, 0, name, 100f);
+            }
         }
 
         private Equipment GetEquipment(string barcode)
@@ -291,10 +319,17 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// An air mover placed in a room: tells the screen how many the room needs and has.
+        /// A room drawn on the plan becomes an area of the level; a dehumidifier placed in a chamber's room gets a
+        /// dehumidifier log there; an air mover placed in a room: tells the screen how many the room needs and has.
         /// </summary>
         private void Floor_OnCreating(object sender, FloorPlannerEventArgs<FloorObject> e)
         {
+            SaveArea(e.AddedObject);
+            if (e.AddedObject is Dehumidifier)
+            {
+                Chamber chamber = PADDataManager.ChamberUtil.GetChamberOfArea(CurrentLoss.GlobalId, e.AddedObject.ParentId);
+                if (chamber != null) PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
+            }
             if (!(e.AddedObject is AirMover) || OnAddAirMover == null) return;
             Area area = PADDataManager.LossExplorer.AreaUtils.GetArea(e.AddedObject.ParentId);
             if (area == null || area.NewRow) return;
@@ -304,11 +339,41 @@ namespace PADViewModel
             OnAddAirMover(range.Key, range.Value, active, active, active < range.Key || active > range.Value);
         }
 
+        private void Floor_OnEditing(object sender, FloorPlannerEventArgs<FloorObject> e)
+        {
+            SaveArea(e.AddedObject);
+        }
+
         /// <summary>
-        /// Equipment removed from the plan is pulled out: the screen asks for its pull-out time.
+        /// Stores a room of the plan as the area of the level with the same global id: its name, square and linear
+        /// feet, active.
+        /// </summary>
+        private void SaveArea(FloorObject floorObject)
+        {
+            IrregularShape room = floorObject as IrregularShape;
+            if (room == null || room.ObjectType != FloorObjectType.IrregularShape) return;
+            Area area = PADDataManager.LossExplorer.AreaUtils.GetArea(room.UniqueId);
+            area.ParentId = LevelId;
+            area.AreaName = room.Name;
+            area.Row.AREA_SQ_FEET_DC = room.Area.Dimension;
+            area.Row.AREA_LN_FEET_DC = room.LinearFeet.Dimension;
+            area.Row.ACTIVE = true;
+            area.Save();
+        }
+
+        /// <summary>
+        /// A room removed from the plan leaves its area inactive; equipment removed from the plan is pulled out: the
+        /// screen asks for its pull-out time.
         /// </summary>
         private void Floor_OnDeleting(object sender, FloorPlannerEventArgs<FloorObject> e)
         {
+            if (e.AddedObject.ObjectType == FloorObjectType.IrregularShape)
+            {
+                Area area = PADDataManager.LossExplorer.AreaUtils.GetArea(e.AddedObject.UniqueId);
+                if (area.NewRow) return;
+                area.Row.ACTIVE = false;
+                area.Save();
+            }
             if (!(e.AddedObject is Equipment)) return;
             _pendingPulloutId = e.AddedObject.UniqueId;
             DoPulloutWarningMessage = string.Format("{0} is pulled out. When was it pulled out?", e.AddedObject.Text);

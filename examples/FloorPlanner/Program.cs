@@ -3,7 +3,7 @@
  * no more: a database (Database_Script.sql on the SQL Server stand-in, in one folder under the temp folder,
  * made with one loss and one level on the first start and kept), the planner's database, its shapes list and
  * menus, the franchise's equipment that the scan-in dialog lists and finds by barcode (one air mover, barcode
- * AM-0001), and the saved level loaded with Create(levelId).
+ * AM-0001) and its types, and the saved level loaded with Create(levelId).
  */
 using System;
 using System.Collections.Generic;
@@ -46,6 +46,7 @@ namespace FloorPlanner.Example
             planner.FloorObj.DbFactory = dbFactory;
             List<Equipment> scanned = FloorPlanManager.GetScannedEquipment(new DataManager(dbFactory).CommonDataUtils.GetEquipmentDetails("1"));
             planner.FloorObj.AllScannedEquipmentList = scanned;
+            FloorPlanManager.SetEquipmentTypes(planner.FloorObj, scanned);
             planner.FloorObj.GetEquipment = barcode => scanned.FirstOrDefault(e => barcode.Equals(e.Barcode));
             planner.PopulateShapes();
             planner.HideMenus();

@@ -85,6 +85,53 @@ namespace PADViewModel.Tests
         }
 
         [Fact]
+        public void AScannedAirMoverIsPlacedAsAnAirMover()
+        {
+            double actual = -1;
+            _manager.OnAddAirMover = (min, max, count, active, open) => actual = count;
+            _manager.Load("L-1-L");
+
+            PlaceEquipment(Floor.GetEquipment("AM-0001"));
+
+            Assert.Equal(1, actual);
+        }
+
+        [Fact]
+        public void TheScanDialogOffersTheFranchisesEquipmentTypesAndSubTypes()
+        {
+            Assert.Equal(new[] { "AIRMOVER" }, Floor.AllEquipmentTypes);
+            Assert.Contains("Axial", Floor.SelectedEquipSubTypes("AIRMOVER"));
+        }
+
+        [Fact]
+        public void ARoomDrawnOnThePlanIsStoredAsAnAreaOfTheLevelUntilItIsDeleted()
+        {
+            _manager.Load("L-1-L");
+            IrregularShape room = new IrregularShape(100, 100, 12f, 10f, "Bedroom", Floor.ZoomFactor);
+
+            Floor.Creating(room, true);
+
+            Area area = _data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>().Single(a => a.AreaId == room.UniqueId);
+            Assert.Equal("Bedroom", area.AreaName);
+            Assert.Equal(99, area.Row.AREA_SQ_FEET_DC, 1);
+            Assert.Equal(44, area.Row.AREA_LN_FEET_DC, 1);
+            Floor.DeleteFloorObject(room, false, true, false);
+            Assert.DoesNotContain(_data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>(), a => a.AreaId == room.UniqueId);
+        }
+
+        [Fact]
+        public void ADehumidifierPlacedInAChambersRoomGetsADehumidifierLog()
+        {
+            _db.ExecuteNonQuery("INSERT INTO DRY_CHAMBER (GUID_TX, PARENT_ID_TX, CHAMBER_NM, ACTIVE) VALUES ('C1', 'L-1', 'Chamber 1', 1)");
+            _db.ExecuteNonQuery("INSERT INTO DRY_CHAMBER_AREA (CHAMBER_ID_NB, AREA_ID_NB) SELECT C.CHAMBER_ID_NB, A.AREA_ID_NB FROM DRY_CHAMBER C, DRY_AREA A WHERE C.GUID_TX = 'C1' AND A.GUID_TX = 'A1'");
+            _manager.Load("L-1-L");
+
+            PlaceEquipment(new Dehumidifier(10, 10, "D", 1f));
+
+            Assert.Equal(1, _data.ChamberUtil.GetChamberDehus("C1", ChamberUtil.CON_LOG_DEHU).Count);
+        }
+
+        [Fact]
         public void ThePullOutTimeChosenInThePopupIsStored()
         {
             _manager.Load("L-1-L");

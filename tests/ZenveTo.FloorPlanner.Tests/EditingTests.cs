@@ -1,6 +1,8 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
@@ -120,6 +122,23 @@ namespace ZenveTo.FloorPlanner.Tests
             RoomMenu("tsRoomMenu_Edit").PerformClick();
 
             Assert.Equal("Kitchen", Reloaded<IrregularShape>().Single().Text);
+        }
+
+        [Fact]
+        public void TheHostIsToldOfARoomEditedInTheDialogOpenedByDoubleClick()
+        {
+            string edited = null;
+            Floor.OnEditing += (sender, e) => edited = e.AddedObject.Text;
+            AddRoom();
+            Click(170, 170);
+            WhenDialog(dialog =>
+            {
+                SetProperty(Find<PropertyGrid>(dialog, "pgRoom").SelectedObject, "Name", "Kitchen");
+                Find<Button>(dialog, "btnClose").PerformClick();
+            });
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Floor, new object[] { EventArgs.Empty });
+
+            Assert.Equal("Kitchen", edited);
         }
 
         [Fact]
