@@ -759,6 +759,8 @@ namespace ZenveTo.FloorPlanner
                             AddIrregularShape(shape, true);
                             shape.AlignWithOtherObjects();
                             AddToUndoList(shape, UnDoTypes.CREATION);
+                            if (OnCreating != null)
+                                OnCreating(this, new FloorPlannerEventArgs<FloorObject>(shape));
                         }
                         else
                         {

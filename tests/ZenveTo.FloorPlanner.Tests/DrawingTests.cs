@@ -11,6 +11,8 @@ namespace ZenveTo.FloorPlanner.Tests
         [Fact]
         public void RoomIsDrawnWallByWallWithRubberBandAndClosed()
         {
+            FloorObject told = null;
+            Floor.OnCreating += (s, e) => told = e.AddedObject;
             Tool("tsbWalls").PerformClick();
             Mouse(Floor, "OnMouseDown", 100, 100, MouseButtons.Left);
             Mouse(Floor, "OnMouseMove", 300, 100, MouseButtons.Left);
@@ -24,6 +26,7 @@ namespace ZenveTo.FloorPlanner.Tests
             IrregularShape room = Reloaded<IrregularShape>().Single();
             Assert.True(room.Closed);
             Assert.Equal(4, room.Walls.Count);
+            Assert.Equal(room.UniqueId, told.UniqueId);
         }
 
         [Fact]
