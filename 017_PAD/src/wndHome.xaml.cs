@@ -134,7 +134,7 @@ namespace PAD
             leCurrent.ProfileUpdated += new EventHandler(leCurrent_ProfileUpdated);
             leCurrent.IsVisibleChanged += new DependencyPropertyChangedEventHandler(leCurrent_IsVisibleChanged);
             leCurrent.LoadContentMethod = ShowIndependentModule;
-            leCurrent.btnRequired.Click += btnRequiredClick;
+            leCurrent.btnRequired.Click += (s, e) => { if (SelectedLoss != null) btnRequiredClick(s, e); };
             leCurrent.CurrentModalBackground = this.ModalPopupBackground;
 
             try

@@ -103,7 +103,7 @@ namespace PAD.Loss
             btnEditLoss = new Button { Content = "Edit" };
             btnEditLoss.Click += (s, e) => OnLossEdited();
             btnSummary = new Button { Content = "Summary" };
-            btnSummary.Click += (s, e) => LoadSummary();
+            btnSummary.Click += (s, e) => { if (_currentloss != null) LoadSummary(); };
             btnRequired = new Button { Content = "Required forms" };
             btnContacts = new Button { Content = "Contacts" };
             btnContacts.Click += btnContacts_Click;

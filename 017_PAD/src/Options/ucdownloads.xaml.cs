@@ -316,6 +316,7 @@ namespace PAD.Options
                         cpb.Visibility = Visibility.Collapsed;
                         this.Cursor = Cursors.Arrow;
                         OnInvokeMessage(Application.Current.Resources["rKeydownloaderror"] as string, MessageSensitivity.Low);
+                        home.tbTimeZone.Text = arg;
                         btnDownload.IsEnabled = false;
                         PADDataManager.DataUtil.DownLoadDataUtil.IsDownloadOn = false;
                         home.tbTimeZone.FontWeight = System.Windows.FontWeights.Thin;
