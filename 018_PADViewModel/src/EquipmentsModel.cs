@@ -342,7 +342,7 @@ namespace PADViewModel
                     if (string.IsNullOrEmpty(id)) return;
                     areaUtils.SaveEquipmentProperty(id, "StartedAt", DateTime.Now.ToString());
                     if (type == "DEHUMIDIFIER" || type == "DESICCANT")
-                        AddDehuLog(CurrentArea.AreaId);
+                        AddDehuLog(PADDataManager, CurrentLoss.GlobalId, CurrentArea.AreaId, CurrentLgrType);
                 }
                 string subType = type == "AIRMOVER" ? CurrentAddAirMoversType
                     : (type == "DEHUMIDIFIER" || type == "DESICCANT") && CurrentLgrType != null ? CurrentLgrType.DehuName
@@ -422,17 +422,18 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// A dehumidifier placed in a chamber's room gets a dehumidifier log in that chamber, of its model where one is chosen.
+        /// A dehumidifier placed in a chamber's room (here or on the floor plan) gets a dehumidifier log in that chamber,
+        /// of its model where one is chosen.
         /// </summary>
-        private void AddDehuLog(string areaId)
+        internal static void AddDehuLog(DataManager manager, string lossId, string areaId, DehuItem lgrType)
         {
-            Chamber chamber = PADDataManager.ChamberUtil.GetChamberOfArea(CurrentLoss.GlobalId, areaId);
+            Chamber chamber = manager.ChamberUtil.GetChamberOfArea(lossId, areaId);
             if (chamber == null)
                 return;
-            if (CurrentLgrType != null && CurrentLgrType.Dehumidifier != null)
-                PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId, CurrentLgrType.Dehumidifier, 1);
+            if (lgrType != null && lgrType.Dehumidifier != null)
+                manager.ChamberUtil.AddDehu(chamber.ChamberId, lgrType.Dehumidifier, 1);
             else
-                PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
+                manager.ChamberUtil.AddDehu(chamber.ChamberId);
         }
         #endregion
     }

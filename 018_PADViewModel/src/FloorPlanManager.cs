@@ -326,10 +326,7 @@ namespace PADViewModel
         {
             SaveArea(e.AddedObject);
             if (e.AddedObject is Dehumidifier)
-            {
-                Chamber chamber = PADDataManager.ChamberUtil.GetChamberOfArea(CurrentLoss.GlobalId, e.AddedObject.ParentId);
-                if (chamber != null) PADDataManager.ChamberUtil.AddDehu(chamber.ChamberId);
-            }
+                EquipmentsModel.AddDehuLog(PADDataManager, CurrentLoss.GlobalId, e.AddedObject.ParentId, null);
             if (!(e.AddedObject is AirMover) || OnAddAirMover == null) return;
             Area area = PADDataManager.LossExplorer.AreaUtils.GetArea(e.AddedObject.ParentId);
             if (area == null || area.NewRow) return;

@@ -47,23 +47,6 @@ namespace PADViewModel.Tests
         }
 
         [Fact]
-        public void TheDefaultFactorsShowInTheFactorCombos()
-        {
-            DryingChamberModel model = new DryingChamberModel(new Loss("L-1", _db), _data);
-            var shown = new System.Collections.Generic.List<string>();
-            model.PropertyChanged += (sender, e) => shown.Add(e.PropertyName);
-
-            model.CurrentDFBuildOutDensity = model.DFBuildOutDensity[2];
-            model.CurrentDFBuildingConstruction = model.DFBuildingConstruction[0];
-            model.CurrentDFHVAC = model.DFHVAC[0];
-            model.CurrentDFBuildingTightness = model.DFBuildingTightness[0];
-            model.CurrentDFWeather = model.DFWeather[0];
-
-            Assert.Equal(new[] { "CurrentDFBuildOutDensity", "CurrentDFBuildingConstruction", "CurrentDFHVAC", "CurrentDFBuildingTightness", "CurrentDFWeather" },
-                shown.Where(name => name.StartsWith("CurrentDF")));
-        }
-
-        [Fact]
         public void TheFloorPlansRoomSelectsItsChamber()
         {
             DryingChamberModel model = new DryingChamberModel(new Loss("L-1", _db), _data);

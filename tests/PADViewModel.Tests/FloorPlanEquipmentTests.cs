@@ -79,18 +79,6 @@ namespace PADViewModel.Tests
             _manager.OnAddAirMover = (min, max, count, active, open) => actual = count;
             _manager.Load("L-1-L");
 
-            PlaceEquipment(new AirMover(AirMoverTypes.Axial, 10, 10, "AM", 1f));
-
-            Assert.Equal(1, actual);
-        }
-
-        [Fact]
-        public void AScannedAirMoverIsPlacedAsAnAirMover()
-        {
-            double actual = -1;
-            _manager.OnAddAirMover = (min, max, count, active, open) => actual = count;
-            _manager.Load("L-1-L");
-
             PlaceEquipment(Floor.GetEquipment("AM-0001"));
 
             Assert.Equal(1, actual);

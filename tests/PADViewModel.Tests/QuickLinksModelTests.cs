@@ -71,27 +71,14 @@ namespace PADViewModel.Tests
 
             _model.SelectedLogDetail.Temperature = 29.4;
             _model.SelectedLogDetail.RelativeHumidity = 60;
-            _model.SelectedLogDetail.TimeStamp = new DateTime(2026, 11, 30, 17, 45, 0);
+            _model.SelectedLogDetail.TimeStamp = new DateTime(2026, 12, 1, 17, 45, 0);
+            _model.SelectedLogDetail.TimeStampDate = new DateTime(2026, 11, 30);
             _model.SavePsychrometricLogs.Execute(null);
 
             OutsideLogDetail saved = Assert.Single(_model.OutsideReadings);
             Assert.Equal(84.9, saved.Temparature, 1);
             Assert.Equal(ChamberUtil.RHtoGR(84.9, 60), saved.GrainsPerPound, 1);
             Assert.Equal(new DateTime(2026, 11, 30, 17, 45, 0), saved.GetTimeStamp());
-        }
-
-        [Fact]
-        public void AnOutsideReadingsPickedDateKeepsItsPickedTime()
-        {
-            _db.ExecuteNonQuery("INSERT INTO DRY_LOG (GUID_TX, LOSS_GUID_TX, CHAMBER_GUID_TX, LOG_TYPE, LOG_NM, ACTIVE) VALUES ('G0', 'L-1', 'C1', 'O', 'Outside', 1)");
-            _model.SetOutsideLog();
-
-            _model.SelectedLogDetail.TimeStamp = new DateTime(2026, 12, 1, 14, 30, 0);
-            _model.SelectedLogDetail.TimeStampDate = new DateTime(2026, 3, 1);
-            _model.SelectedLogDetail.Temperature = 70;
-            _model.SavePsychrometricLogs.Execute(null);
-
-            Assert.Equal(new DateTime(2026, 3, 1, 14, 30, 0), Assert.Single(_model.OutsideReadings).GetTimeStamp());
         }
 
         [Fact]
