@@ -147,7 +147,9 @@ namespace PADViewModel
             {
                 if (BeforeLoading != null) BeforeLoading(this, EventArgs.Empty);
                 LevelId = levelId;
-                FloorPlannerControl.FloorObj.AllScannedEquipmentList = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
+                List<Equipment> scanned = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
+                FloorPlannerControl.FloorObj.AllScannedEquipmentList = scanned;
+                SetEquipmentTypes(FloorPlannerControl.FloorObj, scanned);
                 FloorPlannerControl.FloorObj.Create(levelId);
                 if (AfterLoaded != null) AfterLoaded(this, EventArgs.Empty);
             }
@@ -219,7 +221,6 @@ namespace PADViewModel
             floor.OtherTypesTable = common.GetOtherTypes(franId, UserData.PrimaryAccount);
             _floorPlanner.OtherTypes = common.GetOtherEquipmentTypes(franId, UserData.PrimaryAccount).ToList();
             _floorPlanner.AddOtherImages();
-            SetEquipmentTypes(floor, GetScannedEquipment(common.GetEquipmentDetails(franId)));
         }
 
         /// <summary>

@@ -87,6 +87,8 @@ namespace PADViewModel.Tests
         [Fact]
         public void TheScanDialogOffersTheFranchisesEquipmentTypesAndSubTypes()
         {
+            _manager.Load("L-1-L");
+
             Assert.Equal(new[] { "AIRMOVER" }, Floor.AllEquipmentTypes);
             Assert.Contains("Axial", Floor.SelectedEquipSubTypes("AIRMOVER"));
         }
