@@ -25,6 +25,7 @@ namespace PADViewModel
         private ObservableCollection<MoistureAreaRow> _walls;
         private bool _isMMDirty;
         private TripDataItem _mmSourceTrip;
+        private MoistureMeter _currentAddedMMeter;
         #endregion
 
         #region Properties
@@ -74,7 +75,11 @@ namespace PADViewModel
         }
 
         public MoistureMeter CurrentMMeter { get; set; }
-        public MoistureMeter CurrentAddedMMeter { get; set; }
+        public MoistureMeter CurrentAddedMMeter
+        {
+            get { return _currentAddedMMeter; }
+            set { _currentAddedMMeter = value; OnPropertyChanged("CurrentAddedMMeter"); }
+        }
         public MoistureReadingItem CurrentMMReadingitem { get; set; }
         public MMPDetailsItem CurrentMMPoint { get; set; }
         public MMPDetailsItem CurrentPointReading { get; set; }

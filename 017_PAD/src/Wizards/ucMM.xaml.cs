@@ -278,7 +278,7 @@ namespace PAD.Wizards
                 {
 
                     Model.CurrentMat = Model.MatList.FirstOrDefault(em => em.Name.ToLower().StartsWith(txtMat.Text.ToLower()));
-                    if (Model.CurrentMat == null)
+                    if (Model.CurrentMat != null)
                     {
                         txtEMC.Text = Model.CurrentMat.Quantity.ToString();
                     }
