@@ -260,7 +260,7 @@ namespace PAD.Wizards
                 if (lookupValue.Length > 0 && txtMat.SelectionStart != 0)
                 {
                     Model.CurrentMat = Model.MatList.FirstOrDefault(em => em.Name.ToLower().StartsWith(txtMat.Text.ToLower()));
-                    if (Model.CurrentMat == null)
+                    if (Model.CurrentMat != null)
                     {
                         txtEMC.Text = Model.CurrentMat.Quantity.ToString();
                     }
