@@ -153,6 +153,15 @@ namespace PADViewModel
             set { _selectedDateTime = value; OnPropertyChanged("SelectedDateTime"); }
         }
 
+        /// <summary>
+        /// The day of SelectedDateTime, for the date picker: choosing a day keeps the time of day.
+        /// </summary>
+        public DateTime? SelectedDate
+        {
+            get { return _selectedDateTime.Date; }
+            set { SelectedDateTime = QuickLinkLogReading.OnPickedDay(value, _selectedDateTime); }
+        }
+
         public bool IsPsychrometricDirty
         {
             get { return _isPsychrometricDirty; }
@@ -353,7 +362,15 @@ namespace PADViewModel
         public DateTime? TimeStampDate
         {
             get { return _timeStamp.Date; }
-            set { if (value.HasValue) TimeStamp = value.Value.Date + _timeStamp.TimeOfDay; }
+            set { TimeStamp = OnPickedDay(value, _timeStamp); }
+        }
+
+        /// <summary>
+        /// The picked day at the time of day of the given time; the given time when no day is picked.
+        /// </summary>
+        internal static DateTime OnPickedDay(DateTime? day, DateTime time)
+        {
+            return day.HasValue ? day.Value.Date + time.TimeOfDay : time;
         }
 
         public bool IsDirty { get; private set; }

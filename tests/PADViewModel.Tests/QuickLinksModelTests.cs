@@ -90,12 +90,13 @@ namespace PADViewModel.Tests
 
             point.Reading = 25;
             Assert.True(_model.CheckAll);
+            _model.SelectedDate = new DateTime(2026, 11, 30);
             _model.SaveItem();
 
             MoistureReading saved = new MoistureReadings("p1", _db).Single();
             Assert.Equal(25, saved.Reading);
             Assert.Equal(12, saved.EMC);
-            Assert.Equal(new DateTime(2026, 12, 1, 8, 0, 0), DateTime.Parse(saved.TimeStamp));
+            Assert.Equal(new DateTime(2026, 11, 30, 8, 0, 0), DateTime.Parse(saved.TimeStamp));
             Assert.False(_model.CheckAll);
             Assert.True(_model.IsMoistureDirty);
         }

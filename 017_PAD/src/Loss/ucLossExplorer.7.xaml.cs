@@ -99,7 +99,7 @@ namespace PAD.Loss
             lossAlert.AlertSelectionChanged += lossAlert_AlertSelectionChanged;
             RegisterName("lossAlert", lossAlert);
             tbtnMold = new Button { Content = "Mold" };
-            tbtnMold.Click += tbtnMold_Click;
+            tbtnMold.Click += (s, e) => { if (_currentloss != null) tbtnMold_Click(s, e); };
             btnEditLoss = new Button { Content = "Edit" };
             btnEditLoss.Click += (s, e) => OnLossEdited();
             btnSummary = new Button { Content = "Summary" };
