@@ -152,6 +152,24 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
+        /// A room saved on the floor (renamed, resized, walls changed): tells the host what was edited (OnEditing).
+        /// </summary>
+        void IParentControl.OnSaved(FloorObject floorObject)
+        {
+            if (floorObject.ObjectType == FloorObjectType.IrregularShape && floorObject.Active && OnEditing != null)
+                OnEditing(this, new FloorPlannerEventArgs<FloorObject>(floorObject));
+        }
+
+        /// <summary>
+        /// A room that came onto the floor without the room tools (pasted, or back by undo): tells the host (OnCreating).
+        /// </summary>
+        private void RoomCreated(FloorObject floorObject)
+        {
+            if (floorObject.ObjectType == FloorObjectType.IrregularShape && OnCreating != null)
+                OnCreating(this, new FloorPlannerEventArgs<FloorObject>(floorObject));
+        }
+
+        /// <summary>
         /// After an edit dialog: tells the host, saves what the dialog changed and tells the host what was edited (OnEditing).
         /// </summary>
         private void AfterClosing(FloorObject floorObject, bool isCallEvent)
@@ -533,6 +551,7 @@ namespace ZenveTo.FloorPlanner
                         AddImage((ImageSource)floorObject, true);
                     foreach (Door door in floorObject.ChildObjects.OfType<Door>().ToList())
                         AddDoorOrWindow(floorObject, door, false);
+                    RoomCreated(floorObject);
                 }
 
                 AddToUndoList(pasted, UnDoTypes.CREATION);
@@ -594,8 +613,8 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// Puts back what the undone change altered: created objects go, deleted ones return, added walls go,
-        /// corners take their former places, a rotation, reflection or zoom is reversed.
+        /// Puts back what the undone change altered: created objects go, deleted ones return (the host is told of
+        /// rooms), added walls go, corners take their former places, a rotation, reflection or zoom is reversed.
         /// </summary>
         private void UndoEngine_AfterUndo(object sender, UndoItem item)
         {
@@ -613,11 +632,14 @@ namespace ZenveTo.FloorPlanner
                     {
                         case UnDoTypes.CREATION:
                             foreach (FloorObject floorObject in item.ChangedObjects)
-                                DeleteFloorObject(floorObject, true, false, false);
+                                DeleteFloorObject(floorObject, true, floorObject.ObjectType == FloorObjectType.IrregularShape, false);
                             break;
                         case UnDoTypes.Deleted:
                             foreach (FloorObject floorObject in item.ChangedObjects)
+                            {
                                 CreateDeletedFloorObject(floorObject);
+                                RoomCreated(floorObject);
+                            }
                             break;
                         case UnDoTypes.NEW_WALL:
                             List<Wall> walls = item.ChangedObjects[0].Walls;

@@ -1382,6 +1382,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             if (DBFactory == null) return;
             new FloorPlannerDataUtil { DBFactory = DBFactory }.SaveFloorObject(this, Active);
             Dirty = false;
+            if (ParentControl != null) ParentControl.OnSaved(this);
         }
 
         /// <summary>Saves the object only when it changed.</summary>

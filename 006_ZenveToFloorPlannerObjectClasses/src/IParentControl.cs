@@ -28,5 +28,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         /// <summary>Records the state of the objects before a change, so that it can be undone.</summary>
         void AddToUndoList(List<FloorObject> floorObjects, UnDoTypes undoType);
+
+        /// <summary>Told after an object on the surface was saved (its name or size may have changed).</summary>
+        void OnSaved(FloorObject floorObject);
     }
 }

@@ -93,20 +93,64 @@ namespace PADViewModel.Tests
             Assert.Contains("Axial", Floor.SelectedEquipSubTypes("AIRMOVER"));
         }
 
-        [Fact]
-        public void ARoomDrawnOnThePlanIsStoredAsAnAreaOfTheLevelUntilItIsDeleted()
+        private IrregularShape DrawRoom()
         {
             _manager.Load("L-1-L");
             IrregularShape room = new IrregularShape(100, 100, 12f, 10f, "Bedroom", Floor.ZoomFactor);
-
+            Floor.AddIrregularShape(room, false);
             Floor.Creating(room, true);
+            Floor.AddToUndoList(room, UnDoTypes.CREATION);
+            return room;
+        }
 
-            Area area = _data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>().Single(a => a.AreaId == room.UniqueId);
+        private Area AreaOf(FloorObject room)
+        {
+            return _data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>().SingleOrDefault(a => a.AreaId == room.UniqueId);
+        }
+
+        [Fact]
+        public void ARoomDrawnOnThePlanIsStoredAsAnAreaOfTheLevelUntilItIsDeleted()
+        {
+            IrregularShape room = DrawRoom();
+
+            Area area = AreaOf(room);
             Assert.Equal("Bedroom", area.AreaName);
             Assert.Equal(99, area.Row.AREA_SQ_FEET_DC, 1);
             Assert.Equal(44, area.Row.AREA_LN_FEET_DC, 1);
+            new ShapeEditableProperties(room).Name = "Kitchen";
+            new WallEditableProperties(room.TopWall).Width.Feet = 14;
+            area = AreaOf(room);
+            Assert.Equal("Kitchen", area.AreaName);
+            Assert.Equal(117, area.Row.AREA_SQ_FEET_DC, 1);
+            Assert.Equal(48, area.Row.AREA_LN_FEET_DC, 1);
             Floor.DeleteFloorObject(room, false, true, false);
-            Assert.DoesNotContain(_data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>(), a => a.AreaId == room.UniqueId);
+            Assert.Null(AreaOf(room));
+        }
+
+        [Fact]
+        public void APastedRoomIsStoredAsAnAreaOfTheLevel()
+        {
+            IrregularShape room = DrawRoom();
+
+            _manager.FloorPlannerControl.OnCopyClicked(room);
+            _manager.FloorPlannerControl.OnPasteClicked();
+            Floor.FloorPlanManager.DragCopiedObjects(new System.Drawing.Point(400, 100));
+            Floor.Paste();
+
+            IrregularShape pasted = Floor.IrregularShapes.Single(r => r != room);
+            Assert.Equal("Bedroom", AreaOf(pasted)?.AreaName);
+        }
+
+        [Fact]
+        public void AnUndoneDeletionOfARoomBringsBackItsAreaAndAnUndoneDrawingRemovesIt()
+        {
+            IrregularShape room = DrawRoom();
+            Floor.DeleteFloorObject(room, true, true, true);
+
+            Floor.UndoEngine.Undo();
+            Assert.NotNull(AreaOf(room));
+            Floor.UndoEngine.Undo();
+            Assert.Null(AreaOf(room));
         }
 
         [Fact]

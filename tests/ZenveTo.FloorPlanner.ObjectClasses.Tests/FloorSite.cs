@@ -48,6 +48,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
         public IDragControl ResizeBottom { get; private set; }
         public void AddToUndoList(List<FloorObject> floorObjects, UnDoTypes undoType) { Undo.Push(Manager.ZoomFactor, undoType, floorObjects); }
         public void OnSelected(FloorObject obj) { LastSelected = obj; }
+        public void OnSaved(FloorObject floorObject) { }
     }
 
     /// <summary>

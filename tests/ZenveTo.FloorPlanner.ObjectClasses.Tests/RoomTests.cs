@@ -40,6 +40,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             public IDragControl ResizeRight { get { return _right; } }
             public IDragControl ResizeBottom { get { return _bottom; } }
             public void AddToUndoList(List<FloorObject> floorObjects, UnDoTypes undoType) { }
+            public void OnSaved(FloorObject floorObject) { }
 
             public T Add<T>(T floorObject) where T : FloorObject
             {

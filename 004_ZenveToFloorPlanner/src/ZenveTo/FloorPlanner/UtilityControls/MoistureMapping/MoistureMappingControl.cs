@@ -197,6 +197,8 @@ namespace ZenveTo.FloorPlanner.UtilityControls.MoistureMapping
 
         public void AddToUndoList(List<FloorObject> floorObjects, UnDoTypes undoType) { }
 
+        public void OnSaved(FloorObject floorObject) { }
+
         private void OnPointChanged()
         {
             Invalidate();
