@@ -252,7 +252,7 @@ namespace PADViewModel
             get { return _currentAddedMMeter; }
             set
             {
-                _currentAddedMMeter = value == null ? null : Meters.FirstOrDefault(m => m.MeterID == value.MeterID) ?? value;
+                _currentAddedMMeter = ListedMeter(value);
                 OnPropertyChanged("CurrentAddedMMeter");
             }
         }
@@ -328,6 +328,12 @@ namespace PADViewModel
         public List<MoistureMeter> Meters
         {
             get { return _meters ?? (_meters = new MoistureMeters(CurrentLoss.FranId, CurrentLoss.PrimaryAccount, true, PADDataManager.DBFactory).ToList()); }
+        }
+
+        /// <summary>The listed meter of the meter's id (the meter itself when not listed), so a meter box shows it as picked.</summary>
+        public MoistureMeter ListedMeter(MoistureMeter meter)
+        {
+            return meter == null ? null : Meters.FirstOrDefault(m => m.MeterID == meter.MeterID) ?? meter;
         }
 
         /// <summary>The readings of the selected point, the latest first (set to null to read them again).</summary>

@@ -78,7 +78,7 @@ namespace PADViewModel
         public MoistureMeter CurrentAddedMMeter
         {
             get { return _currentAddedMMeter; }
-            set { _currentAddedMMeter = value; OnPropertyChanged("CurrentAddedMMeter"); }
+            set { _currentAddedMMeter = MMModel.ListedMeter(value); OnPropertyChanged("CurrentAddedMMeter"); }
         }
         public MoistureReadingItem CurrentMMReadingitem { get; set; }
         public MMPDetailsItem CurrentMMPoint { get; set; }
