@@ -166,7 +166,7 @@ namespace ZenveTo.FloorPlanner
             if (equip == null)
             {
                 var eqmaster = (obj as EquipmentMaster);
-                equip = new Equipment();
+                equip = FloorPlannerDataUtil.CreateEquipment(eqmaster.EquipmentType, eqmaster.EquipmentName);
                 equip.Barcode = eqmaster.Barcode;
                 equip.EquipmentType = eqmaster.EquipmentType;
                 // GuidTx becomes EquipmentCode, and Note below becomes Description.

@@ -1441,6 +1441,24 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
             return null;
         }
+
+        /// <summary>
+        /// New equipment of its type (an Other of that type when it has no class of its own) with this name, started
+        /// at the default time: the franchise's equipment and the equipment the scan-in dialog places.
+        /// </summary>
+        public static Equipment CreateEquipment(string equipmentType, string name)
+        {
+            Equipment equipment;
+            switch (equipmentType.ToUpper())
+            {
+                case "AIRMOVER": equipment = new AirMover(AirMoverTypes.Other, 0, 0, name, 100f); break;
+                case "DEHUMIDIFIER": equipment = new Dehumidifier(0, 0, name, 100f); break;
+                case "AIRSCRUBBER": equipment = new AirScrubber(0, 0, name, 100f); break;
+                default: equipment = new Other(equipmentType, 0, 0, name, 100f); break;
+            }
+            equipment.StartedAt = PADResources.GetDefaultDateTime().ToString();
+            return equipment;
+        }
         /// <summary>
         /// This function returns the PartitionWall object for the specified data row and zoom factor.
         /// </summary>

@@ -242,22 +242,11 @@ namespace PADViewModel
         {
             return equipmentDetails.Rows.Cast<DataRow>().Select(row =>
             {
-                Equipment equipment = CreateEquipment(row["EQUIPMENT_TYPE"].ToString(), row["EQUIPMENT_NM"].ToString());
+                Equipment equipment = FloorPlannerDataUtil.CreateEquipment(row["EQUIPMENT_TYPE"].ToString(), row["EQUIPMENT_NM"].ToString());
                 equipment.EquipmentCode = row["EQUIPMENT_ID"].ToString();
                 equipment.Barcode = row["BARCODE_TX"].ToString();
                 return equipment;
             }).ToList();
-        }
-
-        private static Equipment CreateEquipment(string type, string name)
-        {
-            switch (type.ToUpper())
-            {
-                case "AIRMOVER": return new AirMover(AirMoverTypes.Other, 0, 0, name, 100f);
-                case "DEHUMIDIFIER": return new Dehumidifier(0, 0, name, 100f);
-                case "AIRSCRUBBER": return new AirScrubber(0, 0, name, 100f);
-                default: return new Other(type, 0, 0, name, 100f);
-            }
         }
 
         private Equipment GetEquipment(string barcode)
@@ -344,13 +333,14 @@ namespace PADViewModel
 
         /// <summary>
         /// Stores a room of the plan as the area of the level with the same global id: its name, square and linear
-        /// feet, active.
+        /// feet, active; a new area has class 0 and category 0.
         /// </summary>
         private void SaveArea(FloorObject floorObject)
         {
             IrregularShape room = floorObject as IrregularShape;
             if (room == null || room.ObjectType != FloorObjectType.IrregularShape) return;
             Area area = PADDataManager.LossExplorer.AreaUtils.GetArea(room.UniqueId);
+            if (area.NewRow) area.ClassId = area.CategoryId = 0;
             area.ParentId = LevelId;
             area.AreaName = room.Name;
             area.Row.AREA_SQ_FEET_DC = room.Area.Dimension;

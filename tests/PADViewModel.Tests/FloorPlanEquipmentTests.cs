@@ -82,6 +82,7 @@ namespace PADViewModel.Tests
             PlaceEquipment(Floor.GetEquipment("AM-0001"));
 
             Assert.Equal(1, actual);
+            Assert.Equal("Air mover 1", _data.LossExplorer.AreaUtils.GetEquipmentUsage("L-1", DateTime.Now).Rows[0]["Name"]);
         }
 
         [Fact]
@@ -105,6 +106,7 @@ namespace PADViewModel.Tests
             Assert.Equal("Bedroom", area.AreaName);
             Assert.Equal(99, area.Row.AREA_SQ_FEET_DC, 1);
             Assert.Equal(44, area.Row.AREA_LN_FEET_DC, 1);
+            Assert.Equal(new object[] { 0, 0 }, new[] { area.Row["CLS_ID_NB"], area.Row["CAT_ID_NB"] });
             Floor.DeleteFloorObject(room, false, true, false);
             Assert.DoesNotContain(_data.LossExplorer.AreaUtils.GetAreas("L-1-L").Cast<Area>(), a => a.AreaId == room.UniqueId);
         }

@@ -35,10 +35,26 @@ namespace ZenveTo.FloorPlanner.Tests
         {
             IrregularShape room = AddRoom();
             Floor.GetEquipment = code => new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
+            Floor.AllEquipmentTypes = new[] { "AIRMOVER" };
+            Floor.SelectedEquipSubTypes = type => Enum.GetNames(typeof(AirMoverTypes)).ToList();
             Click(170, 170);
-            WhenDialog(dialog => Scan(dialog, "AM-1"));
+            WhenDialog(dialog =>
+            {
+                Find<TextBox>(dialog, "txtName").Text = "AM-1";
+                Find<Button>(dialog, "btnBarcodeGo").PerformClick();
+                WaitFor(() => Find<ListView>(dialog, "listView1").Items.Count == 1);
+                TextBox label = Find<TextBox>(dialog, "txtLabel");
+                label.Text = "L-7";
+                typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { EventArgs.Empty });
+                ComboBox subType = Find<ComboBox>(dialog, "cboEquipmentSubType");
+                subType.SelectedItem = "Axial";
+                typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(subType, new object[] { EventArgs.Empty });
+                Find<Button>(dialog, "btnSave").PerformClick();
+            });
             RoomMenu("toolStripMenuItem6").PerformClick();
-            Assert.Equal("AM-1", Reloaded<Equipment>().Single().Barcode);
+            Assert.IsType<AirMover>(room.ChildObjects.OfType<Equipment>().Single());
+            Equipment stored = Reloaded<Equipment>().Single();
+            Assert.Equal(new[] { "AM-1", "L-7", "Axial" }, new[] { stored.Barcode, stored.Label, stored.SubType });
 
             Click(170, 170);
             WhenDialog(dialog => Scan(dialog, "AM-1"));
