@@ -455,8 +455,8 @@ namespace ZenveTo.FloorPlanner
                         // edited at once.
                         if (this.Type == EquipmentManagerOperation.ADD)
                         {
-                            item.Selected = true;
                             listView1.FocusedItem = item;
+                            item.Selected = true;
                             listView1.Focus();
                         }
                         // listView1 uses View.List, which shows only the item text, so appending
@@ -859,7 +859,7 @@ namespace ZenveTo.FloorPlanner
 
         /// <summary>
         /// Reloads subtypes for the selected row; the overloads take the type from the tagged
-        /// Equipment or, for any other tag, from the row's first column.
+        /// Equipment or, for any other tag, from the type box.
         /// </summary>
         private void cboEquipmentType_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -873,7 +873,7 @@ namespace ZenveTo.FloorPlanner
                 }
                 else
                 {
-                    equiptype = listView1.FocusedItem.SubItems[0].Text;
+                    equiptype = cboEquipmentType.Text;
                     LoadSelectedEquipSubTypesList(equiptype);
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -34,32 +35,43 @@ namespace ZenveTo.FloorPlanner.Tests
         public void EquipmentIsScannedInAndOutByBarcode()
         {
             IrregularShape room = AddRoom();
-            Floor.GetEquipment = code => new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
-            Floor.AllEquipmentTypes = new[] { "AIRMOVER" };
-            Floor.SelectedEquipSubTypes = type => Enum.GetNames(typeof(AirMoverTypes)).ToList();
+            Floor.GetEquipment = code => code == "ZZ-404" ? null : new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
+            Floor.AllEquipmentTypes = new[] { "DEHUMIDIFIER", "AIRMOVER" };
+            Floor.SelectedEquipSubTypes = type => type == "AIRMOVER" ? Enum.GetNames(typeof(AirMoverTypes)).ToList() : new List<string>();
             Click(170, 170);
             WhenDialog(dialog =>
             {
-                Find<TextBox>(dialog, "txtName").Text = "AM-1";
-                Find<Button>(dialog, "btnBarcodeGo").PerformClick();
-                WaitFor(() => Find<ListView>(dialog, "listView1").Items.Count == 1);
+                ListView list = Find<ListView>(dialog, "listView1");
+                Action<string> scan = barcode =>
+                {
+                    Find<TextBox>(dialog, "txtName").Text = barcode;
+                    Find<Button>(dialog, "btnBarcodeGo").PerformClick();
+                    WaitFor(() => list.Items.Cast<ListViewItem>().Any(item => item.SubItems[1].Text == barcode));
+                };
+                Action<string, string> choose = (name, value) =>
+                {
+                    ComboBox box = Find<ComboBox>(dialog, name);
+                    box.SelectedItem = value;
+                    typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+                };
+                scan("ZZ-404");
+                choose("cboEquipmentType", "AIRMOVER");
+                choose("cboEquipmentSubType", "Axial");
+                scan("AM-1");
                 TextBox label = Find<TextBox>(dialog, "txtLabel");
                 label.Text = "L-7";
                 typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { EventArgs.Empty });
-                ComboBox subType = Find<ComboBox>(dialog, "cboEquipmentSubType");
-                subType.SelectedItem = "Axial";
-                typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(subType, new object[] { EventArgs.Empty });
                 Find<Button>(dialog, "btnSave").PerformClick();
             });
             RoomMenu("toolStripMenuItem6").PerformClick();
-            Assert.IsType<AirMover>(room.ChildObjects.OfType<Equipment>().Single());
-            Equipment stored = Reloaded<Equipment>().Single();
-            Assert.Equal(new[] { "AM-1", "L-7", "Axial" }, new[] { stored.Barcode, stored.Label, stored.SubType });
+            Assert.All(room.ChildObjects.OfType<Equipment>(), equipment => Assert.IsType<AirMover>(equipment));
+            Equipment[] stored = Reloaded<Equipment>().OrderBy(equipment => equipment.Barcode).ToArray();
+            Assert.Equal(new[] { "AM-1", "L-7", "ZZ-404", "Axial" }, new[] { stored[0].Barcode, stored[0].Label, stored[1].Barcode, stored[1].SubType });
 
             Click(170, 170);
             WhenDialog(dialog => Scan(dialog, "AM-1"));
             RoomMenu("toolStripMenuItem7").PerformClick();
-            Assert.Empty(room.ChildObjects.OfType<Equipment>());
+            Assert.Equal("ZZ-404", room.ChildObjects.OfType<Equipment>().Single().Barcode);
         }
 
         private static void Scan(Form dialog, params string[] barcodes)
