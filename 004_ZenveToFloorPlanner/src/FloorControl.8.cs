@@ -170,7 +170,7 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// After an edit dialog: tells the host, saves what the dialog changed and tells the host what was edited (OnEditing).
+        /// After an edit dialog: tells the host and saves what the dialog changed (a room saved tells the host through OnSaved).
         /// </summary>
         private void AfterClosing(FloorObject floorObject, bool isCallEvent)
         {
@@ -180,8 +180,6 @@ namespace ZenveTo.FloorPlanner
                 if (isCallEvent && OnAfterPopupClose != null)
                     OnAfterPopupClose(floorObject, new FloorPlannerEventArgs<FloorObject>(floorObject));
                 floorObject.SaveDirty(true);
-                if (isCallEvent && OnEditing != null)
-                    OnEditing(this, new FloorPlannerEventArgs<FloorObject>(floorObject));
             }
             catch (Exception ex)
             {
