@@ -26,6 +26,8 @@ namespace PADViewModel
         private bool _isMMDirty;
         private TripDataItem _mmSourceTrip;
         private MoistureMeter _currentAddedMMeter;
+        private MaterialItem _currentMat;
+        private MMPDetailsItem _currentPointReading;
         #endregion
 
         #region Properties
@@ -51,7 +53,11 @@ namespace PADViewModel
             get { return _matList ?? (_matList = LoadMaterials()); }
         }
 
-        public MaterialItem CurrentMat { get; set; }
+        public MaterialItem CurrentMat
+        {
+            get { return _currentMat; }
+            set { _currentMat = value; OnPropertyChanged("CurrentMat"); }
+        }
         public string CurrentUnit { get; set; }
         public MoistureAreaRow CurrentWall { get; set; }
 
@@ -82,7 +88,14 @@ namespace PADViewModel
         }
         public MoistureReadingItem CurrentMMReadingitem { get; set; }
         public MMPDetailsItem CurrentMMPoint { get; set; }
-        public MMPDetailsItem CurrentPointReading { get; set; }
+        /// <summary>
+        /// The point chosen; its reading cell of the latest trip becomes the current reading, whose meter it keeps.
+        /// </summary>
+        public MMPDetailsItem CurrentPointReading
+        {
+            get { return _currentPointReading; }
+            set { _currentPointReading = value; CurrentMMReadingitem = value.MTripList.SelectMany(t => t.MRList).LastOrDefault(); }
+        }
         public bool IsBigMapMode { get; set; }
 
         public bool IsMMDirty

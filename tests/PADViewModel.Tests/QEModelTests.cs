@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using PredictADry.BizLogic;
@@ -11,7 +12,8 @@ namespace PADViewModel.Tests
 {
     /// <summary>
     /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it (in a box once left empty) and a log reading
-    /// taken in it, read back by trip and removed with the trip's readings; a point's new reading takes the point's meter and standard EMC.
+    /// taken in it, read back by trip and removed with the trip's readings; a point's new reading takes the point's meter and standard EMC;
+    /// the point chosen makes its cell of the latest trip the current reading, and a changed material is told.
     /// </summary>
     public class QEModelTests
     {
@@ -78,10 +80,16 @@ namespace PADViewModel.Tests
                 "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, Point_Tx, ContentName, PEMC, STANDARD_EMC, PMETERID, Active) VALUES ('p1', 'A1-W', '1', 'Drywall', 12, 15, 'M1', 1)" })
                 _db.ExecuteNonQuery(sql);
             QEModel model = new QEModel(new Loss("L-1", _db), new DataManager(_db), Color.White, Color.Silver, Color.LightBlue, lossId => DateTime.Now);
+            model.AddTrip(new DateTime(2026, 12, 1, 9, 30, 0));
             TripTable trip = model.AddTrip(new DateTime(2026, 12, 2, 9, 30, 0));
+            List<string> changed = new List<string>();
+            model.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            model.CurrentMat = null;
+            Assert.Contains("CurrentMat", changed);
 
             model.DisplayAllMMPRData();
-            MoistureReadingItem reading = model.AllMMPReadingDetails.Single().MTripList.Single().MRList.Single();
+            model.CurrentPointReading = model.AllMMPReadingDetails.Single();
+            MoistureReadingItem reading = model.CurrentMMReadingitem;
             Assert.Equal(40, reading.Meter.HighRange);
             Assert.Equal("15", reading.StandardEMC);
             reading.ReadingValue = "25";

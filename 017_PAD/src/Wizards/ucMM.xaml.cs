@@ -262,7 +262,7 @@ namespace PAD.Wizards
                     Model.CurrentMat = Model.MatList.FirstOrDefault(em => em.Name.ToLower().StartsWith(txtMat.Text.ToLower()));
                     if (Model.CurrentMat != null)
                     {
-                        txtEMC.Text = Model.CurrentMat.Quantity.ToString();
+                        txtEMC1.Text = Model.CurrentMat.Quantity.ToString();
                     }
                 }
             }
