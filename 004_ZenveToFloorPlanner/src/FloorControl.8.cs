@@ -611,8 +611,9 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// Puts back what the undone change altered: created objects go, deleted ones return (the host is told of
-        /// rooms), added walls go, corners take their former places, a rotation, reflection or zoom is reversed.
+        /// Puts back what the undone change altered: created objects go, deleted ones return with their rows, walls and
+        /// properties active again (the host is told of rooms), added walls go, corners take their former places, a
+        /// rotation, reflection or zoom is reversed.
         /// </summary>
         private void UndoEngine_AfterUndo(object sender, UndoItem item)
         {
@@ -636,6 +637,8 @@ namespace ZenveTo.FloorPlanner
                             foreach (FloorObject floorObject in item.ChangedObjects)
                             {
                                 CreateDeletedFloorObject(floorObject);
+                                if (FloorObjects.Contains(floorObject))
+                                    FloorPlannerDataUtil.ActivateFloorObject(floorObject.UniqueId, DbFactory);
                                 RoomCreated(floorObject);
                             }
                             break;

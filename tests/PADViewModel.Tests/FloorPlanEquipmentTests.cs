@@ -151,6 +151,11 @@ namespace PADViewModel.Tests
 
             Floor.UndoEngine.Undo();
             Assert.NotNull(AreaOf(room));
+            _manager.Load("L-1-L");
+            IrregularShape reloaded = Floor.IrregularShapes.Single(r => r.UniqueId == room.UniqueId);
+            new ShapeEditableProperties(reloaded).Name = "Den";
+            Assert.Equal(4, reloaded.Walls.Count);
+            Assert.Equal(99, AreaOf(room).Row.AREA_SQ_FEET_DC, 1);
             Floor.UndoEngine.Undo();
             Assert.Null(AreaOf(room));
         }
