@@ -424,7 +424,7 @@ namespace ZenveTo.FloorPlanner
 
         private void DeleteFloorEquipment(FloorObject selectedFloorobject, Equipment equip)
         {
-            selectedFloorobject.RemoveChildObject(equip);
+            DeleteFloorObject(equip, true, true, true);
         }
 
         private bool AddFloorEquipment(FloorObject selectedFloorObject, Equipment eq)

@@ -858,7 +858,7 @@ namespace ZenveTo.FloorPlanner
         }
 
         /// <summary>
-        /// Reloads subtypes for the selected row; the overloads take the type from the tagged
+        /// Reloads subtypes for the focused row; the overloads take the type from the tagged
         /// Equipment or, for any other tag, from the type box.
         /// </summary>
         private void cboEquipmentType_SelectedIndexChanged(object sender, EventArgs e)
@@ -866,7 +866,7 @@ namespace ZenveTo.FloorPlanner
             try
             {
                 string equiptype = string.Empty;
-                Equipment equipment = listView1.SelectedItems[0].Tag as Equipment;
+                Equipment equipment = listView1.FocusedItem.Tag as Equipment;
                 if (equipment != null)
                 {
                     LoadSelectedEquipSubTypesList(equipment);

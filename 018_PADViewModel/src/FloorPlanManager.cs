@@ -249,10 +249,12 @@ namespace PADViewModel
             }).ToList();
         }
 
+        /// <summary>
+        /// A new equipment of the franchise's row with this barcode at each lookup, so a scan-in is a new placement.
+        /// </summary>
         private Equipment GetEquipment(string barcode)
         {
-            return FloorPlannerControl.FloorObj.AllScannedEquipmentList == null ? null
-                : FloorPlannerControl.FloorObj.AllScannedEquipmentList.FirstOrDefault(e => barcode.Equals(e.Barcode));
+            return GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId)).FirstOrDefault(e => barcode.Equals(e.Barcode));
         }
 
         /// <summary>

@@ -79,10 +79,15 @@ namespace PADViewModel.Tests
             _manager.OnAddAirMover = (min, max, count, active, open) => actual = count;
             _manager.Load("L-1-L");
 
-            PlaceEquipment(Floor.GetEquipment("AM-0001"));
+            Equipment placed = PlaceEquipment(Floor.GetEquipment("AM-0001"));
 
             Assert.Equal(1, actual);
             Assert.Equal("Air mover 1", _data.LossExplorer.AreaUtils.GetEquipmentUsage("L-1", DateTime.Now).Rows[0]["Name"]);
+            Floor.DeleteFloorObject(placed, true, true, false);
+            _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 17, 16, 30, 0);
+            PlaceEquipment(Floor.GetEquipment("AM-0001"));
+            Assert.Equal(1, actual);
+            Assert.Equal(2, _data.LossExplorer.AreaUtils.GetEquipmentUsage("L-1", DateTime.Now).Rows.Count);
         }
 
         [Fact]

@@ -35,9 +35,10 @@ namespace ZenveTo.FloorPlanner.Tests
         public void EquipmentIsScannedInAndOutByBarcode()
         {
             IrregularShape room = AddRoom();
-            Floor.GetEquipment = code => code == "ZZ-404" ? null : new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
+            Floor.GetEquipment = code => code == "ZZ-404" ? null : code == "D-2" ? new Dehumidifier(0, 0, "D", 100f) { Barcode = code }
+                : (Equipment)new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
             Floor.AllEquipmentTypes = new[] { "DEHUMIDIFIER", "AIRMOVER" };
-            Floor.SelectedEquipSubTypes = type => type == "AIRMOVER" ? Enum.GetNames(typeof(AirMoverTypes)).ToList() : new List<string>();
+            Floor.SelectedEquipSubTypes = type => type == "AIRMOVER" ? Enum.GetNames(typeof(AirMoverTypes)).ToList() : new List<string> { "Dehu 1" };
             Click(170, 170);
             WhenDialog(dialog =>
             {
@@ -54,6 +55,7 @@ namespace ZenveTo.FloorPlanner.Tests
                     box.SelectedItem = value;
                     typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
                 };
+                scan("D-2");
                 scan("ZZ-404");
                 choose("cboEquipmentType", "AIRMOVER");
                 choose("cboEquipmentSubType", "Axial");
@@ -64,14 +66,18 @@ namespace ZenveTo.FloorPlanner.Tests
                 Find<Button>(dialog, "btnSave").PerformClick();
             });
             RoomMenu("toolStripMenuItem6").PerformClick();
-            Assert.All(room.ChildObjects.OfType<Equipment>(), equipment => Assert.IsType<AirMover>(equipment));
+            Assert.IsType<AirMover>(room.ChildObjects.OfType<Equipment>().Single(equipment => equipment.Barcode == "ZZ-404"));
             Equipment[] stored = Reloaded<Equipment>().OrderBy(equipment => equipment.Barcode).ToArray();
-            Assert.Equal(new[] { "AM-1", "L-7", "ZZ-404", "Axial" }, new[] { stored[0].Barcode, stored[0].Label, stored[1].Barcode, stored[1].SubType });
+            Assert.Equal(new[] { "AM-1", "L-7", "Other", "ZZ-404", "Axial" }, new[] { stored[0].Barcode, stored[0].Label, stored[0].SubType, stored[2].Barcode, stored[2].SubType });
 
+            string pulledOut = null;
+            Floor.OnDeleting += (sender, e) => pulledOut = ((Equipment)e.AddedObject).Barcode;
             Click(170, 170);
             WhenDialog(dialog => Scan(dialog, "AM-1"));
             RoomMenu("toolStripMenuItem7").PerformClick();
-            Assert.Equal("ZZ-404", room.ChildObjects.OfType<Equipment>().Single().Barcode);
+            Assert.Equal(new[] { "D-2", "ZZ-404" }, room.ChildObjects.OfType<Equipment>().Select(equipment => equipment.Barcode));
+            Assert.Equal(new[] { "D-2", "ZZ-404" }, Reloaded<Equipment>().Select(equipment => equipment.Barcode).OrderBy(code => code));
+            Assert.Equal("AM-1", pulledOut);
         }
 
         private static void Scan(Form dialog, params string[] barcodes)
