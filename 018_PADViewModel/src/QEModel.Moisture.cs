@@ -89,12 +89,12 @@ namespace PADViewModel
         public MoistureReadingItem CurrentMMReadingitem { get; set; }
         public MMPDetailsItem CurrentMMPoint { get; set; }
         /// <summary>
-        /// The point chosen; its reading cell of the latest trip becomes the current reading, whose meter it keeps.
+        /// The point chosen; its newest reading cell of the latest trip (a trip's readings come newest first) becomes the current reading, whose meter it keeps.
         /// </summary>
         public MMPDetailsItem CurrentPointReading
         {
             get { return _currentPointReading; }
-            set { _currentPointReading = value; CurrentMMReadingitem = value.MTripList.SelectMany(t => t.MRList).LastOrDefault(); }
+            set { _currentPointReading = value; CurrentMMReadingitem = value.MTripList.Select(t => t.MRList.FirstOrDefault()).LastOrDefault(); }
         }
         public bool IsBigMapMode { get; set; }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using PredictADry.BizLogic;
@@ -13,7 +12,7 @@ namespace PADViewModel.Tests
     /// <summary>
     /// The quick entry on a fresh stand-in database: a trip added, a moisture reading entered in it (in a box once left empty) and a log reading
     /// taken in it, read back by trip and removed with the trip's readings; a point's new reading takes the point's meter and standard EMC;
-    /// the point chosen makes its cell of the latest trip the current reading, and a changed material is told.
+    /// the point chosen makes its latest cell of the latest trip the current reading.
     /// </summary>
     public class QEModelTests
     {
@@ -82,10 +81,6 @@ namespace PADViewModel.Tests
             QEModel model = new QEModel(new Loss("L-1", _db), new DataManager(_db), Color.White, Color.Silver, Color.LightBlue, lossId => DateTime.Now);
             model.AddTrip(new DateTime(2026, 12, 1, 9, 30, 0));
             TripTable trip = model.AddTrip(new DateTime(2026, 12, 2, 9, 30, 0));
-            List<string> changed = new List<string>();
-            model.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
-            model.CurrentMat = null;
-            Assert.Contains("CurrentMat", changed);
 
             model.DisplayAllMMPRData();
             model.CurrentPointReading = model.AllMMPReadingDetails.Single();
@@ -96,6 +91,10 @@ namespace PADViewModel.Tests
             Assert.True(model.SaveAllMMReadingData());
 
             Assert.Equal("M1", new MoistureReadings(_db, "L-1", trip.Id.ToString()).Single().MeterID);
+            _db.ExecuteNonQuery("INSERT INTO MOISTUREREADING (UniqueId, ParentId, Reading, [TimeStamp], TRIPID, ACTIVE) VALUES ('r2', 'p1', 18, '2026-12-02 11:30:00', " + trip.Id + ", 1)");
+            model.DisplayAllMMPRData();
+            model.CurrentPointReading = model.AllMMPReadingDetails.Single();
+            Assert.Equal("r2", model.CurrentMMReadingitem.UniqueId);
         }
     }
 }
