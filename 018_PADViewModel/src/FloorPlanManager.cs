@@ -26,7 +26,7 @@ namespace PADViewModel
         private ZenveToFloorPlanner _floorPlanner;
         private bool _doOpenPulloutPopup;
         private string _doPulloutWarningMessage;
-        private string _pendingPulloutId;
+        private readonly List<string> _pendingPulloutIds = new List<string>();
         #endregion
 
         public FloorPlanManager(Loss currentLoss, DataManager manager, System.Drawing.Color backColor, Dispatcher dispatcher)
@@ -84,7 +84,7 @@ namespace PADViewModel
             set
             {
                 _doOpenPulloutPopup = value;
-                if (!value) _pendingPulloutId = null;
+                if (!value) _pendingPulloutIds.Clear();
                 OnPropertyChanged("DoOpenPulloutPopup");
             }
         }
@@ -96,15 +96,16 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// The pull-out time chosen for the equipment being pulled out; setting it stores it as the equipment's stop
-        /// time, until the popup closes (DoOpenPulloutPopup false).
+        /// The pull-out time chosen for the equipment being pulled out (all pieces scanned out at once); setting it
+        /// stores it as their stop time, until the popup closes (DoOpenPulloutPopup false).
         /// </summary>
         public DateTime CurrentSelectedDateTime
         {
             set
             {
-                if (string.IsNullOrEmpty(_pendingPulloutId)) return;
-                PADDataManager.LossExplorer.AreaUtils.SaveEquipmentProperty(_pendingPulloutId, "StoppedAt", value.ToString());
+                if (_pendingPulloutIds.Count == 0) return;
+                foreach (string pulloutId in _pendingPulloutIds)
+                    PADDataManager.LossExplorer.AreaUtils.SaveEquipmentProperty(pulloutId, "StoppedAt", value.ToString());
                 RefreshFloorPlan();
             }
         }
@@ -311,12 +312,15 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// A room drawn on the plan becomes an area of the level; a dehumidifier placed in a chamber's room gets a
+        /// A room drawn on the plan becomes an area of the level; equipment placed: the scan dialog's available list
+        /// gets new pieces, so a later placement from it is a new one; a dehumidifier placed in a chamber's room gets a
         /// dehumidifier log there; an air mover placed in a room: tells the screen how many the room needs and has.
         /// </summary>
         private void Floor_OnCreating(object sender, FloorPlannerEventArgs<FloorObject> e)
         {
             SaveArea(e.AddedObject);
+            if (e.AddedObject is Equipment)
+                FloorPlannerControl.FloorObj.AllScannedEquipmentList = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
             if (e.AddedObject is Dehumidifier)
                 EquipmentsModel.AddDehuLog(PADDataManager, CurrentLoss.GlobalId, e.AddedObject.ParentId, null);
             if (!(e.AddedObject is AirMover) || OnAddAirMover == null) return;
@@ -365,7 +369,7 @@ namespace PADViewModel
                 area.Save();
             }
             if (!(e.AddedObject is Equipment)) return;
-            _pendingPulloutId = e.AddedObject.UniqueId;
+            _pendingPulloutIds.Add(e.AddedObject.UniqueId);
             DoPulloutWarningMessage = string.Format("{0} is pulled out. When was it pulled out?", e.AddedObject.Text);
             DoOpenPulloutPopup = true;
             if (OpenMessage != null) OpenMessage();

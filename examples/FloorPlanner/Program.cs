@@ -44,10 +44,11 @@ namespace FloorPlanner.Example
             ZenveToFloorPlanner planner = new ZenveToFloorPlanner();
             planner.Dock = DockStyle.Fill;
             planner.FloorObj.DbFactory = dbFactory;
-            List<Equipment> scanned = FloorPlanManager.GetScannedEquipment(new DataManager(dbFactory).CommonDataUtils.GetEquipmentDetails("1"));
+            DataTable equipmentDetails = new DataManager(dbFactory).CommonDataUtils.GetEquipmentDetails("1");
+            List<Equipment> scanned = FloorPlanManager.GetScannedEquipment(equipmentDetails);
             planner.FloorObj.AllScannedEquipmentList = scanned;
             FloorPlanManager.SetEquipmentTypes(planner.FloorObj, scanned);
-            planner.FloorObj.GetEquipment = barcode => scanned.FirstOrDefault(e => barcode.Equals(e.Barcode));
+            planner.FloorObj.GetEquipment = barcode => FloorPlanManager.GetScannedEquipment(equipmentDetails).FirstOrDefault(e => barcode.Equals(e.Barcode));
             planner.PopulateShapes();
             planner.HideMenus();
 

@@ -88,6 +88,10 @@ namespace PADViewModel.Tests
             PlaceEquipment(Floor.GetEquipment("AM-0001"));
             Assert.Equal(1, actual);
             Assert.Equal(2, _data.LossExplorer.AreaUtils.GetEquipmentUsage("L-1", DateTime.Now).Rows.Count);
+            placed = PlaceEquipment(Floor.AllScannedEquipmentList.Single());
+            Floor.DeleteFloorObject(placed, true, true, false);
+            PlaceEquipment(Floor.AllScannedEquipmentList.Single());
+            Assert.Equal(4, _data.LossExplorer.AreaUtils.GetEquipmentUsage("L-1", DateTime.Now).Rows.Count);
         }
 
         [Fact]
@@ -182,7 +186,9 @@ namespace PADViewModel.Tests
         {
             _manager.Load("L-1-L");
             Equipment equipment = PlaceEquipment(new Equipment("DEHUMIDIFIER", 10, 10, "Dehu", 1f));
+            Equipment scannedOutWithIt = PlaceEquipment(new Equipment("DEHUMIDIFIER", 20, 20, "Dehu", 1f));
             Floor.DeleteFloorObject(equipment, false, true, false);
+            Floor.DeleteFloorObject(scannedOutWithIt, false, true, false);
 
             _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 18, 9, 0, 0);
             _manager.CurrentSelectedDateTime = new DateTime(2026, 12, 17, 16, 30, 0);
