@@ -27,6 +27,7 @@ namespace PADViewModel
         private bool _doOpenPulloutPopup;
         private string _doPulloutWarningMessage;
         private readonly List<string> _pendingPulloutIds = new List<string>();
+        private DataTable _equipmentDetails;
         #endregion
 
         public FloorPlanManager(Loss currentLoss, DataManager manager, System.Drawing.Color backColor, Dispatcher dispatcher)
@@ -148,7 +149,7 @@ namespace PADViewModel
             {
                 if (BeforeLoading != null) BeforeLoading(this, EventArgs.Empty);
                 LevelId = levelId;
-                List<Equipment> scanned = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
+                List<Equipment> scanned = GetScannedEquipment(_equipmentDetails = PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
                 FloorPlannerControl.FloorObj.AllScannedEquipmentList = scanned;
                 SetEquipmentTypes(FloorPlannerControl.FloorObj, scanned);
                 FloorPlannerControl.FloorObj.Create(levelId);
@@ -251,11 +252,12 @@ namespace PADViewModel
         }
 
         /// <summary>
-        /// A new equipment of the franchise's row with this barcode at each lookup, so a scan-in is a new placement.
+        /// A new equipment of the franchise's row with this barcode (read when the level loaded) at each lookup, so a
+        /// scan-in is a new placement.
         /// </summary>
         private Equipment GetEquipment(string barcode)
         {
-            return GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId)).FirstOrDefault(e => barcode.Equals(e.Barcode));
+            return GetScannedEquipment(_equipmentDetails).FirstOrDefault(e => barcode.Equals(e.Barcode));
         }
 
         /// <summary>
@@ -320,7 +322,7 @@ namespace PADViewModel
         {
             SaveArea(e.AddedObject);
             if (e.AddedObject is Equipment)
-                FloorPlannerControl.FloorObj.AllScannedEquipmentList = GetScannedEquipment(PADDataManager.CommonDataUtils.GetEquipmentDetails(CurrentLoss.FranId));
+                FloorPlannerControl.FloorObj.AllScannedEquipmentList = GetScannedEquipment(_equipmentDetails);
             if (e.AddedObject is Dehumidifier)
                 EquipmentsModel.AddDehuLog(PADDataManager, CurrentLoss.GlobalId, e.AddedObject.ParentId, null);
             if (!(e.AddedObject is AirMover) || OnAddAirMover == null) return;
