@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ZenveTo.Common.Utils;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using FP = ZenveTo.FloorPlanner.DataUtil.FloorPlannerConstants;
@@ -473,6 +474,7 @@ namespace ZenveTo.FloorPlanner
                 }
 
                 equipment.Closed = true;
+                equipment.StartedAt = PADResources.GetDefaultDateTime().ToString();
                 equipment.ParentControl = this;
                 parentObject.AddEquipment(equipment);
                 FloorObjects.Add(equipment);
@@ -638,7 +640,12 @@ namespace ZenveTo.FloorPlanner
                             {
                                 CreateDeletedFloorObject(floorObject);
                                 if (FloorObjects.Contains(floorObject))
+                                {
                                     FloorPlannerDataUtil.ActivateFloorObject(floorObject.UniqueId, DbFactory);
+                                    foreach (FloorObjectWall row in new FloorObjectWalls(floorObject.UniqueId, DbFactory))
+                                        if (!floorObject.Walls.Exists(w => w.UniqueId == row.Id))
+                                            FloorPlanManager.DeleteWall(row.Id, false);
+                                }
                                 RoomCreated(floorObject);
                             }
                             break;

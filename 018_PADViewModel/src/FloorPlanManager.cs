@@ -238,14 +238,14 @@ namespace PADViewModel
 
         /// <summary>
         /// The franchise's equipment (CommonDataUtils.GetEquipmentDetails) as the scan-in dialog lists and finds it,
-        /// each of its kind.
+        /// each of its kind, with the sub-type that SetEquipmentTypes offers for it.
         /// </summary>
         public static List<Equipment> GetScannedEquipment(DataTable equipmentDetails)
         {
             return equipmentDetails.Rows.Cast<DataRow>().Select(row =>
             {
                 Equipment equipment = FloorPlannerDataUtil.CreateEquipment(row["EQUIPMENT_TYPE"].ToString(), row["EQUIPMENT_NM"].ToString());
-                equipment.EquipmentCode = row["EQUIPMENT_ID"].ToString();
+                equipment.EquipmentCode = equipment.SubType = equipment is AirMover ? ((AirMover)equipment).AirMoverType.ToString() : equipment.Text;
                 equipment.Barcode = row["BARCODE_TX"].ToString();
                 return equipment;
             }).ToList();

@@ -89,12 +89,18 @@ namespace PADViewModel
         public MoistureReadingItem CurrentMMReadingitem { get; set; }
         public MMPDetailsItem CurrentMMPoint { get; set; }
         /// <summary>
-        /// The point chosen; its newest reading cell of the latest trip (a trip's readings come newest first) becomes the current reading, whose meter it keeps.
+        /// The point chosen; its newest reading cell of the latest trip (a trip's readings come newest first) becomes the current reading, whose meter it keeps;
+        /// before the first trip, a reading that carries the point's own meter.
         /// </summary>
         public MMPDetailsItem CurrentPointReading
         {
             get { return _currentPointReading; }
-            set { _currentPointReading = value; CurrentMMReadingitem = value.MTripList.Select(t => t.MRList.FirstOrDefault()).LastOrDefault(); }
+            set
+            {
+                _currentPointReading = value;
+                CurrentMMReadingitem = value.MTripList.Select(t => t.MRList.FirstOrDefault()).LastOrDefault()
+                    ?? new MoistureReadingItem { Meter = string.IsNullOrEmpty(value.MeterId) ? null : new MoistureMeter(value.MeterId, PADDataManager.DBFactory) };
+            }
         }
         public bool IsBigMapMode { get; set; }
 
@@ -278,7 +284,7 @@ namespace PADViewModel
                         pointTrip.MRList = list;
                         pointTrips.Add(pointTrip);
                     }
-                    AllMMPReadingDetails.Add(new MMPDetailsItem { MMPItem = point.MMPItem, MTripList = pointTrips, IsMMCurrentPoint = point.IsMMCurrentPoint });
+                    AllMMPReadingDetails.Add(new MMPDetailsItem { MMPItem = point.MMPItem, MeterId = point.MeterId, MTripList = pointTrips, IsMMCurrentPoint = point.IsMMCurrentPoint });
                 }
             }
             catch (Exception ex)

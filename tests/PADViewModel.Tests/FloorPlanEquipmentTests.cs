@@ -97,10 +97,14 @@ namespace PADViewModel.Tests
         [Fact]
         public void TheScanDialogOffersTheFranchisesEquipmentTypesAndSubTypes()
         {
+            _db.ExecuteNonQuery("INSERT INTO EQUIPMENT (EQUIPMENT_ID, EQUIPMENT_NM, EQUIPMENT_TYPE, FRANID) VALUES ('E-2', 'Dehu 2', 'DEHUMIDIFIER', '1001')");
+            _db.ExecuteNonQuery("INSERT INTO EQUIPMENT_DETAIL (EQUIPMENT_ID, BARCODE_TX, FRANID) VALUES ('E-2', 'DH-0002', '1001')");
             _manager.Load("L-1-L");
 
-            Assert.Equal(new[] { "AIRMOVER" }, Floor.AllEquipmentTypes);
+            Assert.Equal(new[] { "AIRMOVER", "DEHUMIDIFIER" }, Floor.AllEquipmentTypes);
             Assert.Contains("Axial", Floor.SelectedEquipSubTypes("AIRMOVER"));
+            Assert.Contains(Floor.GetEquipment("AM-0001").SubType, Floor.SelectedEquipSubTypes("AIRMOVER"));
+            Assert.Equal("Dehu 2", Floor.GetEquipment("DH-0002").SubType);
         }
 
         private IrregularShape DrawRoom()
@@ -156,6 +160,10 @@ namespace PADViewModel.Tests
         public void AnUndoneDeletionOfARoomBringsBackItsAreaAndAnUndoneDrawingRemovesIt()
         {
             IrregularShape room = DrawRoom();
+            Floor.AddToUndoList(room, UnDoTypes.SPLIT);
+            room.SplitWall(room.TopWall);
+            new ShapeEditableProperties(room).Name = "Den";
+            Floor.UndoEngine.Undo();
             Floor.DeleteFloorObject(room, true, true, true);
 
             Floor.UndoEngine.Undo();

@@ -79,6 +79,9 @@ namespace PADViewModel.Tests
                 "INSERT INTO MoistureMappingPoints (UniqueId, ParentId, Point_Tx, ContentName, PEMC, STANDARD_EMC, PMETERID, Active) VALUES ('p1', 'A1-W', '1', 'Drywall', 12, 15, 'M1', 1)" })
                 _db.ExecuteNonQuery(sql);
             QEModel model = new QEModel(new Loss("L-1", _db), new DataManager(_db), Color.White, Color.Silver, Color.LightBlue, lossId => DateTime.Now);
+            model.DisplayAllMMPRData();
+            model.CurrentPointReading = model.AllMMPReadingDetails.Single();
+            Assert.Equal("M1", model.CurrentMMReadingitem.Meter.MeterID);
             model.AddTrip(new DateTime(2026, 12, 1, 9, 30, 0));
             TripTable trip = model.AddTrip(new DateTime(2026, 12, 2, 9, 30, 0));
 

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ZenveTo.Common.Utils;
 using ZenveTo.FloorPlanner.DataUtil;
 using ZenveTo.FloorPlanner.ObjectClasses;
 using Xunit;
@@ -39,6 +40,11 @@ namespace ZenveTo.FloorPlanner.Tests
                 : (Equipment)new AirMover(AirMoverTypes.Standard, 0, 0, "A", 100f) { Barcode = code };
             Floor.AllEquipmentTypes = new[] { "DEHUMIDIFIER", "AIRMOVER" };
             Floor.SelectedEquipSubTypes = type => type == "AIRMOVER" ? Enum.GetNames(typeof(AirMoverTypes)).ToList() : new List<string> { "Dehu 1" };
+            Equipment listed = FloorPlannerDataUtil.CreateEquipment("AIRMOVER", "A");
+            listed.Barcode = "AM-5";
+            Floor.AllScannedEquipmentList = new List<Equipment> { listed };
+            PADResources.DefaultDateTime = new DateTime(2026, 12, 17, 8, 0, 0);
+            PADResources.IsDateTimeModified = true;
             Click(170, 170);
             WhenDialog(dialog =>
             {
@@ -63,20 +69,24 @@ namespace ZenveTo.FloorPlanner.Tests
                 TextBox label = Find<TextBox>(dialog, "txtLabel");
                 label.Text = "L-7";
                 typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { EventArgs.Empty });
+                Find<ListView>(dialog, "lvScannedEquip").Items[0].Checked = true;
+                Find<Button>(dialog, "btnAddScannedEquip").PerformClick();
                 Find<Button>(dialog, "btnSave").PerformClick();
             });
             RoomMenu("toolStripMenuItem6").PerformClick();
             Assert.IsType<AirMover>(room.ChildObjects.OfType<Equipment>().Single(equipment => equipment.Barcode == "ZZ-404"));
+            PADResources.IsDateTimeModified = false;
             Equipment[] stored = Reloaded<Equipment>().OrderBy(equipment => equipment.Barcode).ToArray();
-            Assert.Equal(new[] { "AM-1", "L-7", "Other", "ZZ-404", "Axial" }, new[] { stored[0].Barcode, stored[0].Label, stored[0].SubType, stored[2].Barcode, stored[2].SubType });
+            Assert.Equal(PADResources.DefaultDateTime, DateTime.Parse(stored[1].StartedAt));
+            Assert.Equal(new[] { "AM-1", "L-7", "Other", "ZZ-404", "Axial" }, new[] { stored[0].Barcode, stored[0].Label, stored[0].SubType, stored[3].Barcode, stored[3].SubType });
 
             string pulledOut = null;
             Floor.OnDeleting += (sender, e) => pulledOut = ((Equipment)e.AddedObject).Barcode;
-            Click(170, 170);
+            Click(120, 190); // clear of the pieces placed
             WhenDialog(dialog => Scan(dialog, "AM-1"));
             RoomMenu("toolStripMenuItem7").PerformClick();
-            Assert.Equal(new[] { "D-2", "ZZ-404" }, room.ChildObjects.OfType<Equipment>().Select(equipment => equipment.Barcode));
-            Assert.Equal(new[] { "D-2", "ZZ-404" }, Reloaded<Equipment>().Select(equipment => equipment.Barcode).OrderBy(code => code));
+            Assert.Equal(new[] { "D-2", "ZZ-404", "AM-5" }, room.ChildObjects.OfType<Equipment>().Select(equipment => equipment.Barcode));
+            Assert.Equal(new[] { "AM-5", "D-2", "ZZ-404" }, Reloaded<Equipment>().Select(equipment => equipment.Barcode).OrderBy(code => code));
             Assert.Equal("AM-1", pulledOut);
         }
 
