@@ -209,7 +209,7 @@ namespace BFSignatureControls.ImageUtils
 
 			try
 			{
-				Pen pen = new Pen(Color.White);
+				using (Pen pen = new Pen(Color.White))
 				_graphics.DrawLine(pen, StartX, StartY, EndX, EndY);
 				Invalidate();
 			}
@@ -221,7 +221,7 @@ namespace BFSignatureControls.ImageUtils
 		{
 			try
 			{
-				Pen pen = new Pen(Color.White);
+				Pen pen = _pen;
 				_graphics.DrawRectangle(pen, StartX, StartY, lWidth,lHight);
 				Invalidate();
 			}
@@ -233,7 +233,7 @@ namespace BFSignatureControls.ImageUtils
 		{
 			try
 			{
-				Pen pen = new Pen(Color.White);
+				Pen pen = _pen;
 				_graphics.DrawEllipse(pen, StartX, StartY, lWidth,lHight);
 				Invalidate();
 			}
@@ -268,7 +268,7 @@ namespace BFSignatureControls.ImageUtils
 		{
 			try
 			{
-				Pen pen = new Pen(Color.White);
+				Pen pen = _pen;
 				_graphics.FillEllipse(lBrush, StartX, StartY, lWidth,lHight);
 				Invalidate();
 			}
@@ -281,9 +281,24 @@ namespace BFSignatureControls.ImageUtils
 			_pen.Color = p.Color;
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (_graphics != null) _graphics.Dispose();
+				if (_bmp != null) _bmp.Dispose();
+				if (_pen != null) _pen.Dispose();
+				_graphics = null;
+				_bmp = null;
+			}
+			base.Dispose(disposing);
+		}
+
 		public void Clear()
 		{	
 			if(_lines.Count>0) _lines.Clear();
+			DrawingsDetails = "";
+			TotalLineCount = 0;
 			CreateGdiObjects();
 			_graphics.Clear(Color.White);
 			Signhere();
@@ -294,7 +309,9 @@ namespace BFSignatureControls.ImageUtils
 		{
 			try
 			{
-				_graphics.DrawString("Sign here" , new Font("Verdana", 30, FontStyle.Bold), new SolidBrush(Color.WhiteSmoke) , 70, 50);
+				using (Font font = new Font("Verdana", 30, FontStyle.Bold))
+				using (SolidBrush brush = new SolidBrush(Color.WhiteSmoke))
+				_graphics.DrawString("Sign here" , font, brush , 70, 50);
 			}
 			catch
 			{
