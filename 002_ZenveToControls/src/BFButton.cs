@@ -63,11 +63,15 @@ namespace ZenveTo.Controls
 
             if (! VerticaText.Equals(""))
             {
-                pevent.Graphics.DrawString(VerticaText,
-                                           this.Font,
-                                           new SolidBrush(this.ForeColor),
-                                           VertivcalTextPosition,
-                                           new StringFormat(StringFormatFlags.DirectionVertical));
+                using (SolidBrush brush = new SolidBrush(this.ForeColor))
+                using (StringFormat format = new StringFormat(StringFormatFlags.DirectionVertical))
+                {
+                    pevent.Graphics.DrawString(VerticaText,
+                                               this.Font,
+                                               brush,
+                                               VertivcalTextPosition,
+                                               format);
+                }
             }
            
         }
