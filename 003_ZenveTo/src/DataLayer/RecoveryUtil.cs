@@ -167,12 +167,12 @@ namespace ZenveTo.DataLayer
 
                     if (!isCorrupt)
                     {
-                        //Step 4. set emergency,offline, CC CHECKDB ('DBNAME',REPAIR_ALLOW_DATA_LOSS) WITH NO_INFOMSGS, ALL_ERRORMSGS then online
+                        //Step 4. set emergency, CC CHECKDB ('DBNAME',REPAIR_ALLOW_DATA_LOSS) WITH NO_INFOMSGS, ALL_ERRORMSGS, offline then online
                         try
                         {
                             SetDatabaseEmergency(masterDataFactory);
-                            SetDatabaseOffline(masterDataFactory);
                             RebuildAllowDataLossWithInfoDatabase(masterDataFactory);
+                            SetDatabaseOffline(masterDataFactory);
                             SetDatabaseOnline(masterDataFactory);
                             isCorrupt = true;
                         }
@@ -195,6 +195,9 @@ namespace ZenveTo.DataLayer
 
 
             }
+
+            if (!isCorrupt)
+                throw new InvalidOperationException("Database repair failed.");
 
         }
 
