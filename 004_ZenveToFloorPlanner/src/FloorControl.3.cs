@@ -625,11 +625,12 @@ namespace ZenveTo.FloorPlanner
 
         private bool AutoCompleteShape(IrregularShape shape)
         {
+            AutoCompleteUtil util = null;
             try
             {
                 var prevWallCount = shape.Walls.Count;
                 var isAutoCompleted = false;
-                AutoCompleteUtil util =
+                util =
                     new AutoCompleteUtil(shape, FloorPlanManager.IrregularShapes, FloorPlanManager.Stairways);
                 if (util.CanAutoComplete)
                 {
@@ -686,7 +687,6 @@ namespace ZenveTo.FloorPlanner
                     }
                 }
 
-                util.Dispose();
             }
             catch (Exception ex)
             {
@@ -694,6 +694,8 @@ namespace ZenveTo.FloorPlanner
             }
             finally
             {
+                if (util != null)
+                    util.Dispose();
                 GrahamPoint.IsCrossCheck = false;
             }
 
