@@ -963,6 +963,7 @@ namespace ZenveTo.FloorPlanner
                         }
                         ParentControl.Refresh();
                     }
+                    frmEquipmentManager.Dispose();
                 }
             }
             catch (Exception ex)
