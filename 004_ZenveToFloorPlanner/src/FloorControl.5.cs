@@ -396,8 +396,10 @@ namespace ZenveTo.FloorPlanner
                     AddImage(p);
                 }
             }
-            catch
-            { }
+            catch (Exception exc)
+            {
+                exc.LogThis();
+            }
             finally
             {
                 HideRoomMenu();
