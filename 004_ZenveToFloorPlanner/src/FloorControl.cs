@@ -785,8 +785,10 @@ namespace ZenveTo.FloorPlanner
                     FloorPlanManager.Draw();
                 }
             }
-            catch
-            { }
+            catch (Exception err)
+            {
+                err.LogThis();
+            }
         }
 
         public void TurnoffTracing()
@@ -821,9 +823,6 @@ namespace ZenveTo.FloorPlanner
         {
             try
             {
-                if (addToUndoList)
-                    AddDeletedObjectIntoUndoList(floorObjects);
-
                 if (isCallEvent)
                 {
                     if (OnDeletingAll != null)
@@ -834,6 +833,9 @@ namespace ZenveTo.FloorPlanner
                             return;
                     }
                 }
+
+                if (addToUndoList)
+                    AddDeletedObjectIntoUndoList(floorObjects);
 
 
                 //刪除
@@ -909,10 +911,12 @@ namespace ZenveTo.FloorPlanner
 
                     FloorPlannerEventArgs<List<FloorObject>> e = new FloorPlannerEventArgs<List<FloorObject>>(floorObjects);
                     OnDeletingAll(this, e);
-                    if (!e.Cancel)
-                        DeleteFloorObject(obj, isDeleteFromDatebaseAlso, isCallEvent, addToUndoList);
+                    if (e.Cancel)
+                        return;
                 }
             }
+
+            DeleteFloorObject(obj, isDeleteFromDatebaseAlso, isCallEvent, addToUndoList);
         }
 
         public void RemoveAll(Boolean isCallEvent)
