@@ -310,7 +310,16 @@ namespace ZenveTo.FloorPlanner
                 // The AsyncResult cast recovers the delegate that was started, and EndInvoke has
                 // to be called on that delegate.
                 var taskInstance = ((AsyncResult)target).AsyncDelegate as Func<string, Equipment>;
-                Equipment scannedequip = taskInstance.EndInvoke(target); 
+                Equipment scannedequip;
+                try
+                {
+                    scannedequip = taskInstance.EndInvoke(target);
+                }
+                catch (Exception ex)
+                {
+                    ex.LogThis();
+                    return;
+                }
                 
                 string msg = string.Empty;
                 if (scannedequip != null)
@@ -438,7 +447,7 @@ namespace ZenveTo.FloorPlanner
                 else
                 {
                     eqtype = equipment.EquipmentType;
-                    LoadSelectedEquipSubTypesList(equipment);
+                    this.Invoke(new Action(() => LoadSelectedEquipSubTypesList(equipment)));
                 }
              
                 this.Invoke(new Action(
@@ -790,6 +799,9 @@ namespace ZenveTo.FloorPlanner
                 if (listView1.SelectedItems.Count > 0)
                 {
                     string equiptype = listView1.FocusedItem.SubItems[0].Text;
+                    string barcodesuffix = "(" + listView1.FocusedItem.SubItems[1].Text + ")";
+                    if (equiptype.EndsWith(barcodesuffix))
+                        equiptype = equiptype.Substring(0, equiptype.Length - barcodesuffix.Length);
                     pnlEquipProperties.Visible = true;
                     txtLabel.Text = listView1.FocusedItem.SubItems[2].Text;
                     if (equiptype.Equals(CON_UNFOUND_EQUIP_DISPLAY_STRING))
