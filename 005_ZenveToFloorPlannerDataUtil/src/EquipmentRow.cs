@@ -257,7 +257,16 @@ namespace ZenveTo.FloorPlanner.DataUtil
                 {
                     _stoppedAt = GetPropertyValue("StoppedAt", string.Empty).Trim();
                     if (!string.IsNullOrEmpty(_stoppedAt))
-                        _stoppedAt = Convert.ToDateTime(_stoppedAt).ToString(Formats.DateTime);
+                    {
+                        try
+                        {
+                            _stoppedAt = Convert.ToDateTime(_stoppedAt).ToString(Formats.DateTime);
+                        }
+                        catch (Exception ex)
+                        {
+                            ex.LogThis();
+                        }
+                    }
 
                 }
                 return _stoppedAt;
