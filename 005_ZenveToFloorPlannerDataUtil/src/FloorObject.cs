@@ -14,6 +14,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
         where ClassType : FloorObjectDataRow, new()
     {
         static FloorObjectTable<FloorObjectDataRow> _floorObjects = null;
+        static string _floorObjectsFloorId = null;
 
         protected FloorObjectTable(GenericDataFactory dbFactory) : base(dbFactory)
         { }
@@ -51,13 +52,22 @@ namespace ZenveTo.FloorPlanner.DataUtil
 
         static FloorObjectTable<FloorObjectDataRow> GetFloorObjects(string floorId, GenericDataFactory dbFactory)
         {
-            _floorObjects = _floorObjects ?? new FloorObjectTable<FloorObjectDataRow>(floorId, dbFactory);
+            LoadFloorObjects(floorId, dbFactory);
             return _floorObjects;
+        }
+
+        private static void LoadFloorObjects(string floorId, GenericDataFactory dbFactory)
+        {
+            if (_floorObjects == null || _floorObjectsFloorId != floorId)
+            {
+                _floorObjects = new FloorObjectTable<FloorObjectDataRow>(floorId, dbFactory);
+                _floorObjectsFloorId = floorId;
+            }
         }
 
         static FloorObjectDataRow GetFloorObjects(string floorId, string parentId, GenericDataFactory dbFactory)
         {
-            _floorObjects = _floorObjects ?? new FloorObjectTable<FloorObjectDataRow>(floorId, dbFactory);
+            LoadFloorObjects(floorId, dbFactory);
             foreach (FloorObjectDataRow o in _floorObjects)
                 if (o.ParentId.Equals(parentId))
                     return o;
@@ -289,7 +299,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                 if (IsExists)
                     base.Remove();
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
@@ -305,7 +315,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                     Save();
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         #region Properties
@@ -360,7 +370,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                 p.PropertyValue = propertyValue;
                 p.Save();
             }
-            catch { }
+            catch { throw; }
         }
 
         public FloorObjectWall GetWall(string wallId)
