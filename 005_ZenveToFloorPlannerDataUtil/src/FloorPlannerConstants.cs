@@ -56,7 +56,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
         public const int WallWidth = 3;
 
         //Shared by all objects to text
-        public const string NewLine = "\n\r";
+        public const string NewLine = "\r\n";
 
         #region "Degree"
         public static class Degree
