@@ -78,7 +78,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                         break;
             }
 
-            string sql = string.Format("Select FloorObject.* From FloorObject {0} Where FloorObject.FloorId ='" + SqlText.Escape(floorId) + "' And FloorObject.ParentId ='" + SqlText.Escape(parentId) + "' And FloorObject.[Type] = '" + _type + "' And (FloorObject.Active = 1 Or FloorObject.Active Is Null)", _partition);
+            string sql = string.Format("Select FloorObject.* From FloorObject {0} Where FloorObject.FloorId ='{1}' And FloorObject.ParentId ='{2}' And FloorObject.[Type] = '" + _type + "' And (FloorObject.Active = 1 Or FloorObject.Active Is Null)", _partition, SqlText.Escape(floorId), SqlText.Escape(parentId));
 
             FillTable(sql);
         }
