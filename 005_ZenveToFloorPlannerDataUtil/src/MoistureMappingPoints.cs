@@ -185,10 +185,10 @@ namespace ZenveTo.FloorPlanner.DataUtil
         {
             get
             {
+                int dbNext = 0;
                 try
                 {
-                    int count = GetMoisturePointCount(ParentId) + 1;
-                    return count;
+                    dbNext = GetMoisturePointCount(ParentId) + 1;
                 }
                 catch (Exception)
                 {
@@ -209,7 +209,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
                 }
                 catch { }
 
-                return pointText + 1;
+                return Math.Max(dbNext, pointText + 1);
             }
         }
 
