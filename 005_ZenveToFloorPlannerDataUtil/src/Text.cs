@@ -69,7 +69,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
 		{
 			get
 			{
-				var f = new Font("Verdana", 7, FontStyle.Bold);
+				Font f = null;
 				try
 				{
 					var s = GetPropertyValue("Font");
@@ -86,7 +86,7 @@ namespace ZenveTo.FloorPlanner.DataUtil
 				{
 					ex.LogThis();
 				}
-				return f;
+				return f ?? new Font("Verdana", 7, FontStyle.Bold);
 			}
 			// Writes the same slash-separated form the getter splits. A combined style is written
 			// as "Bold, Italic", which the case-insensitive Enum.Parse in the getter reads back as
