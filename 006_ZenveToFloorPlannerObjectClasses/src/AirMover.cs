@@ -106,9 +106,12 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 PointF[] curvePoints = new PointF[3]
                 {bottomLeftPoint, topPoint, bottomRightPoint};
                                 
-                gr.FillPolygon(new SolidBrush(BackColor), curvePoints);
-                gr.DrawPolygon(new Pen(Color.Black), curvePoints);             
-                gr.DrawString(Text, CurrentFont, new SolidBrush(Color.Black), leftPoint.X, leftPoint.Y);
+                using (SolidBrush backBrush = new SolidBrush(BackColor))
+                    gr.FillPolygon(backBrush, curvePoints);
+                using (Pen blackPen = new Pen(Color.Black))
+                    gr.DrawPolygon(blackPen, curvePoints);
+                using (SolidBrush textBrush = new SolidBrush(Color.Black))
+                    gr.DrawString(Text, CurrentFont, textBrush, leftPoint.X, leftPoint.Y);
 
             }
             catch (Exception ex)
@@ -136,12 +139,15 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                 float dim = size.Width > size.Height ? size.Width : size.Height;
 
-                gr.FillEllipse(new SolidBrush(BackColor), leftPoint.X, leftPoint.Y, size.Width, size.Height);
-                gr.DrawEllipse(new Pen(Color.Black), leftPoint.X, leftPoint.Y, size.Width, size.Height);
+                using (SolidBrush backBrush = new SolidBrush(BackColor))
+                    gr.FillEllipse(backBrush, leftPoint.X, leftPoint.Y, size.Width, size.Height);
+                using (Pen blackPen = new Pen(Color.Black))
+                    gr.DrawEllipse(blackPen, leftPoint.X, leftPoint.Y, size.Width, size.Height);
 
                 leftPoint.Y =  leftPoint.Y + (size.Height / 6);
                                 
-                gr.DrawString(Text, CurrentFont, new SolidBrush(Color.Black), leftPoint.X, leftPoint.Y);
+                using (SolidBrush textBrush = new SolidBrush(Color.Black))
+                    gr.DrawString(Text, CurrentFont, textBrush, leftPoint.X, leftPoint.Y);
             }
             catch (Exception ex)
             {
