@@ -586,7 +586,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                     w1.WriteWidth(gr, false);
 
-                    gr.DrawLine(new Pen(FloorPlannerCommonUtil.WidthLinePen.Color), newendPoint, w1.InnerWall.ExternalEndPoint.DrawingPoint);
+                    using (Pen linePen = new Pen(FloorPlannerCommonUtil.WidthLinePen.Color))
+                        gr.DrawLine(linePen, newendPoint, w1.InnerWall.ExternalEndPoint.DrawingPoint);
                 }
             }
             catch (Exception ex)
