@@ -126,8 +126,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             FirstWall_IntersectingWall = SetNearestWallPoint(ref p);
             p = LastWall.End.DrawingPoint;
             LastWall_IntersectingWall = SetNearestWallPoint(ref p);
-            FirstWall_ParentObject = FirstWall_IntersectingWall.ParentObject;
-            LastWall_ParentObject = LastWall_IntersectingWall.ParentObject;
+            FirstWall_ParentObject = FirstWall_IntersectingWall != null ? FirstWall_IntersectingWall.ParentObject : null;
+            LastWall_ParentObject = LastWall_IntersectingWall != null ? LastWall_IntersectingWall.ParentObject : null;
             //Init the Points of Existing Shape
             InitPoints();
         }
