@@ -118,7 +118,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 if (this.ObjectType == FloorObjectType.Door)
                 {
-                    Pen drawPen = new Pen(Brushes.SteelBlue);
+                    Pen drawPen = Pens.SteelBlue;
 
                     FloorObjectDimension dim = new FloorObjectDimension(1.5f, this.ZoomFactor);
 
