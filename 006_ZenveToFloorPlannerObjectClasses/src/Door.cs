@@ -229,6 +229,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             gr.DrawLine(pen, p2PL.X, p2PL.Y, P1PL.X, P1PL.Y);
 
             CurrentWall.DrawLine(gr);
+            pen.Dispose();
 
         }
 
@@ -262,6 +263,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             gr.DrawLine(pen, p2.X, p2.Y, oute.X, oute.Y);
             gr.DrawLine(pen, oute.X, oute.Y, inse.X, inse.Y);
             gr.DrawLine(pen, inse.X, inse.Y, p1.X, p1.Y);
+            pen.Dispose();
         }
 
 
@@ -288,6 +290,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             gr.DrawLine(pen, ip1.X, ip1.Y, op1.X, op1.Y);
             gr.DrawLine(pen, op1.X, op1.Y, op2.X, op2.Y);
             gr.DrawLine(pen, ip2.X, ip2.Y, op2.X, op2.Y);
+            pen.Dispose();
         }
 
         /// <summary>
@@ -372,6 +375,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             gr.DrawLine(pen, op1.X, op1.Y, op2.X, op2.Y);
             gr.DrawLine(pen, p1.X, p1.Y, op1.X, op1.Y);
             gr.DrawLine(pen, extnIndoor.X, extnIndoor.Y, op2.X, op2.Y);
+            pen.Dispose();
 
         }
 
@@ -445,6 +449,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             gr.DrawLine(pen, p1.X, p1.Y, p2.X, p2.Y); // line perpendicular to wall
             gr.DrawLine(pen, arcStart.X, arcStart.Y, p1.X, p1.Y);
             gr.DrawLine(pen, arcEnd.X, arcEnd.Y, p2.X, p2.Y);
+            pen.Dispose();
 
 
         }
@@ -544,6 +549,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     }
                     break;
             }
+            pen.Dispose();
         }
 
         /// <summary>
@@ -1037,6 +1043,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
            PointF p1 = CurrentWall.Start.DrawingPoint;
            PointF p2 = CurrentWall.End.DrawingPoint;
            gr.DrawLine(pen,p1.X,p1.Y,p2.X,p2.Y);
+           pen.Dispose();
        }
 
        /// <summary>
@@ -1053,6 +1060,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
            gr.DrawLine(pen, CurrentWall.Start.DrawingPoint.X, CurrentWall.Start.DrawingPoint.Y, p1.X, p1.Y);
            gr.DrawLine(pen, CurrentWall.End.DrawingPoint.X, CurrentWall.End.DrawingPoint.Y, p2.X, p2.Y);
            gr.DrawLine(pen, p1, p2);
+           pen.Dispose();
        }
 
        private void DrawBayWindow(Graphics gr, Color penColor)
@@ -1098,6 +1106,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
            gr.DrawLine(pen, p1.X, p1.Y, p2.X, p2.Y);
            gr.DrawLine(pen, p4.X, p4.Y, p3.X, p3.Y);
            gr.DrawLine(pen, p2.X, p2.Y, p3.X, p3.Y);
+           pen.Dispose();
        }
 
        /// <summary>
@@ -1114,6 +1123,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
            PointF p3 = walls[1].DrawingPoint; // outer
            PointF p4 = CurrentWall.End.DrawingPoint; //innner
            gr.DrawBezier(pen, p1, p2, p3, p4);
+           pen.Dispose();
        }
     }
 }
