@@ -533,7 +533,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             base.OnPaint(e);
             // Draws the outline only; the blue fill comes from the BackColor set in the
             // constructor.
-            e.Graphics.DrawRectangle(new Pen(Color.Black), 0, 0, Width, Height);
+            e.Graphics.DrawRectangle(Pens.Black, 0, 0, Width - 1, Height - 1);
         }
 
         #region IDragControl
