@@ -20,7 +20,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
         public DryingChamber(int left, int top, float width, float length, string caption, float zoomFactor)
             : base(left, top, width, length, caption, zoomFactor)
-        { }
+        {
+            AreaType = "DC";
+            this.BackgroundColor = Color.AliceBlue;
+        }
 
 
         #region Draw Methods
@@ -31,7 +34,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (this.Closed)
                 {
                     this.Draw(gr, this.BackgroundColor);
-                    this.DrawText(gr, Color.Gray, new Font(CurrentFont.Name, CurrentFont.Size + 6f, FontStyle.Bold | FontStyle.Underline));
+                    using (Font textFont = new Font(CurrentFont.Name, CurrentFont.Size + 6f, FontStyle.Bold | FontStyle.Underline))
+                        this.DrawText(gr, Color.Gray, textFont);
                     this.DrawWalls(gr);
                 }
                 else
