@@ -301,7 +301,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         p2.X = p3.X;
                         break;
                     case Direction.Vertical:
-                        p2.X = Convert.ToInt32((p3.Y - c) / m);
+                        p2.X = (p1.X == p2.X) ? p1.X : Convert.ToInt32((p3.Y - c) / m);
                         p2.Y = p3.Y;
                         break;
                 }
@@ -331,7 +331,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     p2 = points[i % num];
 
-                    if (p.Y >= MIN(p1.Y, p2.Y) && p.Y <= MAX(p1.Y, p2.Y) && p.X <= MAX(p1.X, p2.X) && p1.Y != p2.Y)
+                    if (p.Y > MIN(p1.Y, p2.Y) && p.Y <= MAX(p1.Y, p2.Y) && p.X <= MAX(p1.X, p2.X) && p1.Y != p2.Y)
                     {
                         d = (p.Y - p1.Y) * (p2.X - p1.X) / (p2.Y - p1.Y) + p1.X;
 
