@@ -1759,11 +1759,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             try
             {
                 EquipmentRow row = new EquipmentRow(equipmentId, dbFactory);
-                if (row.IsExists && (String.IsNullOrEmpty(row.StoppedAt) | doUpdateStopTime))
-                    row.StoppedAt = timestamp;
-                if (doDeactivate)
-                    row.Active = false;
-                row.Save();
+                if (row.IsExists)
+                {
+                    if (String.IsNullOrEmpty(row.StoppedAt) | doUpdateStopTime)
+                        row.StoppedAt = timestamp;
+                    if (doDeactivate)
+                        row.Active = false;
+                    row.Save();
+                }
             }
             catch (System.Exception ex)
             {
@@ -1781,9 +1784,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 EquipmentRow row = new EquipmentRow(equipmentId, dbFactory);
                 if (row.IsExists)
+                {
                     row.StoppedAt = String.Empty;
-                row.Active = true;
-                row.Save();
+                    row.Active = true;
+                    row.Save();
+                }
             }
             catch (System.Exception ex)
             {
