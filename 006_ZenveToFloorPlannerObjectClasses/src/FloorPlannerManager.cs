@@ -564,20 +564,28 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {            
             System.Drawing.Imaging.ImageFormat imgFormat = System.Drawing.Imaging.ImageFormat.Jpeg;
             Image newImg = Image.FromFile(imgPath);
+            Bitmap imgOutput = null;
+            try
+            {
+                // The height argument is replaced by one that keeps the source aspect ratio: an 800 by
+                // 600 image at width 400 gives 800 / 400.0 = 2, then 600 / 2 = 300.
+                height = (int)(newImg.Height / (newImg.Width / (double)width)); 
+                
+                imgOutput = new Bitmap(width, height);
 
-            // The height argument is replaced by one that keeps the source aspect ratio: an 800 by
-            // 600 image at width 400 gives 800 / 400.0 = 2, then 600 / 2 = 300.
-            height = (int)(newImg.Height / (newImg.Width / (double)width)); 
-            
-            Bitmap imgOutput = new Bitmap(width, height);
-
-            Graphics g = Graphics.FromImage(imgOutput);
-            g.DrawImage(newImg, 0, 0, width, height);
-            // The source is disposed before saving because Image.FromFile keeps the file open, and
-            // Save writes back to that same path as JPEG.
-            newImg.Dispose();
-            imgOutput.Save(imgPath, imgFormat);
-            imgOutput.Dispose();
+                using (Graphics g = Graphics.FromImage(imgOutput))
+                    g.DrawImage(newImg, 0, 0, width, height);
+                // The source is disposed before saving because Image.FromFile keeps the file open, and
+                // Save writes back to that same path as JPEG.
+                newImg.Dispose();
+                imgOutput.Save(imgPath, imgFormat);
+            }
+            finally
+            {
+                newImg.Dispose();
+                if (imgOutput != null)
+                    imgOutput.Dispose();
+            }
         }
 
         public string ImagePath { get; set; }
