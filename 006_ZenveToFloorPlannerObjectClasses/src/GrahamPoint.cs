@@ -165,7 +165,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 return (false);
             else if (previousAngle == 180)
                 return (true);
-            return (false);
+            return (previousAngle - nextAngle + 360 <= 180);
         }
 
         public static Boolean IsConvexPoint(PointF prev, PointF current, PointF next)
@@ -183,7 +183,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 return (false);
             else if (previousAngle == 180)
                 return (true);
-            return (false);
+            return (previousAngle - nextAngle + 360 <= 180);
         }
 
         private static double FindAngle(PointF p1,PointF p2)
