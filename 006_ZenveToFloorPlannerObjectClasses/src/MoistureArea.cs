@@ -42,6 +42,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     
                 _currentMoisturePoint = null;
                 _dbfactory = null;
+                if (_pointTextFont != null)
+                {
+                    _pointTextFont.Dispose();
+                    _pointTextFont = null;
+                }
             }
             catch (System.Exception ex)
             {
@@ -190,11 +195,12 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 Color c = Color.LightBlue;
                 if (AreaIndex.Equals(0))
                     c = Color.Silver;
-                gr.FillPolygon(new SolidBrush(this.BackgroundColor), pts);
+                using (SolidBrush fillBrush = new SolidBrush(this.BackgroundColor))
+                    gr.FillPolygon(fillBrush, pts);
                 if (Selected)
-                    gr.DrawPolygon(new Pen(Color.Blue), pts);
+                    gr.DrawPolygon(Pens.Blue, pts);
                 else
-                    gr.DrawPolygon(new Pen(Color.Black), pts);
+                    gr.DrawPolygon(Pens.Black, pts);
             }
             catch (System.Exception ex)
             {
@@ -245,12 +251,14 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         CalculateMinAndMaxPoints(this.Points);
 
                     PointF centerPoint = new PointF((this.MinimumPoint.X + this.MaximumPoint.X) / 2, (this.MinimumPoint.Y + this.MaximumPoint.Y) / 2);
-                    Font f = new Font("Verdana", 8, FontStyle.Bold);
-                    SizeF sz = gr.MeasureString(this.Text, f);
-                    float x = centerPoint.X - (sz.Width / 2);
-                    float y = centerPoint.Y - (sz.Height / 2);
-                    if (x > 0 && y > 0)
-                        gr.DrawString(this.Text, f, new SolidBrush(Color.Black), x, y);
+                    using (Font f = new Font("Verdana", 8, FontStyle.Bold))
+                    {
+                        SizeF sz = gr.MeasureString(this.Text, f);
+                        float x = centerPoint.X - (sz.Width / 2);
+                        float y = centerPoint.Y - (sz.Height / 2);
+                        if (x > 0 && y > 0)
+                            gr.DrawString(this.Text, f, Brushes.Black, x, y);
+                    }
                 }
                 catch (System.Exception ex)
                 {
@@ -291,22 +299,26 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     SizeF sz = gr.MeasureString(p.PointText, PointTextFont);
                     if (CurrentMoisturePoint != null && CurrentMoisturePoint.UniqueId.Equals(p.UniqueId) && CurrentMoisturePoint.IsSelected)
                     {
-                        Brush selBrush = GetSelectionBrush();
-                        gr.FillRectangle(selBrush, textP.X - 4,  textP.Y - 2, sz.Width + 5, sz.Height + 5);
-                        gr.FillRectangle(selBrush, textP.X - 2, textP.Y, sz.Width + 5, sz.Height + 3);
+                        using (Brush selBrush = GetSelectionBrush())
+                        {
+                            gr.FillRectangle(selBrush, textP.X - 4,  textP.Y - 2, sz.Width + 5, sz.Height + 5);
+                            gr.FillRectangle(selBrush, textP.X - 2, textP.Y, sz.Width + 5, sz.Height + 3);
+                        }
                     }
 
                     if (CurrentMoisturePoint != null && CurrentMoisturePoint.UniqueId.Equals(p.UniqueId) && CurrentMoisturePoint.IsMoveSelected)
                     {
-                        gr.DrawString("X", PointTextFont, new SolidBrush(Color.FromArgb(100, Color.Red)), textP.X - 15, textP.Y);
+                        using (SolidBrush moveBrush = new SolidBrush(Color.FromArgb(100, Color.Red)))
+                            gr.DrawString("X", PointTextFont, moveBrush, textP.X - 15, textP.Y);
                     }
 
-                    gr.FillRectangle(new SolidBrush(c), textP.X - 2, textP.Y, sz.Width + 2, sz.Height);
-                    gr.DrawString(p.PointText, PointTextFont, new SolidBrush(Color.White), textP.X, textP.Y);
+                    using (SolidBrush pointBrush = new SolidBrush(c))
+                        gr.FillRectangle(pointBrush, textP.X - 2, textP.Y, sz.Width + 2, sz.Height);
+                    gr.DrawString(p.PointText, PointTextFont, Brushes.White, textP.X, textP.Y);
                     if (p.Removed)
                     {
                         textP.X += sz.Width;
-                        gr.DrawString("X", PointTextFont, new SolidBrush(Color.Red), textP.X, textP.Y);
+                        gr.DrawString("X", PointTextFont, Brushes.Red, textP.X, textP.Y);
                     }
                             
                 }
