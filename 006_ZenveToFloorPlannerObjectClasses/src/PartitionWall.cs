@@ -36,9 +36,11 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                 Wall innerLine = CurrentWall.InnerLine;
                 Wall outerLine = CurrentWall.OuterLine;
-                Pen pen = new Pen(FloorPlannerCommonUtil.WallColor, 2);
-                gr.DrawLine(pen, innerLine.Start.DrawingPoint, outerLine.Start.DrawingPoint);
-                gr.DrawLine(pen, innerLine.End.DrawingPoint, outerLine.End.DrawingPoint);
+                using (Pen pen = new Pen(FloorPlannerCommonUtil.WallColor, 2))
+                {
+                    gr.DrawLine(pen, innerLine.Start.DrawingPoint, outerLine.Start.DrawingPoint);
+                    gr.DrawLine(pen, innerLine.End.DrawingPoint, outerLine.End.DrawingPoint);
+                }
 
                 DrawWidths(gr);
             }
