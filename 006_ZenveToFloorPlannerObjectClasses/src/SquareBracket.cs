@@ -78,7 +78,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
 
                     var pp = innerPoints[1].DrawingPoint;
 
-                    gr.DrawLine(new Pen(Color.Black), pp.X, pp.Y, point.X, point.Y);
+                    using (var pen = new Pen(Color.Black))
+                        gr.DrawLine(pen, pp.X, pp.Y, point.X, point.Y);
                 }
             }
 			catch (Exception exception)
