@@ -68,6 +68,7 @@ namespace PAD.Services
         /// </summary>
         private void SaveMiscItems()
         {
+            bool allSaved = true;
 
             try
             {
@@ -81,6 +82,7 @@ namespace PAD.Services
             }
             catch
             {
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -92,6 +94,7 @@ namespace PAD.Services
             }
             catch
             {
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
             try
@@ -102,13 +105,15 @@ namespace PAD.Services
             }
             catch
             {
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
 
-            // This success balloon is shown after all three attempts, whether or not any of them
+            // This success balloon is shown after all three attempts, only when none of them
             // failed.
-            App.OnMessageInvoke(PADResources.GetItem("rKeysavedsuccessfully"), PAD.Mitigation.MessageSensitivity.Information);
+            if (allSaved)
+                App.OnMessageInvoke(PADResources.GetItem("rKeysavedsuccessfully"), PAD.Mitigation.MessageSensitivity.Information);
 
         }
 
