@@ -27,7 +27,7 @@ namespace PAD.Install
 
             if (IntPtr.Size == 4)
             {
-                CurrentProcessorType = ProcessorType.BIT32;
+                CurrentProcessorType = Environment.Is64BitOperatingSystem ? ProcessorType.BIT64 : ProcessorType.BIT32;
                 registryroot = @"Software\Microsoft\Microsoft SQL Server\";
             }
             else if (IntPtr.Size == 8)
@@ -57,6 +57,16 @@ namespace PAD.Install
                 var key = Registry.LocalMachine.OpenSubKey(RegistryRoot,
                     RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
 
+                if (CurrentProcessorType == ProcessorType.BIT64 && (key == null || key.GetSubKeyNames().Length == 0))
+                {
+                    if (key != null)
+                        key.Close();
+                    RegistryRoot = @"Software\Microsoft\Microsoft SQL Server\";
+                    key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(RegistryRoot,
+                        RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                }
+
+                using (key)
                 if (key != null)
                 {
                     string[] keyNames = key.GetSubKeyNames();
@@ -78,7 +88,7 @@ namespace PAD.Install
                         }
                         else if (keyName.StartsWith("MSSQL."))
                         {
-                            var key2 = key.OpenSubKey(keyName.ToString(), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                            using (var key2 = key.OpenSubKey(keyName.ToString(), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
                             if (key2 != null && key2.GetValue("", "").ToString().ToUpper() == "ZENVETO_TORRERIO")
                             {
                                 LogExtensions.LogThis(string.Format("We found {0} in registry {1}, hence we induce TORRERIO Is installed.",
