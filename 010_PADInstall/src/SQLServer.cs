@@ -299,7 +299,11 @@ namespace PAD.Install
                             SqlCommand cmd = new SqlCommand("Update DatabaseVersion Set VersionNo = " + i.ToString() + " ", cn);
                             cmd.ExecuteNonQuery();
                         }
-                        catch { }
+                        catch (Exception e)
+                        {
+                            LogExtensions.LogThis(e);
+                            return false;
+                        }
                     }
 
                 }
@@ -321,7 +325,7 @@ namespace PAD.Install
         public void SetDatabaseVersion(SqlConnection cn)
         {
             DBVersion = GetDatabaseVersion(cn);
-            if (MaxVersion >= 55 && DBVersion < 55)
+            if (MaxVersion >= 55 && DBVersion != -1 && DBVersion < 55)
             {
                 DBVersion = 54;
             }
