@@ -39,7 +39,7 @@ namespace TORRERIO.Timecard.Data.Services
                     header.Chabikathi = UserInfo.DecryptPassword(CurrentTimecardUser.TimecardChabikathi);
                     header.FranId = CurrentTimecardUser.FranId;
                     header.PrimaryAccount = CurrentTimecardUser.PrimaryAccount;
-                    header.Timezone = TimeZone.CurrentTimeZone.DaylightName;
+                    header.Timezone = TimeZone.CurrentTimeZone.IsDaylightSavingTime(DateTime.Now) ? TimeZone.CurrentTimeZone.DaylightName : TimeZone.CurrentTimeZone.StandardName;
                     header.UtcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours.ToString();
                     header.Version = TimecardConfigurations.AssemblyVersion;
                     header.DatabaseVersion = TimecardConfigurations.DatabaseVersion(dbFactory);
@@ -88,7 +88,7 @@ namespace TORRERIO.Timecard.Data.Services
                 ds.Dispose();
                 return result;
             }
-            else return result;
+            else return Message;
         }
 
         public string DownloadRolodex()
