@@ -80,13 +80,13 @@ namespace TORRERIOSmartUpdater
                     prgStatus.Value = e.ProgressValue;
                     tbStatus.Text = e.StatusText;
                     prgStatus.Visibility = System.Windows.Visibility.Hidden;
+                    // These button changes are made inside the Invoke, so they run on the UI
+                    // thread.
+                    btnPause.Visibility = System.Windows.Visibility.Hidden;
+                    btnResume.Visibility = System.Windows.Visibility.Hidden;
+                    btnDownload.Visibility = System.Windows.Visibility.Hidden;
+                    btnInstall.Visibility = System.Windows.Visibility.Visible;
                 }), System.Windows.Threading.DispatcherPriority.Background, null);
-                // These button changes are outside the Invoke above and touch controls directly,
-                // so they have the same UI-thread requirement.
-                btnPause.Visibility = System.Windows.Visibility.Hidden;
-                btnResume.Visibility = System.Windows.Visibility.Hidden;
-                btnDownload.Visibility = System.Windows.Visibility.Hidden;
-                btnInstall.Visibility = System.Windows.Visibility.Visible;
             }
         }
 
@@ -311,6 +311,8 @@ namespace TORRERIOSmartUpdater
         {
             // Gets the login result back through the delegate that OnLoginInvoked started; this
             // callback runs on a worker thread.
+            try
+            {
             if ((((result as AsyncResult).AsyncDelegate as System.Func<string, string, string, bool>).EndInvoke(result)))
             {
                 FileStat fs = downloader.GetLastFileStatus();
@@ -344,6 +346,16 @@ namespace TORRERIOSmartUpdater
                     statProgress.Visibility = Visibility.Hidden;
                 }));
             }
+            }
+            catch
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show("We cannot connect to server this time. Please try again later");
+                    btnLogin.IsEnabled = true;
+                    statProgress.Visibility = Visibility.Hidden;
+                }));
+            }
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
@@ -361,18 +373,17 @@ namespace TORRERIOSmartUpdater
 
         private void btnPause_Click(object sender, RoutedEventArgs e)
         {
-            // Toggling rather than setting means Pause and Resume only stay opposite if they start
-            // that way.
-            this.btnPause.IsEnabled = !this.btnPause.IsEnabled;
+            // Pause is switched off and Resume on, whatever state they were in before.
+            this.btnPause.IsEnabled = false;
             Downloader.DoDownload = false;
-            this.btnResume.IsEnabled = !this.btnResume.IsEnabled;
+            this.btnResume.IsEnabled = true;
         }
 
         private void btnResume_Click(object sender, RoutedEventArgs e)
         {
-            this.btnResume.IsEnabled = !this.btnResume.IsEnabled;
+            this.btnResume.IsEnabled = false;
             Downloader.DoDownload = true;
-            this.btnPause.IsEnabled = !this.btnPause.IsEnabled;
+            this.btnPause.IsEnabled = true;
             // A resume starts a new DownloadFile call on the same file name.
             Downloader.DownloadFile(CurrentFileStatus.FileName);
         }
