@@ -152,7 +152,7 @@ namespace TORRERIO.InstallDB
 
             DateTime now = DateTime.Now;
 
-            builder.AppendLine(string.Format("{0} | {1} {2}", now.ToString("hh:mm:ss"), message, Environment.NewLine));
+            builder.AppendLine(string.Format("{0} | {1} {2}", now.ToString("yyyy-MM-dd HH:mm:ss"), message, Environment.NewLine));
 
 
             Console.WriteLine(message);
