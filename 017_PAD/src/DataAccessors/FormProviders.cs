@@ -355,6 +355,7 @@ namespace PAD.DataAccessors
                             NestedFormDataItem nfd = ditem as NestedFormDataItem;
 
                             DockPanel dp = GetMainDockPanel(nfd.NestedFormData);
+                            CurrentForm = currentForm;
 
                             dp.Background = new SolidColorBrush(Colors.Red);
 
@@ -397,8 +398,9 @@ namespace PAD.DataAccessors
 
             #endregion
 
-            foreach (var item in CurrentForm.DataItems)
-                ditem_PropertyChanged(item, new PropertyChangedEventArgs("OnInit"));
+            if (CurrentForm.DataItems != null)
+                foreach (var item in CurrentForm.DataItems)
+                    ditem_PropertyChanged(item, new PropertyChangedEventArgs("OnInit"));
 
             return dpMain;
         }
@@ -478,7 +480,8 @@ namespace PAD.DataAccessors
                                     prevComment.ProjectId = this.Loss.GlobalId;
                                     prevComment.ParentType = "SMARTITEMS";
                                     prevComment.CommentText = wnd.Notes;
-                                    AllComments.Add(prevComment);
+                                    if (!AllComments.Contains(prevComment))
+                                        AllComments.Add(prevComment);
                                     dItem.FieldComment = prevComment;
                                 }
                             }
@@ -833,7 +836,7 @@ namespace PAD.DataAccessors
             rb.FontSize = 16;
             rb.Foreground = Resources["defForegroundBrush"] as Brush;
             SetBinding(RadioButton.ContentProperty, rb, "Caption", dItem);
-            SetBinding(RadioButton.GroupNameProperty, rb, "GroupName", GroupName);
+            rb.GroupName = GroupName;
             return rb;
         }
 
