@@ -181,7 +181,8 @@ namespace PAD.DataAccessors
             {
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                service.Start();
+                if (service.Status != ServiceControllerStatus.Running)
+                    service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);
 
                 return true;
@@ -189,6 +190,10 @@ namespace PAD.DataAccessors
             catch
             {
                 return false;
+            }
+            finally
+            {
+                service.Dispose();
             }
         }
 
