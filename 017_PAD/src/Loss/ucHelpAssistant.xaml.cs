@@ -54,8 +54,13 @@ namespace PAD.Loss
                 mnuRead.IsEnabled = !IsMute;
                 mnuAudio.IsEnabled = !IsMute;
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                IsMute = true;
+                mnuRead.IsEnabled = false;
+                mnuAudio.IsEnabled = false;
+            }
         }
 
         #endregion
@@ -225,6 +230,7 @@ namespace PAD.Loss
                 recognizer.LoadGrammar(grammar);
                 recognizer.SpeechRecognized +=
                   new EventHandler<SpeechRecognizedEventArgs>(recognizer_SpeechRecognized);
+                recognizer.RecognizeAsync(RecognizeMode.Multiple);
 
                 CanSpeechRecognise = true;
               
@@ -255,6 +261,7 @@ namespace PAD.Loss
                
             }
             CurrentVoice = voice;
+            Synthesizer.SelectVoice(voice.Name);
         }
 
         public SpeechSynthesizer Synthesizer
