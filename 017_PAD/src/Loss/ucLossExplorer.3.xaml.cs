@@ -86,12 +86,13 @@ namespace PAD.Loss
                         break;
                 }
 
-                lvContactAddress.SelectedIndex = ConModel.SelectedItem.AddressList.Count - 1;
+                lvContactAddress.SelectedItem = ConModel.SelectedItem.SelectedAddressItem;
                 pupAddress.IsOpen = false;
                 OnInvokeMessage("Contact address saved successfully", MessageSensitivity.Success);
             }
-            catch
+            catch (Exception ex)
             {
+                OnInvokeMessage("Contact address could not be saved: " + ex.Message, MessageSensitivity.Error);
             }
         }
 
@@ -163,12 +164,13 @@ namespace PAD.Loss
                         break;
                 }
 
-                lvContactPhones.SelectedIndex = ConModel.SelectedItem.PhoneList.Count - 1;
+                lvContactPhones.SelectedItem = ConModel.SelectedItem.SelectedPhoneItem;
                 pupPhone.IsOpen = false;
                 OnInvokeMessage("Contact phone saved successfully", MessageSensitivity.Success);
             }
-            catch
+            catch (Exception ex)
             {
+                OnInvokeMessage("Contact phone could not be saved: " + ex.Message, MessageSensitivity.Error);
             }
         }
         private void tbtnAddressAdd_Click(object sender, RoutedEventArgs e)
@@ -304,8 +306,10 @@ namespace PAD.Loss
                             ph.Remove();
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        OnInvokeMessage("Contact could not be deleted: " + ex.Message, MessageSensitivity.Error);
+                        return;
                     }
 
                     cont.Remove();
