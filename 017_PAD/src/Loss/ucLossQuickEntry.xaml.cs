@@ -88,8 +88,9 @@ namespace PAD.Loss
 
                 Model.Areas = null;
             }
-            catch
+            catch (Exception ex)
             {
+                LogExtensions.LogThis(ex);
             }
         }
 
@@ -256,7 +257,11 @@ namespace PAD.Loss
                     brdBlock.Visibility = Visibility.Collapsed;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+                OnInvokeMessage(ex.Message, PAD.Mitigation.MessageSensitivity.Error);
+            }
         }
 
         private void btnCancelNote_Click(object sender, RoutedEventArgs e)
@@ -304,7 +309,7 @@ namespace PAD.Loss
                     var datePart = DateTime.Now;
                     datePart = (DateTime)dpupdDate.SelectedDate;
                     time = (DateTime)dpupdTime.SelectedDateTime;
-                    selTime = datePart.ToString("MM/dd/yyyy") + " " + time.ToString("hh:mm tt");
+                    selTime = datePart.Date.Add(new TimeSpan(time.Hour, time.Minute, 0)).ToString();
                     Model.CurrentTrip.PrevMindate = Model.CurrentTrip.MinDate.ToString("MM/dd/yyyy hh:mm tt");
                     Model.CurrentTrip.MinDate = Convert.ToDateTime(selTime);
                     Model.TripsView.Refresh();
@@ -345,7 +350,8 @@ namespace PAD.Loss
                 if (txt1 == null)
                 {
                     TextBox pretxt = preUie as TextBox;
-                    SaveCurrentRecord(pretxt.Tag.ToString());
+                    if (pretxt != null)
+                        SaveCurrentRecord(pretxt.Tag.ToString());
                     uie = preUie;
 
 
@@ -656,7 +662,11 @@ namespace PAD.Loss
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+                OnInvokeMessage(ex.Message, PAD.Mitigation.MessageSensitivity.Error);
+            }
         }
         private void txtNote_ChangedCallBack(object sender, TextChangedEventArgs e)
         {
@@ -815,6 +825,8 @@ namespace PAD.Loss
         }
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            if (Model == null)
+                return;
             if (Model.IsAutoSaveOn == false)
             {
                 bool isQuickEntryChecked = false;
