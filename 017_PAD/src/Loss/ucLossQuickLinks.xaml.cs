@@ -122,8 +122,9 @@ namespace PAD.Loss
 
                 LossModule.Alerts.DispatchPopulateException(Dispatcher);
             }
-            catch
+            catch (Exception ex)
             {
+                LogExtensions.LogThis(ex);
             }
         }
 
