@@ -103,7 +103,7 @@ namespace PAD.Loss
             FrameworkElement ele = null;
             if (CurrentElement != null)
                 dcMain.Children.Remove(CurrentElement);
-            switch (item.MenuName)
+            switch (item != null ? item.MenuName : null)
             {
                 case "Floor Plans":
                     ele = new ucSmryFloorplans();
