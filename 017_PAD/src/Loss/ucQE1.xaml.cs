@@ -137,7 +137,10 @@ namespace PAD.Loss
                 //Make sure the areaView is empty.
                 this.Model.Areas = null;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+            }
 
         }
 
@@ -220,11 +223,12 @@ namespace PAD.Loss
         {
             get
             {
-                return this.Model.IsPsychrometricDirty || this.Model.IsMoistureDirty;
+                return this.Model != null && (this.Model.IsPsychrometricDirty || this.Model.IsMoistureDirty);
             }
             set
             {
-                this.Model.IsMoistureDirty = this.Model.IsPsychrometricDirty = value;
+                if (this.Model != null)
+                    this.Model.IsMoistureDirty = this.Model.IsPsychrometricDirty = value;
             }
         }
 
@@ -232,6 +236,7 @@ namespace PAD.Loss
         {
             get
             {
+                if (Model == null) return UpdateType.Unknown;
                 if (Model.IsPsychrometricDirty && Model.IsMoistureDirty) return UpdateType.LGROrMoisture;
                 else if (Model.IsPsychrometricDirty) return UpdateType.LogReading;
                 else if (Model.IsMoistureDirty) return UpdateType.Moisture;
@@ -311,7 +316,11 @@ namespace PAD.Loss
                     brdBlock.Visibility = Visibility.Collapsed;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+                OnInvokeMessage(ex.Message, MessageSensitivity.Error);
+            }
         }
 
         /// <summary>
@@ -376,7 +385,7 @@ namespace PAD.Loss
                     DateTime ti = DateTime.Now;
                     dt = dpupdDate.SelectedDate.Value;
                     ti = dpupdTime.SelectedDateTime.Value;
-                    dtime = dt.ToString("MM/dd/yyyy") + " " + ti.ToString("hh:mm tt");
+                    dtime = dt.Date.Add(new TimeSpan(ti.Hour, ti.Minute, 0)).ToString();
                     Model.CurrentTrip.PrevMindate = Model.CurrentTrip.MinDate.ToString("MM/dd/yyyy hh:mm tt");
                     Model.CurrentTrip.MinDate = Convert.ToDateTime(dtime);
                     Model.TripsView.Refresh();
@@ -403,7 +412,8 @@ namespace PAD.Loss
                 if (txtTemp == null)
                 {
                     TextBox txtprevious = previous as TextBox;
-                    this.SaveCurrentRecord(txtprevious.Tag.ToString());
+                    if (txtprevious != null)
+                        this.SaveCurrentRecord(txtprevious.Tag.ToString());
                     uie = previous;
                     uie.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
                     uie = (UIElement)Keyboard.FocusedElement;
@@ -657,7 +667,11 @@ namespace PAD.Loss
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+                OnInvokeMessage(ex.Message, MessageSensitivity.Error);
+            }
         }
 
         private void txtNote_ChangedCallBack(object sender, TextChangedEventArgs e)
@@ -845,7 +859,7 @@ namespace PAD.Loss
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            if (!Model.IsAutoSaveOn)
+            if (Model != null && !Model.IsAutoSaveOn)
             {
 
                 bool isLGRChecked = false;
