@@ -32,6 +32,9 @@ namespace PAD.LossInfo
 
         private void SelectModule(SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 0)
+                return;
+
             // Only the first newly selected status is used.
             ExportRuleStatus status = e.AddedItems[0] as ExportRuleStatus;
 
