@@ -24,12 +24,16 @@ namespace PAD.LossInfo
 
 
         private LossSummaryModel Model { get; set; }
+        private bool listLoaded;
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             Model.ReloadMoistureMappingData();
+            if (this.listLoaded)
+                return;
             Grid grid = GetGrid();
             this.spMain.Children.Add(grid);
+            this.listLoaded = true;
         }
 
         void Model_LossSummarySourceChanged(object sender, EventArgs e)
@@ -164,7 +168,7 @@ namespace PAD.LossInfo
                                        String path,
                                        BindingMode mode)
         {
-            binding = new Binding();
+            if (binding == null) binding = new Binding();
             binding.Source = ditem;
             binding.Path = new PropertyPath(path);
             binding.Mode = mode;
