@@ -30,16 +30,22 @@ namespace PAD.LossInfo
         /// </summary>
         private Dictionary<string, Expander> expanderList = new Dictionary<string, Expander>();
         private LossSummaryModel Model { get; set; }
+        private bool chartsLoaded;
         public ucSmryPsychometricLogs()
         {
             this.InitializeComponent();
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.chartsLoaded)
+            {
+                return;
+            }
             // The DataContext must already be a LossSummaryModel when Loaded fires, because the
             // "as" cast yields null for any other type.
             this.Model = this.DataContext as LossSummaryModel;
             LoadCharts();
+            this.chartsLoaded = true;
         }
 
         private void LoadCharts()
