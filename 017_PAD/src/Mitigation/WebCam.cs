@@ -190,8 +190,8 @@ namespace PAD.Mitigation
             LoggerUtils.SaveNewLoggerValue("4. device index: " + vendorIndex, "Info", "PAD.Wizards.ucPictureWiz", LogTypes.Debug);
             hHwnd = capCreateCaptureWindowA(ref vendorIndex, WS_VISIBLE | WS_CHILD, 0, 0, 640, 480, winHandle.ToInt32(), 0);
             LoggerUtils.SaveNewLoggerValue("5. hHwnd: " + hHwnd.ToString() + " WS_VISIBLE: " + WS_VISIBLE.ToString() + " WS_CHILD: " + WS_CHILD.ToString() + " oHandle.ToInt32(): " + winHandle.ToInt32().ToString() + " WM_CAP_DRIVER_CONNECT " + WM_CAP_DRIVER_CONNECT.ToString(), "Info", "PAD.Wizards.ucPictureWiz", LogTypes.Debug);
-            long waitTill = GetTickCount() + 2000;
-            while (GetTickCount() < waitTill)
+            int waitStart = Environment.TickCount;
+            while (unchecked(Environment.TickCount - waitStart) < 2000)
             {
                 System.Windows.Forms.Application.DoEvents();
             }
