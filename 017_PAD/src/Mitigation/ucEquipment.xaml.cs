@@ -99,6 +99,7 @@ namespace PAD.Mitigation
             catch (Exception ex)
             {
                 ex.LogThis();
+                OnInvokeMessage("Items checked are not saved. " + ex.Message, MessageSensitivity.Warning);
             }
         }
 
