@@ -666,9 +666,10 @@ namespace PAD.Mitigation
                 }
                 return workAuthDetails;
             }
-            catch
+            catch (Exception ex)
             {
-                return "";
+                ex.LogThis();
+                return workAuthDetails;
             }
         }
 
