@@ -87,9 +87,10 @@ namespace PAD.Mitigation
 
                     return oweb;
                 }
-                catch
+                catch (Exception ex)
                 {
-                    return null;
+                    ex.LogThis();
+                    throw;
                 }
             }
             set
