@@ -67,6 +67,11 @@ namespace PAD.Options
 
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
+            if (!dpStartDate.SelectedDate.HasValue || !dpEndDate.SelectedDate.HasValue)
+            {
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
+                return;
+            }
             var rm = PADDataManager.DataUtil.DownLoadDataUtil.UploadLog(dpStartDate.SelectedDate.Value, dpEndDate.SelectedDate.Value);
             if (rm.Status)
                 OnInvokeMessage(rm.TextMessage, MessageSensitivity.INFORM);
@@ -422,6 +427,7 @@ namespace PAD.Options
 
         private void SaveMiscItems()
         {
+            bool allSaved = true;
             try
             {
                 int miliSecond = int.Parse(txtMaintenance.Message);
@@ -430,6 +436,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -441,6 +448,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -452,6 +460,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -463,9 +472,11 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
-            OnInvokeMessage(PADResources.GetItem("rKeysavedsuccessfully"), MessageSensitivity.INFORM);
+            if (allSaved)
+                OnInvokeMessage(PADResources.GetItem("rKeysavedsuccessfully"), MessageSensitivity.INFORM);
         }
 
         private void SaveAppearance()
@@ -476,6 +487,7 @@ namespace PAD.Options
 
         private void SaveDefultValues()
         {
+            bool allSaved = true;
             try
             {
                 PADDataManager.DataUtil.CommonDataUtils.SaveCopyWalls(chkCopyPoints.IsChecked.Value);
@@ -483,6 +495,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -493,6 +506,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -503,6 +517,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -517,6 +532,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
             
@@ -531,6 +547,7 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
                 wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
@@ -614,7 +631,12 @@ namespace PAD.Options
                 var height = Convert.ToDouble(tcDefMMPHeight.Message);
                 PADDataManager.DataUtil.CommonDataUtils.FPDefaultFloorHeight = height;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                allSaved = false;
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
+            }
 
             try
             {
@@ -624,6 +646,8 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
             try
@@ -634,6 +658,8 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
             try
@@ -644,6 +670,8 @@ namespace PAD.Options
             catch (Exception ex)
             {
                 ex.LogThis();
+                allSaved = false;
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
             }
 
             try
@@ -651,7 +679,12 @@ namespace PAD.Options
                 int imgDwnldBatchSize = Convert.ToInt32(tcImgDwldBatchSize.Message);
                 PADDataManager.DataUtil.CommonDataUtils.ImgDwnldBatchSize = imgDwnldBatchSize;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                allSaved = false;
+                wndMessageBox.Instance.ShowError(this, PADResources.GetItem("rKeydatainvalid"));
+            }
 
             try
             {
@@ -701,7 +734,8 @@ namespace PAD.Options
                 ex.LogThis();
             }
 
-            OnInvokeMessage(PADResources.GetItem("rKeysavedsuccessfully"), MessageSensitivity.INFORM);
+            if (allSaved)
+                OnInvokeMessage(PADResources.GetItem("rKeysavedsuccessfully"), MessageSensitivity.INFORM);
         }
 
         private void lstThemes_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -859,7 +893,7 @@ namespace PAD.Options
         }
         private void btnRepair_Click(object sender, RoutedEventArgs e)
         {
-            Action repair = () =>
+            Func<bool> repair = () =>
             {
                 var dbName = PADDataManager.DataUtil.GetDatabaseName();
                 var recoveryUtil = new RecoveryUtil(dbName, PADDataManager.DataUtil.DBFactory);
@@ -869,11 +903,13 @@ namespace PAD.Options
                     stringBuilder["initial catalog"] = "master";
                     var fac = new GenericDataFactory(stringBuilder.ConnectionString);
                     recoveryUtil.RepairDatabase(fac);
+                    return true;
                 }
                 catch (Exception ex)
                 {
                     ex.LogThis();
                 }
+                return false;
             };
             cpb.Visibility = Visibility.Visible;
             repair.BeginInvoke(OnRepairComplete, null);
@@ -884,11 +920,14 @@ namespace PAD.Options
             var res = result as System.Runtime.Remoting.Messaging.AsyncResult;
             if (res.IsCompleted)
             {
-                var action = res.AsyncDelegate as Action;
-                action.EndInvoke(result);
+                var action = res.AsyncDelegate as Func<bool>;
+                var isSuccess = action.EndInvoke(result);
                 this.Dispatch(() =>
                 {
-                    OnInvokeMessage("Database repair successfully !!", MessageSensitivity.WARN);
+                    if (isSuccess)
+                        OnInvokeMessage("Database repair successfully !!", MessageSensitivity.WARN);
+                    else
+                        OnInvokeMessage("Database repair failed, please try later !! ", MessageSensitivity.WARN);
                     cpb.Visibility = Visibility.Collapsed;
                 });
             }
