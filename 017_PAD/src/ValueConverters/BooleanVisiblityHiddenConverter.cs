@@ -21,7 +21,8 @@ namespace PAD.ValueConverters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var visibility = (Visibility)value;
-            return !(visibility == Visibility.Collapsed || visibility == Visibility.Hidden);
+            bool isVisible = !(visibility == Visibility.Collapsed || visibility == Visibility.Hidden);
+            return GetConverterParameter(parameter) ? isVisible : !isVisible;
         }
 
         private bool GetConverterParameter(object parameter)
