@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -132,9 +133,9 @@ namespace PAD.Wizards
                 }
                 radFlow1.IsChecked = true;
             }
-            catch
+            catch (Exception ex)
             {
-
+                OnInvokeMessage(ex, MessageSensitivity.NotSensitive);
             }
         }
 
@@ -282,8 +283,8 @@ namespace PAD.Wizards
 
                 DateTime date = duedate.SelectedDate.Value;
                 DateTime time = duetime.SelectedDateTime.Value;
-                String dtStr = date.ToString("MM/dd/yyyy") + " " + time.ToString("hh:mm tt"); // The local Time
-                dueDT = Convert.ToDateTime(dtStr);
+                String dtStr = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " " + time.ToString("hh:mm tt", CultureInfo.InvariantCulture); // The local Time
+                dueDT = Convert.ToDateTime(dtStr, CultureInfo.InvariantCulture);
                 if (dueDT.HasValue)
                     dueDT = dueDT.Value.ToUniversalTime();
             }
@@ -292,8 +293,8 @@ namespace PAD.Wizards
             {
                 DateTime date = DateTime.Now;
                 DateTime time = duetime.SelectedDateTime.Value;
-                String dtStr = date.ToString("MM/dd/yyyy") + " " + time.ToString("hh:mm tt"); // The local Time
-                dueDT = Convert.ToDateTime(dtStr);
+                String dtStr = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " " + time.ToString("hh:mm tt", CultureInfo.InvariantCulture); // The local Time
+                dueDT = Convert.ToDateTime(dtStr, CultureInfo.InvariantCulture);
                 if (dueDT.HasValue)
                     dueDT = dueDT.Value.ToUniversalTime();
             }
@@ -301,8 +302,8 @@ namespace PAD.Wizards
             if (duedate.SelectedDate.HasValue && !duetime.SelectedDateTime.HasValue)
             {
                 DateTime date = duedate.SelectedDate.Value;
-                String dtStr = date.ToString("MM/dd/yyyy") + " " + date.ToString("hh:mm tt"); // The local Time
-                dueDT = Convert.ToDateTime(dtStr);
+                String dtStr = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " " + date.ToString("hh:mm tt", CultureInfo.InvariantCulture); // The local Time
+                dueDT = Convert.ToDateTime(dtStr, CultureInfo.InvariantCulture);
                 if (dueDT.HasValue)
                     dueDT = dueDT.Value.ToUniversalTime();
             }
@@ -430,9 +431,10 @@ namespace PAD.Wizards
                 }
                 cpb.Visibility = Visibility.Collapsed;
             }
-            catch
+            catch (Exception ex)
             {
                 cpb.Visibility = Visibility.Collapsed;
+                OnInvokeMessage(ex, MessageSensitivity.NotSensitive);
             }
         }
 
