@@ -457,7 +457,8 @@ namespace PAD.Wizards
 
             DateTime? insuredContactedDate = GetDateAfterStatusValidation(GetPADDate(dpInsuredContact.SelectedDate, tpicInsuredContact.SelectedDateTime), "INSUREDDT", Loss.InsuredContactectedDate);
             DateTime? firstOnsiteDate = GetDateAfterStatusValidation(GetPADDate(dpFirstOnsiteDt.SelectedDate, tpdpFirstOnsiteDt.SelectedDateTime), "STARTDT", Loss.FirstOnsiteDate);
-            DateTime? lossDate = GetDateAfterStatusValidation(GetPADDate(dpLossDate.SelectedDate, tpicLossDate.SelectedDateTime), "LOSSDT", Convert.ToDateTime(Loss.LossDate));
+            DateTime parsedLossDate;
+            DateTime? lossDate = GetDateAfterStatusValidation(GetPADDate(dpLossDate.SelectedDate, tpicLossDate.SelectedDateTime), "LOSSDT", DateTime.TryParse(Loss.LossDate, out parsedLossDate) ? parsedLossDate : (DateTime?)null);
             DateTime? inspectionDate = GetDateAfterStatusValidation(GetPADDate(dpInspectionDate.SelectedDate, tpicInspectionDate.SelectedDateTime), "INSPECTIONDT", Loss.InspectionDate);
             DateTime? targetStartDate = GetDateAfterStatusValidation(GetPADDate(dpTargetStartDt.SelectedDate, tpdpTargetStartDt.SelectedDateTime), "TARSTARTDT", Loss.TargetStartDate);
             DateTime? targetCompletedDate = GetDateAfterStatusValidation(GetPADDate(dpTargetCompletionDt.SelectedDate, tpdpTargetCompletionDt.SelectedDateTime), "TARCOMPDT", Loss.TargetCompletionDate);
@@ -497,8 +498,8 @@ namespace PAD.Wizards
                 }
                 IsSavedWithErrors = false;
                 OnUpdateWorkflowStatus();
+                IsDirty = false;
             }
-            IsDirty = false;
         }
 
         public Action UpdateWorkflowStatus { get; set; }
