@@ -114,9 +114,9 @@ namespace PAD.Wizards
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                OnInvokeMessage("Unable to launch the document: " + ex.Message, MessageSensitivity.High);
             }
         }
 
