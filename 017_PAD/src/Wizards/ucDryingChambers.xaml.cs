@@ -381,6 +381,7 @@ namespace PAD.Wizards
             catch (Exception ex)
             {
                 LogExtensions.LogThis(ex);
+                wndMessageBox.Instance.ShowDialog(ex.Message, WPFWindow.WindowPopupBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }
 
@@ -418,6 +419,7 @@ namespace PAD.Wizards
             catch (Exception ex)
             {
                 LogExtensions.LogThis(ex);
+                wndMessageBox.Instance.ShowDialog(ex.Message, WPFWindow.WindowPopupBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }
 
