@@ -329,7 +329,10 @@ namespace PAD.Wizards
                 DCModel.IsDirty = false;
                 OnInvokeMessage("Data saved successfully", MessageSensitivity.Low);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                wndMessageBox.Instance.ShowMessage("Unable to save the dry environment data. " + ex.Message);
+            }
         }
 
         private double SetWeatherValue(double wcindex, double tbeindex)
