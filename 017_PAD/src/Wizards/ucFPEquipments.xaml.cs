@@ -219,7 +219,11 @@ namespace PAD.Wizards
 
                 DataAccessors.PADDataManager.DataUtil.CommonDataUtils.SetLossRecommendationMode();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                wndMessageBox.Instance.ShowMessage(ex.Message);
+            }
         }
 
         public PADViewModel.CurrentFloorSelection CurrentFloorSelectionEventArgs { get; set; }
@@ -799,8 +803,8 @@ namespace PAD.Wizards
             if(DataAccessors.Utils.IsConnectedToInternet && !IsExtEqpDownloaded)
             {
                 cpb.Visibility = Visibility.Visible;
-                RunThread.Start(CallServer);
                 RunThread.CallBackSubmitted1Arg += new RunThread.CallBackDelegate<ReturnMessage<bool>>(RunThread_CallBackSubmitted1Arg);
+                RunThread.Start(CallServer);
             }
         }
 
@@ -822,6 +826,13 @@ namespace PAD.Wizards
                     Model.ExternalEquipmentList = null;
                     OnInvokeMessage("External equipment list updated from server.",
                     PAD.Mitigation.MessageSensitivity.Info);
+                }));
+            }
+            else
+            {
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(delegate
+                {
+                    this.cpb.Visibility = Visibility.Hidden;
                 }));
             }
             RunThread.CallBackSubmitted1Arg -= new RunThread.CallBackDelegate<ReturnMessage<bool>>(RunThread_CallBackSubmitted1Arg);            
@@ -877,7 +888,7 @@ namespace PAD.Wizards
                         break;
                     default:
                         selectProp = Model.OtherTypes.FirstOrDefault(x => x.ToUpper() == Model.CurrentLoadedExternalEquipment.TORRERIOEquipmentSubType);
-                        Model.CurrentOtherType = Model.CurrentLoadedExternalEquipment.TORRERIOEquipmentSubType;
+                        Model.CurrentOtherType = selectProp ?? Model.CurrentLoadedExternalEquipment.TORRERIOEquipmentSubType;
                         break;
                 }
 
@@ -902,7 +913,7 @@ namespace PAD.Wizards
                 Model.IsLoadingfromBarcode = false;
 
             }
-            catch { }
+            catch { Model.IsLoadingfromBarcode = false; }
         }
 
         private void btnExtEqpPupClose_Click(object sender, RoutedEventArgs e)
