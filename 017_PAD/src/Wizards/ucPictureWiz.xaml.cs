@@ -424,6 +424,7 @@ namespace PAD.Wizards
             }
             catch
             {
+                throw;
             }
         }
 
@@ -489,6 +490,7 @@ namespace PAD.Wizards
                     case ".JPEG":
                     case ".JPG":
                     case ".GIF":
+                    case ".TIF":
                     case ".TIFF":
                     case ".PNG":
                         return true;
@@ -571,6 +573,7 @@ namespace PAD.Wizards
                                 catch { }
                             }
 
+                            byte[] originalBytes = File.ReadAllBytes(destFile);
                             using (FileStream stream = new FileStream(Path.GetFullPath(destFile), FileMode.Create, FileAccess.Write))
                             {
                                 try
@@ -581,15 +584,18 @@ namespace PAD.Wizards
                                 }
                                 catch (Exception)
                                 {
-
+                                    stream.Dispose();
+                                    File.WriteAllBytes(Path.GetFullPath(destFile), originalBytes);
+                                    throw;
                                 }
                                 stream.Dispose();
                             }
                         }
+                        return true;
                     }
                 }
 
-                return true;
+                return false;
             }
             catch (Exception ex)
             {
@@ -629,6 +635,19 @@ namespace PAD.Wizards
                     BmpBitmapEncoder encoder4 = new BmpBitmapEncoder();
                     encoder4.Frames.Add(bmp);
                     encoder4.Save(stream);
+                    stream.Close();
+                    break;
+                case ".gif":
+                    GifBitmapEncoder encoder5 = new GifBitmapEncoder();
+                    encoder5.Frames.Add(bmp);
+                    encoder5.Save(stream);
+                    stream.Close();
+                    break;
+                case ".tif":
+                case ".tiff":
+                    TiffBitmapEncoder encoder6 = new TiffBitmapEncoder();
+                    encoder6.Frames.Add(bmp);
+                    encoder6.Save(stream);
                     stream.Close();
                     break;
             }
@@ -900,6 +919,7 @@ namespace PAD.Wizards
             }
             catch (Exception ex)
             {
+                Model.IsSelectedImageLoad = false;
                 LogExtensions.LogThis(ex);
             }
         }
@@ -960,6 +980,7 @@ namespace PAD.Wizards
 
         private void CloseVideo()
         {
+            _timer.Stop();
             icVideo.Visibility = Visibility.Collapsed;
             icMainImageVideo.Stop();
             brdVideocontrols.Visibility = Visibility.Collapsed;
@@ -1886,7 +1907,12 @@ namespace PAD.Wizards
                     pupExportTo.IsOpen = false;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogExtensions.LogThis(ex);
+                btnExport.IsEnabled = true;
+                wndMessageBox.Instance.ShowError("The export operation could not be completed. " + ex.Message);
+            }
             finally
             {
                 cpb.Visibility = Visibility.Collapsed;
@@ -2075,7 +2101,7 @@ namespace PAD.Wizards
                     string surl = System.Configuration.ConfigurationManager.AppSettings["ServiceUrl"];
                     sbUri.Append(CommonDataUtils.GetConfigValue("ServiceUrl", "SU", surl, DataManager.DbFactory).Replace("asmx", "event?header="));
                     sbUri.Append(HttpUtility.UrlPathEncode(header.ToString()));
-                    sbUri.AppendFormat("&body={0}&footer={1}", lossname, "bb");
+                    sbUri.AppendFormat("&body={0}&footer={1}", Uri.EscapeDataString(lossname ?? string.Empty), "bb");
 
                     client.DownloadStringCompleted += client_DownloadStringCompleted;
                     LogExtensions.LogThis("2. " + sbUri.ToString());
@@ -2110,6 +2136,7 @@ namespace PAD.Wizards
                     if (string.IsNullOrEmpty(imdIdlist))
                     {
                         OnInvokeMessage("No previously failed images found to download. If there are images present in the server which cannot be seen from here please export all unexported images and download this loss once more before downloading images.", MessageSensitivity.INFORMATION);
+                        Model.IsDownloadInProgress = false;
                         return null;
                     }
                 }
@@ -2301,7 +2328,7 @@ namespace PAD.Wizards
                     string surl = System.Configuration.ConfigurationManager.AppSettings["ServiceUrl"];
                     sbUri.Append(CommonDataUtils.GetConfigValue("ServiceUrl", "SU", surl, DataManager.DbFactory).Replace("asmx", "event?header="));
                     sbUri.Append(HttpUtility.UrlPathEncode(header.ToString()));
-                    sbUri.AppendFormat("&body={0}&footer={1}", lossname, "bb");
+                    sbUri.AppendFormat("&body={0}&footer={1}", Uri.EscapeDataString(lossname ?? string.Empty), "bb");
 
                     client.DownloadStringCompleted += client_DownloadAllStringCompleted;
                     client.DownloadStringAsync(new Uri(sbUri.ToString()));
@@ -2678,8 +2705,8 @@ namespace PAD.Wizards
                                         mediatype = "0";
                                         break;
                                 }
-                                SetFileType(filename, ext);
-                                SetFileType(displayname, ext);
+                                filename = SetFileType(filename, ext);
+                                displayname = SetFileType(displayname, ext);
 
                                 if (mediatype == "1")
                                 {
@@ -2811,8 +2838,8 @@ namespace PAD.Wizards
                                 mediatype = "0";
                                 break;
                         }
-                        SetFileType(filename, ext);
-                        SetFileType(displayname, ext);
+                        filename = SetFileType(filename, ext);
+                        displayname = SetFileType(displayname, ext);
 
                         if (mediatype == "1")
                         {
@@ -3150,6 +3177,7 @@ namespace PAD.Wizards
             if (icMainImageVideo.NaturalDuration.HasTimeSpan)
             {
                 _timer.Interval = TimeSpan.FromMilliseconds(1000);
+                _timer.Tick -= new EventHandler(ticktock);
                 _timer.Tick += new EventHandler(ticktock);
                 _timer.Start();
                 _position = icMainImageVideo.NaturalDuration.TimeSpan;
