@@ -468,8 +468,9 @@ namespace PAD.Wizards
                 string msg = Application.Current.Resources["rKeyGettingPricelist"] as string;
                 OnInvokeMessage(msg, MessageSensitivity.OK);
                 cpb.Visibility = Visibility.Visible;
-                RunThread.Start(CallServer, ZipCode, true);
+                RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
                 RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+                RunThread.Start(CallServer, ZipCode, true);
             }
             catch (Exception ex)
             {
@@ -492,8 +493,9 @@ namespace PAD.Wizards
                 string msg = Application.Current.Resources["rKeyGettingAdjustment"] as string;
                 OnInvokeMessage(msg, MessageSensitivity.OK);
                 cpb.Visibility = Visibility.Visible;
-                RunThread.Start(CallServer, ZipCode, false);
+                RunThread.CallBackSubmitted1Arg -= RunThread_CallBackSubmitted1Arg;
                 RunThread.CallBackSubmitted1Arg += RunThread_CallBackSubmitted1Arg;
+                RunThread.Start(CallServer, ZipCode, false);
             }
             catch (Exception ex)
             {
@@ -934,8 +936,16 @@ namespace PAD.Wizards
                     txbAdjustPriceMessage.Visibility = Visibility.Visible;
                     Lst_dispadjustment.Visibility = Visibility.Hidden;
                     btnApplyAdjustment.Visibility = Visibility.Hidden;
-                    btnDownloadAdjustment.Visibility = Visibility.Hidden;
+                    btnDownloadAdjustment.Visibility = Visibility.Visible;
                     txtAdj.Visibility = Visibility.Hidden;
+                }
+                else
+                {
+                    txbAdjustPriceMessage.Visibility = Visibility.Collapsed;
+                    Lst_dispadjustment.Visibility = Visibility.Visible;
+                    btnApplyAdjustment.Visibility = Visibility.Visible;
+                    btnDownloadAdjustment.Visibility = Visibility.Visible;
+                    txtAdj.Visibility = Visibility.Visible;
                 }
                 PopulateEstimate();
 
