@@ -185,7 +185,7 @@ namespace PAD.Wizards
 
                 CheckMitigationLicence();
 
-                var defPointDateTime = PADDataManager.GetDefaultDateTime(this.Loss.FranId);
+                var defPointDateTime = this.Loss != null ? PADDataManager.GetDefaultDateTime(this.Loss.FranId) : default(DateTime);
               Model = MMModel;
 
               this.DataContext = Model;
@@ -196,6 +196,7 @@ namespace PAD.Wizards
                   Model.EMC = 0;
               }
               catch{}
+                Model.PropertyChanged -= Model_PropertyChanged;
                 Model.PropertyChanged += Model_PropertyChanged;
                 InitializeMoistureMappingContainer();
 
@@ -240,8 +241,8 @@ namespace PAD.Wizards
                 txtEMCValue.PlacePosition = PlacementMode.Top;
 
             }
-            catch
-            { }
+            catch (Exception ex)
+            { ex.LogThis(); }
         }
 
         private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -671,6 +672,7 @@ namespace PAD.Wizards
             try
             {           
             Model.IsNewPointSelected = false;
+            Model.PropertyChanged -= Model_PropertyChanged;
             }
             catch
             {
@@ -741,8 +743,10 @@ namespace PAD.Wizards
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ex.LogThis();
+                WPFWindow.wndMessageBox.Instance.ShowError("Record has not been deleted.");
             }
 
         }
@@ -885,7 +889,9 @@ namespace PAD.Wizards
 
 
                         this.Model.EMC = System.Convert.ToDouble(Model.EMCVAL);
-                        Model.CurrentMMapReading.Reading = System.Convert.ToDouble(Model.CurrentMMapReading.ReadingVal);
+                        if (Model.CurrentMMapReading != null)
+                            Model.CurrentMMapReading.Reading = System.Convert.ToDouble(Model.CurrentMMapReading.ReadingVal);
+                        double readingValue = Model.CurrentMMapReading != null ? Model.CurrentMMapReading.Reading : (string.IsNullOrEmpty(txtReading.Message) ? 0 : Convert.ToDouble(txtReading.Message));
                         if (Model.EMC > 0)
                         {
                             if (!string.IsNullOrEmpty(Model.CurrentAddedMMeter.MeterID))
@@ -895,11 +901,11 @@ namespace PAD.Wizards
 
                             }
                         }
-                        if (Model.CurrentMMapReading.Reading > 0)
+                        if (readingValue > 0)
                         {
                             if (!string.IsNullOrEmpty(Model.CurrentAddedMMeter.MeterID))
                             {
-                                if (Model.CurrentMMapReading.Reading < Model.CurrentAddedMMeter.LowRange || Model.CurrentMMapReading.Reading > Model.CurrentAddedMMeter.HighRange)
+                                if (readingValue < Model.CurrentAddedMMeter.LowRange || readingValue > Model.CurrentAddedMMeter.HighRange)
                                 { WPFWindow.wndMessageBox.Instance.ShowError( (string.Format("Value outside valid meter range({0}-{1})", Model.CurrentAddedMMeter.LowRange, Model.CurrentAddedMMeter.HighRange))); return; }
                             }
 
@@ -978,7 +984,10 @@ namespace PAD.Wizards
                                                    
                             #endregion
                         }
-                        catch {
+                        catch (Exception ex) {
+                            ex.LogThis();
+                            WPFWindow.wndMessageBox.Instance.ShowError("Record has not been saved.");
+                            return;
                         }
 
                     }
@@ -1010,8 +1019,10 @@ namespace PAD.Wizards
                     WPFWindow.wndMessageBox.Instance.ShowMessage("Please select material and height for adding a point.");
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ex.LogThis();
+                WPFWindow.wndMessageBox.Instance.ShowError("Record has not been saved.");
             }
         }
 
@@ -1026,7 +1037,7 @@ namespace PAD.Wizards
                 {
                     MoistureReadingItem dgm = MMModel.SetGoalEMCAndStandardEMC(Model.CurrentMoistureContentRow.ContentId.ToString(), Model.CurrentAddedMMeter.MeterID, this.Loss.GlobalId, newemc.ToString());
                     if (System.Numbers.IsNumber(dgm.StandardEMC)) mr.StandardEMC = System.Convert.ToDouble(dgm.StandardEMC);
-                    if (System.Numbers.IsNumber(dgm.StandardEMC)) mr.EMC = System.Convert.ToDouble(dgm.EMC);
+                    if (System.Numbers.IsNumber(dgm.EMC)) mr.EMC = System.Convert.ToDouble(dgm.EMC);
                 }
             }
             catch
