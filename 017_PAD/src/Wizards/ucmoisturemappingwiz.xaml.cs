@@ -1211,6 +1211,7 @@ namespace PAD.Wizards
                     {
                         cpb.Visibility = Visibility.Hidden;
                         OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterialsucces"] as string, MessageSensitivity.Information);
+                        _moistureContent = null;
                         LoadMoistureContents();
                         cboMoistureContents.SelectedIndex = -1;
                     }));
@@ -1246,7 +1247,12 @@ namespace PAD.Wizards
             catch (Exception ex)
             {
                 ex.LogThis();
-                OnInvokeMessage(ex.Message, MessageSensitivity.Failure);
+                this.Dispatcher.Invoke(DispatcherPriority.Normal,
+                    new System.Windows.Forms.MethodInvoker(() =>
+                    {
+                        cpb.Visibility = Visibility.Hidden;
+                        OnInvokeMessage(ex.Message, MessageSensitivity.Failure);
+                    }));
             }
         }
 
@@ -1873,8 +1879,9 @@ namespace PAD.Wizards
 
         private void txtTemperature_txtChangeEvent(string textContent)
         {
-            if (!string.IsNullOrEmpty(textContent))
-                Temperature = Convert.ToDouble(textContent);
+            double value;
+            if (!string.IsNullOrEmpty(textContent) && double.TryParse(textContent, out value))
+                Temperature = value;
             IsDirty = true;
         }
 
