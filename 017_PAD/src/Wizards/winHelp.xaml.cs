@@ -53,7 +53,7 @@ namespace PAD.Wizards
         }
 
         /// <summary>
-        /// Only CHAT gets a load handler here; FRGTPWD navigates straight to a web page and needs
+        /// CHAT and the default video case get a load handler here; FRGTPWD navigates straight to a web page and needs
         /// no script call.
         /// </summary>
         public winHelp(string path, string mode) 
@@ -69,6 +69,7 @@ namespace PAD.Wizards
                 case "FRGTPWD":
                     break;
                 default:
+                    this.wbGmap.LoadCompleted += wbGmap_LoadCompleted;
                     break;
             }
             
