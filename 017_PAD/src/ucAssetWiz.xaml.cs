@@ -927,7 +927,7 @@ namespace PAD
                 }
 
                 if (refreshed) OnInvokeMessage("Synchronization complete", MessageSensitivity.Satisfactory);
-                else OnInvokeMessage("Error in operation", MessageSensitivity.Satisfactory);
+                else OnInvokeMessage("Error in operation", MessageSensitivity.NonSatisfactory);
             }
             catch (Exception ex)
             {
@@ -1115,7 +1115,7 @@ namespace PAD
             }
             catch (Exception ex)
             {
-                OnInvokeMessage(ex.Message, MessageSensitivity.Satisfactory);
+                OnInvokeMessage(ex.Message, MessageSensitivity.NonSatisfactory);
             }
         }
 
@@ -1328,8 +1328,8 @@ namespace PAD
                 }
 
                 // The claim's LossId is what CallServer receives as its lossname argument.
-                RunThread.Start<string, string>(CallServer, item.LossId, franIdToUse);
                 RunThread.CallBackSubmitted2Arg += new RunThread.CallBackDelegate<string, ReturnMessage<string>>(RunThread_CallBackSubmitted2Arg);
+                RunThread.Start<string, string>(CallServer, item.LossId, franIdToUse);
             }
 
         }
