@@ -125,9 +125,11 @@ namespace PADViewModel
             }
             catch (Exception ex)
             {
-                // A failure part way through is only written to debug output, and the materials
-                // added before it are still returned.
+                // A failure part way through is written to debug output and reported, and no list
+                // is returned, so nothing partial is cached or saved.
                 Debug.Write(ex.Message);
+                OnInvokeMessage(ex.Message, MessageSensitivity.Information);
+                return null;
             }
             return matMasterItems;
         }
@@ -174,7 +176,10 @@ namespace PADViewModel
         {
             // Only materials ticked in the view are written, and unchecked ones keep their stored
             // detail values.
-            var selectedMaterials = Materials.Where(item=>item.IsChecked);
+            var materials = Materials;
+            if (materials == null)
+                return;
+            var selectedMaterials = materials.Where(item=>item.IsChecked);
             foreach (var material in selectedMaterials)
             {
                 var detail = material.Detail;
