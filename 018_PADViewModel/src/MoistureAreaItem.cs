@@ -56,6 +56,7 @@ namespace PADViewModel
 
             this.ExceptionType = SetAlerts(areaId, lossid);
             this.IsNoMMReading = SetNoReadingAlert(areaId, lossid, index);
+            SetClass3Alert(areaId, lossid);
         }
         private void SetClass3Alert(string areaId, string lossId)
         {
@@ -81,7 +82,7 @@ namespace PADViewModel
         }
         public void SetImage()
         {
-            BitmapImage icon = this.bitmap;
+            BitmapImage icon = null;
             switch (this.ExceptionType)
             {
                 case MoistureMappingExceptionType.Success:
