@@ -112,7 +112,7 @@ namespace PADViewModel
 
         public void SetAlert()
         {
-          var BitMap1 = BitMap;
+          BitmapImage BitMap1 = null;
           switch (ExceptionType)
             {
                 case MoistureMappingExceptionType.GoalFailed:
@@ -145,8 +145,10 @@ namespace PADViewModel
         {
             try
             {
-                Point.Dispose();
-                MoistureAreaRow.Dispose();
+                if (Point != null)
+                    Point.Dispose();
+                if (MoistureAreaRow != null)
+                    MoistureAreaRow.Dispose();
                 BitMap = null;
             }
             catch (Exception ex)
