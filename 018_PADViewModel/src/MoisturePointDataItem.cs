@@ -112,7 +112,7 @@ namespace PADViewModel
         {
             get
             {
-                return (WallName.ToUpper().StartsWith("WALL") || WallName.ToUpper().StartsWith("INSIDE WALL"));
+                return WallName != null && (WallName.ToUpper().StartsWith("WALL") || WallName.ToUpper().StartsWith("INSIDE WALL"));
             }
         }
         bool _isChecked = false;
