@@ -25,6 +25,7 @@ namespace PADViewModel
             set
             {
                 log = value;
+                _dehuLabel = null;
                 OnPropertyChanged("Log");
                 OnPropertyChanged("LogName");
                 OnPropertyChanged("DehuLabel");
@@ -146,6 +147,8 @@ namespace PADViewModel
             if (Log != null)
             {
                 Dehu dehu = PADDataManager.ChamberUtil.GetLatestDehu(log.LogId);
+                if (dehu == null)
+                    return;
                 dehu.DehuLabel = _dehuLabel;
                 dehu.Save();
                 ZenveTo.FloorPlanner.ObjectClasses.FloorPlannerDataUtil.UpdateEquipmentLabel(Log.LogId, _dehuLabel, PADDataManager.DBFactory);
@@ -210,7 +213,7 @@ namespace PADViewModel
                         if (CurrentChamber != null)
                             str = string.Format("{0} --> {1}", ChamberName, LogName);
                         else
-                            str = Log.LogName;
+                            str = Log != null ? Log.LogName : string.Empty;
                         break;
                     }
             }
