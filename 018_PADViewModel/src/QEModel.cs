@@ -67,6 +67,7 @@ namespace PADViewModel
             }
             catch
             {
+                throw;
             }
         }
 
