@@ -65,8 +65,9 @@ namespace PADViewModel
             CheckDataItem cItem = sender as CheckDataItem;
             RadioDataItem rItem = cItem.Parent as RadioDataItem;
             
-            foreach (CheckDataItem radioButton in rItem.RadioItems)
-                radioButton._value = false;
+            if (e.PropertyName == "Value" && !cItem.Value)
+                foreach (CheckDataItem radioButton in rItem.RadioItems)
+                    radioButton._value = false;
         }
         void citem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
