@@ -237,8 +237,9 @@ namespace PADViewModel
             var getProp = GetType().GetProperty(columnName);
             if (columnName.Equals("Value"))
             {
-                string val = getProp.GetValue(this, null) as string;
-                if (Visibility && IsRequired && val != null && val.Length <= 0)
+                object rawVal = getProp.GetValue(this, null);
+                string val = rawVal as string;
+                if (Visibility && IsRequired && (rawVal == null || (val != null && val.Length <= 0)))
                 {
                     HasError = true;
                     return string.Format("Required Field Left Blank");
