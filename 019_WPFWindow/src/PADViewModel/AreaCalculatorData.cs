@@ -78,7 +78,7 @@ namespace PADViewModel
                         calc = new WallsPerimeterCalculatorData(data.Where(item => item.IsSelected));
                         break;
                 }
-                if (string.IsNullOrEmpty(completeOutput)) completeOutput = calc.GetFormattedOutput();
+                if (string.IsNullOrEmpty(completeOutput) && calc != null) completeOutput = calc.GetFormattedOutput();
             }
 
             return completeOutput;
@@ -306,7 +306,7 @@ namespace PADViewModel
                                 }
                             }
                         }
-                        else
+                        if (string.IsNullOrEmpty(totval))
                         {
 
                             try
