@@ -170,7 +170,7 @@ namespace TextCalc
 
         public int Inch
         {
-            get { return Convert.ToInt32(TotalInches % 12); }
+            get { return Convert.ToInt32(Math.Floor(TotalInches % 12)); }
             set { TotalInches = (Feet * 12) + (value); }
         }
 
@@ -274,7 +274,11 @@ namespace TextCalc
 
         private void btnEqual_Click(object sender, RoutedEventArgs e)
         {
-            Calculate(sign);
+            try
+            {
+                Calculate(sign);
+            }
+            catch { }
             InitializeCalc();
         }
         #endregion
