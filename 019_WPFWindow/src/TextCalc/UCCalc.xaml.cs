@@ -15,6 +15,7 @@ namespace TextCalc
         private string sign;
         private string nextsign;
         private bool IsResultDisplayed;
+        private bool IsOperatorPressed;
         private int _enableSign = 0;
         private string _tempText = string.Empty;
         #endregion
@@ -104,6 +105,7 @@ namespace TextCalc
                 if (IsResultDisplayed)
                     txtObj.Text = string.Empty;
                 IsResultDisplayed = false;
+                IsOperatorPressed = false;
                 txtObj.Text = txtObj.Text + mynumber.Content.ToString();
                 TempText = TempText + mynumber.Content.ToString();
             }
@@ -120,7 +122,8 @@ namespace TextCalc
                 nextsign = mysign.Content.ToString();
                 EnableSign += 1;
                 ShowControls();
-                Calculate(sign);
+                if (!IsOperatorPressed)
+                    Calculate(sign);
                 switch (mysign.Content.ToString())
                 {
 
@@ -135,6 +138,7 @@ namespace TextCalc
 
                 }
                 IsResultDisplayed = true;
+                IsOperatorPressed = true;
                 sign = mysign.Content.ToString();
             }
             catch
@@ -159,7 +163,7 @@ namespace TextCalc
                     temp = TotalInches;
                     break;
             }
-            txtObj.Text = Math.Round(temp, 2).ToString();
+            txtObj.Text = nextsignvalue == "Ln Ft" ? Feet.ToString() + "." + Inch.ToString() : Math.Round(temp, 2).ToString();
         }
 
 
@@ -253,6 +257,7 @@ namespace TextCalc
             sign = "+";
             EnableSign = 0;
             IsResultDisplayed = false;
+            IsOperatorPressed = false;
             TempText = string.Empty;
         }
 
@@ -282,7 +287,6 @@ namespace TextCalc
                     txtObj.Text = currenttext.Substring(0, currenttext.Length - 1);
                     TempText = txtObj.Text;
                   TotalInches = SplitDimention(txtObj.Text);
-                 temp = SplitDimention(txtObj.Text);
                 }
             }
             catch { }
