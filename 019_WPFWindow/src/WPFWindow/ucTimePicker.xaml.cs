@@ -107,11 +107,11 @@ namespace WPFWindow {
 			var control = this.GetControlWithFocus();
 
 			string controlName = control.Name;
-			if ("txtHours".Equals(controlName)) {
+			if ("cmbHour".Equals(controlName)) {
 				this.ChangeHours(false);
-			} else if ("txtMinutes".Equals(controlName)) {
+			} else if ("cmbMinute".Equals(controlName)) {
 				this.ChangeMinutes(false);
-			} else if ("txtAmPm".Equals(controlName)) {
+			} else if ("cmbType".Equals(controlName)) {
 				this.ToggleAmPm();
 			}
 		}
@@ -120,11 +120,11 @@ namespace WPFWindow {
 			var control = this.GetControlWithFocus();
 
 			string controlName = control.Name;
-			if ("txtHours".Equals(controlName)) {
+			if ("cmbHour".Equals(controlName)) {
 				this.ChangeHours(true);
-			} else if ("txtMinutes".Equals(controlName)) {
+			} else if ("cmbMinute".Equals(controlName)) {
 				this.ChangeMinutes(true);
-			} else if ("txtAmPm".Equals(controlName)) {
+			} else if ("cmbType".Equals(controlName)) {
 				this.ToggleAmPm();
 			}
 		}
@@ -315,18 +315,18 @@ namespace WPFWindow {
 			int mm = Convert.ToInt32(this.cmbMinute.SelectedItem);
 			string selection = Convert.ToString(cmbType.SelectedItem);
 
+			switch (selection) {
+				case "PM":
+					if (hh != 12)
+						hh = (hh + 12) % 24;
+					break;
+				case "AM":
+					if (hh == 12)
+						hh = (hh + 12) % 24;
+					break;
+			}
 			if (SelectedDateTime != null) {
 				DateTime d = SelectedDateTime.Value;
-				switch (selection) {
-					case "PM":
-						if (hh != 12)
-							hh = (hh + 12) % 24;
-						break;
-					case "AM":
-						if (hh == 12)
-							hh = (hh + 12) % 24;
-						break;
-				}
 				dt = new DateTime(d.Year, d.Month, d.Day, hh, mm, d.Second, d.Millisecond);
 			} else {
 				dt = new DateTime(1, 1, 1, hh, mm, 0);
