@@ -37,7 +37,7 @@ namespace PAD.Install.Tests
                 Console.SetOut(console);
             }
 
-            Assert.Contains((Environment.Is64BitProcess ? @"64BIT\" : @"32BIT\") + "setup.exe /q ", log.ToString());
+            Assert.Contains((Environment.Is64BitOperatingSystem ? @"64BIT\" : @"32BIT\") + "setup.exe /q ", log.ToString());
             Assert.Equal(317, installer.GetSQLServer().MaxVersion);
             Assert.Contains("VALUES (317,", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQL", "Database_Script.sql")));
         }
