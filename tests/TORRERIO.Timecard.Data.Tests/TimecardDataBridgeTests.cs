@@ -163,6 +163,14 @@ namespace TORRERIO.Timecard.Data.Tests
         }
 
         [Fact]
+        public void WorkorderTypesDownloadWithTheServerDownReturnsTheError()
+        {
+            SetServiceUrl("http://127.0.0.1:" + MasterServiceStandIn.FreePort() + "/service.asmx");
+
+            Assert.NotEqual(string.Empty, _bridge.DownloadWorkorderTypes());
+        }
+
+        [Fact]
         public void SearchesLossesJobsAndJobWorkordersOnTheServer()
         {
             DataTable losses = _bridge.SearchLosses("smith", "", "", "");
