@@ -214,6 +214,17 @@ namespace ZenveTo.FloorPlanner.Tests
         }
 
         [Fact]
+        public void CancelledDeletingLeavesNothingToUndo()
+        {
+            AddRoom();
+            AnswerAll(DialogResult.No);
+            Floor.DeleteFloorObjects(Floor.FloorObjects, true, true, true);
+            Tool("tsbUndo").PerformClick();
+
+            Assert.Empty(Floor.IrregularShapes);
+        }
+
+        [Fact]
         public void RoomMovedByItsHandleIsStored()
         {
             AddRoom();
