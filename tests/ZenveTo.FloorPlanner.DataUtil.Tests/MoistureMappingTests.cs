@@ -56,6 +56,15 @@ namespace ZenveTo.FloorPlanner.DataUtil.Tests
         }
 
         [Fact]
+        public void UnsavedNewPointsGetTheirOwnNumbers()
+        {
+            Add("floor", "MoistureArea", Room);
+            var points = new MoistureMappingPoints("floor", "MoistureMapping", 100, _factory);
+
+            Assert.Equal(new[] { "1", "2" }, new[] { points.NewMoisturePoint.PointText, points.NewMoisturePoint.PointText });
+        }
+
+        [Fact]
         public void DefaultMaterialOfALossTakesTheReadingOfActiveMoistureAreasOnly()
         {
             Add("partition", "PartitionWall", Room);
