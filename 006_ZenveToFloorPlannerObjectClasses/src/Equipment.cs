@@ -139,10 +139,13 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                       IsHeightWidthCalculated = true;
                 }
                 if (backColor != Color.White)
-                    gr.FillPolygon(new SolidBrush(backColor), PointArray);
-                gr.DrawPolygon(new Pen(borderColor), PointArray);
-                gr.DrawString(Text, font, new SolidBrush(foreColor), TopWall.ExternalStartPoint.X,
-                    TopWall.ExternalStartPoint.Y);
+                    using (SolidBrush backBrush = new SolidBrush(backColor))
+                        gr.FillPolygon(backBrush, PointArray);
+                using (Pen borderPen = new Pen(borderColor))
+                    gr.DrawPolygon(borderPen, PointArray);
+                using (SolidBrush textBrush = new SolidBrush(foreColor))
+                    gr.DrawString(Text, font, textBrush, TopWall.ExternalStartPoint.X,
+                        TopWall.ExternalStartPoint.Y);
             }
             catch (Exception exp)
             {
