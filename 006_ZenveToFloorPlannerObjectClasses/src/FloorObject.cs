@@ -852,7 +852,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             try
             {
                 if (!Closed || Walls.Count < 3 || color == Color.Transparent) return;
-                gr.FillPolygon(new SolidBrush(color), InnerPoints.ToArray());
+                using (SolidBrush brush = new SolidBrush(color))
+                    gr.FillPolygon(brush, InnerPoints.ToArray());
             }
             catch (Exception ex)
             {
@@ -911,7 +912,8 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 if (string.IsNullOrEmpty(Text) || Walls.Count == 0) return;
                 PointF center = CenterPoint;
                 SizeF size = gr.MeasureString(Text, font);
-                gr.DrawString(Text, font, new SolidBrush(color), center.X - size.Width / 2, center.Y - size.Height / 2);
+                using (SolidBrush brush = new SolidBrush(color))
+                    gr.DrawString(Text, font, brush, center.X - size.Width / 2, center.Y - size.Height / 2);
             }
             catch (Exception ex)
             {
