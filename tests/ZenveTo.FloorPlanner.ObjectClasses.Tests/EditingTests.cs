@@ -107,6 +107,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             dehu.Pullout();
             FloorPlannerDataUtil.UpdateEquipmentLabel(dehu.UniqueId, "Bedroom dehu", _site.Factory);
             FloorPlannerDataUtil.UpdateEquipmentStoppedTimestamp(dehu.UniqueId, "later", true, _site.Factory);
+            FloorPlannerDataUtil.UpdateEquipmentStoppedTimestamp("no-such-equipment", "later", true, _site.Factory);
 
             EquipmentRow row = new EquipmentRow(dehu.UniqueId, _site.Factory);
             Assert.Equal(chosen, Convert.ToDateTime(row.StartedAt));
@@ -116,6 +117,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.True(dehu.Stopped);
             Assert.Equal(dehu.StoppedAt, row.StoppedAt);
             Assert.False(row.Active);
+            Assert.False(new EquipmentRow("no-such-equipment", _site.Factory).IsExists);
         }
 
         [Fact]
