@@ -755,9 +755,8 @@ namespace PAD.Loss
                         }
                         break;
                 }
-                // Selects the last contact in the list, which is the one just added when the
-                // contact is new.
-                lvContacts.SelectedIndex = ConModel.ContactList.Count - 1;
+                // Selects the saved contact, the one just added when the contact is new.
+                lvContacts.SelectedItem = ConModel.SelectedItem;
                 pupContact.IsOpen = false;
                 OnInvokeMessage("Contact saved successfully", MessageSensitivity.UserInfo);
             }
