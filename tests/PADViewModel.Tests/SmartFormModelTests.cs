@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Linq;
 using PredictADry.BizLogic;
 using Xunit;
@@ -29,6 +30,20 @@ namespace PADViewModel.Tests
             Assert.Null(owner.ObjectValue);
             Assert.Equal("Ann Lee", data.WorkAuthorizationUtils.SmartFormTemplateWithReplaceValue("L-1", owner.DataField.DataSourceName,
                 owner.DataField.AttributeCode + ",ISDATAENCRYPTED,ENCRYPTIONLEVEL ").Rows[0]["CONTACT_NM"]);
+        }
+
+        [Fact]
+        public void ARequiredFieldLeftEmptyIsReportedBlank()
+        {
+            _db.ExecuteNonQuery("INSERT INTO LOSS (GUID_TX, FRANID) VALUES ('L-1', '1001')");
+            _db.ExecuteNonQuery("INSERT INTO SMART_FORM (FORM_ID, FORM_NM, FORM_TYPE, ACTIVE) VALUES ('F1', 'Site survey', 'LOSS', 1)");
+            _db.ExecuteNonQuery("INSERT INTO SMART_FIELD (FIELD_ID, FORM_ID, CAPTION, FIELD_TYPE, IS_REQUIRED, ROW_NB) VALUES ('NOTE', 'F1', 'Note', 'TEXT', 1, 0)");
+            SmartFormModel model = new SmartFormModel(new Loss("L-1", _db), new DataManager(_db), "1001", true, "PA01");
+            model.CurrentForm = model.Forms.Single();
+            model.ResetCurrentRecord();
+
+            IDataErrorInfo note = (IDataErrorInfo)model.CurrentForm.DataItems.Single();
+            Assert.Equal("Required Field Left Blank", note["Value"]);
         }
     }
 }
