@@ -41,7 +41,7 @@ namespace PredictADry.BizLogic.Services
                 Header.Chabikathi = ZenveTo.Common.Utils.Encodings.DecodeFrom64(UserData.UserChabikathi);
                 Header.FranId = UserData.FranId;
                 Header.PrimaryAccount = UserData.PrimaryAccount;
-                Header.Timezone = TimeZone.CurrentTimeZone.StandardName;
+                Header.Timezone = TimeZone.CurrentTimeZone.IsDaylightSavingTime(DateTime.Now) ? TimeZone.CurrentTimeZone.DaylightName : TimeZone.CurrentTimeZone.StandardName;
                 Header.UtcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours.ToString();
                 Header.Version = AssemblyVersion ?? string.Empty;
                 Header.DatabaseVersion = CommonDataUtils.GetDatabaseVersion(DBFactory);
