@@ -360,7 +360,7 @@ namespace ZenveTo.FloorPlanner
 				ClearContextMenu();
 				if (this.ShowMenus && !FloorPlanManager.IsInPasteMode)
 				{
-					var floorObject = new FloorPlannerEventArgs<FloorObject>((FloorObject)null);
+					var floorObject = new FloorPlannerEventArgs<FloorObject>(null);
 					if (FloorPlanManager.SelectedObject != null)
 					{
 						selObject = FloorPlanManager.SelectedObject;

@@ -77,7 +77,7 @@ namespace ZenveTo.FloorPlanner
                         break;
                     case FloorObjectType.RemoveWall:
                         RemoveWall removeWall = ((RemoveWall)obj);
-                        parentObject = ((AreaObjects)removeWall).ParentObject;
+                        parentObject = removeWall.ParentObject;
                         if (parentObject != null)
                             AddRemoveWall(parentObject, removeWall, true);
                         break;
@@ -322,7 +322,7 @@ namespace ZenveTo.FloorPlanner
                                         lblEditHeader.Text = equipment.EquipmentType.ToString();
                                         break;
                                     case "RESCUEMAT":
-                                        pgEdit.SelectedObject = new EquipmentEditableProperties(((Equipment)equipment));
+                                        pgEdit.SelectedObject = new EquipmentEditableProperties(equipment);
                                         lblEditHeader.Text = equipment.EquipmentType.ToString();
                                         break;
                                     default:
@@ -335,7 +335,7 @@ namespace ZenveTo.FloorPlanner
                                         }
                                         else
                                         {
-                                            pgEdit.SelectedObject = new EquipmentEditableProperties(((Equipment)equipment));
+                                            pgEdit.SelectedObject = new EquipmentEditableProperties(equipment);
                                             lblEditHeader.Text = equipment.ObjectType.ToString();
                                         }
 
@@ -668,7 +668,7 @@ namespace ZenveTo.FloorPlanner
                         var frmEditRoom = new frmEditRoom();
                         frmEditRoom.CurrentFloorObject = (RoomObject)floorObject;
                         frmEditRoom.OnWallDimensionFocused += OnWallDimensionFocused;
-                        frmEditRoom.ShowDialog((IWin32Window)this);
+                        frmEditRoom.ShowDialog(this);
                         frmEditRoom.CurrentFloorObject.ResetWallSelection();
                         if (frmEditRoom.IsWallDimensionChanged)
                             ValidateObject(floorObject, true);

@@ -179,7 +179,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (T floorObject in floorObjects)
                 {
-                    FloorObject obj = (FloorObject)floorObject;
+                    FloorObject obj = floorObject;
                     SetPointsInsideArea(obj);
                 }
             }
@@ -800,7 +800,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (T floorObject in floorObjects)
                 {
-                    FloorObject obj = (FloorObject)floorObject;
+                    FloorObject obj = floorObject;
                     Wall resultWall = obj.IsPointAlignWithObjectWalls(ref p);
                     if (resultWall != null)
                         return resultWall;

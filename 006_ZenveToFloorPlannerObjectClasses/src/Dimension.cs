@@ -82,7 +82,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             set
             {
                 _inch = value % 12;
-                _feet = (int)(value / 12);
+                _feet = value / 12;
             }
         }
 

@@ -35,7 +35,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         {
             ZoomFactor = zoomFactor;
             ParentWallIndex = parentWallIndex;
-            Dimensions.AreaHeight.TotalInches = (float)80;
+            Dimensions.AreaHeight.TotalInches = 80;
             IsWindow = false;
         }
 

@@ -151,7 +151,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             catch
             {
             }
-            return ((count - 2 * ((int)count / 2)) != 0);
+            return ((count - 2 * (count / 2)) != 0);
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             catch
             {
             }
-            return ((count - 2 * ((int)count / 2)) != 0);
+            return ((count - 2 * (count / 2)) != 0);
         }
 
         public static void AdjustToParent(IFloorObjectChild child)
@@ -345,7 +345,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             catch
             {
             }
-            return ((count - 2 * ((int)count / 2)) != 0);
+            return ((count - 2 * (count / 2)) != 0);
         }
 
         public static FloorObjectDimension GetDimension(string dimension, FloorObjectDimension defaultDimension)

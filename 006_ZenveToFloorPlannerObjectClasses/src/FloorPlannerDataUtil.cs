@@ -300,10 +300,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 stairRow.BackColor = stairwayObject.BackgroundColor;
                 stairRow.AffectedLinearFeetPercent = stairwayObject.AffectedLinearFeetPercent;
                 stairRow.AffectedSquareFeetPercent = stairwayObject.AffectedSquareFeetPercent;
-                stairRow.Thickness0 = ((Wall)stairwayObject.Walls[0]).WallWidthInInches;
-                stairRow.Thickness1 = ((Wall)stairwayObject.Walls[1]).WallWidthInInches;
-                stairRow.Thickness2 = ((Wall)stairwayObject.Walls[2]).WallWidthInInches;
-                stairRow.Thickness3 = ((Wall)stairwayObject.Walls[3]).WallWidthInInches;
+                stairRow.Thickness0 = stairwayObject.Walls[0].WallWidthInInches;
+                stairRow.Thickness1 = stairwayObject.Walls[1].WallWidthInInches;
+                stairRow.Thickness2 = stairwayObject.Walls[2].WallWidthInInches;
+                stairRow.Thickness3 = stairwayObject.Walls[3].WallWidthInInches;
             }
             catch (System.Exception ex)
             {
@@ -402,7 +402,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 {
                     childObject.FloorId = floorObject.FloorId;
                     childObject.ParentId = floorObject.UniqueId;
-                    this.SaveFloorObject((FloorObject)childObject);
+                    this.SaveFloorObject(childObject);
                 }
             }
             catch (System.Exception ex)
@@ -435,7 +435,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 floorObjectWall.X2 = wall.End.XDimension.Dimension;
                 floorObjectWall.Y2 = wall.End.YDimension.Dimension;
                 floorObjectWall.Thickness = wall.WallWidthInInches;
-                floorObjectWall.WallHeightInInches = (float)wall.Height.TotalInches;
+                floorObjectWall.WallHeightInInches = wall.Height.TotalInches;
                 floorObjectWall.Save();
                 wall.UniqueId = floorObjectWall.Id;
             }

@@ -1599,7 +1599,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     {
 
                     }
-                    DeleteFromDatabase(equipment as FloorObject);
+                    DeleteFromDatabase(equipment);
                 }
             }
         }
@@ -1626,7 +1626,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(partitionWall as FloorObject);
+                    DeleteFromDatabase(partitionWall);
             }
         }
 
@@ -1650,7 +1650,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(stairway as FloorObject);
+                    DeleteFromDatabase(stairway);
             }
         }
 
@@ -1675,7 +1675,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(door as FloorObject);
+                    DeleteFromDatabase(door);
             }
         }
 
@@ -1722,7 +1722,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(removeWall as FloorObject);
+                    DeleteFromDatabase(removeWall);
             }
         }
 
@@ -1746,7 +1746,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(shape as FloorObject);
+                    DeleteFromDatabase(shape);
             }
         }
 
@@ -1770,7 +1770,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(dryingChamber as FloorObject);
+                    DeleteFromDatabase(dryingChamber);
             }
         }
 
@@ -1793,7 +1793,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(line as FloorObject);
+                    DeleteFromDatabase(line);
             }
         }
 
@@ -1814,7 +1814,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(text as FloorObject);
+                    DeleteFromDatabase(text);
             }
         }
 
@@ -1835,7 +1835,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             finally
             {
                 if (isDeleteFromDatebaseAlso)
-                    DeleteFromDatabase(image as FloorObject);
+                    DeleteFromDatabase(image);
             }
         }
 
@@ -2837,7 +2837,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 // as no overlap.
                 foreach (var item in floorObjects)
                 {
-                    FloorObject eachFloorObject = item as FloorObject;
+                    FloorObject eachFloorObject = item;
                     if (floorObject.IsOverlaps(eachFloorObject))
                         return true;
                 }
@@ -2857,7 +2857,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (var item in floorObjects)
                 {
-                    FloorObject floorObject = item as FloorObject;
+                    FloorObject floorObject = item;
                     SaveObject(floorObject, false);
                 }
             }

@@ -547,10 +547,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                     if (mPoint != null)
                     {
                         FloorObjectDimension fObj = new FloorObjectDimension(this.ZoomFactor);
-                        fObj.Pixel = (float)p.X;
+                        fObj.Pixel = p.X;
 
                         mPoint.X = fObj.Dimension;
-                        fObj.Pixel = (float)p.Y;
+                        fObj.Pixel = p.Y;
                         mPoint.Y = fObj.Dimension;
 
                         mPoint.Save();
@@ -617,10 +617,10 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
         public void SetPointLocation(MoistureMappingPoint pt,Point p)
         {
             FloorObjectDimension fObj = new FloorObjectDimension(this.ZoomFactor);
-            fObj.Pixel = (float)p.X;
+            fObj.Pixel = p.X;
 
             pt.X = fObj.Dimension;
-            fObj.Pixel = (float)p.Y;
+            fObj.Pixel = p.Y;
             pt.Y = fObj.Dimension;
         }
 

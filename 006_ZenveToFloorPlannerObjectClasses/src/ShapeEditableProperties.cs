@@ -39,7 +39,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
             set
             {
-                CurrentObject.BackColor = (Color)value;
+                CurrentObject.BackColor = value;
             }
         }
 

@@ -38,7 +38,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             }
             set
             {
-                CurrentObject.BackColor = (System.Drawing.Color)value;
+                CurrentObject.BackColor = value;
             }
         }
 
