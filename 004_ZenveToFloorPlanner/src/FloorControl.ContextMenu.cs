@@ -426,7 +426,7 @@ namespace ZenveTo.FloorPlanner
 						OnMenuPopUp(this, floorObject);
 					}
 				}
-				else if (this.SelectedIndex == 1)
+				else if (this.SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedIrregularShape)
 				{
 					if (FloorPlanManager.SelectedObject != null)
 					{

@@ -370,7 +370,7 @@ namespace ZenveTo.FloorPlanner
             {
                 switch (SelectedIndex)
                 {
-                    case 16:
+                    case FloorPlannerConstants.ToolBarImageIndexes.SelectedWall:
                         foreach (IrregularShape shape in FloorPlanManager.IrregularShapes)
                             if (shape.IsPointInsideTheArea(p))
                                 return AddPartitionWall(shape, p);
@@ -425,7 +425,7 @@ namespace ZenveTo.FloorPlanner
         {
             try
             {
-                if (SelectedIndex == 21)
+                if (SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedText)
                 {
                     BFText text = new BFText(p.X, p.Y, "add text", ZoomFactor);
 
@@ -522,7 +522,7 @@ namespace ZenveTo.FloorPlanner
         {
             try
             {
-                if (SelectedIndex == 13)
+                if (SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedLine)
                 {
                     var dimension = new FloorObjectDimension(12, ZoomFactor);
                     BFLine line = new BFLine(p.X, p.Y, p.X + dimension.Pixel, p.Y, ZoomFactor);
@@ -574,7 +574,7 @@ namespace ZenveTo.FloorPlanner
         {
             try
             {
-                if (SelectedIndex == 1)
+                if (SelectedIndex == FloorPlannerConstants.ToolBarImageIndexes.SelectedIrregularShape)
                 {
                     var shape = CurrentIrregularShape;
                     if (shape != null)
