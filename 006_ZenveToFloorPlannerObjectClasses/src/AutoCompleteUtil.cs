@@ -179,8 +179,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (T floorObject in floorObjects)
                 {
-                    FloorObject obj = floorObject;
-                    SetPointsInsideArea(obj);
+                    SetPointsInsideArea(floorObject);
                 }
             }
             catch (Exception ex)
@@ -800,8 +799,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (T floorObject in floorObjects)
                 {
-                    FloorObject obj = floorObject;
-                    Wall resultWall = obj.IsPointAlignWithObjectWalls(ref p);
+                    Wall resultWall = floorObject.IsPointAlignWithObjectWalls(ref p);
                     if (resultWall != null)
                         return resultWall;
                 }

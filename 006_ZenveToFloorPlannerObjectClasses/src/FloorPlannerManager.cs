@@ -2837,8 +2837,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                 // as no overlap.
                 foreach (var item in floorObjects)
                 {
-                    FloorObject eachFloorObject = item;
-                    if (floorObject.IsOverlaps(eachFloorObject))
+                    if (floorObject.IsOverlaps(item))
                         return true;
                 }
             }
@@ -2857,8 +2856,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
             {
                 foreach (var item in floorObjects)
                 {
-                    FloorObject floorObject = item;
-                    SaveObject(floorObject, false);
+                    SaveObject(item, false);
                 }
             }
         }
