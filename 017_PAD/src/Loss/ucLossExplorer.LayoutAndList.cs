@@ -20,7 +20,7 @@ namespace PAD.Loss
 
     /// <summary>
     /// The loss explorer's construction and layout, the list of losses (filter, paging, selection, delete), and the
-    /// handlers of its popups that the other pieces wire (ucLossExplorer.4).
+    /// handlers of its popups that the other pieces wire (ucLossExplorer.NamedElements).
     /// </summary>
     public partial class ucLossExplorer : UserControl
     {
@@ -89,7 +89,7 @@ namespace PAD.Loss
 
         #region Layout
         /// <summary>
-        /// Puts the elements of ucLossExplorer.4 in their places: the list of losses on the left, the selected loss and
+        /// Puts the elements of ucLossExplorer.NamedElements in their places: the list of losses on the left, the selected loss and
         /// the buttons on the right, the popups over them.
         /// </summary>
         private void LayoutNamedElements()
