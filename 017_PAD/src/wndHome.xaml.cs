@@ -948,7 +948,7 @@ namespace PAD
         private System.Windows.Media.Matrix CalculateDpiFactors()
         {
             Window mainForm = Application.Current.MainWindow;
-            System.Windows.PresentationSource vis = System.Windows.PresentationSource.FromVisual(mainForm as System.Windows.Media.Visual);
+            System.Windows.PresentationSource vis = System.Windows.PresentationSource.FromVisual(mainForm);
             System.Windows.Media.Matrix dpiFactors = vis.CompositionTarget.TransformToDevice;
             return dpiFactors;
         }
@@ -2138,10 +2138,10 @@ namespace PAD
             switch (enumView)
             {
                 case EditorView.Alternate:
-                    element = new ucLossQuickEntry() as UIElement;
+                    element = new ucLossQuickEntry();
                     break;
                 case EditorView.Main:
-                    element = new ucLossQuickLinks() as UIElement;
+                    element = new ucLossQuickLinks();
                     break;
             }
             LoadContent(element);

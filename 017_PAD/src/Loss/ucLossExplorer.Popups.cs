@@ -211,7 +211,7 @@ namespace PAD.Loss
             get
             {
                 if (string.IsNullOrEmpty(_serverurl))
-                    _serverurl = ((ServiceHandler)PADDataManager.DataUtil.ServiceHandler).Url;
+                    _serverurl = PADDataManager.DataUtil.ServiceHandler.Url;
                 return _serverurl.Substring(0, _serverurl.LastIndexOf("/") + 1);
             }
         }

@@ -79,7 +79,7 @@ namespace PAD.Loss
                 PADViewModel.QEModel quickLinksModel = new QEModel(Loss, PAD.DataAccessors.PADDataManager.DataUtil, FloorBackground, FloorNCeilingColor, WallColor, PAD.DataAccessors.PADDataManager.GetDefaultDateTime);
                 quickLinksModel.UIDispatcher = base.Dispatcher;
                 quickLinksModel.MessageInvoker = OnInvokeMessage;
-                ((PropertyBase)quickLinksModel).PropertyChanged += omodel_PropertyChanged;
+                quickLinksModel.PropertyChanged += omodel_PropertyChanged;
                 base.DataContext = quickLinksModel;
                 this.Model = quickLinksModel;
                 Model.LoadInitialData();
@@ -210,10 +210,10 @@ namespace PAD.Loss
                     txtNote.Text = String.Empty;
                     txtAlerts.Text = String.Empty;
                     btnNoteAdd.Visibility = Visibility.Visible;
-                    if (!(bool)item.IsNotePending)
+                    if (!item.IsNotePending)
                     {
                         txtNoteAdd.IsReadOnly = true;
-                        txtNoteAdd.Text = (string)item.Note;
+                        txtNoteAdd.Text = item.Note;
                         txtNote.Visibility = Visibility.Collapsed;
                         txtNoteAdd.Visibility = Visibility.Visible;
                         txtNoteCaption.Text = "Note";
@@ -247,7 +247,7 @@ namespace PAD.Loss
                     var item = Model.CurLogDetail;
                     if (item != null && !String.IsNullOrEmpty(item.DetailId))
                     {
-                        var comment = ((ViewModelBase)Model).PADDataManager.CommonDataUtils.AddComment(item.DetailId, item.AlertTypeText, ((ViewModelBase)Model).CurrentLoss.GlobalId, txtNoteAdd.Text);
+                        var comment = Model.PADDataManager.CommonDataUtils.AddComment(item.DetailId, item.AlertTypeText, Model.CurrentLoss.GlobalId, txtNoteAdd.Text);
                         Model.CurLogDetail.Note = txtNoteAdd.Text;
                         Model.CurLogDetail.IsNotePending = false;
                         Model.AllLogDetailsView.Refresh();
@@ -728,7 +728,7 @@ namespace PAD.Loss
                     string strId = tb.Tag.ToString();
                     Model.CurMMDetail = Model.AllMMDetails.FirstOrDefault(item => item.UniqueId.ToString().Equals(strId));
                     Model.Walls = Model.LoadFloorObjects(Model.CurMMDetail.AREAID, Model.CurMMDetail.LEVELID);
-                    pupAddNew.PlacementTarget = (UIElement)tb;
+                    pupAddNew.PlacementTarget = tb;
                     this.pupAddNew.Placement = System.Windows.Controls.Primitives.PlacementMode.MousePoint;
                     pupAddNew.IsOpen = true;
                 }
@@ -936,7 +936,7 @@ namespace PAD.Loss
 
                 ToggleButton tb = sender as ToggleButton;
                 string strId = tb.Tag.ToString();
-                Model.CurrentMMArea = new global::PredictADry.BizLogic.Area(strId, ((ViewModelBase)this.Model).PADDataManager.DBFactory);
+                Model.CurrentMMArea = new global::PredictADry.BizLogic.Area(strId, this.Model.PADDataManager.DBFactory);
                 Model.OnAreaChange();
 
             }
@@ -995,9 +995,9 @@ namespace PAD.Loss
                     {
                         foreach (var mitem in Model.AllMMDetails)
                         {
-                            MoistureMappingPoint mmPoint = new MoistureMappingPoint(mitem.MOISTUREPOINTID, ((ViewModelBase)Model).PADDataManager.DBFactory);
+                            MoistureMappingPoint mmPoint = new MoistureMappingPoint(mitem.MOISTUREPOINTID, Model.PADDataManager.DBFactory);
                             mmPoint.MaterialUnit = rb.Content.ToString();
-                            ((ZenveTo.BaseClasses.BFTableRow<FloorPlannerDataModel.MoistureMappingPointsRow, FloorPlannerDataModel.MoistureMappingPointsDataTable>)mmPoint).Save();
+                            mmPoint.Save();
                             mitem.MAT_UNIT = rb.Content.ToString();
 
                         }

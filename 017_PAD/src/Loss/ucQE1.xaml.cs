@@ -119,7 +119,7 @@ namespace PAD.Loss
 
             try
             {
-                QEModel omodel = new QEModel(Loss, PADDataManager.DataUtil, FloorBackground, FloorNCeilingColor, WallColor, (Func<string, DateTime>)PADDataManager.GetDefaultDateTime);
+                QEModel omodel = new QEModel(Loss, PADDataManager.DataUtil, FloorBackground, FloorNCeilingColor, WallColor, PADDataManager.GetDefaultDateTime);
                 omodel.UIDispatcher = this.Dispatcher;
                 omodel.MessageInvoker = new Action<string, MessageSensitivity>(OnInvokeMessage);
                 omodel.PropertyChanged += new PropertyChangedEventHandler(omodel_PropertyChanged);

@@ -696,7 +696,7 @@ namespace PAD.Mitigation
                     {
                         try
                         {
-                            WorkTypeSignTypeRelationship rel = (WorkTypeSignTypeRelationship)PADDataManager.DataUtil.WorkAuthorizationUtils.WorkSigRelations[i];
+                            WorkTypeSignTypeRelationship rel = PADDataManager.DataUtil.WorkAuthorizationUtils.WorkSigRelations[i];
 
                             PADDataManager.DataUtil.WorkAuthorizationUtils.SignatureDetails.SetCurrentRow(rel.Row.SIGN_TYPE_GUID.ToString());
 

@@ -515,7 +515,7 @@ namespace PAD.Options
                     // Casts to ServiceHandler to read its last message. A handler of another type
                     // would throw here, and the catch below would then record the cast exception's
                     // text instead.
-                    returnMessage.ExceptionMessage = ((ZenveTo.ServiceUtils.ServiceHandler)PADDataManager.DataUtil.ServiceHandler).Message;
+                    returnMessage.ExceptionMessage = PADDataManager.DataUtil.ServiceHandler.Message;
                     returnMessage.Status = false;
                 }
             }

@@ -310,10 +310,10 @@ namespace PAD.Wizards
                 {
                     DateTime dt = (DateTime)selectedTime;
 
-                    dtm = dtm.AddHours((double)dt.Hour);
-                    dtm = dtm.AddMinutes((double)dt.Minute);
-                    dtm = dtm.AddSeconds((double)dt.Second);
-                    dtm = dtm.AddMilliseconds((double)dt.Millisecond);
+                    dtm = dtm.AddHours(dt.Hour);
+                    dtm = dtm.AddMinutes(dt.Minute);
+                    dtm = dtm.AddSeconds(dt.Second);
+                    dtm = dtm.AddMilliseconds(dt.Millisecond);
                 }
                 padDate = dtm;
             } 

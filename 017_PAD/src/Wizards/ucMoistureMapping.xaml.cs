@@ -263,7 +263,7 @@ namespace PAD.Wizards
 		{
 			if (Loss.Setting == 0)
 			{
-				var setting = (PAD.Mitigation.Setting)PAD.Mitigation.Setting.Moisture | PAD.Mitigation.Setting.Moisture_Was_Used;
+				var setting = PAD.Mitigation.Setting.Moisture | PAD.Mitigation.Setting.Moisture_Was_Used;
 				Loss.Setting = (int)setting;
 				Loss.Save();
 			}

@@ -220,7 +220,7 @@ namespace PAD.Wizards
             }
             catch
             {
-                return (DateTime)PADDataManager.GetDefaultDateTime(Loss.FranId);
+                return PADDataManager.GetDefaultDateTime(Loss.FranId);
             }
         }
 
@@ -232,7 +232,7 @@ namespace PAD.Wizards
 
                 if (!Utils.IsConnectedToInternet)
                 {
-                    OnInvokeMessage((string)Mapping_Common.PADResources.GetItem("rKeynotConnected"), MessageSensitivity.Warning);
+                    OnInvokeMessage(Mapping_Common.PADResources.GetItem("rKeynotConnected"), MessageSensitivity.Warning);
                     return;
                 }
 

@@ -744,7 +744,7 @@ namespace PAD.Wizards
                             Model.TotalPageNo = 1;
                             if (Model._imageList != null)
                             {
-                                Model.TotalPageNo = Math.Ceiling((double)Model._imageList.Count / (double)Model.PicPerPage);
+                                Model.TotalPageNo = Math.Ceiling(Model._imageList.Count / (double)Model.PicPerPage);
                             }
                         }
                         catch { }
@@ -1015,8 +1015,8 @@ namespace PAD.Wizards
         private void cmbWidth_SelectionChanged(object sender, SelectionChangedEventArgs e) //Ink Stroke Thinkness control.
         {
             DrawingAttributes newAttributes = new DrawingAttributes();
-            newAttributes.Width = (double)Convert.ToInt32(cmbWidth.SelectedValue);
-            newAttributes.Height = (double)Convert.ToInt32(cmbWidth.SelectedValue);
+            newAttributes.Width = Convert.ToInt32(cmbWidth.SelectedValue);
+            newAttributes.Height = Convert.ToInt32(cmbWidth.SelectedValue);
             newAttributes.Color = icMainImage.DefaultDrawingAttributes.Color;
             newAttributes.IsHighlighter = icMainImage.DefaultDrawingAttributes.IsHighlighter;
             icMainImage.DefaultDrawingAttributes = newAttributes;
@@ -2144,7 +2144,7 @@ namespace PAD.Wizards
 
                 if (PADDataManager.DataUtil.ServiceHandler.DownloadS3Images(parentId, parentType, lossguid, imdIdlist))
                 {
-                    ds = ((ServiceHandler)PADDataManager.DataUtil.ServiceHandler).ReturnDataset;
+                    ds = PADDataManager.DataUtil.ServiceHandler.ReturnDataset;
                 }
 
                 try
@@ -2967,7 +2967,7 @@ namespace PAD.Wizards
             try
             {
                 cpb.Visibility = Visibility.Visible;
-                if (Model.PageNo < Math.Ceiling((double)lstPhotos.Items.Count / (double)Model.PicPerPage))
+                if (Model.PageNo < Math.Ceiling(lstPhotos.Items.Count / (double)Model.PicPerPage))
                 {
                     Model.PageNo++;
                     int Position = this.SetPosition();

@@ -62,12 +62,12 @@ namespace PAD.Wizards
                 {
                     if (PADDataManager.DataUtil.ServiceHandler.GetLossSpecificModuleURL(this.Loss.GlobalId, PADDataManager.DataUtil.CommonDataUtils.CurrLossSpecificModuleName))
                     {
-                        rm.TextMessage = ((ServiceHandler)PADDataManager.DataUtil.DownLoadDataUtil.ServiceHandler).Message;
+                        rm.TextMessage = PADDataManager.DataUtil.DownLoadDataUtil.ServiceHandler.Message;
                         rm.Status = true;
                     }
                     else
                     {
-                        rm.TextMessage = ((ServiceHandler)PADDataManager.DataUtil.DownLoadDataUtil.ServiceHandler).Message;
+                        rm.TextMessage = PADDataManager.DataUtil.DownLoadDataUtil.ServiceHandler.Message;
                         rm.Status = false;
                     }
 
@@ -87,7 +87,7 @@ namespace PAD.Wizards
             get
             {
                 if (string.IsNullOrEmpty(_serverurl))
-                    _serverurl = ((ServiceHandler)PADDataManager.DataUtil.ServiceHandler).Url;
+                    _serverurl = PADDataManager.DataUtil.ServiceHandler.Url;
                 return _serverurl.Substring(0, _serverurl.LastIndexOf("/") + 1);
             }
         }

@@ -35,7 +35,7 @@ namespace PAD.Wizards
         public ucLOG()
         {
             InitializeComponent();
-            var style = Utils.GetStyleResource() as ResourceDictionary;
+            var style = Utils.GetStyleResource();
             if (style != null)
                 this.Resources.MergedDictionaries.Add(style);
         }
@@ -1274,8 +1274,8 @@ namespace PAD.Wizards
                         case "U":
                             OutsideLogDetail outsidelog = Model.PopulateOutsideLogDetailData(orgitem);
                             outsidelog.TimeStamp = Model.CurrentMMTrip.MinDate.ToString();
-                            ((BFTableRow<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>)outsidelog).Row.TRIPID = Model.CurrentMMTrip.Id;
-                            ((BFTableRow<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>)outsidelog).Save();
+                            outsidelog.Row.TRIPID = Model.CurrentMMTrip.Id;
+                            outsidelog.Save();
                             break;
                         case "D":
                         case "C":
@@ -1286,8 +1286,8 @@ namespace PAD.Wizards
                             LogDetail _new = Model.PopulateLogDetailData(orgitem);
 
                             _new.TimeStamp = Model.CurrentMMTrip.MinDate.ToString();
-                            ((BFTableRow<PredictADryDataModel.DRY_LOG_DETAILRow, PredictADryDataModel.DRY_LOG_DETAILDataTable>)_new).Row.TRIPID = Model.CurrentMMTrip.Id;
-                            ((BFTableRow<PredictADryDataModel.DRY_LOG_DETAILRow, PredictADryDataModel.DRY_LOG_DETAILDataTable>)_new).Save();
+                            _new.Row.TRIPID = Model.CurrentMMTrip.Id;
+                            _new.Save();
                             break;
                     }
 
@@ -1348,7 +1348,7 @@ namespace PAD.Wizards
                                 _new.Active = true;
                                 _new.DehuId = outsidelog.DehuId;
                            		_new.DehuReading = outsidelog.DehuReading;
-                                ((BFTableRow<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>)_new).Dirty = true;
+                                _new.Dirty = true;
                                 _new.DIRTY = true;
                                 _new.GrainsDepression = outsidelog.GrainsDepression;
                                 _new.GrainsPerPound = outsidelog.GrainsPerPound;
@@ -1357,8 +1357,8 @@ namespace PAD.Wizards
                                 _new.RelativeHumidity = outsidelog.RelativeHumidity;
                                 _new.Temparature = outsidelog.Temparature;
                                 _new.TimeStamp = Model.CurrentMMTrip.MinDate.ToString();
-                                ((BFTableRow<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>)_new).Row.TRIPID = Model.CurrentMMTrip.Id;
-                                ((BFTableRow<PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILRow, PredictADryDataModel.DRY_OUTSIDE_LOG_DETAILDataTable>)_new).Save();
+                                _new.Row.TRIPID = Model.CurrentMMTrip.Id;
+                                _new.Save();
                                 break;
                             case "D":
                             case "C":
@@ -1369,7 +1369,7 @@ namespace PAD.Wizards
                                 LogDetail _new1 = new LogDetail("", PAD.DataAccessors.PADDataManager.DataUtil.DBFactory);
                                 _new1.Active = true;
                                 _new1.DehuId = ld.DehuId;
-                                ((BFTableRow<PredictADryDataModel.DRY_LOG_DETAILRow, PredictADryDataModel.DRY_LOG_DETAILDataTable>)_new1).Dirty = true;
+                                _new1.Dirty = true;
                                 _new1.GrainsDepression = ld.GrainsDepression;
                                 _new1.GrainsPerPound = ld.GrainsPerPound;
                                 _new1.LogDetailId = ld.LogDetailId;
@@ -1377,8 +1377,8 @@ namespace PAD.Wizards
                                 _new1.RelativeHumidity = ld.RelativeHumidity;
                                 _new1.Temparature = ld.Temparature;
                                 _new1.TimeStamp = Model.CurrentMMTrip.MinDate.ToString();
-                                ((BFTableRow<PredictADryDataModel.DRY_LOG_DETAILRow, PredictADryDataModel.DRY_LOG_DETAILDataTable>)_new1).Row.TRIPID = Model.CurrentMMTrip.Id;
-                                ((BFTableRow<PredictADryDataModel.DRY_LOG_DETAILRow, PredictADryDataModel.DRY_LOG_DETAILDataTable>)_new1).Save();
+                                _new1.Row.TRIPID = Model.CurrentMMTrip.Id;
+                                _new1.Save();
                                 break;
                         }
                     }

@@ -970,7 +970,7 @@ namespace PAD.Wizards
                 bool IsCopyWalls = DataAccessors.PADDataManager.DataUtil.CommonDataUtils.GetCopyWalls();
                 if (item != null)
                 {
-                    MoistureMappingPoint point = (item as MoistureAreaPoints).Point;
+                    MoistureMappingPoint point = item.Point;
                     CurrentPoint = point;
                     var franid = PredictADry.GlobalShare.UserData.FranId;
                     var lossid = LossId;
