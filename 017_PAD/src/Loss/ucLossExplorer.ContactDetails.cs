@@ -468,7 +468,7 @@ namespace PAD.Loss
             ActionModel.SaveActionItemsStatus("A");
             HighlightGlobalActionItemPending();
 
-            ReturnMessage<bool> ret = DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
+            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
@@ -479,7 +479,7 @@ namespace PAD.Loss
             RefreshLossBlock();
             HighlightGlobalActionItemPending();
 
-            ReturnMessage<bool> ret = DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
+            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
     }

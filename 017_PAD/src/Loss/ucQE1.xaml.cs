@@ -332,7 +332,7 @@ namespace PAD.Loss
         {
             if (lditem != null && !string.IsNullOrEmpty(note) && !string.IsNullOrEmpty(lditem.DetailId))
             {
-                Comment savedComment = Model.PADDataManager.CommonDataUtils.AddComment(lditem.DetailId, lditem.AlertTypeText, Model.CurrentLoss.GlobalId, note);
+                Model.PADDataManager.CommonDataUtils.AddComment(lditem.DetailId, lditem.AlertTypeText, Model.CurrentLoss.GlobalId, note);
                 lditem.Note = note;
                 lditem.IsNotePending = false;
                 Model.AllLogDetailsView.Refresh();

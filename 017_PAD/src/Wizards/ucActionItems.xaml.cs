@@ -353,7 +353,7 @@ namespace PAD.Wizards
             }
 
             ActionModel.SaveActionItemsStatus("A");
-            ReturnMessage<bool> retVal = PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
@@ -367,7 +367,7 @@ namespace PAD.Wizards
             }
 
             ActionModel.SaveActionItemsStatus("D");
-            ReturnMessage<bool> retVal = PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
@@ -381,7 +381,7 @@ namespace PAD.Wizards
             }
 
             ActionModel.SaveActionItemsStatus("I");
-            ReturnMessage<bool> retVal = PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
             try
             {
@@ -396,7 +396,7 @@ namespace PAD.Wizards
             string lossIds = GetLossId(ActionModel.IsGlobalAction);
             if (!string.IsNullOrEmpty(lossIds))
             {
-                ReturnMessage<bool> retVal = PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+                PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
                 ActionModel.DeleteActionItems();
             }
             else
