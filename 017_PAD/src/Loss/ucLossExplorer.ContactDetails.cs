@@ -440,46 +440,46 @@ namespace PAD.Loss
             }
         }
 
-        private string GetLossId(bool isglobalaction)
+        private string GetCheckedActionIds(bool isglobalaction)
         {
-            string lossids = "";
+            string actionIds = "";
 
             foreach (var v in ActionModel.ActionItemList)
             {
                 if (v.IsChecked)
                 {
-                    lossids = lossids + "," + v.ActionID;
+                    actionIds = actionIds + "," + v.ActionID;
                 }
             }
 
             try
             {
-                lossids = lossids.Remove(0, 1);
+                actionIds = actionIds.Remove(0, 1);
             }
             catch
             {
             }
-            return lossids;
+            return actionIds;
         }
 
         private void btnActionAck_Click(object sender, RoutedEventArgs e)
         {
-            string lossids = GetLossId(ActionModel.IsGlobalAction);
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
             ActionModel.SaveActionItemsStatus("A");
             HighlightGlobalActionItemPending();
 
-            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
+            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
         private void btnActionDone_Click(object sender, RoutedEventArgs e)
         {
-            string lossids = GetLossId(ActionModel.IsGlobalAction);
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
             ActionModel.SaveActionItemsStatus("D");
             RefreshLossBlock();
             HighlightGlobalActionItemPending();
 
-            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossids, ActionModel.IsGlobalAction);
+            DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
     }

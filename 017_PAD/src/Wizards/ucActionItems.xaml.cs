@@ -319,69 +319,69 @@ namespace PAD.Wizards
             }
         }
 
-        private string GetLossId(bool isglobalaction)
+        private string GetCheckedActionIds(bool isglobalaction)
         {
             if (isglobalaction)
                 return string.Empty;
 
-            string lossIds = "";
+            string actionIds = "";
             foreach (var item in ActionModel.ActionItemList)
             {
                 if (item.IsChecked)
                 {
-                    lossIds = lossIds + "," + item.ActionID;
+                    actionIds = actionIds + "," + item.ActionID;
                 }
             }
             try
             {
-                lossIds = lossIds.Remove(0, 1);
+                actionIds = actionIds.Remove(0, 1);
             }
             catch
             {
 
             }
-            return lossIds;
+            return actionIds;
         }
 
         private void btnActionAck_Click(object sender, RoutedEventArgs e)
         {
-            string lossIds = GetLossId(ActionModel.IsGlobalAction);
-            if (string.IsNullOrEmpty(lossIds))
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
+            if (string.IsNullOrEmpty(actionIds))
             {
                 OnInvokeMessage("No items are selected.", MessageSensitivity.NotSensitive);
                 return;
             }
 
             ActionModel.SaveActionItemsStatus("A");
-            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
         private void btnActionDone_Click(object sender, RoutedEventArgs e)
         {
-            string lossIds = GetLossId(ActionModel.IsGlobalAction);
-            if (string.IsNullOrEmpty(lossIds))
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
+            if (string.IsNullOrEmpty(actionIds))
             {
                 OnInvokeMessage("No items are selected.", MessageSensitivity.NotSensitive);
                 return;
             }
 
             ActionModel.SaveActionItemsStatus("D");
-            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
         }
 
         private void btnActionIgnore_Click(object sender, RoutedEventArgs e)
         {
-            string lossIds = GetLossId(ActionModel.IsGlobalAction);
-            if (string.IsNullOrEmpty(lossIds))
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
+            if (string.IsNullOrEmpty(actionIds))
             {
                 OnInvokeMessage("No items are selected.", MessageSensitivity.NotSensitive);
                 return;
             }
 
             ActionModel.SaveActionItemsStatus("I");
-            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+            PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
             ActionModel.ClearCheckStatus();
             try
             {
@@ -393,10 +393,10 @@ namespace PAD.Wizards
 
         private void btnActionDelete_Click(object sender, RoutedEventArgs e)
         {
-            string lossIds = GetLossId(ActionModel.IsGlobalAction);
-            if (!string.IsNullOrEmpty(lossIds))
+            string actionIds = GetCheckedActionIds(ActionModel.IsGlobalAction);
+            if (!string.IsNullOrEmpty(actionIds))
             {
-                PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(lossIds, ActionModel.IsGlobalAction);
+                PAD.DataAccessors.PADDataManager.DataUtil.DownLoadDataUtil.UploadActionItemData(actionIds, ActionModel.IsGlobalAction);
                 ActionModel.DeleteActionItems();
             }
             else
