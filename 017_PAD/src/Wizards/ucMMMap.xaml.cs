@@ -634,12 +634,12 @@ namespace PAD.Wizards
         public float GetTotalInchesFromHeight(string num)
         {
             double wholenumber = Math.Round(Convert.ToDouble(num), 2);
-            double npart_part1 = Math.Truncate(wholenumber);
+            double feet = Math.Truncate(wholenumber);
             int index = num.IndexOf('.');
-            double npart_part2 = 0.0;
+            double inches = 0.0;
             if (index >= 0)
-                npart_part2 = Math.Round(Convert.ToDouble(num.Substring(index + 1)), 2);
-            return (float)(npart_part1 * 12 + npart_part2);
+                inches = Math.Round(Convert.ToDouble(num.Substring(index + 1)), 2);
+            return (float)(feet * 12 + inches);
         }
 
         public string GetHeightText(int ft, int inch)
@@ -871,21 +871,21 @@ namespace PAD.Wizards
                         FloorObjectDimension dim = new FloorObjectDimension(100f);
                         try
                         {
-                            string value5 = "";
+                            string heightText = "";
 
                             if (Model.CurrentMMapReading != null)
                             {
-                                value5 = mr.Height.ToString();
+                                heightText = mr.Height.ToString();
                             }
                             else
                             {
-                                value5 = txtHeight.Message;
+                                heightText = txtHeight.Message;
                                 mr.Reading = Convert.ToDouble(txtReading.Message);
                             }
 
-                            value5 = txtHeight.Message;
+                            heightText = txtHeight.Message;
                             mr.Reading = Convert.ToDouble(txtReading.Message);
-                            dim.TotalInches = GetTotalInchesFromHeight(value5);
+                            dim.TotalInches = GetTotalInchesFromHeight(heightText);
                             try
                             {
                                 mr.Height = dim.Dimension;
