@@ -460,8 +460,7 @@ namespace PAD
             s = s.Replace('-', '+').Replace('_', '/');
             s = s.PadRight(s.Length + (4 - s.Length % 4) % 4, '=');
             var byteArray = Convert.FromBase64String(s);
-            var decoded = System.Text.Encoding.UTF8.GetString(byteArray, 0, byteArray.Count());
-            return decoded;
+            return System.Text.Encoding.UTF8.GetString(byteArray, 0, byteArray.Count());
         }
 
         #endregion

@@ -949,8 +949,7 @@ namespace PAD
         {
             Window mainForm = Application.Current.MainWindow;
             System.Windows.PresentationSource vis = System.Windows.PresentationSource.FromVisual(mainForm);
-            System.Windows.Media.Matrix dpiFactors = vis.CompositionTarget.TransformToDevice;
-            return dpiFactors;
+            return vis.CompositionTarget.TransformToDevice;
         }
 
         public Double MainWindowWorkingWidth

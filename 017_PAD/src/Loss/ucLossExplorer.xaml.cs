@@ -273,8 +273,7 @@ namespace PAD.Loss
             {
                 Loss currentLossData = lstMyLosses.SelectedItem as Loss;
 
-                var setting = currentLossData.Setting;
-                return setting;
+                return currentLossData.Setting;
             }
             catch
             {

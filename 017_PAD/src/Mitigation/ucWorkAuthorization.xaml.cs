@@ -1075,8 +1075,7 @@ namespace PAD.Mitigation
 
         private string[] ReturnChkData(string str)
         {
-            string[] values = str.Split('|');
-            return values;
+            return str.Split('|');
         }
 
         private DataTable SaveDynamicChkBoxData(string[] chkVal)
@@ -1392,8 +1391,7 @@ namespace PAD.Mitigation
 
         private ReturnMessage<bool> SendEmail(string templateId, string tFrom, string tTo, string tCC,string tBCC, string tSub, string tBody, bool requiresResend)
         {
-            var result = PADDataManager.DataUtil.DownLoadDataUtil.UploadWorkAuthorization(Loss.GlobalId, tFrom, tTo, tCC, tBCC, tSub, tBody, templateId, requiresResend);
-            return result;
+            return PADDataManager.DataUtil.DownLoadDataUtil.UploadWorkAuthorization(Loss.GlobalId, tFrom, tTo, tCC, tBCC, tSub, tBody, templateId, requiresResend);
         }
 
         private void btnResend_Click(object sender, RoutedEventArgs e)
@@ -1487,8 +1485,7 @@ namespace PAD.Mitigation
 
         private WOEmailItem GetEmailItem(PredictADry.BizLogic.WorkAuthEmail currentEmail, string emailFrom, string emailTo, string cc, string bcc, string subtext, string body, DateTime timestamp, string templateIds,bool sendStatus)
         {
-            var item = new WOEmailItem { CurrentEmail = currentEmail,EmailFrom = emailFrom, EmailCC=cc, EmailBCC=bcc, EmailTo = emailTo, Subject = subtext, Body = body, TemplateIds = templateIds, TimeStamp = timestamp,  SendStatus = sendStatus};
-            return item;
+            return new WOEmailItem { CurrentEmail = currentEmail,EmailFrom = emailFrom, EmailCC=cc, EmailBCC=bcc, EmailTo = emailTo, Subject = subtext, Body = body, TemplateIds = templateIds, TimeStamp = timestamp,  SendStatus = sendStatus};
         }
 
         private WOEmailItem GetEmailItem(string emailFrom, string emailTo, string cc, string bcc, string subtext, string body, DateTime timestamp, string templateIds, bool sendStatus)

@@ -289,8 +289,7 @@ namespace PAD.Options
                 var defaultmeterId = PADDataManager.DataUtil.CommonDataUtils.DefaultMeter;
                 if (!string.IsNullOrEmpty(defaultmeterId))
                 {
-                    MoistureMeter meter = new MoistureMeter(defaultmeterId, PADDataManager.DataUtil.DBFactory);
-                    return meter;
+                    return new MoistureMeter(defaultmeterId, PADDataManager.DataUtil.DBFactory);
                 }
 
                 return null;

@@ -215,8 +215,7 @@ namespace PAD.Wizards
                 var dt = this.dpTimestamp.SelectedDate.Value;
                 var tt = tpTimestamp.SelectedDateTime.Value;
 
-                var result = new DateTime(dt.Year, dt.Month, dt.Day, tt.Hour, tt.Minute, tt.Second);
-                return result;
+                return new DateTime(dt.Year, dt.Month, dt.Day, tt.Hour, tt.Minute, tt.Second);
             }
             catch
             {

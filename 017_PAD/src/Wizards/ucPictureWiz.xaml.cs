@@ -121,8 +121,7 @@ namespace PAD.Wizards
         {
             get
             {
-                Thickness th = new Thickness(0, 0, 0, 0);
-                return th;
+                return new Thickness(0, 0, 0, 0);
             }
         }
 

@@ -1511,8 +1511,7 @@ namespace PAD.Wizards
             {
                 DateTime Date = dpTimestamp.SelectedDate.Value;
                 DateTime Time = tpTimestamp.SelectedDateTime.Value;
-                DateTime timestamp = new DateTime(Date.Year, Date.Month, Date.Day, Time.Hour, Time.Minute, Time.Second);
-                return timestamp;
+                return new DateTime(Date.Year, Date.Month, Date.Day, Time.Hour, Time.Minute, Time.Second);
             }
             catch
             {
