@@ -206,8 +206,8 @@ namespace TORRERIOSmartUpdater
                     }
                     fileStream.Write(bytes, 0, bytesDownloaded);
                     int progress = (int)((fileStream.Position * 100) / fileLength);
-                    double casted_dwld = ((double)fileStream.Position) / (1024.0 * 1024.0);
-                    double casted_tot = ((double)fileLength) / (1024.0 * 1024.0);
+                    double casted_dwld = fileStream.Position / (1024.0 * 1024.0);
+                    double casted_tot = fileLength / (1024.0 * 1024.0);
                     double casted_left = casted_tot - casted_dwld;
                     OnProgressEvent(progress, string.Format(PADResources.GetItem("rKeydownloadprogressmsg"), casted_dwld.ToString("0.000"), casted_tot.ToString("0.000"), casted_left.ToString("0.000")));
 

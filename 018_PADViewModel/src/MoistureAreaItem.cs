@@ -140,7 +140,7 @@ namespace PADViewModel
         }
         public void Dispose()
         {
-            ((BFTableRow<PredictADry.BizLogic.PredictADryDataModel.DRY_AREARow, PredictADry.BizLogic.PredictADryDataModel.DRY_AREADataTable>)(this.CurrentArea)).Dispose();
+            this.CurrentArea.Dispose();
             this.CurrentArea = null;      
         }
     }

@@ -119,7 +119,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
             Assert.True(room.Select(new Point(299, 175), true));
             Assert.Same(room.RightWall, room.SelectedWall);
             Assert.Null(room.SelectedChildObject);
-            Assert.Equal("Offset", ((FloorObject)room.ChildObjects.OfType<SquareBracket>().Single()).MenuText);
+            Assert.Equal("Offset", room.ChildObjects.OfType<SquareBracket>().Single().MenuText);
             Assert.False(room.Select(new Point(500, 175), true));
         }
 

@@ -41,7 +41,7 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             var dbc = base.DBFactory.GetCommand(sql);
 
-            var para = ((ProviderFactory)DBFactory).CreateDataParameter("@ClientId", DbType.String);
+            var para = DBFactory.CreateDataParameter("@ClientId", DbType.String);
             para.Value = id;
             dbc.Parameters.Add(para);
 

@@ -20,12 +20,12 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             var dbc = base.DBFactory.GetCommand(sql);
 
-            var para = ((ProviderFactory)DBFactory).CreateDataParameter("@FranId", DbType.String);
+            var para = DBFactory.CreateDataParameter("@FranId", DbType.String);
             para.Value = franId;
             dbc.Parameters.Add(para);
 
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@PrimaryAccount", DbType.String);
+            para = DBFactory.CreateDataParameter("@PrimaryAccount", DbType.String);
             para.Value = primaryAccount;
             dbc.Parameters.Add(para);
 

@@ -40,15 +40,15 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             IDbCommand dbc = base.DBFactory.GetCommand(commandText);
 
-            IDbDataParameter para = ((ProviderFactory)DBFactory).CreateDataParameter("@LossName", DbType.String);
+            IDbDataParameter para = DBFactory.CreateDataParameter("@LossName", DbType.String);
             para.Value = lossname;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@FranId", DbType.String);
+            para = DBFactory.CreateDataParameter("@FranId", DbType.String);
             para.Value = franId;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@PrimaryAccount", DbType.String);
+            para = DBFactory.CreateDataParameter("@PrimaryAccount", DbType.String);
             para.Value = primaryAccount;
             dbc.Parameters.Add(para);
 
@@ -66,7 +66,7 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             IDbCommand dbc = base.DBFactory.GetCommand(sql);
 
-            IDbDataParameter para = ((ProviderFactory)DBFactory).CreateDataParameter("@ClientId", DbType.String);
+            IDbDataParameter para = DBFactory.CreateDataParameter("@ClientId", DbType.String);
             para.Value = clientId;
             dbc.Parameters.Add(para);
 
@@ -85,23 +85,23 @@ namespace TORRERIO.Timecard.Data.TableClasses
 
             IDbCommand dbc =  base.DBFactory.GetCommand(sql);
 
-            IDbDataParameter para = ((ProviderFactory)DBFactory).CreateDataParameter("@WorkOrderId", DbType.Int64);
+            IDbDataParameter para = DBFactory.CreateDataParameter("@WorkOrderId", DbType.Int64);
             para.Value = workorderId;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@FranId", DbType.String);
+            para = DBFactory.CreateDataParameter("@FranId", DbType.String);
             para.Value = franId;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@PrimaryAccount", DbType.String);
+            para = DBFactory.CreateDataParameter("@PrimaryAccount", DbType.String);
             para.Value = primaryAccount;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@WorkOrderInDevice", DbType.Boolean);
+            para = DBFactory.CreateDataParameter("@WorkOrderInDevice", DbType.Boolean);
             para.Value = createdInDevice;
             dbc.Parameters.Add(para);
 
-            para = ((ProviderFactory)DBFactory).CreateDataParameter("@NonJobType", DbType.Boolean);
+            para = DBFactory.CreateDataParameter("@NonJobType", DbType.Boolean);
             para.Value = isNonJob;
             dbc.Parameters.Add(para);
 
