@@ -112,9 +112,7 @@ namespace VelviTro.WebApi.Client
 
 		private static string LoadConfigurationFile(string xmlFilePath)
 		{
-			var deserialized = File.ReadAllText(xmlFilePath);
-
-			return deserialized;
+			return File.ReadAllText(xmlFilePath);
 		}
 
 		private static WelviVelSettings Deserialize(string xmlText)

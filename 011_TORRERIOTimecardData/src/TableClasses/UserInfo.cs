@@ -168,8 +168,7 @@ namespace TORRERIO.Timecard.Data.TableClasses
         {
             get
             {
-                string pranBhomra = ConfigurationManager.AppSettings["Chabi"];
-                return pranBhomra;
+                return ConfigurationManager.AppSettings["Chabi"];
             }
         }
 

@@ -34,8 +34,7 @@ namespace PADViewModel
 
         public virtual string GetFormattedOutput()
         {
-            double val = 0.0;           
-            val = this.GetOutput();   
+            double val = this.GetOutput();
      
             return GetHeightFromVal(val.ToString());
         }
@@ -43,7 +42,6 @@ namespace PADViewModel
         public string GetHeightFromVal(string num)
         {
             double convert = Convert.ToDouble(num);
-            num = convert.ToString();
 
             double taker = Math.Truncate(convert);
             double rem = convert - taker;

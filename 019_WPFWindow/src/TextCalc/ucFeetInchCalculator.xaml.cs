@@ -181,7 +181,6 @@ namespace TextCalc
                 intVal = Convert.ToDouble(num.Substring(index + 1));
             decialVal = decialVal + (int)(intVal / 12);
             intVal = intVal % 12;
-            string val2 = (decialVal + (intVal / 12)).ToString();
 
             return (decialVal + (intVal / 12)).ToString();
         }
@@ -194,7 +193,6 @@ namespace TextCalc
         public string GetHeightFromVal(string num)
         {
             double total_inch = Convert.ToDouble(num);
-            num = total_inch.ToString();
             double height_feet = Math.Truncate(total_inch);
             double height_inch = (total_inch - height_feet);
             height_inch = (int)Math.Round(height_inch * 12, 0);
@@ -204,9 +202,7 @@ namespace TextCalc
                 height_inch = 0;
             }
 
-            string Height = string.Format("{0}.{1}", height_feet, height_inch);
-
-            return Height;
+            return string.Format("{0}.{1}", height_feet, height_inch);
         }
         /// <summary>
         /// Reads feet.inches the same way but returns total inches, with the inch digits rounded to
@@ -229,8 +225,7 @@ namespace TextCalc
         public static bool IsNumeric(string input, NumberStyles numberStyle)
         {
             double temp;
-            Boolean result = Double.TryParse(input, numberStyle, CultureInfo.CurrentCulture, out temp);
-            return result;
+            return Double.TryParse(input, numberStyle, CultureInfo.CurrentCulture, out temp);
         }
 
         private void btnCopy_Click(object sender, RoutedEventArgs e)
