@@ -357,7 +357,7 @@ namespace TORRERIO.Timecard.Data
         public void AddDefaultWorkorder(string lossname, string ownerName, string phone, string address, string city, string state, string zipCode, string lossid, string lossXml, string franId, string primaryAccount, string userId)
         {
             string contactName = ownerName, notes = "N/A", crewChiefMemberId = "DEFAULT";
-            long workorderId = -999;
+            long workorderId = Workorder.CON_DEF_WO_ID;
             var isDeleted = false;
             var isDirty = true;
             var isNew = true;
