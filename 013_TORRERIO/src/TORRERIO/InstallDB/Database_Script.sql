@@ -790,7 +790,7 @@ CREATE TABLE [dbo].[PAD_DATE](
 	[UPDATE_DT] [datetime] NULL
 )
 GO
--- Work authorizations (issue 22): the templates and signature types downloaded from the master service, the manual
+-- Work authorizations: the templates and signature types downloaded from the master service, the manual
 -- data and check boxes filled in, the templates as signed, the signatures with their strokes, and the e-mail queue.
 CREATE TABLE [dbo].[WORKAUTH_TYPE](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
@@ -871,7 +871,7 @@ CREATE TABLE [dbo].[WORKAUTH_EMAIL](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Asset tracking and contents (issue 22): the holders of assets (trucks, warehouses, a loss's boxes of contents) and
+-- Asset tracking and contents: the holders of assets (trucks, warehouses, a loss's boxes of contents) and
 -- the assets and contents items with where they are (a truck, a warehouse, a loss, an employee) and the box they are
 -- in; SERVER_STATUS is 0 while a move waits to reach the master service.
 CREATE TABLE [dbo].[CONTENT_HOLDER](
@@ -904,7 +904,7 @@ CREATE TABLE [dbo].[CONTENT_HOLDER_DETAILS](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Commercial items (issue 22): the equipment, materials and tools that can be put on a loss (from the asset sync), and
+-- Commercial items: the equipment, materials and tools that can be put on a loss (from the asset sync), and
 -- what was put on a loss per day and user (a saved item and its lines).
 CREATE TABLE [dbo].[COMMERCIAL_ITEM](
 	[ID] [nvarchar](50) NOT NULL PRIMARY KEY,
@@ -941,7 +941,7 @@ CREATE TABLE [dbo].[RULE_STATUS](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Pictures, notes and documents (issue 20): the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
+-- Pictures, notes and documents: the pictures and videos of a loss (CAMERA_IMAGES, files in the picture
 -- folder), the pick lists of note categories (27) and visibilities (75), the users' permission tokens by franchise
 -- (USER_TOKENS), and the document library (DOCUMENTS). The
 -- notes of a loss are COMMENTS rows (PARENT_TYPE NOTES) with their category, visibility and upload columns.
@@ -1218,7 +1218,7 @@ CREATE TABLE [dbo].[DRY_MOISTURE_METER](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Floor plan and equipment (issue 17): the "other" equipment of a franchise and account, by kind, which the floor
+-- Floor plan and equipment: the "other" equipment of a franchise and account, by kind, which the floor
 -- planner's Other tool offers.
 CREATE TABLE [dbo].[OTHER_EQUIPMENT](
 	[FRANID] [nvarchar](50) NULL,
@@ -1228,7 +1228,7 @@ CREATE TABLE [dbo].[OTHER_EQUIPMENT](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Equipment of outside equipment trackers (issue 29), downloaded with the third-party equipment (GETTHIRDPARTYEQP).
+-- Equipment of outside equipment trackers, downloaded with the third-party equipment (GETTHIRDPARTYEQP).
 CREATE TABLE [dbo].[EXTERNAL_EQUIPMENT](
 	[EQUIPMENT_ID] [nvarchar](50) NOT NULL,
 	[BARCODE_TX] [nvarchar](100) NULL,
@@ -1239,7 +1239,7 @@ CREATE TABLE [dbo].[EXTERNAL_EQUIPMENT](
 	[FRANID] [nvarchar](50) NULL
 )
 GO
--- Background services (issue 24): the rule statuses of each franchise, as the master service sends them.
+-- Background services: the rule statuses of each franchise, as the master service sends them.
 CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[FRANID] [nvarchar](50) NOT NULL,
 	[RULE_ID] [nvarchar](50) NOT NULL,
@@ -1247,7 +1247,7 @@ CREATE TABLE [dbo].[FRANCHISE_RULE_STATUS](
 	[STATUS] [nvarchar](100) NULL
 )
 GO
--- Floor plan (issue 17): the text notes on the sketch pad of a level, with their place on it.
+-- Floor plan: the text notes on the sketch pad of a level, with their place on it.
 CREATE TABLE [dbo].[ANNOTATION](
 	[GUID_TX] [nvarchar](50) NOT NULL PRIMARY KEY,
 	[LOSS_ID_TX] [nvarchar](50) NULL,
@@ -1258,7 +1258,7 @@ CREATE TABLE [dbo].[ANNOTATION](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Dates of a loss (issue 18): the date rules of the dates screen. SLA: at most VALUE_TX hours from date TYPE1_CD to
+-- Dates of a loss: the date rules of the dates screen. SLA: at most VALUE_TX hours from date TYPE1_CD to
 -- date TYPE2_CD; BACKDATE: date DT_CD at most VALUE_TX hours in the past. A rule with a FRANID applies to that
 -- franchise only; NOTE_REQUIRED lets the user go on with a note.
 CREATE TABLE [dbo].[DATE_SLA_RULE](
@@ -1274,14 +1274,14 @@ CREATE TABLE [dbo].[DATE_SLA_RULE](
 	[ACTIVE] [bit] NULL
 )
 GO
--- Floor plan and equipment (issue 17): the dehumidifier recommendation method that an insurance company's program
+-- Floor plan and equipment: the dehumidifier recommendation method that an insurance company's program
 -- prescribes for its losses (SIMPLE_FL 1 simple, 0 detailed).
 CREATE TABLE [dbo].[RECOMMENDATION_SLA](
 	[INSURANCE_NM] [nvarchar](200) NOT NULL PRIMARY KEY,
 	[SIMPLE_FL] [bit] NOT NULL
 )
 GO
--- Pictures (issue 20, picture wizard): the tags a picture may carry, in their order; a tag's guideline query lists
+-- Pictures (picture wizard): the tags a picture may carry, in their order; a tag's guideline query lists
 -- the ids of the loss's entities (@LossId, @Type, @Code) that should have pictures of that tag.
 CREATE TABLE [dbo].[PICTURE_TAGS](
 	[TAG_CD] [nvarchar](50) NOT NULL PRIMARY KEY,
@@ -1291,7 +1291,7 @@ CREATE TABLE [dbo].[PICTURE_TAGS](
 	[SORT_NB] [int] NULL
 )
 GO
--- Pricing by room (issue 21, 017 ucPricing): a price list's price per affected square foot for the rooms of a water
+-- Pricing by room (017 ucPricing): a price list's price per affected square foot for the rooms of a water
 -- category and drying class (CAT_ID 0: the list's minimum charge for a room).
 CREATE TABLE [dbo].[PRICE_LIST_CLASS](
 	[PRICE_LIST_ID] [bigint] NOT NULL,
@@ -1302,7 +1302,7 @@ CREATE TABLE [dbo].[PRICE_LIST_CLASS](
 GO
 INSERT INTO [dbo].[UserConfigurations] ([USER_ID], [TYPE], [CONFIG_VALUE]) VALUES ('APPID', 'APPID', 'TORRERIO_TABPC_7.1.5_DB_317')
 GO
--- Start, home window and downloads (issue 23): the master data of the downloads screen and the workflows' steps
+-- Start, home window and downloads: the master data of the downloads screen and the workflows' steps
 -- (a franchise's own, else the default ones of no franchise), which the home window lists for a loss.
 CREATE TABLE [dbo].[WORKFLOW_STEPS](
 	[WORKFLOW_ID] [nvarchar](50) NOT NULL,
