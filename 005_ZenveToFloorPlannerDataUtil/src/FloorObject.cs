@@ -294,12 +294,8 @@ namespace ZenveTo.FloorPlanner.DataUtil
         /// </summary>
         public override void Remove()
         {
-            try
-            {
-                if (IsExists)
-                    base.Remove();
-            }
-            catch { throw; }
+            if (IsExists)
+                base.Remove();
         }
 
         /// <summary>
@@ -307,15 +303,11 @@ namespace ZenveTo.FloorPlanner.DataUtil
         /// </summary>
         public void Deactivate()
         {
-            try
+            if (IsExists)
             {
-                if (IsExists)
-                {
-                    Active = false;
-                    Save();
-                }
+                Active = false;
+                Save();
             }
-            catch { throw; }
         }
 
         #region Properties
@@ -364,13 +356,9 @@ namespace ZenveTo.FloorPlanner.DataUtil
 
         public void SetPropertyValue(string propertyName, string propertyValue)
         {
-            try
-            {
-                FloorObjectProperty p = GetProperty(propertyName, false);
-                p.PropertyValue = propertyValue;
-                p.Save();
-            }
-            catch { throw; }
+            FloorObjectProperty p = GetProperty(propertyName, false);
+            p.PropertyValue = propertyValue;
+            p.Save();
         }
 
         public FloorObjectWall GetWall(string wallId)
