@@ -177,7 +177,7 @@ namespace TextCalc
 
             double decialVal = Math.Truncate(val);
             int index = num.IndexOf('.');
-            double intVal = 0; if (index >= 0)
+            double intVal = 0; if (index >= 0 && index < num.Length - 1)
                 intVal = Convert.ToDouble(num.Substring(index + 1));
             decialVal = decialVal + (int)(intVal / 12);
             intVal = intVal % 12;
