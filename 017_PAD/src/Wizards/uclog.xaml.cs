@@ -230,13 +230,13 @@ namespace PAD.Wizards
             get
             {
                 if (Model.IsPsychrometricDirty && Model.IsMoistureDirty)
-                    return UpdateType.None;
+                    return UpdateType.Both;
                 else if (Model.IsPsychrometricDirty)
                     return UpdateType.PsychrometricDirty;
                 else if (Model.IsMoistureDirty)
                     return UpdateType.MoistureDirty;
                 else
-                    return UpdateType.Both;
+                    return UpdateType.None;
             }
             
         }
