@@ -144,6 +144,7 @@ namespace PAD.Wizards
                     tbNotes.SetText("");
                     tbInstruction.Text = Application.Current.Resources["rKeynoteaddmsg"] as string;
                     addnotesStatus = true;
+                    chkSendToXact.IsChecked = false;
                     cmbNoteVisibility.SelectedIndex = 0;
                     break;
                 case "E":
@@ -562,7 +563,7 @@ namespace PAD.Wizards
             catch (Exception ex) { ex.LogThis(); }
             var hasAccess = UserManagement.DoesTokenExists("TORRERIO_XACTIMATE_EXPORT", UserData.Username, franid);
             var canExport = cmbNoteVisibility.SelectedIndex == 0 && hasAccess;
-            chkSendToXact.Visibility = Loss.IsExactimateLoss ? Visibility.Visible : Visibility.Hidden;
+            chkSendToXact.Visibility = Loss.IsExactimateLoss && canExport ? Visibility.Visible : Visibility.Hidden;
         }
 
         private void chkSendToXact_Checked(object sender, RoutedEventArgs e)
