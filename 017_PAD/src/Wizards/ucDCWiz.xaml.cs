@@ -640,6 +640,8 @@ namespace PAD.Wizards
         {
             try
             {
+                spAssetTransfer.Visibility = System.Windows.Visibility.Collapsed;
+                AssetModel.AssetTempSourceList.Clear();
                 txtMMComment.Text = string.Empty;
                 txtBarcode.Text = string.Empty;
                 AssetModel.CurrentContentHolderItem = null;

@@ -346,6 +346,8 @@ namespace PAD.Wizards
                             {
                                 spMMComment.Visibility = Visibility.Collapsed;
                             }
+                            spAssetTransfer.Visibility = Visibility.Collapsed;
+                            AssetModel.AssetTempSourceList.Clear();
                             isAssetDataAvailable = SetEquipmentListForTransfer(isAssetAvailable, omodel);
                             if (isAssetDataAvailable)
                             {
