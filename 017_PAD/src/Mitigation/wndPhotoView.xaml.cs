@@ -394,8 +394,13 @@ namespace PAD.Mitigation
 
                     BitmapMetadata data = (BitmapMetadata)frame.Metadata;
 
-                    double latitude = ConvertCoordinate(data.GetQuery(@"/app1/ifd/gps/subifd:{ulong=2}") as ulong[]);
-                    double longtitude = ConvertCoordinate(data.GetQuery(@"/app1/ifd/gps/subifd:{ulong=4}") as ulong[]);
+                    double latitude, longtitude;
+                    // a frame rendered from the pane has no metadata: the picture keeps the place stored with it
+                    using (CameraImage stored = new CameraImage(imageGuid, DataManager.DbFactory))
+                    {
+                        latitude = data == null ? stored.Row.LATITUDE : ConvertCoordinate(data.GetQuery(@"/app1/ifd/gps/subifd:{ulong=2}") as ulong[]);
+                        longtitude = data == null ? stored.Row.LONGITUDE : ConvertCoordinate(data.GetQuery(@"/app1/ifd/gps/subifd:{ulong=4}") as ulong[]);
+                    }
 
                     this.svDrawingPane.ScrollToHorizontalOffset(HorizontalOffset);
                     this.svDrawingPane.ScrollToVerticalOffset(VerticalOffset);
