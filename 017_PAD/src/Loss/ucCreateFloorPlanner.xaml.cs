@@ -272,7 +272,7 @@ namespace PAD.Loss
             foreach (var item in removelist)
                 Model.CurrentAnnotations.Remove(item);
 
-            Model.BackgroundImageBytes = null;
+            Model.BackgroundImageBytes = BackgroundImage = null;
             // Resets the background to the default sketch-pad brush; a stored image, if any,
             // replaces it further down.
             icMainImage.Background = Resources["SketchPadBackground"] as Brush;
@@ -1163,8 +1163,8 @@ namespace PAD.Loss
         }
 
         /// <summary>
-        /// Raw bytes of the last imported background. Only the import button sets it, and Save
-        /// passes it to the model together with the strokes.
+        /// Raw bytes of the background imported on the current level. The import button sets it, a
+        /// level change clears it, and Save passes it to the model together with the strokes.
         /// </summary>
         byte[] BackgroundImage { get; set; }
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -1204,7 +1204,7 @@ namespace PAD.Mitigation
             foreach (WPFWindow.ImageAnnotation item in tempList)
                 Model.CurrentAnnotations.Remove(item);
 
-            Model.BackgroundImageBytes = null;
+            Model.BackgroundImageBytes = this.BackgroundImage = null;
             icMainImage.Background = this.Resources["SketchPadBackground"] as Brush;
 
             ApplyEquipmentSource();
