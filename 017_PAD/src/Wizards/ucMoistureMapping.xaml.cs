@@ -880,6 +880,7 @@ namespace PAD.Wizards
 						() =>
 						{
 							OnInvokeMessage(Application.Current.Resources["rKeydownloadmaterialsucces"] as string, MessageSensitivity.Success);
+							_moistureContent = null;
 							LoadMoistureContents();
 							cboMoistureContents.SelectedIndex = -1;
 						}));
