@@ -653,7 +653,16 @@ namespace PAD
             Func<ReturnMessage<bool>> func = asyncResut.AsyncDelegate as Func<ReturnMessage<bool>>;
             if (asyncResut.IsCompleted)
             {
-                ReturnMessage<bool> retMsg = func.EndInvoke(result);
+                ReturnMessage<bool> retMsg;
+                try
+                {
+                    retMsg = func.EndInvoke(result);
+                }
+                catch (Exception ex)
+                {
+                    ex.LogThis();
+                    retMsg = new ReturnMessage<bool> { TextMessage = ex.Message };
+                }
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     cpb.Visibility = Visibility.Hidden;
