@@ -264,6 +264,7 @@ namespace PAD.Mitigation
                     }
 
                     AfterSave(saveSketchName.ReturnValue);
+                    IsSignatureAdded = true;
                     System.Windows.Forms.Cursor.Current = Cursors.Default;
 
                 }
@@ -278,6 +279,7 @@ namespace PAD.Mitigation
             catch (Exception ex)
             {
                 ex.LogThis();
+                System.Windows.Forms.MessageBox.Show(ex.Message, "TORRERIO ERROR MESSAGE");
             }
             finally
             {
@@ -316,7 +318,6 @@ namespace PAD.Mitigation
                     if (IsSignatureSave)
                     {
                         SaveSignatureData();
-                        IsSignatureAdded = true;
                     }
                     Close();
                 }
