@@ -97,6 +97,7 @@ namespace PAD
                     catch (Exception anException)
                     {
                         anException.Message.LogThis();
+                        return;
                     }
                 }
 
