@@ -171,7 +171,7 @@ namespace ZenveTo.FloorPlanner
             // 
             this.lblMesssage.Font = new System.Drawing.Font("Calibri", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lblMesssage.ForeColor = System.Drawing.Color.Red;
-            this.lblMesssage.Location = new System.Drawing.Point(12, 533);
+            this.lblMesssage.Location = new System.Drawing.Point(12, 440);
             this.lblMesssage.Name = "lblMesssage";
             this.lblMesssage.Size = new System.Drawing.Size(478, 21);
             this.lblMesssage.TabIndex = 33;
@@ -351,7 +351,7 @@ namespace ZenveTo.FloorPlanner
             this.grpManager.ForeColor = System.Drawing.Color.SteelBlue;
             this.grpManager.Location = new System.Drawing.Point(11, 10);
             this.grpManager.Name = "grpManager";
-            this.grpManager.Size = new System.Drawing.Size(532, 453);
+            this.grpManager.Size = new System.Drawing.Size(532, 474);
             this.grpManager.TabIndex = 10;
             this.grpManager.TabStop = false;
             this.grpManager.Text = "Scan Equipment";
@@ -361,7 +361,7 @@ namespace ZenveTo.FloorPlanner
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.ClientSize = new System.Drawing.Size(555, 474);
+            this.ClientSize = new System.Drawing.Size(555, 495);
             this.Controls.Add(this.grpManager);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Name = "frmEquipmentManager";

@@ -708,8 +708,8 @@ namespace ZenveTo.FloorPlanner
 
         /// <summary>
         /// For DELETE the scan panel is hidden and everything below it moves up by its height. With
-        /// the designer's 158, the properties panel goes from 211 to 53 and the list panel from 272
-        /// to 114, and the group box and form shrink by the same amount.
+        /// the designer's 158, the properties panel goes from 211 to 53, the list panel from 272 to
+        /// 114 and the message label from 440 to 282, and the group box and form shrink by the same amount.
         /// </summary>
         private void frmEquipmentManager_Load(object sender, EventArgs e)
         {
@@ -719,6 +719,7 @@ namespace ZenveTo.FloorPlanner
                 pnlScannedEquip.Visible = false;
                 pnlEquipProperties.Top -= pnlScannedEquip.Height;
                 pnlSavedEquip.Top -= pnlScannedEquip.Height;
+                lblMesssage.Top -= pnlScannedEquip.Height;
                 grpManager.Height -= pnlScannedEquip.Height;
                 this.Height -= pnlScannedEquip.Height;
             }

@@ -115,6 +115,27 @@ namespace ZenveTo.FloorPlanner.Tests
         }
 
         [Fact]
+        public void PullOutWithNothingCheckedShowsItsPromptInsideTheDialog()
+        {
+            AddRoom();
+            Click(170, 170);
+            string prompt = null;
+            bool inside = false;
+            WhenDialog(dialog =>
+            {
+                Label message = Find<Label>(dialog, "lblMesssage");
+                Find<Button>(dialog, "btnSave").PerformClick();
+                prompt = message.Text;
+                inside = message.Bottom <= message.Parent.DisplayRectangle.Bottom;
+                Find<Button>(dialog, "btnClose").PerformClick();
+            });
+            RoomMenu("toolStripMenuItem7").PerformClick();
+
+            Assert.Equal("Please select at least one item", prompt);
+            Assert.True(inside);
+        }
+
+        [Fact]
         public void EquipmentIsDeactivatedFromItsMenu()
         {
             AddRoom();
