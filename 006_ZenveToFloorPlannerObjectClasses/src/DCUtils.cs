@@ -581,7 +581,7 @@ namespace ZenveTo.FloorPlanner.ObjectClasses
                         dryingChamber.RemoveInvalidWalls();
                         CurrentDryingChamber = dryingChamber;
                         CurrentDryingChamber.UniqueId = Guid.NewGuid().ToString();
-                        CurrentDryingChamber.ChamberAreas = SelectedObjects;
+                        CurrentDryingChamber.ChamberAreas = new List<FloorObject>(SelectedObjects);
                         CurrentDryingChamber.SetWallThickness(1);
                     }
                 }                

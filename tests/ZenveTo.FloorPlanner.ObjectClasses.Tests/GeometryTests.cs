@@ -38,6 +38,20 @@ namespace ZenveTo.FloorPlanner.ObjectClasses.Tests
         }
 
         [Fact]
+        public void DryingChamberKeepsItsRoomsWhenTheToolStartsAgain()
+        {
+            IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
+            IrregularShape dining = _site.AddRoom(244, 100, 10f, 10f, "Dining");
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(kitchen);
+            _site.Manager.DryingChamberUtils.AddToSelectedObject(dining);
+            DryingChamber chamber = _site.Manager.DryingChamberUtils.Complete();
+
+            _site.Manager.DryingChamberUtils.ResetAll();
+
+            Assert.Equal(new FloorObject[] { kitchen, dining }, chamber.ChamberAreas);
+        }
+
+        [Fact]
         public void BoxPicksTheObjectsWhollyInsideIt()
         {
             IrregularShape kitchen = _site.AddRoom(100, 100, 12f, 10f, "Kitchen");
