@@ -637,7 +637,7 @@ namespace PAD.Wizards
             double feet = Math.Truncate(wholenumber);
             int index = num.IndexOf('.');
             double inches = 0.0;
-            if (index >= 0)
+            if (index >= 0 && index < num.Length - 1)
                 inches = Math.Round(Convert.ToDouble(num.Substring(index + 1)), 2);
             return (float)(feet * 12 + inches);
         }

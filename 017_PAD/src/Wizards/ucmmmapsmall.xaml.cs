@@ -686,7 +686,7 @@ namespace PAD.Wizards
             double i = Math.Truncate(d);
             int dotIndex = num.IndexOf('.');
             double decimalPlaces = 0;
-            if (dotIndex >= 0)
+            if (dotIndex >= 0 && dotIndex < num.Length - 1)
                 decimalPlaces = Math.Round(System.Convert.ToDouble(num.Substring(dotIndex + 1)), 2);
             return (float)(i * 12 + decimalPlaces);
         }
