@@ -790,6 +790,8 @@ namespace PAD.Wizards
                 }
                 catch
                 {
+                    wndMessageBox.Instance.ShowError("Record has not been saved.");
+                    return;
                 }
 
                 Model.MMMapReadings = null;
@@ -829,12 +831,15 @@ namespace PAD.Wizards
                 {
                     MoistureMappingPoint mmp = new MoistureMappingPoint(Model.CurrentPoint.Point.UniqueId, PADDataManager.DataUtil.DBFactory, Loss.GlobalId);
 
-                    SavePoint(mmp);
+                    if (!SavePoint(mmp))
+                        return;
 
                     try
                     {
                         Model.EMC = Convert.ToDouble(Model.EMCVAL);
-                        Model.CurrentMMapReading.Reading = Convert.ToDouble(Model.CurrentMMapReading.ReadingVal);
+                        if (Model.CurrentMMapReading != null)
+                            Model.CurrentMMapReading.Reading = Convert.ToDouble(Model.CurrentMMapReading.ReadingVal);
+                        double readingValue = Model.CurrentMMapReading != null ? Model.CurrentMMapReading.Reading : (string.IsNullOrEmpty(txtReading.Message) ? 0 : Convert.ToDouble(txtReading.Message));
                         if (Model.EMC > 0)
                         {
                             if (!string.IsNullOrEmpty(Model.CurrentAddedMMeter.MeterID))
@@ -849,12 +854,12 @@ namespace PAD.Wizards
                                 }
                             }
                         }
-                        if (Model.CurrentMMapReading.Reading > 0)
+                        if (readingValue > 0)
                         {
                             if (!string.IsNullOrEmpty(Model.CurrentAddedMMeter.MeterID))
                             {
-                                if (Model.CurrentMMapReading.Reading < Model.CurrentAddedMMeter.LowRange
-                                        || Model.CurrentMMapReading.Reading > Model.CurrentAddedMMeter.HighRange
+                                if (readingValue < Model.CurrentAddedMMeter.LowRange
+                                        || readingValue > Model.CurrentAddedMMeter.HighRange
                                     )
                                 {
                                     wndMessageBox.Instance.ShowError($"Value outside valid meter range({Model.CurrentAddedMMeter.LowRange}-{Model.CurrentAddedMMeter.HighRange})");
@@ -977,7 +982,7 @@ namespace PAD.Wizards
             {
             }
         }
-        private void SavePoint(MoistureMappingPoint mmp)
+        private bool SavePoint(MoistureMappingPoint mmp)
         {
             try
             {
@@ -997,7 +1002,7 @@ namespace PAD.Wizards
                         mmp.HeightText = GetHeightText(dim.Feet, dim.Inch);
                         if ((dim.Feet == 0 && dim.Inch == 0) && Model.CurrentPoint.Header.ToUpper().Contains("WALL"))
                         {
-                            return;
+                            return true;
                         }
                     }
                     catch
@@ -1010,12 +1015,16 @@ namespace PAD.Wizards
                 }
                 catch
                 {
+                    wndMessageBox.Instance.ShowError("Record has not been saved.");
+                    return false;
                 }
             }
             catch
             {
                 wndMessageBox.Instance.ShowError("Record has not been saved.");
+                return false;
             }
+            return true;
         }
 
         private void tbtnOpenRedingBlock_Click(object sender, RoutedEventArgs e)

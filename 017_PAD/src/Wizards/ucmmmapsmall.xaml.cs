@@ -844,7 +844,8 @@ namespace PAD.Wizards
                 }
                 catch
                 {
-                
+                    WPFWindow.wndMessageBox.Instance.ShowError( "Record has not been saved.");
+                    return;
                 }
                 Model.MMMapReadings = null;
                 #region Meter Set
@@ -882,7 +883,7 @@ namespace PAD.Wizards
                     MoistureMappingPoint mmp =
                         new MoistureMappingPoint(Model.CurrentPoint.Point.UniqueId, PADDataManager.DataUtil.DBFactory,this.Loss.GlobalId);
 
-                   SavePoint(mmp);
+                   if (!SavePoint(mmp)) return;
                    #region READING
                    try
                     {
@@ -1046,7 +1047,7 @@ namespace PAD.Wizards
             }
         }
 
-        private void SavePoint(MoistureMappingPoint mmp)
+        private bool SavePoint(MoistureMappingPoint mmp)
         {
 
             try
@@ -1066,7 +1067,7 @@ namespace PAD.Wizards
                         dims.TotalInches = GetTotalInchesFromHeight(height);
                         mmp.Height = dims.Dimension;
                         mmp.HeightText = GetHeightText(dims.Feet, dims.Inch);
-                        if (dims.Feet == 0 && dims.Inch == 0 && Model.CurrentPoint.Header.ToUpper().Contains("WALL")) return;
+                        if (dims.Feet == 0 && dims.Inch == 0 && Model.CurrentPoint.Header.ToUpper().Contains("WALL")) return true;
                     }
                     catch { }
 
@@ -1078,16 +1079,17 @@ namespace PAD.Wizards
                 }
                 catch
                 {
-
+                    WPFWindow.wndMessageBox.Instance.ShowError( "Record has not been saved.");
+                    return false;
                 }
             }
             catch
             {
                 WPFWindow.wndMessageBox.Instance.ShowError( "Record has not been saved.");
-                
+                return false;
 
             }
-
+            return true;
         }
 
         private void tbtnOpenRedingBlock_Click(object sender, RoutedEventArgs e)
