@@ -25,6 +25,9 @@ namespace PAD.Mitigation
         public const string JPEG_FORMAT = "JPEG";
         public const string BMP_FORMAT = "BMP";
         public const string PNG_FORMAT = "PNG";
+        public const string GIF_FORMAT = "GIF";
+        public const string TIF_FORMAT = "TIF";
+        public const string TIFF_FORMAT = "TIFF";
 
         public string DUMMYPath = @"C:\My Documents\DUMMY\";
 
@@ -319,7 +322,7 @@ namespace PAD.Mitigation
                 e.LogThis();
             }
         }
-        private void Save()
+        private bool Save()
         {
             string tempSourcePath = "";
             double HorizontalOffset = this.svDrawingPane.HorizontalOffset;
@@ -390,6 +393,33 @@ namespace PAD.Mitigation
                             v.Close();
                             break;
                         }
+                        case GIF_FORMAT:
+                        {
+                            GifBitmapEncoder savedImage = new GifBitmapEncoder();
+                            savedImage.Frames.Add(frame);
+                            savedImage.Save(a);
+                            a.Close();
+
+                            GifBitmapEncoder tempImage = new GifBitmapEncoder();
+                            tempImage.Frames.Add(frame);
+                            tempImage.Save(v);
+                            v.Close();
+                            break;
+                        }
+                        case TIF_FORMAT:
+                        case TIFF_FORMAT:
+                        {
+                            TiffBitmapEncoder savedImage = new TiffBitmapEncoder();
+                            savedImage.Frames.Add(frame);
+                            savedImage.Save(a);
+                            a.Close();
+
+                            TiffBitmapEncoder tempImage = new TiffBitmapEncoder();
+                            tempImage.Frames.Add(frame);
+                            tempImage.Save(v);
+                            v.Close();
+                            break;
+                        }
                     }
 
                     BitmapMetadata data = (BitmapMetadata)frame.Metadata;
@@ -415,8 +445,9 @@ namespace PAD.Mitigation
             catch (Exception e)
             {
                 wndMessageBox.Instance.ShowError(this, e.Message);
-
+                return false;
             }
+            return true;
         }
 
         private static double ConvertCoordinate(ulong[] coordinates)
@@ -627,7 +658,8 @@ namespace PAD.Mitigation
 
             if (rs.HasValue && rs.Value == true)
             {
-                Save();
+                if (!Save())
+                    return;
                 this.SaveClickCount += 1;
                 this.isEditPicture = false;
                 this.icDrawingPane.Strokes.Clear();
@@ -720,7 +752,7 @@ namespace PAD.Mitigation
 
                     if (rs.HasValue && rs.Value == true)
                     {
-                        this.Save();
+                        e.Cancel = !this.Save();
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                         System.Threading.Thread.Sleep(500);
                     }
