@@ -1348,6 +1348,7 @@ namespace PAD.Wizards
             try
             {
                 bool status = false;
+                Area sourceArea = CurrentArea;
                 foreach (Area item in lstAreasCopy.Items)
                 {
                     if (item.IsChecked)
@@ -1441,37 +1442,37 @@ namespace PAD.Wizards
                                     Total = Convert.ToDouble(item.Row.AREA_SQ_FEET_DC);
                                 }
                             }
-                            item.Row.CEIL_AFF_SQFT_DC = Math.Round(sqFtceil * CurrentArea.Row.CEIL_AFF_SQFT_PER / 100d, 2);
-                            item.Row.CEIL_AFF_SQFT_PER = CurrentArea.Row.CEIL_AFF_SQFT_PER;
-                            item.Row.FLOOR_AFF_SQFT_DC = Math.Round(sqFt * CurrentArea.Row.FLOOR_AFF_SQFT_PER / 100d, 2);
-                            item.Row.FLOOR_AFF_SQFT_PER = CurrentArea.Row.FLOOR_AFF_SQFT_PER;
+                            item.Row.CEIL_AFF_SQFT_DC = Math.Round(sqFtceil * sourceArea.Row.CEIL_AFF_SQFT_PER / 100d, 2);
+                            item.Row.CEIL_AFF_SQFT_PER = sourceArea.Row.CEIL_AFF_SQFT_PER;
+                            item.Row.FLOOR_AFF_SQFT_DC = Math.Round(sqFt * sourceArea.Row.FLOOR_AFF_SQFT_PER / 100d, 2);
+                            item.Row.FLOOR_AFF_SQFT_PER = sourceArea.Row.FLOOR_AFF_SQFT_PER;
                             try
                             {
-                                item.Row.WALL_AFF_SQFT_DC = Math.Round(WallSqFt * CurrentArea.Row.WALL_AFF_SQFT_PER / 100d, 2);
-                                item.Row.WALL_AFF_SQFT_PER = CurrentArea.Row.WALL_AFF_SQFT_PER;
+                                item.Row.WALL_AFF_SQFT_DC = Math.Round(WallSqFt * sourceArea.Row.WALL_AFF_SQFT_PER / 100d, 2);
+                                item.Row.WALL_AFF_SQFT_PER = sourceArea.Row.WALL_AFF_SQFT_PER;
 
-                                item.Row.LOWER_WALL_AFF_SQFT_DC = Math.Round(FloorWall * CurrentArea.Row.LOWER_WALL_AFF_SQFT_PER / 100d, 2);
+                                item.Row.LOWER_WALL_AFF_SQFT_DC = Math.Round(FloorWall * sourceArea.Row.LOWER_WALL_AFF_SQFT_PER / 100d, 2);
 
-                                item.Row.LOWER_WALL_AFF_SQFT_PER = CurrentArea.Row.LOWER_WALL_AFF_SQFT_PER;
+                                item.Row.LOWER_WALL_AFF_SQFT_PER = sourceArea.Row.LOWER_WALL_AFF_SQFT_PER;
                             }
                             catch
                             {
                             }
                             if (Total == 0)
                                 item.Row.TOT_SQFT = Total;
-                            item.Row.TOT_AFF_SQFT_DC = Math.Round(Total * CurrentArea.Row.TOT_AFF_SQFT_PER / 100d, 2);
-                            item.Row.TOT_AFF_SQFT_PER = CurrentArea.Row.TOT_AFF_SQFT_PER;
+                            item.Row.TOT_AFF_SQFT_DC = Math.Round(Total * sourceArea.Row.TOT_AFF_SQFT_PER / 100d, 2);
+                            item.Row.TOT_AFF_SQFT_PER = sourceArea.Row.TOT_AFF_SQFT_PER;
                             item.Row.AREA_AFFECTED_SQ_FEET = (float)item.Row.FLOOR_AFF_SQFT_DC;
-                            item.Row.AFF_SQ_FT_PERCENT_DC = (float)CurrentArea.Row.FLOOR_AFF_SQFT_PER;
-                            item.Row.CAT_ID_NB = CurrentArea.Row.CAT_ID_NB;
-                            item.Row.FLOOR_WET_ONLY = CurrentArea.Row.FLOOR_WET_ONLY;
-                            item.Row.CLS_ID_NB = CurrentArea.Row.CLS_ID_NB;
-                            item.Row.REC_CLASS = CurrentArea.Row.REC_CLASS;
+                            item.Row.AFF_SQ_FT_PERCENT_DC = (float)sourceArea.Row.FLOOR_AFF_SQFT_PER;
+                            item.Row.CAT_ID_NB = sourceArea.Row.CAT_ID_NB;
+                            item.Row.FLOOR_WET_ONLY = sourceArea.Row.FLOOR_WET_ONLY;
+                            item.Row.CLS_ID_NB = sourceArea.Row.CLS_ID_NB;
+                            item.Row.REC_CLASS = sourceArea.Row.REC_CLASS;
 
-                            item.Row.SIG_ABSORB = CurrentArea.Row.SIG_ABSORB;
+                            item.Row.SIG_ABSORB = sourceArea.Row.SIG_ABSORB;
                             try
                             {
-                                item.Row.AREA_OBST_NB = CurrentArea.Row.AREA_OBST_NB;
+                                item.Row.AREA_OBST_NB = sourceArea.Row.AREA_OBST_NB;
                                 float linfeat = 0;
                                 try
                                 {
@@ -1480,8 +1481,8 @@ namespace PAD.Wizards
                                 catch
                                 {
                                 }
-                                item.Row.AREA_AFFECTED_LN_FEET = (float)Math.Round(linfeat * CurrentArea.Row.AFF_LN_FT_PERCENT_DC / 100f, 2);
-                                item.Row.AFF_LN_FT_PERCENT_DC = CurrentArea.Row.AFF_LN_FT_PERCENT_DC;
+                                item.Row.AREA_AFFECTED_LN_FEET = (float)Math.Round(linfeat * sourceArea.Row.AFF_LN_FT_PERCENT_DC / 100f, 2);
+                                item.Row.AFF_LN_FT_PERCENT_DC = sourceArea.Row.AFF_LN_FT_PERCENT_DC;
                             }
                             catch
                             {
