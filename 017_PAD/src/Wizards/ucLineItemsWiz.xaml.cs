@@ -1711,7 +1711,10 @@ namespace PAD.Wizards
                                 if (PageView == etViewType.MACRULE_)
                                 {
                                     ReturnMessage<string> retItem = PADDataManager.DataUtil.ItemUtils.AddRuleItems("", AreaId, txbCatCode.Text, txbItemCode.Text, activity, String.Empty, txtCalculations.Text.ToString(),vendorCode);
-                                    OnInvokeMessage(Application.Current.Resources["rKeymacrosavedsuccess"] as string, Mitigation.MessageSensitivity.ALERT);
+                                    if (retItem.Status)
+                                        OnInvokeMessage(Application.Current.Resources["rKeymacrosavedsuccess"] as string, Mitigation.MessageSensitivity.ALERT);
+                                    else
+                                        OnInvokeMessage(retItem.TextMessage, Mitigation.MessageSensitivity.CANCEL);
                                 }
                               
                             }
