@@ -142,7 +142,8 @@ namespace TextCalc
                 string inputText = txtTempResult.Text;
 
                 //Reverse translation
-                inputText = inputText.Replace("\"", "").Replace("'", ".");
+                // A number with only an inch mark (6") has no feet, so it gets 0 feet first (0.6).
+                inputText = Regex.Replace(inputText, @"(?<![\d.'])(\d+)""", "0.$1").Replace("\"", "").Replace("'", ".");
                 // Inch marks were dropped and the foot mark became a decimal point, so the setter
                 // reads 5.6 as 5 ft 6 in and converts it to decimal feet before Compute does plain
                 // arithmetic.
