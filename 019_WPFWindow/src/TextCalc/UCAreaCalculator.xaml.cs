@@ -99,7 +99,7 @@ namespace TextCalc
         {
             try
             {
-                if (!IsResultDisplayed)
+                if (!IsResultDisplayed || EnableSign == 0)
                 {
                     Button mysign = sender as Button;
                     nextsign = mysign.Content.ToString();
@@ -280,6 +280,7 @@ namespace TextCalc
             }
             catch { }
             InitializeCalc();
+            IsResultDisplayed = true;
         }
         #endregion
     }
