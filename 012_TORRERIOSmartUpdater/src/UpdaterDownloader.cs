@@ -120,7 +120,7 @@ namespace TORRERIOSmartUpdater
                 }
                 catch (Exception)
                 {
-                    continue;
+                    isSuccess = false;
                 }
             }
             if (isSuccess)
