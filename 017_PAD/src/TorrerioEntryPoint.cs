@@ -81,7 +81,7 @@ namespace PAD
                 aSql = @"SELECT CONFIG_VALUE FROM USERCONFIGURATIONS
                         WHERE[TYPE] = 'APPID'";
 
-                string aAppId = PADDataManager.DataUtil.DBFactory.ExecuteScalar(aSql).ToString();
+                string aAppId = Convert.ToString(PADDataManager.DataUtil.DBFactory.ExecuteScalar(aSql));
 
                 string aScript = string.Empty;
                 string aScriptVersion = string.Empty;
