@@ -695,7 +695,7 @@ namespace PAD.Wizards
                 dt1 = ds1.SelectedDate.Value;
                 if (ds2.DateTimeValue.HasValue)
                     dt2 = ds2.DateTimeValue.Value;
-                return dt1.ToString("MM/dd/yyyy") + " " + dt2.ToString("hh:mm tt");
+                return dt1.Date.Add(new TimeSpan(dt2.Hour, dt2.Minute, 0)).ToString();
             }
         }
 

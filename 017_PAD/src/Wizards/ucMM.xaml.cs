@@ -483,7 +483,7 @@ namespace PAD.Wizards
                         ts = Convert.ToDateTime(item.Timestamp);
                     }
                     catch { }
-                    item.TS = Convert.ToDateTime(ts.ToString("MM/dd/yyyy") + " " + ts.ToString("hh:mm tt"));
+                    item.TS = ts.Date.Add(new TimeSpan(ts.Hour, ts.Minute, 0));
                     item.IsChecked = false;
                 }
             }
@@ -502,7 +502,7 @@ namespace PAD.Wizards
             try
             {
                 MoistureReadingItem sigitem = (sender as Microsoft.Windows.Controls.DatePicker).Tag as MoistureReadingItem;
-                sigitem.Timestamp = sigitem.TS.ToString("MM/dd/yyyy") + " " + sigitem.TS.ToString("hh:mm tt");
+                sigitem.Timestamp = sigitem.TS.Date.Add(new TimeSpan(sigitem.TS.Hour, sigitem.TS.Minute, 0)).ToString();
                 sigitem.IsChecked = true;
             }
             catch { }
@@ -586,7 +586,7 @@ namespace PAD.Wizards
                 dt = dpNewTrip.SelectedDate.Value;
                 tms = tpNewTrip.SelectedDateTime.Value;
 
-                dtt = dt.ToString("MM/dd/yyyy") + " " + tms.ToString("hh:mm tt");
+                dtt = dt.Date.Add(new TimeSpan(tms.Hour, tms.Minute, 0)).ToString();
 
                 //check a future date is not given
                 try
@@ -1179,7 +1179,7 @@ namespace PAD.Wizards
                     dt = tripdt.Value;
                     tms = triptime.Value;
 
-                    dtt = dt.ToString("MM/dd/yyyy") + " " + tms.ToString("hh:mm tt");
+                    dtt = dt.Date.Add(new TimeSpan(tms.Hour, tms.Minute, 0)).ToString();
 
                     if (Model.CheckTripTimeValidity(Convert.ToDateTime(dtt)))
                     {

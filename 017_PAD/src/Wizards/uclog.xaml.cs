@@ -323,7 +323,7 @@ namespace PAD.Wizards
             {
                
                 MoistureReadingItem m = (sender as Microsoft.Windows.Controls.DatePicker).Tag as MoistureReadingItem;
-                m.Timestamp = m.TS.ToString("MM/dd/yyyy") + " " + m.TS.ToString("hh:mm tt");
+                m.Timestamp = m.TS.Date.Add(new TimeSpan(m.TS.Hour, m.TS.Minute, 0)).ToString();
                 m.IsChecked = true;
             }
             catch
@@ -391,7 +391,7 @@ namespace PAD.Wizards
                 objDT = dpNewTrip.SelectedDate.Value;
                 DateTime objDT1 = DateTime.Now;
                 objDT1 = tpNewTrip.SelectedDateTime.Value;
-                strTripDt = objDT.ToString("MM/dd/yyyy") + " " + objDT1.ToString("hh:mm tt");
+                strTripDt = objDT.Date.Add(new TimeSpan(objDT1.Hour, objDT1.Minute, 0)).ToString();
                 try
                 {
                     DateTime dtEntry = Convert.ToDateTime(strTripDt);
@@ -718,7 +718,7 @@ namespace PAD.Wizards
                     DateTime objDT1 = DateTime.Now;
                     objDT = tripdt.Value;
                     objDT1 = triptime.Value;
-                    strTripDt = objDT.ToString("MM/dd/yyyy") + " " + objDT1.ToString("hh:mm tt");
+                    strTripDt = objDT.Date.Add(new TimeSpan(objDT1.Hour, objDT1.Minute, 0)).ToString();
 
                     if (Model.CheckTripTimeValidity(Convert.ToDateTime(strTripDt)))
                     {
