@@ -188,9 +188,9 @@ namespace PAD.Wizards
                 ShowPanel(dpDehuRecommendations);
                 ResetDehumidifierRecomendation();
                 PopulateCurrentDehumidifiers();
-                ResetDehuRecommendation();
                 ResetAddDehumidifier();
                 PopulateRecomendedDehumidifiers();
+                ResetDehuRecommendation();
                 PopulateAssignedDehumidifiers();
                 PopulateCurrentDehumidifiers();
             }
