@@ -238,9 +238,9 @@ namespace PAD.Options
                 OnInvokeMessage(PADResources.GetItem("rKeynotConnected"), MessageSensitivity.High);
                 return;
             }
-            // This is a lazy query. Count evaluates it here, and CallServer evaluates it again
-            // when it enumerates, so the worker sees the checks as they are at that moment.
-            IEnumerable<DownloadItem> selectedDownloadItems = downloadItems.Where(item => item.IsChecked);
+            // The checked items are copied here, so the worker downloads those checked when
+            // Download is pressed, whatever the list does meanwhile.
+            IEnumerable<DownloadItem> selectedDownloadItems = downloadItems.Where(item => item.IsChecked).ToList();
             if (selectedDownloadItems.Count() <= 0)
             {
                 OnInvokeMessage(Application.Current.Resources["rKeydownloadselectone"] as string, MessageSensitivity.High);
