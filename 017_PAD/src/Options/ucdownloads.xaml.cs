@@ -264,7 +264,7 @@ namespace PAD.Options
         }
 
         /// <summary>
-        /// Handles every string CallServer reports. The exact success resource text means the last
+        /// Handles every string CallServer reports. The exact success resource text means every
         /// item succeeded, and text shaped like "Downloading X..." is progress. Anything else,
         /// including a server failure message, takes the error branch. Each branch goes through
         /// Dispatcher.Invoke because the string arrives off the UI thread and the code touches
@@ -349,10 +349,10 @@ namespace PAD.Options
 
         /// <summary>
         /// Runs on the worker. It sets IsDownloadOn first, then for each item reports a
-        /// "Downloading &lt;name&gt;..." progress string and downloads that item. Only the last
-        /// item's result is sent as the final callback: if A fails and then B succeeds, the panel
-        /// reports success. With an empty sequence the final string is empty, which the callback
-        /// treats as an error.
+        /// "Downloading &lt;name&gt;..." progress string and downloads that item. The final callback
+        /// carries the last failing item's result, or the success text when none failed: if A fails
+        /// and then B succeeds, the panel reports A's failure. With an empty sequence the final
+        /// string is empty, which the callback treats as an error.
         /// </summary>
         void CallServer(IEnumerable<DownloadItem> itemnames)
         {
@@ -361,7 +361,9 @@ namespace PAD.Options
             foreach (DownloadItem item in itemnames)
             {
                 RunThread.OnInvokeCallBack("Downloading " + item.ItemName + "...");
-                downloadResult = DownloadAll(item);
+                string itemResult = DownloadAll(item);
+                if (downloadResult == "" || itemResult != Application.Current.Resources["rKeydownloadsuccess"] as string)
+                    downloadResult = itemResult;
             }
             RunThread.OnInvokeCallBack(downloadResult);
         }
