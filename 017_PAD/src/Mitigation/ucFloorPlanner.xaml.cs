@@ -117,6 +117,7 @@ namespace PAD.Mitigation
 
                     MyGrid.IsEnabled = Utils.IsMitigationInstalled;
 
+                    FloorPlanManager.PropertyChanged -= FloorPlanManager_PropertyChanged;
                     FloorPlanManager.PropertyChanged += FloorPlanManager_PropertyChanged;
 
                     if (!Utils.IsMitigationInstalled)
