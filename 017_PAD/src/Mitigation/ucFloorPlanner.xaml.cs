@@ -142,6 +142,8 @@ namespace PAD.Mitigation
 
                 Model.Invoker = OnInvokeMessage;
 
+                Model.PropertyChanging -= new PropertyChangingEventHandler(fmodel_PropertyChanged);
+                Model.PropertyChanged -= new PropertyChangedEventHandler(fmodel_PropertyChanged);
                 Model.PropertyChanging += new PropertyChangingEventHandler(fmodel_PropertyChanged);
                 Model.PropertyChanged += new PropertyChangedEventHandler(fmodel_PropertyChanged);
 
