@@ -207,17 +207,20 @@ namespace PADViewModel
 
         /// <summary>
         /// Has the screen render the current level's sketch into its picture file (the level's id under the temporary
-        /// folder), which is made first; the screen's save also stores the sketch (SaveFloorPlan).
+        /// folder), which is made first; the screen's save also stores the sketch (SaveFloorPlan). False when there is
+        /// no level or the screen's save returns an empty path (it failed).
         /// </summary>
-        public void SaveCurrentImage(Func<string, string> save)
+        public bool SaveCurrentImage(Func<string, string> save)
         {
             if (CurrentLevel == null || string.IsNullOrEmpty(CurrentLevel.LevelId))
-                return;
+                return false;
             string path = Path.Combine(Path.GetTempPath(), CurrentLevel.LevelId + ".jpg");
             File.WriteAllBytes(path, new byte[0]);
-            save(path);
+            if (string.IsNullOrEmpty(save(path)))
+                return false;
             if (UpdateWorkflowStatus != null)
                 UpdateWorkflowStatus();
+            return true;
         }
 
         public void Dispose()

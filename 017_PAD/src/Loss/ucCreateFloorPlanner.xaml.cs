@@ -537,6 +537,8 @@ namespace PAD.Loss
                             catch (Exception ex)
                             {
                                 ex.LogThis();
+                                icMainImage.Background = brs;
+                                throw;
                             }
                             icMainImage.Background = brs;
 
@@ -570,11 +572,12 @@ namespace PAD.Loss
         private void SaveCurrentImage_Click(object sender, RoutedEventArgs e)
         {
             // Also called by CallSave with null arguments. The model calls Save with the target
-            // path, after which the dirty flag is cleared and the info message is posted.
+            // path; once it has saved, the dirty flag is cleared and the info message is posted.
             if (Model != null)
             {
                 Model.BackgroundImageBytes = BackgroundImage;
-                Model.SaveCurrentImage(Save);
+                if (!Model.SaveCurrentImage(Save))
+                    return;
                 IsFloorChanged = false;
                 OnInvokeMessage("Floor saved successfully", MessageSensitivity.Info);
             }

@@ -1484,6 +1484,8 @@ namespace PAD.Mitigation
                             catch (Exception ex)
                             {
                                 LogExtensions.LogThis(ex);
+                                icMainImage.Background = tempBrush;
+                                throw;
                             }
                             icMainImage.Background = tempBrush;
 
@@ -1519,7 +1521,8 @@ namespace PAD.Mitigation
             if (Model != null)
             {
                 Model.BackgroundImageBytes = this.BackgroundImage;
-                Model.SaveCurrentImage(Save);
+                if (!Model.SaveCurrentImage(Save))
+                    return;
                 IsFloorChanged = false;
 
                 OnInvokeMessage("Floor saved successfully", MessageSensitivity.Confirmation);
