@@ -253,7 +253,7 @@ namespace PAD.Wizards
             return null;
         }
 
-        private void saveData()
+        private bool saveData()
         {
             string notecategory = "";
             string notecode = "";
@@ -292,13 +292,17 @@ namespace PAD.Wizards
                 IsStatusDirty = true;
                 OnInvokeMessage("Note saved successfully", MessageSensitivity.CallwithMessage);
             }
+            else
+                wndMessageBox.Instance.ShowError(this, result.TextMessage);
+            return result.Status;
         }
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             if (IsNoteChanged)
             {
-                saveData();
+                if (!saveData())
+                    return;
                 ShowNotes();
                 grdEditor.Visibility = Visibility.Collapsed;
                 addnotesStatus = false;
