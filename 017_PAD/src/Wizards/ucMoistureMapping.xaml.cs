@@ -1409,8 +1409,9 @@ namespace PAD.Wizards
 
 		private void txtTemperature_txtChangeEvent(string textContent)
 		{
-			if (!string.IsNullOrEmpty(textContent))
-				Temperature = Convert.ToDouble(textContent);
+			double value;
+			if (!string.IsNullOrEmpty(textContent) && double.TryParse(textContent, out value))
+				Temperature = value;
 			IsDirty = true;
 		}
 
