@@ -397,8 +397,9 @@ namespace PAD.Wizards
         /// <summary>
         /// Switching areas updates the model's current area, AreaId and the heading. In the
         /// saved-items view the list, and in the forms view the form, is refilled straight away. In
-        /// every other view, ResetDataSpace is queued to run on the model in the background instead. Select All is unchecked, which
-        /// also unchecks every item through chkSelectAll_CheckedChanged if it was checked.
+        /// every other view, ResetDataSpace is queued to run on the model in the background
+        /// instead. Select All is unchecked, which also unchecks every item through
+        /// chkSelectAll_CheckedChanged if it was checked.
         /// </summary>
         private void lstAreas_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
