@@ -299,8 +299,8 @@ namespace PAD
                     break;
 
                 case SettingsType.WORKFLOW:
-                    string insuranceID = SelectedLoss.InsuranceCompany;
-                    string jobType = SelectedLoss.JobType;
+                    string insuranceID = SelectedLoss != null ? SelectedLoss.InsuranceCompany : string.Empty;
+                    string jobType = SelectedLoss != null ? SelectedLoss.JobType : string.Empty;
 
                     this.WorkFlow.LoadWorkflowSteps(SelectedLoss, PredictADry.GlobalShare.UserData.FranId, insuranceID, PredictADry.GlobalShare.UserData.PrimaryAccount, jobType);
 
