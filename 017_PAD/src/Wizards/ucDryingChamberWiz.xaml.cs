@@ -2628,6 +2628,7 @@ namespace PAD.Wizards
         private void btnChooseDehuType_Click(object sender, RoutedEventArgs e)
         {
             DehuItem dehuItem = cmbLgrType.SelectedItem as DehuItem;
+            if (dehuItem == null) return;
             bool result = PADDataManager.DataUtil.ChamberUtil.AssociateDehumidifier(CurrentLog, dehuItem.Dehumidifier); // To add the association of LGR-Types with Log
 
             if (result)
