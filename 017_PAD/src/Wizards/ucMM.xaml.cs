@@ -2223,8 +2223,8 @@ namespace PAD.Wizards
             {
 
                 MoistureReadingItem r = txtReading.Tag as MoistureReadingItem;
-                double curdouble = Convert.ToDouble(txtReading.Text);
-                if (r != null)
+                double curdouble;
+                if (r != null && double.TryParse(txtReading.Text, out curdouble))
                 {
                     if (r.Meter != null)
                     {
