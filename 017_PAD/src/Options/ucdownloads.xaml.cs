@@ -387,21 +387,28 @@ namespace PAD.Options
                 downloadResult = DownloadUtil.DownloadWorkAuthDetail();
             else if (type.ItemName.Equals(WALL_MATERIALS))
             {
-                // Both tables are fetched, but only the second call's result decides the reported
-                // status.
+                // Both tables are fetched; the first failure decides the reported status.
                 downloadResult = DownloadUtil.DownloadDryMoistureContent();
-                downloadResult = DownloadUtil.DownloadMoistureMeter();
+                ReturnMessage<bool> meterResult = DownloadUtil.DownloadMoistureMeter();
+                if (downloadResult.Status)
+                    downloadResult = meterResult;
             }
             else if (type.ItemName.Equals(PRICE_LIST))
                 downloadResult = DownloadUtil.DownloadPriceList("");
             else if (type.ItemName.Equals(EQUIPMENTS))
             {
-                // Runs up to three calls, and the last one that runs decides the status; the
+                // Runs up to three calls, and the first failure decides the status; the
                 // detail list is fetched only when Utils.IsAssetInstalled is true.
                 downloadResult = DownloadUtil.DownloadAllEquipments();
-                downloadResult = DownloadUtil.DownloadMoistureMeter();
+                ReturnMessage<bool> meterResult = DownloadUtil.DownloadMoistureMeter();
+                if (downloadResult.Status)
+                    downloadResult = meterResult;
                 if (Utils.IsAssetInstalled)
-                    downloadResult = DownloadUtil.DownloadEquipmentDetailsList();
+                {
+                    ReturnMessage<bool> detailResult = DownloadUtil.DownloadEquipmentDetailsList();
+                    if (downloadResult.Status)
+                        downloadResult = detailResult;
+                }
             }
             else if (type.ItemName.Equals(THIRDPARTYEQPDOWNLOAD))
             {
