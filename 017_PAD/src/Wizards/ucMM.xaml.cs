@@ -550,7 +550,11 @@ namespace PAD.Wizards
 
                 Model.SaveMsg = string.Empty;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ex.LogThis();
+                wndMessageBox.Instance.ShowError(this, ex.Message);
+            }
         }
 
         private void pupNewTrip_Opened(object sender, EventArgs e)
