@@ -1381,9 +1381,11 @@ namespace PAD.Wizards
                             SaveLogDetail(logDetail, temparature, relativeHumidity, !isNewEntry);
                             return false;
                         }
+                        if (!string.IsNullOrEmpty(currentComment)) SaveComment(logDetail);
                         return true;
                     }
 
+                    if (!string.IsNullOrEmpty(currentComment)) SaveComment(logDetail);
                     return true;
                 }
                 return false;
