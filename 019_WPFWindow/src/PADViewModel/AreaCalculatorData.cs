@@ -287,6 +287,8 @@ namespace PADViewModel
                         {
                             calc = new WallsAreaCalculatorData(data.Where(item => item.DisplayName.Equals(areatype)));
                             totval = area.Row.AREA_LN_FEET_DC.ToString();
+                            if (!string.IsNullOrEmpty(prevval))
+                                totval = (Convert.ToDouble(prevval) * area.Row.AREA_LN_FEET_DC).ToString();
                             return calc.GetHeightFromVal(totval);
                         }
                     case "Cu. Feet":
